@@ -1,0 +1,7 @@
+namespace Coroutines
+{
+    /// <summary>
+    /// Runs once, when the coroutine completes or is stopped, with the coroutine's own id.
+    /// </summary>
+    public delegate void Finalizer(ICoroutineID id);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using Core.Constants;
+
+public class DetectLeaks : MonoBehaviour
+{
+}

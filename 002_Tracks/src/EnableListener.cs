@@ -1,0 +1,122 @@
+using UnityEngine;
+
+/// <summary>
+/// Disabling this object saves each child's active state and turns the child off; enabling restores
+/// the saved states.
+/// </summary>
+class EnableListener : MonoBehaviour
+{
+    struct Children
+    {
+        public GameObject GameObjects;
+        public bool IsActive;
+    }
+
+
+    [SerializeField]
+    GameObject[] _children;
+
+    Children[] children;
+
+
+    bool prevActive = false;
+    bool isActive = false;
+
+
+    /// <summary>
+    /// Nothing is saved or restored until Initialize runs; enable changes before that are only
+    /// recorded.
+    /// </summary>
+    bool isInitialized = false;
+
+    public int Count
+    {
+        get
+        {
+            return children.Length;
+        }
+    }
+
+    public bool GetIsActive(int childIndex)
+    {
+        return children[childIndex].IsActive;
+    }
+
+    public GameObject GetObject(int childIndex)
+    {
+        return children[childIndex].GameObjects;
+    }
+
+    void OnEnable()
+    {
+        isActive = true;
+        Refresh();
+    }
+
+    void OnDisable()
+    {
+        isActive = false;
+        Refresh();
+    }
+
+    /// <summary>
+    /// Acts only on a real change, so repeated enables or disables do not overwrite the saved
+    /// states.
+    /// </summary>
+    private void Refresh()
+    {
+        if (!isInitialized)
+        {
+            return;
+        }
+
+        if (prevActive != isActive)
+        {
+            if (isActive)
+            {
+                for (int i = 0; i < children.Length; i++)
+                {
+                    if (children[i].GameObjects != null)
+                    {
+                        children[i].GameObjects.active = children[i].IsActive;
+                    }
+                }
+            }
+            else
+            {
+                for (int i = 0; i < children.Length; i++)
+                {
+                    if (children[i].GameObjects != null)
+                    {
+                        children[i].IsActive = children[i].GameObjects.active;
+                        children[i].GameObjects.active = false;
+                    }
+                }
+            }
+            prevActive = isActive;
+        }
+    }
+
+    public void Initialize(GameObject[] children)
+    {
+        _children = children;
+        Initialize();
+    }
+
+    /// <summary>
+    /// Takes the current active state of this object and each child as the baseline; _children must
+    /// be set and hold no nulls here.
+    /// </summary>
+    public void Initialize()
+    {
+        prevActive = gameObject.active;
+        isActive = prevActive;
+        children = new Children[_children.Length];
+        for (int i = 0; i < _children.Length; i++)
+        {
+            children[i].GameObjects = _children[i];
+            children[i].IsActive = _children[i].active;
+        }
+        isInitialized = true;
+    }
+}

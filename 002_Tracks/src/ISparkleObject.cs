@@ -1,0 +1,16 @@
+using Core;
+using Core.Utility;
+
+using UnityEngine;
+
+using Random = Core.Utility.Random;
+
+public interface ISparkleObject
+{
+    /// <summary>
+    /// Lets the sparkle system reach the object and the world position where the sparkle should
+    /// show.
+    /// </summary>
+    GameObject GameObject { get; }
+    Vector3 SparklePosition { get; }
+}
