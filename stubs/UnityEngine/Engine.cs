@@ -62,6 +62,7 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static int frames;
 		internal static string pendingLoad;
+		private static bool building;
 
 		/// <summary>Folder whose Resources/ subfolder Resources.Load reads.</summary>
 		public static string DataPath = "data";
@@ -72,7 +73,8 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
 
-		/// <summary>Loads a scene now: destroys every root not kept by DontDestroyOnLoad, then runs its builder.</summary>
+		/// <summary>Loads a scene now: destroys every root not kept by DontDestroyOnLoad, then runs its builder. As in
+		/// Unity's loader, Awake and OnEnable of what the builder makes wait until it returns (fields set first).</summary>
 		public static void LoadScene(string name)
 		{
 			if (!scenes.TryGetValue(name, out Action build)) throw new ArgumentException("No scene registered as '" + name + "'.", nameof(name));
@@ -80,7 +82,11 @@ namespace UnityEngine
 			foreach (var g in objects.OfType<GameObject>().Where(g => Object.Alive(g) && (object)g.transform.parentT == null && !g.keep).ToList())
 				DestroyNow(g);
 			LoadedScene = name;
-			build();
+			building = true;
+			try { build(); }
+			finally { building = false; }
+			foreach (var b in objects.OfType<Behaviour>().ToList())
+				if (Object.Alive(b) && !b.awoken && b.go.ActiveInHierarchy) Enable(b);
 		}
 
 		/// <summary>Forgets every object (they now compare equal to null), scene, input, the time and a pending load.</summary>
@@ -89,7 +95,7 @@ namespace UnityEngine
 			foreach (var o in objects) o.destroyed = true;
 			objects.Clear(); behaviours.Clear(); routines.Clear(); destroys.Clear(); playing.Clear(); scenes.Clear();
 			buttons.Clear(); keys.Clear(); axes.Clear(); Resources.cache.Clear();
-			frames = 0; Time.timeScale = 1f; pendingLoad = null; LoadedScene = null; QuitRequested = false;
+			frames = 0; Time.timeScale = 1f; pendingLoad = null; building = false; LoadedScene = null; QuitRequested = false;
 			Random.rng = new System.Random(0);
 		}
 
@@ -178,6 +184,7 @@ namespace UnityEngine
 		/// <summary>Awake (the first time) and OnEnable (if enabled) for a behaviour on an active object.</summary>
 		internal static void Enable(Behaviour b)
 		{
+			if (building) return;
 			if (!b.awoken) { b.awoken = true; Send(b, "Awake"); }
 			if (Object.Alive(b) && b.isEnabled) Send(b, "OnEnable");
 		}
