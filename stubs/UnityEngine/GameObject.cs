@@ -32,10 +32,10 @@ namespace UnityEngine
 			get { return activeSelf && ((object)t.parentT == null || t.parentT.go.ActiveInHierarchy); }
 		}
 
-		/// <summary>Own active flag (the Unity 3 form); reading gives whether it is active in the hierarchy.</summary>
+		/// <summary>The object's own active flag (the Unity 3 form); it is live only while its parents are active too.</summary>
 		public bool active
 		{
-			get { return ActiveInHierarchy; }
+			get { return activeSelf; }
 			set { if (activeSelf != value) ChangeActive(() => activeSelf = value); }
 		}
 

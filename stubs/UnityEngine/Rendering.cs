@@ -22,7 +22,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (!instanced) { mat = new Material(sharedMaterial); instanced = true; }
+				if (!instanced) { mat = new Material(sharedMaterial) { name = sharedMaterial.name + " (Instance)" }; instanced = true; }
 				return mat;
 			}
 			set { mat = value; instanced = true; }
