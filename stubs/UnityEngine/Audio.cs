@@ -13,6 +13,9 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
 		public int timeSamples { get; set; }
+		public AudioClip clip { get; set; }
+		/// <summary>Playback position in seconds, kept with timeSamples at 44100 a second.</summary>
+		public float time { get { return timeSamples / 44100f; } set { timeSamples = (int)(value * 44100f); } }
 
 		public void Play()
 		{
