@@ -9,6 +9,10 @@ namespace Core
         Up,
         Left,
         Down,
-        None
+        None,
+        East = Right,
+        North = Up,
+        West = Left,
+        South = Down
     }
 }

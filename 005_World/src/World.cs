@@ -135,7 +135,7 @@ namespace World
 		EdgeScroll
 	}
 
-	public enum RoomType
+	public enum RoomSize
 	{
 		Size1x1,
 		Size2x1,

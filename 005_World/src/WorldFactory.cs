@@ -4,7 +4,6 @@ using System.IO;
 using World.Construction;
 using World.Factories;
 using World.Implementations;
-using World.ObjectProcessing;
 using World.Settings;
 using World.Implementations.RoomObjects;
 using World.Interfaces;
@@ -14,6 +13,7 @@ using UnityEngine;
 using Core;
 using Core.ConstantTypes;
 using Core.Utility;
+using Debug = UnityEngine.Debug;
 
 namespace World
 {

@@ -3,7 +3,6 @@ namespace World.Construction
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
-	using Utility;
 	using Core.Utility;
 
 	public class FileTile

@@ -1,4 +1,5 @@
 using Core;
+using Utility = Core.Utility;
 
 namespace World.Construction {
 	public class Variable {

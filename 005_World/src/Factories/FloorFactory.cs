@@ -1,5 +1,6 @@
 using UnityEngine;
 using Core;
+using Utility = Core.Utility;
 
 using World.Construction;
 using World.Implementations;

@@ -8,7 +8,6 @@ namespace World.Factories
 	using Interfaces;
 	using Parser = Construction.Parser;
 	using Settings;
-	using Utility;
 	using Zone = Implementations.Zone;
 	using EnumException = Core.EnumException;
 

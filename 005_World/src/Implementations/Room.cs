@@ -5,6 +5,7 @@ using UnityEngine;
 
 using Core;
 using Core.Utility;
+using Debug = UnityEngine.Debug;
 
 using World.Interfaces;
 using World.Implementations.RoomObjects;

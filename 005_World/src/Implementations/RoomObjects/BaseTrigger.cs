@@ -1,7 +1,7 @@
 using System;
 
 using Core;
-using Core.Constants;
+using static Core.Constants;
 
 using World.Construction;
 using World.Interfaces;

@@ -1,0 +1,4 @@
+namespace World.Interfaces
+{
+	public delegate void AllTriggerEvent(ITriggerGroup group);
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IAnimatedTile : IRoomObject
+	{
+		string Animation { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IChest : IRoomObject
+	{
+		int Contents { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface ICutTrigger : IRoomObject
+	{
+		string CutsceneID { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IDecoration : IRoomObject
+	{
+		int ID { get; set; }
+	}
+}

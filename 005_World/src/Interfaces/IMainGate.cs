@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IMainGate : IRoomObject
+	{
+		int ID { get; set; }
+	}
+}

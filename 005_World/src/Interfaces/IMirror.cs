@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IMirror : IRoomObject
+	{
+		bool IsSlash { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+namespace World.Interfaces
+{
+	public interface IOldMan : IRoomObject
+	{
+		bool Insane { get; set; }
+		string MessageID { get; set; }
+	}
+}

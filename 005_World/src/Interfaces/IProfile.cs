@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IProfile
+	{
+		bool IsTriggerUnlocked(int triggerTag, string zoneName, int floorIndex, int roomX, int roomY);
+	}
+}

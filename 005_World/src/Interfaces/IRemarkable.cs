@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IRemarkable : IRoomObject
+	{
+		string MessageID { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface ISign : IRoomObject
+	{
+		string MessageID { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IStatue : IRoomObject
+	{
+		int Image { get; set; }
+	}
+}

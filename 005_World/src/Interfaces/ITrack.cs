@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface ITrack : IRoomObject
+	{
+		int Version { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface ITree : IRoomObject
+	{
+		int Version { get; set; }
+	}
+}

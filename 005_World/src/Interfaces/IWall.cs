@@ -1,0 +1,7 @@
+namespace World.Interfaces
+{
+	public interface IWall : IRoomObject
+	{
+		int SpriteIndex { get; set; }
+	}
+}
