@@ -40,6 +40,11 @@ namespace Core
     public const float Elapsed = 1f / 60f;
 
     /// <summary>
+    /// The same one-sixtieth step under the names the game code uses, and a twentieth.
+    /// </summary>
+    public const float GameFrameTime = Elapsed, FixedDeltaTime = Elapsed, OneOverSixty = Elapsed, OneOverTwenty = 1f / 20f;
+
+    /// <summary>
     /// Set only by Initialize and cleared in OnDisable; a non-null value is what marks the static
     /// properties as filled.
     /// </summary>

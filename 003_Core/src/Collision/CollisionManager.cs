@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Core.Utility;
 using UnityEngine;
 using Camera = UnityEngine.Camera;
+using Debug = UnityEngine.Debug;
 
 namespace Core.Collision {
 	/// <summary>

@@ -1,7 +1,5 @@
-using Core.Enemies;
 using UnityEngine;
 using Core.Collision;
-using Core.Characters.Enemies;
 
 namespace Core.ConstantTypes
 {

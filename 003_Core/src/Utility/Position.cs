@@ -7,7 +7,7 @@ namespace Core.Utility {
 	/// helpers.
 	/// </summary>
 	public static class Position {
-		public static Vector2 ToWorldPosition(Point tilePosition) {
+		public static Vector2 ToWorldPosition(this Point tilePosition) {
 			return new Vector2(tilePosition.X * Constants.Tile.Width, tilePosition.Y * Constants.Tile.Height);
 		}
 		public static Vector2 ToWorldPositionFromRoom(Point roomIndex) {
@@ -25,12 +25,12 @@ namespace Core.Utility {
 			return ToWorldPosition(tilePosition) + new Vector2(Constants.Tile.Width / 2.0f, Constants.Tile.Height / 2.0f);
 		}
 
-		public static Point ToTilePosition(Vector2 worldPosition) {
+		public static Point ToTilePosition(this Vector2 worldPosition) {
 			// Floor makes negative coordinates fall into the tile below. Example: x -0.5 with
 			// width 1 gives tile -1.
 			return new Point((int)(Math.Floor(worldPosition.x / Constants.Tile.Width)), (int)(Math.Floor(worldPosition.y / Constants.Tile.Height)));
 		}
-		public static Point ToTilePositionFromRoom(Point roomIndex) {
+		public static Point ToTilePositionFromRoom(this Point roomIndex) {
 			return new Point((roomIndex.X + 1) * Constants.Room.TileCountHorizontal, (roomIndex.Y + 1) * Constants.Room.TileCountVertical);
 		}
 		public static Point ToRoomIndex(Vector3 worldPosition) {

@@ -1,4 +1,3 @@
-using Core.Enemies;
 using UnityEngine;
 using Core.Collision;
 

@@ -1,0 +1,7 @@
+namespace Core.ConstantTypes.Enemies {
+	/// <summary>
+	/// Enemy with no settings beyond the shared enemy ones.
+	/// </summary>
+	public class Picerate : Enemy {
+	}
+}

@@ -1,0 +1,7 @@
+namespace Core.ConstantTypes {
+	/// <summary>
+	/// Projectile with no settings beyond the shared projectile ones.
+	/// </summary>
+	public class MagmaBall : Projectile {
+	}
+}
