@@ -14,6 +14,7 @@ using WorldImpl = World.Implementations.World;
 
 namespace Game.Tests
 {
+    [Collection("Engine")]
     public class WorldTests
     {
         /// <summary>A prefab of any type; the build reads only its Type.</summary>
@@ -204,9 +205,9 @@ namespace Game.Tests
         public void StairsLinkAcrossFloorsAndWarpsAndZoneDoorsAcrossZones()
         {
             var world = Build(null,
-                ("A1", Map("0", "{902 20 14}", "{903 22 14 destination 5}", "{214 24 14 zone [b] roomx 1 roomy 1 floordest 1 tag 3 tagdest 4 direction 1}")),
+                ("A1", Map("0", "{902 20 14}", "{214 21 14 zone b roomx 1 roomy 1 floordest 1 tag 3 tagdest 4 direction 2}", "{903 22 14 destination 5}")),
                 ("A2", Map("0", "{902 20 14}")),
-                ("B1", Map("0", "{903 22 14 destination 5}", "{214 24 14 zone [a] roomx 1 roomy 1 floordest 1 tag 4 tagdest 3 direction 3}")));
+                ("B1", Map("0", "{903 20 14 destination 5}", "{214 21 14 zone a roomx 1 roomy 1 floordest 1 tag 4 tagdest 3 direction 2}", "{101 22 14 image 0}")));
             Room a1 = RoomAt(world, "A", 0, 0), a2 = RoomAt(world, "A", 1, 0), b1 = RoomAt(world, "B", 0, 0);
             Assert.Same(a2.RoomID, Objects(a1, ObjectType.Stair)[0].Target.RoomID);
             Assert.Same(a1.RoomID, Objects(a2, ObjectType.Stair)[0].Target.RoomID);
