@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Core;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Shared set-up for tests on the engine stand-in: a fresh scene, the data/ folder, and one
+    /// Constants asset for the whole run (its statics outlive Engine.Reset).
+    /// </summary>
+    static class TestBed
+    {
+        /// <summary>The folder holding data/, found by walking up from the test's base directory.</summary>
+        public static readonly string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                if (Directory.Exists(Path.Combine(d.FullName, "data"))) return d.FullName;
+            throw new DirectoryNotFoundException("No data/ folder above " + AppContext.BaseDirectory);
+        }
+
+        /// <summary>
+        /// Ends the last test's scene as a scene change does (its roots get OnDestroy, which empties
+        /// the UpdateManager), then resets the engine.
+        /// </summary>
+        public static void NewScene()
+        {
+            Engine.RegisterScene("Empty", () => { });
+            Engine.LoadScene("Empty");
+            Engine.Reset();
+            Engine.DataPath = Path.Combine(Root, "data");
+        }
+
+        static bool constantsReady;
+
+        /// <summary>
+        /// Fills Constants' statics once, as the start program does: each serialized constants field
+        /// holds an asset of its type with its defaults, and TextAssets the data/text tables.
+        /// </summary>
+        public static void Constants()
+        {
+            if (constantsReady) return;
+            var constants = ScriptableObject.CreateInstance<Core.Constants>();
+            foreach (FieldInfo f in typeof(Core.Constants).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                if (typeof(ScriptableObject).IsAssignableFrom(f.FieldType))
+                    f.SetValue(constants, ScriptableObject.CreateInstance(f.FieldType));
+            var english = new TextAsset { name = "English" };
+            Engine.SetField(english, "content", File.ReadAllText(Path.Combine(Root, "data", "text", "English.txt")));
+            Engine.SetField(constants, "_textAssets", new[] { english });
+
+            var holder = new GameObject("Constants") { active = false };
+            Engine.SetField(holder.AddComponent<ConstantsComponent>(), "_constants", constants);
+            holder.active = true;
+            constantsReady = true;
+        }
+    }
+}
