@@ -45,6 +45,14 @@ namespace Core
     public const float GameFrameTime = Elapsed, FixedDeltaTime = Elapsed, OneOverSixty = Elapsed, OneOverTwenty = 1f / 20f;
 
     /// <summary>
+    /// IDs of the cutscenes that game code triggers by name; the other IDs are passed as numbers.
+    /// </summary>
+    public static class Cutscene
+    {
+      public const int CarrotDanger = 18, CostumeChange = 19;
+    }
+
+    /// <summary>
     /// Set only by Initialize and cleared in OnDisable; a non-null value is what marks the static
     /// properties as filled.
     /// </summary>
