@@ -170,6 +170,35 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		}
 	}
 
+	/// <summary>
+	/// Walks at the player for as long as it runs, telling look the way it goes.
+	/// </summary>
+	protected IEnumerator ChasePlayer(System.Action<Direction> look)
+	{
+		while (true)
+		{
+			Vector2 toPlayer = Services.Player.Character.FeetPosition - Character.FeetPosition;
+			if (!Character.IsKnocked && toPlayer != Vector2.zero)
+			{
+				look(Core.Utility.Position.GeneralDirectionFromVector(toPlayer));
+				Character.Move(toPlayer.normalized);
+			}
+			yield return null;
+		}
+	}
+
+	/// <summary>
+	/// Hurts the player whose body touches the enemy's, by the enemy's Damage and KnockBackForce.
+	/// </summary>
+	protected void BumpPlayer(RectCollider self, RectCollider other)
+	{
+		if ((self.CollisionTags & CollisionTags.Enemy) != 0 && (other.CollisionTags & CollisionTags.Player) != 0)
+		{
+			Vector2 force = (other.Center - self.Center).normalized * Data.KnockBackForce;
+			Services.Player.Character.TakeDamage(Data.Damage, force, DamageType.Bump);
+		}
+	}
+
 	protected virtual void OnTakeDamage(int damage, Vector2 knockForce, DamageType damageType) { }
 	protected virtual void OnBodyCollision(RectCollider self, RectCollider other) { }
 	public virtual void OnTeleport() { }
