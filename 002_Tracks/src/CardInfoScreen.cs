@@ -167,7 +167,7 @@ public class CardInfoScreen : MonoBehaviour
         {
             // Scaling by 1.1 lets full stick deflection reach 1 after truncation, and only a
             // change from the last value moves, so holding steps once.
-            int v = (int)(Input.GetAxisRaw("Horizontal") * 1.1f);
+            int v = (int)(UnityEngine.Input.GetAxisRaw("Horizontal") * 1.1f);
             if (v != oldV)
             {
                 oldV = v;
@@ -190,7 +190,7 @@ public class CardInfoScreen : MonoBehaviour
             }
         }
 
-        if (Input.GetButtonDown("MenuAccept") || Input.GetButtonDown("MenuBack") || Input.GetButtonDown("Attack") || Input.GetButtonDown("IceWand"))
+        if (UnityEngine.Input.GetButtonDown("MenuAccept") || UnityEngine.Input.GetButtonDown("MenuBack") || UnityEngine.Input.GetButtonDown("Attack") || UnityEngine.Input.GetButtonDown("IceWand"))
         {
             Deactivate();
         }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core.Constants;
 
 public class DetectLeaks : MonoBehaviour
 {

@@ -7,7 +7,7 @@ using World.Enums;
 using World.Interfaces;
 using Core;
 using Coroutines;
-using Core.Constants;
+using static Core.Constants;
 
 /// <summary>
 /// Heart pickup: pops up, falls to the ground, then waits to be collected by the player or a melee

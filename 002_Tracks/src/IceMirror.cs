@@ -1,7 +1,7 @@
 using System.Collections;
 using Core;
 using Core.Collision;
-using Core.Constants;
+using static Core.Constants;
 using Core.Utility;
 using UnityEngine;
 using World;

@@ -148,12 +148,12 @@ public class ItanPlayer : MonoBehaviour
             return;
 
         #region Movement
-        float x = Input.GetAxisRaw("Horizontal");
+        float x = UnityEngine.Input.GetAxisRaw("Horizontal");
         // These joystick buttons override the axis, so only full left or right is possible with
         // them.
-        if (Input.GetKey(KeyCode.Joystick1Button10))
+        if (UnityEngine.Input.GetKey(KeyCode.Joystick1Button10))
             x = -1;
-        else if (Input.GetKey(KeyCode.Joystick1Button11))
+        else if (UnityEngine.Input.GetKey(KeyCode.Joystick1Button11))
             x = 1;
 
         Vector3 p       = transform.position;

@@ -286,7 +286,7 @@ public class JennyRichYellow : Enemy
             Vector2 directionVector = Utility.Position.GetVectorFromDirection((Direction)direction) * (Constants.JennyRichYellow.MoveSpeed * FrameTime);
             Vector2 targetPosition = this.Position2D.Position + directionVector;
 
-            if (CollisionManager.CanColliderBeHere(this.Character.Collider, targetPosition, excemptOnewayWalls: false))
+            if (CollisionManager.CanColliderBeHere(this.Character.Collider, targetPosition))
             {
                 return (Direction)direction;
             }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Core.ConstantTypes.Lightings;
+using static Core.ConstantTypes.Lightings;
 using World.Interfaces;
 
 /// <summary>

@@ -15,7 +15,7 @@ using World.Interfaces;
 class MagicOrb : MonoBehaviour, IUpdatable, IRoomObjectTransitions
 {
     [SerializeField]
-    private ParticleSystem _orbParticle;
+    private UnityEngine.ParticleSystem _orbParticle;
     [SerializeField]
     private MagicOrbBullet _bulletPrefab;
     [SerializeField]

@@ -120,7 +120,7 @@ public class MainMenuGalleryScreen : MonoBehaviour
 		{
 			// Scaling by 1.1 lets a full tilt truncate to ±1 while partial tilts truncate to 0.
 			// For example, 0.95 becomes 1.045, which truncates to 1.
-			int v = (int)(Input.GetAxisRaw("Horizontal") * 1.1f);
+			int v = (int)(UnityEngine.Input.GetAxisRaw("Horizontal") * 1.1f);
 			// A step happens only when the axis value changes, so holding the stick moves one
 			// picture.
 			if(v != oldV)
@@ -160,7 +160,7 @@ public class MainMenuGalleryScreen : MonoBehaviour
 			}
 		}
 
-		if(Input.GetButtonDown("MenuAccept") || Input.GetButtonDown("MenuBack") || Input.GetButtonDown("Attack") || Input.GetButtonDown("IceWand"))
+		if(UnityEngine.Input.GetButtonDown("MenuAccept") || UnityEngine.Input.GetButtonDown("MenuBack") || UnityEngine.Input.GetButtonDown("Attack") || UnityEngine.Input.GetButtonDown("IceWand"))
 		{
 			MenuSounds.Play(MenuSounds.ProgressSound);
 			Deactivate();

@@ -157,55 +157,55 @@ public class MainMenuLayer : MonoBehaviour
 			if(!IsOuya.WellIsIt || Application.isEditor)
 			{
 				
-				if(Input.GetAxisRaw("Horizontal") < -.3f)
+				if(UnityEngine.Input.GetAxisRaw("Horizontal") < -.3f)
 				{
 					dirX = -1;
 				}
-				else if(Input.GetAxisRaw("Horizontal") > .3f)
+				else if(UnityEngine.Input.GetAxisRaw("Horizontal") > .3f)
 				{
 					dirX = 1;
 				}
-				else if(Input.GetAxisRaw("Vertical") < -.3f)
+				else if(UnityEngine.Input.GetAxisRaw("Vertical") < -.3f)
 				{
 					dirY = -1;
 				}
-				else if(Input.GetAxisRaw("Vertical") > .3f)
+				else if(UnityEngine.Input.GetAxisRaw("Vertical") > .3f)
 				{
 					dirY = 1;
 				}
 			}
 			else
 			{
-				if(Input.GetAxisRaw("Joy1 Axis 1") < -.3f)
+				if(UnityEngine.Input.GetAxisRaw("Joy1 Axis 1") < -.3f)
 				{
 					dirX = -1;
 				}
-				else if(Input.GetAxisRaw("Joy1 Axis 1") > .3f)
+				else if(UnityEngine.Input.GetAxisRaw("Joy1 Axis 1") > .3f)
 				{
 					dirX = 1;
 				}
-				else if(Input.GetAxisRaw("Joy1 Axis 2") < -.3f)
+				else if(UnityEngine.Input.GetAxisRaw("Joy1 Axis 2") < -.3f)
 				{
 					dirY = -1;
 				}
-				else if(Input.GetAxisRaw("Joy1 Axis 2") > .3f)
+				else if(UnityEngine.Input.GetAxisRaw("Joy1 Axis 2") > .3f)
 				{
 					dirY = 1;
 				}
 					
-				else if(Input.GetKey(KeyCode.Joystick1Button8))
+				else if(UnityEngine.Input.GetKey(KeyCode.Joystick1Button8))
 				{
 					dirY = 1;
 				}
-				else if(Input.GetKey(KeyCode.Joystick1Button9))
+				else if(UnityEngine.Input.GetKey(KeyCode.Joystick1Button9))
 				{
 					dirY = -1;
 				}
-				else if(Input.GetKey(KeyCode.Joystick1Button10))
+				else if(UnityEngine.Input.GetKey(KeyCode.Joystick1Button10))
 				{
 					dirX = -1;
 				}
-				else if(Input.GetKey(KeyCode.Joystick1Button11))
+				else if(UnityEngine.Input.GetKey(KeyCode.Joystick1Button11))
 				{
 					dirX = 1;
 				}
@@ -226,27 +226,27 @@ public class MainMenuLayer : MonoBehaviour
 			// never clears.
 			if(!IsOuya.WellIsIt || Application.isEditor)
 			{
-				if(Mathf.Abs(Input.GetAxisRaw("Horizontal")) <= .3f &&
-				   Mathf.Abs(Input.GetAxisRaw("Vertical")) <= .3f)
+				if(Mathf.Abs(UnityEngine.Input.GetAxisRaw("Horizontal")) <= .3f &&
+				   Mathf.Abs(UnityEngine.Input.GetAxisRaw("Vertical")) <= .3f)
 				{
 					waitForNeutral = false;
 				}
 			}
 			else
 			{
-				if(Mathf.Abs(Input.GetAxisRaw("Joy1 Axis 1")) <= .3f &&
-				   Mathf.Abs(Input.GetAxisRaw("Joy1 Axis 2")) <= .3f &&
-				   !Input.GetKey(KeyCode.Joystick1Button8) &&
-				   !Input.GetKey(KeyCode.Joystick1Button9) &&
-				   !Input.GetKey(KeyCode.Joystick1Button10) &&
-				   !Input.GetKey(KeyCode.Joystick1Button11))
+				if(Mathf.Abs(UnityEngine.Input.GetAxisRaw("Joy1 Axis 1")) <= .3f &&
+				   Mathf.Abs(UnityEngine.Input.GetAxisRaw("Joy1 Axis 2")) <= .3f &&
+				   !UnityEngine.Input.GetKey(KeyCode.Joystick1Button8) &&
+				   !UnityEngine.Input.GetKey(KeyCode.Joystick1Button9) &&
+				   !UnityEngine.Input.GetKey(KeyCode.Joystick1Button10) &&
+				   !UnityEngine.Input.GetKey(KeyCode.Joystick1Button11))
 				{
 					waitForNeutral = false;
 				}
 			}
 		}
 		
-		if(Input.GetButtonDown("MenuAccept") || Input.GetButtonDown("Attack"))
+		if(UnityEngine.Input.GetButtonDown("MenuAccept") || UnityEngine.Input.GetButtonDown("Attack"))
 		{
 			currentSelectable.Function();
 			MenuSounds.Play(MenuSounds.ProgressSound);

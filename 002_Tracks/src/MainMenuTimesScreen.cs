@@ -68,7 +68,7 @@ public class MainMenuTimesScreen : MonoBehaviour
 	
 	void Update()
 	{
-		if(Input.GetButtonDown("Attack") || Input.GetButtonDown("IceWand") || Input.GetButtonDown("MenuAccept") || Input.GetButtonDown("MenuBack"))
+		if(UnityEngine.Input.GetButtonDown("Attack") || UnityEngine.Input.GetButtonDown("IceWand") || UnityEngine.Input.GetButtonDown("MenuAccept") || UnityEngine.Input.GetButtonDown("MenuBack"))
 		{
 			MenuSounds.Play(MenuSounds.ProgressSound);
 			Deactivate();

@@ -1,5 +1,5 @@
 using Core;
-using Core.ConstantTypes.Lightings;
+using static Core.ConstantTypes.Lightings;
 using Core.Utility;
 using UnityEngine;
 using Misc = Core.Utility.Misc;

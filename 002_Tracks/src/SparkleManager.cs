@@ -3,7 +3,6 @@ using System.Collections;
 using World.Interfaces;
 using System.Collections.Generic;
 
-using Core.Constants;
 /// <summary>
 /// Draws sparkle trails from triggers to portals or targets and runs a callback when every sparkle
 /// of a group has ended; all trails are cleared on room and zone transitions.

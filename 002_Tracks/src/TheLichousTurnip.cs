@@ -13,8 +13,8 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
     [SerializeField] TheLichousMagicBall _magicBallPrefab;
     [SerializeField] TheLichousFireBall _fireBallPrefab;
 
-    [SerializeField] ParticleSystem _leftHandParticles;
-    [SerializeField] ParticleSystem _rightHandParticles;
+    [SerializeField] UnityEngine.ParticleSystem _leftHandParticles;
+    [SerializeField] UnityEngine.ParticleSystem _rightHandParticles;
 
     [SerializeField] AudioSource[] _stickDeflectSounds;
     [SerializeField] AudioSource[] _swordDeflectSounds;
@@ -29,7 +29,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
     [SerializeField] AudioSource[] _takesDamageSound;
 
     [SerializeField] MeshRenderer _glowRenderer;
-    [SerializeField] ParticleSystem[] _orbs;
+    [SerializeField] UnityEngine.ParticleSystem[] _orbs;
     [SerializeField] Transform _orbParent;
     [SerializeField] AudioSource[] _burningLoopSounds;
     [SerializeField] AudioSource _extinguishedSound;

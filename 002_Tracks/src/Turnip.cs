@@ -6,6 +6,7 @@ using Core.Collision;
 using Core.ConstantTypes;
 using World;
 using World.Interfaces;
+using Coroutines;
 
 /// <summary>
 /// Enemy that rolls one tile at a time, turning counter-clockwise when blocked, pushing pushables
