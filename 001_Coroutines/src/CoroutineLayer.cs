@@ -21,6 +21,8 @@ namespace Coroutines
         /// Must stay last. Its value is the layer count and sizes the manager's paused array.
         /// </summary>
         _NumLayers,
+        // Other spellings the game uses.
+        GameLayers = World, GuiIngame = Layer8, MapPlayerItem = Chest, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
     }
 
 }

@@ -16,6 +16,9 @@ namespace Core
         Layer8,
         Layer9,
         _NumLayers,
+        // Other spellings the game uses.
+        GameLayers = World, Gameplay = World, Base = World, Camera = World, GuiIngame = Layer7, Top = Layer7,
+        MapPlayerItem = Chest, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
     }
 
     /// <summary>

@@ -24,7 +24,8 @@ namespace Input
 		/// <summary>
 		///     Use this to fire while the key is pressed.
 		/// </summary>
-		Hold
+		Hold,
+		Wand = Pressed
 	}
 
 	/// <summary>
@@ -201,6 +202,9 @@ namespace Input
 		/// <summary>
 		///     Input layer that responds to all input policies.
 		/// </summary>
-		All					= -1
+		All					= -1,
+
+		// Other spellings the game uses.
+		CutScene = Cutscene, Dialog = Chest, Disabled = None, InChest = Chest, InGame = Game, InMenu = PauseMenu, InTippsie = TippsieTips, Menu = TippsieTips
 	}
 }

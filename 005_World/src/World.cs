@@ -132,7 +132,11 @@ namespace World
 		TeleportDestination,
 		
 		Room = 500000,
-		EdgeScroll
+		EdgeScroll,
+
+		// Other spellings the game uses.
+		EdgeScrollPlugin = EdgeScroll, TrackPlugin = Track, Torch = TriggerTorch, OldMan = Oldman, MechaItan = TheItanMech,
+		JennyRichGreen = Jenny1, JennyRichBlue = Jenny2, JennyRichYellow = Jenny3
 	}
 
 	public enum RoomType
