@@ -139,7 +139,7 @@ namespace World
 		JennyRichGreen = Jenny1, JennyRichBlue = Jenny2, JennyRichYellow = Jenny3
 	}
 
-	public enum RoomType
+	public enum RoomSize
 	{
 		Size1x1,
 		Size2x1,
