@@ -1,0 +1,7 @@
+/// <summary>
+/// Save file versions, stored by name; a save of another version is refused.
+/// </summary>
+public enum SaveVersion
+{
+	Version19,
+}

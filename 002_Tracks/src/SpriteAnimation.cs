@@ -1,0 +1,146 @@
+using System;
+using UnityEngine;
+using Core;
+
+/// <summary>
+/// The game's wrapper of a PackedSprite: plays its named animations and shows, tints and moves it
+/// through Core.IAnimatedObject.
+/// </summary>
+public class SpriteAnimation : IAnimatedObject
+{
+	/// <summary>
+	/// The settings of one named animation of the sprite.
+	/// </summary>
+	class Settings : IAnimationSettings
+	{
+		readonly UVAnimation anim;
+
+		public Settings(UVAnimation anim)
+		{
+			this.anim = anim;
+		}
+
+		public float FPS { get { return anim.framerate; } set { anim.framerate = value; } }
+		/// <summary>
+		/// A looping animation repeats without end (loopCycles -1).
+		/// </summary>
+		public bool Loop { get { return anim.loopCycles == -1; } set { anim.loopCycles = value ? -1 : 0; } }
+		public bool PingPong { get { return anim.loopReverse; } set { anim.loopReverse = value; } }
+		public int LoopCycles { get { return anim.loopCycles; } set { anim.loopCycles = value; } }
+		public int CurrentFrame { get { return anim.GetCurPosition(); } set { anim.SetCurrentFrame(value); } }
+		public int FrameCount { get { return anim.GetFrameCount(); } }
+		public float Length { get { return FrameCount / FPS; } }
+	}
+
+	Vector3 basePosition;
+	Vector3 offset;
+	bool paused;
+
+	public SpriteAnimation(PackedSprite packedSprite)
+	{
+		PackedSprite = packedSprite;
+		basePosition = packedSprite.transform.localPosition;
+		packedSprite.SetAnimCompleteDelegate(s => { if (ReachedEnd != null) ReachedEnd(this); });
+	}
+
+	public PackedSprite PackedSprite { get; private set; }
+
+	public GameObject GameObject { get { return PackedSprite.gameObject; } }
+
+	public Transform Transform { get { return PackedSprite.transform; } }
+
+	public bool Visible
+	{
+		get { return PackedSprite.renderer.enabled; }
+		set { PackedSprite.renderer.enabled = value; }
+	}
+
+	public Color Color
+	{
+		get { return PackedSprite.renderer.material.color; }
+		set { PackedSprite.renderer.material.color = value; }
+	}
+
+	public float Alpha
+	{
+		get { return Color.a; }
+		set { Color c = Color; c.a = value; Color = c; }
+	}
+
+	/// <summary>
+	/// Moves the sprite away from the place it had under its container when it was wrapped.
+	/// </summary>
+	public Vector3 Offset
+	{
+		get { return offset; }
+		set { offset = value; Transform.localPosition = basePosition + value; }
+	}
+
+	public float Width { get { return PackedSprite.width; } }
+
+	public float Height { get { return PackedSprite.height; } }
+
+	/// <summary>
+	/// True once the animation has stopped, at its last frame or paused.
+	/// </summary>
+	public bool IsDone { get { return !PackedSprite.IsAnimating(); } }
+
+	public bool Paused
+	{
+		get { return paused; }
+		set
+		{
+			paused = value;
+			if (value)
+				PackedSprite.PauseAnim();
+			else
+				PackedSprite.UnpauseAnim();
+		}
+	}
+
+	public event Action<IAnimatedObject> ReachedEnd;
+
+	public IAnimationSettings GetAnimation(string id)
+	{
+		return new Settings(PackedSprite.GetAnim(id));
+	}
+
+	public void PlayLoop(string id)
+	{
+		GetAnimation(id).Loop = true;
+		Restart(id);
+	}
+
+	public void PlayCycles(string id, int nr)
+	{
+		GetAnimation(id).LoopCycles = nr - 1;
+		Restart(id);
+	}
+
+	/// <summary>
+	/// Starts the animation unless it is already running, so it may be called every frame.
+	/// </summary>
+	public void Play(string id)
+	{
+		if (PackedSprite.IsAnimating() && PackedSprite.CurAnimIndex == PackedSprite.GetAnim(id).index)
+			return;
+		Restart(id);
+	}
+
+	public void Restart(string id)
+	{
+		paused = false;
+		PackedSprite.PlayAnim(id);
+	}
+
+	public void PlaySingleFrame(string id, int frame)
+	{
+		PackedSprite.PlayAnim(id, frame);
+		Paused = true;
+	}
+
+	public void Destroy()
+	{
+		UnityEngine.Object.Destroy(PackedSprite.gameObject);
+	}
+}
