@@ -9,26 +9,37 @@ using Core;
 public class SpriteAnimation : IAnimatedObject
 {
 	/// <summary>
-	/// The settings of one named animation of the sprite.
+	/// The settings of one named animation of the sprite; its frame is the sprite's while it is
+	/// the one playing, else 0.
 	/// </summary>
 	class Settings : IAnimationSettings
 	{
+		readonly PackedSprite sprite;
 		readonly UVAnimation anim;
 
-		public Settings(UVAnimation anim)
+		public Settings(PackedSprite sprite, UVAnimation anim)
 		{
+			this.sprite = sprite;
 			this.anim = anim;
 		}
 
 		public float FPS { get { return anim.framerate; } set { anim.framerate = value; } }
+		public bool Loop { get { return anim.loop; } set { anim.loop = value; } }
 		/// <summary>
-		/// A looping animation repeats without end (loopCycles -1).
+		/// The sprite plays an animation once or without end, so -1 loops and 0 plays once.
 		/// </summary>
-		public bool Loop { get { return anim.loopCycles == -1; } set { anim.loopCycles = value ? -1 : 0; } }
-		public bool PingPong { get { return anim.loopReverse; } set { anim.loopReverse = value; } }
-		public int LoopCycles { get { return anim.loopCycles; } set { anim.loopCycles = value; } }
-		public int CurrentFrame { get { return anim.GetCurPosition(); } set { anim.SetCurrentFrame(value); } }
-		public int FrameCount { get { return anim.GetFrameCount(); } }
+		public int LoopCycles { get { return anim.loop ? -1 : 0; } set { anim.loop = value != 0; } }
+		public bool PingPong
+		{
+			get { return false; }
+			set { throw new NotSupportedException("The sprite plays no animation back and forth."); }
+		}
+		public int CurrentFrame
+		{
+			get { return sprite.CurAnimIndex == anim.index ? sprite.CurFrame : 0; }
+			set { if (sprite.CurAnimIndex == anim.index) sprite.CurFrame = value; }
+		}
+		public int FrameCount { get { return anim.frameCount; } }
 		public float Length { get { return FrameCount / FPS; } }
 	}
 
@@ -102,7 +113,7 @@ public class SpriteAnimation : IAnimatedObject
 
 	public IAnimationSettings GetAnimation(string id)
 	{
-		return new Settings(PackedSprite.GetAnim(id));
+		return new Settings(PackedSprite, PackedSprite.GetAnim(id));
 	}
 
 	public void PlayLoop(string id)
@@ -135,7 +146,8 @@ public class SpriteAnimation : IAnimatedObject
 
 	public void PlaySingleFrame(string id, int frame)
 	{
-		PackedSprite.PlayAnim(id, frame);
+		Restart(id);
+		PackedSprite.CurFrame = frame;
 		Paused = true;
 	}
 

@@ -37,13 +37,21 @@ public class PackedSprite : MonoBehaviour
 {
     public UVAnimation[] animations = new UVAnimation[0];
     public SpriteLayer layer = SpriteLayer.GameLayers;
+    public float width = 1f, height = 1f;
 
     private int curAnimIndex;
     private int curFrame;
     private float frameTimer;
     private bool animating;
+    private Action<PackedSprite> animComplete;
 
     public int CurAnimIndex { get { return curAnimIndex; } }
+
+    /// <summary>The frame of the current animation; setting it restarts that frame's time.</summary>
+    public int CurFrame { get { return curFrame; } set { curFrame = value; frameTimer = 0f; } }
+
+    /// <summary>Called when a non-looping animation reaches its last frame.</summary>
+    public void SetAnimCompleteDelegate(Action<PackedSprite> del) { animComplete = del; }
 
     public UVAnimation GetAnim(string name)
     {
@@ -75,6 +83,8 @@ public class PackedSprite : MonoBehaviour
 
     public void PauseAnim() { animating = false; }
 
+    public void UnpauseAnim() { animating = true; }
+
     public bool IsAnimating() { return animating; }
 
     /// <summary>Frees the sprite's mesh; headless there is none, so it only stops.</summary>
@@ -91,7 +101,7 @@ public class PackedSprite : MonoBehaviour
             frameTimer -= frameTime;
             if (++curFrame < anim.frameCount) continue;
             if (anim.loop) curFrame = 0;
-            else { curFrame = anim.frameCount - 1; animating = false; }
+            else { curFrame = anim.frameCount - 1; animating = false; if (animComplete != null) animComplete(this); }
         }
     }
 }
