@@ -1,8 +1,9 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// One page of the pause menu: it moves between its entries on an X/Y grid and runs the selected
-/// entry's command.
+/// One page of the pause menu, the counterpart of MainMenuLayer: it moves between its entries on
+/// an X/Y grid and runs the selected entry's command.
 /// </summary>
 public class PauseMenuLayer : MonoBehaviour
 {
@@ -16,26 +17,115 @@ public class PauseMenuLayer : MonoBehaviour
 		_NUM
 	}
 
+	PauseMenuObject[] layerObjects;
+	[SerializeField]
+	PauseMenuObject currentSelectable;
+	/// <summary>
+	/// Run on the Pause button: the first page resumes, the others go back to it.
+	/// </summary>
+	[SerializeField]
+	string _escapeCommand = "resume";
+
+	PauseMenuObject oldSelectable;
+
+	bool waitForNeutral = false;
+
+	float ignoreTime = 0;
+
+	/// <summary>
+	/// Picks the nearest entry by Manhattan distance on the pressed side; with none there,
+	/// horizontal input adjusts the current entry, as the volume entries change.
+	/// </summary>
+	void MoveSelection(int dirX, int dirY)
+	{
+		int nearestDist = 100000;
+		PauseMenuObject nearest = null;
+		foreach(var obj in layerObjects)
+		{
+			int deltaX = obj.X - currentSelectable.X;
+			int deltaY = obj.Y - currentSelectable.Y;
+			if(obj != currentSelectable && ((dirX * deltaX > 0) || (dirY * deltaY > 0)) && Mathf.Abs(deltaX) + Mathf.Abs(deltaY) < nearestDist)
+			{
+				nearestDist = Mathf.Abs(deltaX) + Mathf.Abs(deltaY);
+				nearest = obj;
+			}
+		}
+
+		if(nearest != null)
+		{
+			currentSelectable.Unselect();
+			currentSelectable = nearest;
+			currentSelectable.Select();
+		}
+		else if(dirX > 0)
+		{
+			currentSelectable.Increase();
+		}
+		else if(dirX < 0)
+		{
+			currentSelectable.Decrease();
+		}
+		waitForNeutral = true;
+	}
+
+	void Awake()
+	{
+		layerObjects = GetComponentsInChildren<PauseMenuObject>();
+	}
+
 	public void Begin()
 	{
-		throw new System.NotImplementedException();
+		foreach(var obj in layerObjects)
+		{
+			obj.Begin();
+		}
+		if(oldSelectable != null)
+			currentSelectable = oldSelectable;
+		currentSelectable.Select();
+		// The press that opened this page is not read again.
+		ignoreTime = 0.1f;
 	}
 
 	public void Tick()
 	{
-		throw new System.NotImplementedException();
+		if(ignoreTime > 0)
+		{
+			ignoreTime -= Time.fixedDeltaTime;
+			return;
+		}
+
+		float x = UnityEngine.Input.GetAxisRaw("Horizontal");
+		float y = UnityEngine.Input.GetAxisRaw("Vertical");
+		if(waitForNeutral)
+		{
+			waitForNeutral = Mathf.Abs(x) > .3f || Mathf.Abs(y) > .3f;
+		}
+		else if(Mathf.Abs(x) > .3f)
+		{
+			MoveSelection((int)Mathf.Sign(x), 0);
+		}
+		else if(Mathf.Abs(y) > .3f)
+		{
+			MoveSelection(0, (int)Mathf.Sign(y));
+		}
+
+		if(UnityEngine.Input.GetButtonDown("MenuAccept") || UnityEngine.Input.GetButtonDown("Attack"))
+		{
+			currentSelectable.Function();
+		}
 	}
 
 	public void End()
 	{
-		throw new System.NotImplementedException();
+		foreach(var obj in layerObjects)
+		{
+			obj.End();
+		}
+		oldSelectable = currentSelectable;
 	}
 
-	/// <summary>
-	/// The Pause button while this page is open.
-	/// </summary>
 	public void Escape()
 	{
-		throw new System.NotImplementedException();
+		PauseMenuController.RunCommand(_escapeCommand);
 	}
 }
