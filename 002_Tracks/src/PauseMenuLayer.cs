@@ -102,11 +102,11 @@ public class PauseMenuLayer : MonoBehaviour
 		}
 		else if(Mathf.Abs(x) > .3f)
 		{
-			MoveSelection((int)Mathf.Sign(x), 0);
+			MoveSelection(x > 0 ? 1 : -1, 0);
 		}
 		else if(Mathf.Abs(y) > .3f)
 		{
-			MoveSelection(0, (int)Mathf.Sign(y));
+			MoveSelection(0, y > 0 ? 1 : -1);
 		}
 
 		if(UnityEngine.Input.GetButtonDown("MenuAccept") || UnityEngine.Input.GetButtonDown("Attack"))

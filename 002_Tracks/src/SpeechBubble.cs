@@ -99,7 +99,7 @@ public class SpeechBubble : MonoBehaviour
 			}
 			return;
 		}
-		float popIn = Mathf.Clamp01(time / Constants.SpeechBubble.StartingTime);
+		float popIn = Mathf.Clamp(time / Constants.SpeechBubble.StartingTime, 0f, 1f);
 		transform.localScale = startScale * popIn + Constants.SpeechBubble.Scaling * Mathf.Sin(time * Constants.SpeechBubble.ScalingSpeedMultiplier);
 		_text.transform.localPosition = Constants.SpeechBubble.Bobbing * Mathf.Sin(time * Constants.SpeechBubble.BobbingSpeedMultiplier);
 	}

@@ -92,7 +92,7 @@ namespace Tracks
 			float start = source.volume;
 			for (float t = 0f; t < FadeTime; t += 1f / 60f)
 			{
-				source.volume = Mathf.Lerp(start, volume * MusicPlayer.MusicMultiplier, t / FadeTime);
+				source.volume = Mathf.SmoothStep(start, volume * MusicPlayer.MusicMultiplier, t / FadeTime);
 				yield return null;
 			}
 			source.volume = volume * MusicPlayer.MusicMultiplier;
@@ -103,7 +103,7 @@ namespace Tracks
 			float start = source.volume;
 			for (float t = 0f; t < FadeTime; t += 1f / 60f)
 			{
-				source.volume = Mathf.Lerp(start, 0f, t / FadeTime);
+				source.volume = Mathf.SmoothStep(start, 0f, t / FadeTime);
 				yield return null;
 			}
 			source.volume = 0f;
