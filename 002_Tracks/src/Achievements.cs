@@ -1,5 +1,4 @@
 using UnityEngine;
-using Settings;
 /// <summary>
 /// Two parallel enums whose members differ in order and name; values that line up by position are
 /// not interchangeable.

@@ -3,7 +3,6 @@ using System.Collections;
 using Coroutines;
 using Core;
 using Core.Collision;
-using Core.GameManagement;
 using Core.Utility;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 #region
 
 using Core;
-using Core.GameEvents;
 using World.Interfaces;
 
 #endregion

@@ -1,5 +1,4 @@
 using Core;
-using Core.Enums;
 using Core.Utility;
 using Coroutines;
 using System.Collections;

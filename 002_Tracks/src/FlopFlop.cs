@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Core;
 using Core.Collision;
-using Core.Enums;
 using Core.Utility;
 using Coroutines;
 

@@ -3,7 +3,6 @@ using System.Collections;
 using Core.Collision;
 using System;
 using Core.Utility;
-using World.Enums;
 using World.Interfaces;
 using Core;
 using Coroutines;

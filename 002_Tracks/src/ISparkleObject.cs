@@ -3,7 +3,6 @@ using Core.Utility;
 
 using UnityEngine;
 
-using Random = Core.Utility.Random;
 
 public interface ISparkleObject
 {

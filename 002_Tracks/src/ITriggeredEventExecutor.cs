@@ -1,8 +1,6 @@
 using UnityEngine;
 using Core;
 using World.Interfaces;
-using Core.ConstantTypes.Triggers;
-using World.Enums;
 
 public interface ITriggeredEventExecutor
 {

@@ -6,7 +6,6 @@ using Core.Utility;
 using UnityEngine;
 using World;
 using World.Interfaces;
-using World.Enums;
 using Coroutines;
  
 /// <summary>

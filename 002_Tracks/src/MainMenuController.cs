@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.IO;
-using Core.EmbeddedScript;
 using System.Collections.Generic;
 
 /// <summary>

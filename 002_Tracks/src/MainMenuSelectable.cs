@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core.Logic.Solid;
 
 /// <summary>
 /// A menu entry placed at grid cell (X,Y) whose command string is sent to MainMenuController.

@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Coroutines;
-using Program;
-using ProfileSerialization;
-using Audio;
-using Cards;
 using ManagedSteam;
 
 /// <summary>

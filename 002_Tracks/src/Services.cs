@@ -3,14 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.Utility;
 using Coroutines;
-using World.Cutscene.Commands;
-using World.Savepoints.Commands;
 using World.Settings;
-using World.Transition;
-using World.Door;
 using System;
-using Core.Utility.Testing;
-using World.GameObjects;
 using World.Interfaces;
 
 /// <summary>

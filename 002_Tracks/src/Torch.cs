@@ -5,7 +5,6 @@ using Core.Utility;
 using Coroutines;
 using UnityEngine;
 using World;
-using World.Enums;
 using World.Interfaces;
 using World.Settings;
 
