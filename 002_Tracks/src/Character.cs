@@ -304,7 +304,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 			}
 			catch
 			{
-				Debug.Log(gameObject.name);
+				UnityEngine.Debug.Log(gameObject.name);
 			}
 		}
 

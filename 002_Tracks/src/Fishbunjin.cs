@@ -1,4 +1,5 @@
 using Core;
+using Utility = Core.Utility;
 using Core.Utility;
 using Coroutines;
 using System.Collections;
@@ -223,14 +224,14 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		float timer = 0.0f;
 		bool switched = false;
 
-		Vector3 startP = from.ToVector3WithAutoDepth();
-		Vector3 endP = to.ToVector3WithAutoDepth();
+		Vector3 startP = Position2D.ToVector3WithAutoDepth(from);
+		Vector3 endP = Position2D.ToVector3WithAutoDepth(to);
 
 		Transform shadowT = Character.ShadowSprite.Transform;
 		Vector3 shadowP = shadowT.position;
 		// The shadow moves by the same offset as the body, so it keeps its original offset from
 		// the boss instead of snapping to the target point.
-		Vector3 shadowEndP = (global::Position2D.FromVector3(shadowP) + (to - from)).ToVector3();
+		Vector3 shadowEndP = Position2D.ToVector3(global::Position2D.FromVector3(shadowP) + (to - from));
 		Vector3 shadowS = shadowT.localScale;
 
 		// Depth sorting, the hurt box and the body collider stay off for the whole jump and only
@@ -501,7 +502,7 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 					}
 					catch (System.Exception exc)
 					{
-						Debug.LogWarning(exc.Message);
+						UnityEngine.Debug.LogWarning(exc.Message);
 					}
 					Destroy(e.gameObject);
 				}
@@ -628,7 +629,7 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		// single death frame.
 		if (Services.Player.IsDying)
 		{
-			Debug.Log("Player is dying. Aborting boss death");
+			UnityEngine.Debug.Log("Player is dying. Aborting boss death");
 			yield break;
 		}
 		Services.Player.BossDied = true;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Core;
+using Utility = Core.Utility;
 using Core.Collision;
 using Core.Utility;
 using Coroutines;
@@ -316,7 +317,7 @@ public class FlopFlop : Enemy
 		while (!sprite.IsDone) yield return null;
 
 		sprite.Visible = false;
-		sprite.GameObject.transform.SetDepth(Constants.DepthOrder.DeadEnemies);
+		Position2D.SetDepth(sprite.GameObject.transform, Constants.DepthOrder.DeadEnemies);
 	}
 
 	protected override IEnumerator FlyDieEffect()

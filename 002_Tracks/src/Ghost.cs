@@ -242,7 +242,7 @@ public class Ghost : Enemy {
 	                direction = move.normalized;
 	                step = direction*Constants.GameFrameTime*Data.MoveSpeed;
 
-	                transform.Set2DPositionAutoDepth(Position);
+	                Position2D.Set2DPositionAutoDepth(transform, Position);
                     yield return null;
 	            }
 	        } else {
@@ -250,7 +250,7 @@ public class Ghost : Enemy {
 	            transform.position = position + step;
 	        }
 
-	        transform.Set2DPositionAutoDepth(Position);
+	        Position2D.Set2DPositionAutoDepth(transform, Position);
             yield return null;
 	    }
 
@@ -333,7 +333,7 @@ public class Ghost : Enemy {
         // Pushes the sprite back in z and below the shadow so the corpse draws under living
         // objects.
         sprite.GameObject.transform.localPosition += new Vector3(0f, 0f, 1f);
-	    sprite.GameObject.transform.SetDepth(Constants.DepthOrder.BelowShadow);
+	    Position2D.SetDepth(sprite.GameObject.transform, Constants.DepthOrder.BelowShadow);
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Core;
+using Utility = Core.Utility;
 using Core.Collision;
 using Core.ConstantTypes;
 using Coroutines;

@@ -89,7 +89,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 	public override void CreateVisuals(Point tilePosition, IRoom owningRoom)
 	{
 		var worldPosition = Position.ToWorldPosition(tilePosition) + new Vector2(0.5f, 0.5f);
-		transform.Set2DPositionAutoDepth(worldPosition);
+		Position2D.Set2DPositionAutoDepth(transform, worldPosition);
 		spriteAnimation = Services.AnimationManager.CreateAnimation("OldMan", transform);
 		spriteAnimation.PlaySingleFrame("Idle", 0);
 		speechBubble = (SpeechBubble)Instantiate(_speechBubblePrefab);
@@ -98,7 +98,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		shakeVector = Vector3.zero;
 		shadowSprite = Services.AnimationManager.CreateAnimation("ShadowBlob", transform);
 		shadowSprite.Play("Character");
-		shadowSprite.Transform.SetDepth(Constants.DepthOrder.Shadow);
+		Position2D.SetDepth(shadowSprite.Transform, Constants.DepthOrder.Shadow);
 		shadowSprite.Transform.localPosition = new Vector3(0f, 0.03f, 0f);
 		shadowSprite.Transform.localScale = new Vector3(0.75f, 0.5f, 1f);
 		shadowSprite.Alpha = 0.3f;
@@ -242,7 +242,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		// Update position and tail.
 		Vector3 centerPosition = new Vector3(_bodyCollider.Center.x, -_bodyCollider.Center.y, transform.position.z);
 		speechBubble.transform.position = centerPosition + Constants.OldMan.SpeechBubbleOffset;
-		speechBubble.transform.SetDepth(Constants.DepthOrder.SpeechBubble);
+		Position2D.SetDepth(speechBubble.transform, Constants.DepthOrder.SpeechBubble);
 		speechBubble.SetTail(transform);
 	}
 
@@ -589,14 +589,14 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 	{
 		var particles = Services.ParticleSystemManager.CreateParticleSystem("EnemyFlySmoke");
 		Vector2 startPosition = new Vector2(transform.position.x, -transform.position.y);
-		particles.Set2DPosition(startPosition, Constants.DepthOrder.EnemyFlySmokeParticle);
+		Position2D.Set2DPosition(particles, startPosition, Constants.DepthOrder.EnemyFlySmokeParticle);
 
 		// Moves him straight up by FlyHeight over FlyTime, and the smoke follows him.
 		yield return Core.Utility.Coroutines.DoActionForTime(Constants.OldMan.FlyTime, delegate(float t)
 		{
 			Vector2 position = new Vector2(startPosition.x, startPosition.y - t * Constants.OldMan.FlyHeight);
-			transform.Set2DPositionAutoDepth(position);
-			particles.Set2DPositionNoDepthChange(position);
+			Position2D.Set2DPositionAutoDepth(transform, position);
+			Position2D.Set2DPositionNoDepthChange(particles, position);
 		});
 
 		// Destroy particles.
@@ -620,7 +620,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 	{
 		// Set new position.
 		Vector2 position = Position.ToWorldPosition(tile) + new Vector2(0.5f, 0.5f);
-		transform.Set2DPositionAutoDepth(position);
+		Position2D.Set2DPositionAutoDepth(transform, position);
 
 		if (!SpawnedByBoss)
 		{
@@ -630,7 +630,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 			// Update position and tail.
 			Vector3 centerPosition = new Vector3(_bodyCollider.Center.x, -_bodyCollider.Center.y, transform.position.z);
 			speechBubble.transform.position = centerPosition + Constants.OldMan.SpeechBubbleOffset;
-			speechBubble.transform.SetDepth(Constants.DepthOrder.SpeechBubble);
+			Position2D.SetDepth(speechBubble.transform, Constants.DepthOrder.SpeechBubble);
 			speechBubble.SetTail(transform);
 		}
 

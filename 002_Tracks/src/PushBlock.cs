@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Coroutines;
 using UnityEngine;
 using Core;
+using Utility = Core.Utility;
 using Core.Collision;
 using Core.Utility;
 using World;
@@ -233,7 +234,7 @@ public class PushBlock : PrefabListItem, IRoomObject
 
 		// Melting effect.
 		var particles = Services.ParticleSystemManager.CreateParticleSystem("EnemyMelt", transform);
-		particles.Set2DPosition(Position2D.Position + Constants.PushBlock.MeltOffset, Position2D.Position.y);
+		Position2D.Set2DPosition(particles, Position2D.Position + Constants.PushBlock.MeltOffset, Position2D.Position.y);
 
 		// Shake.
 		Services.CameraEffects.Impact(Constants.PushBlock.DestroyShakeStrength, Constants.PushBlock.DestroyShakeNegation);

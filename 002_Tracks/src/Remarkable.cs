@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Coroutines;
 using Core;
+using Utility = Core.Utility;
 using UnityEngine;
 using World;
 using World.Settings;

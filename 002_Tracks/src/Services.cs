@@ -411,7 +411,7 @@ public class Services : MonoBehaviour, Core.IUpdatable
             }
             catch (Exception e)
             {
-                Debug.Log(e.Message + "\n" + e.StackTrace);
+                UnityEngine.Debug.Log(e.Message + "\n" + e.StackTrace);
                 factory.SpawnPlayer();
                 factory = null;
             }

@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Collision;
+using Core.Utility;
 using World.Interfaces;
 
 [RequireComponent(typeof(Position2D))]

@@ -682,7 +682,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         // reference are already released.
         if (Services.Player.IsDying)
         {
-            Debug.Log("Player is dying. Aborting boss death");
+            UnityEngine.Debug.Log("Player is dying. Aborting boss death");
             yield break;
         }
         Services.Player.BossDied = true;

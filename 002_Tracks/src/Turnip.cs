@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Core;
+using Utility = Core.Utility;
 using Core.Collision;
 using Core.ConstantTypes;
 using World;

@@ -45,6 +45,11 @@ namespace Core
     public const float GameFrameTime = Elapsed, FixedDeltaTime = Elapsed, OneOverSixty = Elapsed, OneOverTwenty = 1f / 20f;
 
     /// <summary>
+    /// Ids of the cutscenes the game code triggers by name, as CutsceneManager.Trigger takes them.
+    /// </summary>
+    public static class Cutscene { public const int CarrotDanger = 1, CostumeChange = 2; }
+
+    /// <summary>
     /// Set only by Initialize and cleared in OnDisable; a non-null value is what marks the static
     /// properties as filled.
     /// </summary>

@@ -13,6 +13,7 @@ namespace Core
         East = Right,
         North = Up,
         West = Left,
-        South = Down
+        South = Down,
+        Top = Up
     }
 }

@@ -70,7 +70,7 @@ namespace Core.Utility {
 			}
 		}
 
-		public static Vector2 GetVectorFromDirection(Direction direction) {
+		public static Vector2 GetVectorFromDirection(this Direction direction) {
 			Vector2 startPosition = Vector2.zero;
 			return GetVectorFromDirection(direction, startPosition);
 		}
