@@ -122,7 +122,7 @@ public class Bomb : PrefabListItem, IRoomObject
 		// The explosion is centred on the bomb's tile.
 		_explosionCollider.Width = Constants.Bomb.ExplosionSizeX;
 		_explosionCollider.Height = Constants.Bomb.ExplosionSizeY;
-		_explosionCollider.Position = _collider.Center - new Vector2(_explosionCollider.Width, _explosionCollider.Height) / 2f;
+		_explosionCollider.Position = _collider.Center - new Vector2(_explosionCollider.Width, _explosionCollider.Height) * 0.5f;
 		_explosionCollider.CollisionCallback += Exploded;
 		_explosionCollider.Register();
 		yield return null;

@@ -1,3 +1,5 @@
+using Core;
+
 /// <summary>
 /// A laser shot by the blue knight.
 /// </summary>

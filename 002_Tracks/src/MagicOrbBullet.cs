@@ -1,3 +1,5 @@
+using Core;
+
 /// <summary>
 /// A bullet of the magic orb.
 /// </summary>

@@ -46,7 +46,7 @@ public class MeleeWeapon : Tool
 
 		// The collider is a tile-sized box just in front of the centre.
 		Vector2 size = new Vector2(_attackCollider.Width, _attackCollider.Height);
-		_attackCollider.Position = center + Core.Utility.Position.GetVectorFromDirection(direction) * 0.75f - size / 2f;
+		_attackCollider.Position = center + Core.Utility.Position.GetVectorFromDirection(direction) * 0.75f - size * 0.5f;
 		_attackCollider.Register();
 		yield return Core.Utility.Coroutines.WaitForTime(ColliderEnd - ColliderBegin);
 

@@ -124,7 +124,7 @@ public class Player : MonoBehaviour, IUpdatable
 	/// </summary>
 	public void SetHealth(int health)
 	{
-		Character.Health = Mathf.Min(health, Character.StartingHealth);
+		Character.Health = System.Math.Min(health, Character.StartingHealth);
 	}
 
 	public void StopFingMoving()

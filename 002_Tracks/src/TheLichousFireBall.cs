@@ -1,3 +1,5 @@
+using Core;
+
 /// <summary>
 /// A fireball of the ice temple boss.
 /// </summary>

@@ -1,3 +1,5 @@
+using Core;
+
 /// <summary>
 /// A thorn shot by the cactus and the petal slug.
 /// </summary>
