@@ -2,7 +2,7 @@
 
 namespace UnityEngine
 {
-	public class AudioClip : Object { }
+	public class AudioClip : Object { public float length { get; set; } }
 
 	/// <summary>Plays from Play to Stop; timeSamples advance 44100/60 a frame while it plays.</summary>
 	public class AudioSource : Behaviour
@@ -13,6 +13,8 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
 		public int timeSamples { get; set; }
+		public AudioClip clip { get; set; }
+		public float time { get { return timeSamples / 44100f; } set { timeSamples = (int)(value * 44100f); } }
 
 		public void Play()
 		{
