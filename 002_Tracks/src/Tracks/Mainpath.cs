@@ -20,7 +20,7 @@ namespace Tracks
 
 		public override void End()
 		{
-			if (!ambiance && Source != null)
+			if (!ambiance)
 			{
 				Services.AudioManager.MusicPlayer.Tracks["EASTERN"].StartAtSample = Source.timeSamples;
 				Services.AudioManager.MusicPlayer.Tracks["WESTERN"].StartAtSample = Source.timeSamples;
