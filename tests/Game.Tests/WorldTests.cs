@@ -61,14 +61,7 @@ namespace Game.Tests
             ObjectType.Gate, ObjectType.TriggerPad, ObjectType.Stair, ObjectType.Warp,
         };
 
-        internal static string DataPath(string path)
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "data"))) dir = dir.Parent;
-            return Path.Combine(dir.FullName, "data", path);
-        }
-
-        static readonly string Shipped = File.ReadAllText(DataPath("levels/MAINPATH1.txt"));
+        static readonly string Shipped = File.ReadAllText(Path.Combine(TestBed.Root, "data", "levels", "MAINPATH1.txt"));
         static readonly string Magic = Shipped.Split(' ')[0];
 
         /// <summary>A one-row floor, one room a fill digit, then the given blocks.</summary>
@@ -80,9 +73,8 @@ namespace Game.Tests
 
         static IWorld Build(List<ITriggerUnlocked> unlocked, params (string name, string text)[] files)
         {
-            Engine.Reset();
-            SetConstant("Room", ScriptableObject.CreateInstance<Core.ConstantTypes.Room>());
-            SetConstant("Triggers", ScriptableObject.CreateInstance<Core.ConstantTypes.Triggers>());
+            TestBed.NewScene();
+            TestBed.Constants();
             var prefabs = PrefabTypes.Select(t =>
             {
                 var p = (Prefab)new GameObject(t.ToString()).AddComponent(t == ObjectType.Room ? typeof(RoomPrefab) : typeof(Prefab));
@@ -102,11 +94,6 @@ namespace Game.Tests
                 return asset;
             }).ToArray());
             return new WorldFactory(settings).Build(unlocked ?? new List<ITriggerUnlocked>(), new NoProfile());
-        }
-
-        static void SetConstant(string name, object value)
-        {
-            typeof(Constants).GetProperty(name).SetValue(null, value);
         }
 
         static Room RoomAt(IWorld world, string zone, int floor, int x)
