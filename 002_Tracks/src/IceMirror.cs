@@ -1,12 +1,11 @@
 using System.Collections;
 using Core;
 using Core.Collision;
-using Core.Constants;
+using static Core.Constants;
 using Core.Utility;
 using UnityEngine;
 using World;
 using World.Interfaces;
-using World.Enums;
 using Coroutines;
  
 /// <summary>

@@ -2,10 +2,12 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Core;
+using Utility = Core.Utility;
 using Core.Collision;
 using Core.ConstantTypes;
 using World;
 using World.Interfaces;
+using Coroutines;
 
 /// <summary>
 /// Enemy that rolls one tile at a time, turning counter-clockwise when blocked, pushing pushables

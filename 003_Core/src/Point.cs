@@ -10,8 +10,8 @@ namespace Core {
 			Y = y;
 		}
 
-		public int X { get; set; }
-		public int Y { get; set; }
+		public int X;
+		public int Y;
 
 		public static Point Zero {
 			get { return new Point(0, 0); }
