@@ -92,6 +92,14 @@ namespace Core {
 		}
 
 		/// <summary>
+		/// The entries added in Awake get Initialize before any Update of the scene reads what they
+		/// set up (Services fills its statics there).
+		/// </summary>
+		private void Start() {
+			ExecuteActions();
+		}
+
+		/// <summary>
 		/// Input first, then the entries of unpaused layers in UpdateOrder, then collisions, so that
 		/// LateTick sees this frame's collisions.
 		/// </summary>
