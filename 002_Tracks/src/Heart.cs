@@ -3,11 +3,10 @@ using System.Collections;
 using Core.Collision;
 using System;
 using Core.Utility;
-using World.Enums;
 using World.Interfaces;
 using Core;
 using Coroutines;
-using Core.Constants;
+using static Core.Constants;
 
 /// <summary>
 /// Heart pickup: pops up, falls to the ground, then waits to be collected by the player or a melee
