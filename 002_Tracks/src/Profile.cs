@@ -794,7 +794,7 @@ public class Profile : World.Interfaces.IProfile {
     public void ExploreFillRooms() {
         foreach(Zone zone in (Services.World as World.Implementations.World).Zones) {
             foreach(Floor floor in zone.Floors) {
-                foreach(Room room in floor.Rooms) {
+                foreach(World.Implementations.Room room in floor.Rooms) {
                     // Only rooms with a positive Fill are explored. Null rooms and rooms without
                     // data are skipped.
                     if(room != null && room.Data != null && room.Data.Fill > 0) {
