@@ -2,7 +2,7 @@
 
 namespace UnityEngine
 {
-	public class AudioClip : Object { public float length { get; set; } }
+	public class AudioClip : Object { }
 
 	/// <summary>Plays from Play to Stop; timeSamples advance 44100/60 a frame while it plays.</summary>
 	public class AudioSource : Behaviour
@@ -14,6 +14,7 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public int timeSamples { get; set; }
 		public AudioClip clip { get; set; }
+		/// <summary>Playback position in seconds, kept with timeSamples at 44100 a second.</summary>
 		public float time { get { return timeSamples / 44100f; } set { timeSamples = (int)(value * 44100f); } }
 
 		public void Play()
