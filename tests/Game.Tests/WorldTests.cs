@@ -14,6 +14,7 @@ using WorldImpl = World.Implementations.World;
 
 namespace Game.Tests
 {
+    [Collection("Engine")]
     public class WorldTests
     {
         /// <summary>A prefab of any type; the build reads only its Type.</summary>
@@ -60,14 +61,7 @@ namespace Game.Tests
             ObjectType.Gate, ObjectType.TriggerPad, ObjectType.Stair, ObjectType.Warp,
         };
 
-        internal static string DataPath(string path)
-        {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(dir.FullName, "data"))) dir = dir.Parent;
-            return Path.Combine(dir.FullName, "data", path);
-        }
-
-        static readonly string Shipped = File.ReadAllText(DataPath("levels/MAINPATH1.txt"));
+        static readonly string Shipped = File.ReadAllText(Path.Combine(TestBed.Root, "data", "levels", "MAINPATH1.txt"));
         static readonly string Magic = Shipped.Split(' ')[0];
 
         /// <summary>A one-row floor, one room a fill digit, then the given blocks.</summary>
@@ -79,9 +73,8 @@ namespace Game.Tests
 
         static IWorld Build(List<ITriggerUnlocked> unlocked, params (string name, string text)[] files)
         {
-            Engine.Reset();
-            SetConstant("Room", ScriptableObject.CreateInstance<Core.ConstantTypes.Room>());
-            SetConstant("Triggers", ScriptableObject.CreateInstance<Core.ConstantTypes.Triggers>());
+            TestBed.NewScene();
+            TestBed.Constants();
             var prefabs = PrefabTypes.Select(t =>
             {
                 var p = (Prefab)new GameObject(t.ToString()).AddComponent(t == ObjectType.Room ? typeof(RoomPrefab) : typeof(Prefab));
@@ -101,11 +94,6 @@ namespace Game.Tests
                 return asset;
             }).ToArray());
             return new WorldFactory(settings).Build(unlocked ?? new List<ITriggerUnlocked>(), new NoProfile());
-        }
-
-        static void SetConstant(string name, object value)
-        {
-            typeof(Constants).GetProperty(name).SetValue(null, value);
         }
 
         static Room RoomAt(IWorld world, string zone, int floor, int x)
@@ -204,9 +192,9 @@ namespace Game.Tests
         public void StairsLinkAcrossFloorsAndWarpsAndZoneDoorsAcrossZones()
         {
             var world = Build(null,
-                ("A1", Map("0", "{902 20 14}", "{903 22 14 destination 5}", "{214 24 14 zone [b] roomx 1 roomy 1 floordest 1 tag 3 tagdest 4 direction 1}")),
+                ("A1", Map("0", "{902 20 14}", "{214 21 14 zone b roomx 1 roomy 1 floordest 1 tag 3 tagdest 4 direction 2}", "{903 22 14 destination 5}")),
                 ("A2", Map("0", "{902 20 14}")),
-                ("B1", Map("0", "{903 22 14 destination 5}", "{214 24 14 zone [a] roomx 1 roomy 1 floordest 1 tag 4 tagdest 3 direction 3}")));
+                ("B1", Map("0", "{903 20 14 destination 5}", "{214 21 14 zone a roomx 1 roomy 1 floordest 1 tag 4 tagdest 3 direction 2}", "{101 22 14 image 0}")));
             Room a1 = RoomAt(world, "A", 0, 0), a2 = RoomAt(world, "A", 1, 0), b1 = RoomAt(world, "B", 0, 0);
             Assert.Same(a2.RoomID, Objects(a1, ObjectType.Stair)[0].Target.RoomID);
             Assert.Same(a1.RoomID, Objects(a2, ObjectType.Stair)[0].Target.RoomID);
