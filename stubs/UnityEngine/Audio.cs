@@ -2,7 +2,7 @@
 
 namespace UnityEngine
 {
-	public class AudioClip : Object { }
+	public class AudioClip : Object { public float length { get; set; } }
 
 	/// <summary>Plays from Play to Stop; timeSamples advance 44100/60 a frame while it plays.</summary>
 	public class AudioSource : Behaviour
