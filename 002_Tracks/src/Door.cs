@@ -23,7 +23,6 @@ public class Door : PrefabListItem, IDoor
 	[SerializeField] private RectCollider _lockCollider;
 
 	private SpriteAnimation sprite;
-	private Point tilePosition;
 	private Vector2 tileCenter;
 
 	public override ObjectType Type { get { return ObjectType.Door; } }
@@ -56,7 +55,6 @@ public class Door : PrefabListItem, IDoor
 
 	public virtual void CreateVisuals(Point tilePosition, IRoom owningRoom)
 	{
-		this.tilePosition = tilePosition;
 		Position2D.Set2DPositionAutoDepth(transform, tilePosition);
 		tileCenter = Core.Utility.Position.ToWorldPosition(tilePosition) + new Vector2(0.5f, 0.5f);
 		sprite = Services.AnimationManager.CreateAnimation(AnimationGroup, transform);
@@ -70,12 +68,13 @@ public class Door : PrefabListItem, IDoor
 	}
 
 	/// <summary>
-	/// An explosion reaches the doors within half its size of its tile.
+	/// An explosion of the bomb's explosion size, centred on the given position, reaches the door
+	/// when it overlaps the door's tile.
 	/// </summary>
-	public bool IsInExplosion(Point explosionTile)
+	public bool IsInExplosion(Vector2 center)
 	{
-		return Mathf.Abs(tilePosition.X - explosionTile.X) <= Constants.Bomb.ExplosionSizeX / 2f
-			&& Mathf.Abs(tilePosition.Y - explosionTile.Y) <= Constants.Bomb.ExplosionSizeY / 2f;
+		return Mathf.Abs(tileCenter.x - center.x) < (Constants.Bomb.ExplosionSizeX + 1f) / 2f
+			&& Mathf.Abs(tileCenter.y - center.y) < (Constants.Bomb.ExplosionSizeY + 1f) / 2f;
 	}
 
 	public void EnterTransitionBegin()

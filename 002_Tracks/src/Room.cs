@@ -141,14 +141,14 @@ public class Room : PrefabListItem, IRoom
 	}
 
 	/// <summary>
-	/// Blows open the locked bombable doors that an explosion on the given tile reaches.
+	/// Blows open the locked bombable doors that an explosion centred on the given position reaches.
 	/// </summary>
-	public void CheckBombables(Point tilePosition)
+	public void CheckBombables(Vector2 position)
 	{
 		foreach (IRoomObject obj in created)
 		{
 			Door door = obj as Door;
-			if (door != null && door.DoorType == DoorType.Bombable && door.IsLocked && door.IsInExplosion(tilePosition))
+			if (door != null && door.DoorType == DoorType.Bombable && door.IsLocked && door.IsInExplosion(position))
 			{
 				((World.Implementations.TriggerGroup)door.TriggerGroup).ActivateByBomb();
 			}
