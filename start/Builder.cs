@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Builds one scene's objects as Unity's loader did: every object starts inactive, so the
+/// [SerializeField] fields are set before any Awake, and Finish then switches on those that the
+/// scene holds active: root by root in the order of creation, each one's children before itself,
+/// so a layer's Awake finds its entries awake. Objects made with active false stay inactive:
+/// screens shown later, and prefabs, which Instantiate clones.
+/// </summary>
+public class Builder
+{
+	readonly List<GameObject> roots = new List<GameObject>();
+	readonly HashSet<GameObject> toActivate = new HashSet<GameObject>();
+
+	public GameObject Obj(string name, GameObject parent = null, bool active = true)
+	{
+		var go = new GameObject(name);
+		go.active = false;
+		if(parent != null)
+			go.transform.parent = parent.transform;
+		else
+			roots.Add(go);
+		if(active)
+			toActivate.Add(go);
+		return go;
+	}
+
+	/// <summary>
+	/// Adds a component and sets its fields, given as name, value pairs.
+	/// </summary>
+	public static T Add<T>(GameObject go, params object[] fields) where T : Component
+	{
+		var c = go.AddComponent<T>();
+		Set(c, fields);
+		return c;
+	}
+
+	/// <summary>
+	/// Adds a component of a class that is internal to its part, named by its full name.
+	/// </summary>
+	public static Component Add(GameObject go, string type, params object[] fields)
+	{
+		var c = go.AddComponent(Type(type));
+		Set(c, fields);
+		return c;
+	}
+
+	public static System.Type Type(string name)
+	{
+		foreach(var part in new[] { typeof(Services), typeof(World.Settings.WorldFactorySettings), typeof(Core.Constants) })
+		{
+			var type = part.Assembly.GetType(name);
+			if(type != null)
+				return type;
+		}
+		throw new System.ArgumentException("No type " + name);
+	}
+
+	public static void Set(object target, params object[] fields)
+	{
+		for(int i = 0; i < fields.Length; i += 2)
+			Engine.SetField(target, (string)fields[i], fields[i + 1]);
+	}
+
+	/// <summary>
+	/// A child holding one component, set as Add sets it.
+	/// </summary>
+	public T Child<T>(string name, GameObject parent, params object[] fields) where T : Component
+	{
+		return Add<T>(Obj(name, parent), fields);
+	}
+
+	public void Finish()
+	{
+		foreach(var go in roots)
+			Activate(go.transform);
+	}
+
+	void Activate(Transform t)
+	{
+		if(!toActivate.Contains(t.gameObject))
+			return;
+		for(int i = 0; i < t.childCount; i++)
+			Activate(t.GetChild(i));
+		t.gameObject.active = true;
+	}
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Does the host's part: registers the scene builders, starts the first scene, runs the frames a
+/// script asks for with the input it holds, and reads the status line off the game's objects.
+/// </summary>
+public static class Host
+{
+	/// <summary>
+	/// True for the console build: IsOuya on, and the billing objects in the first scene.
+	/// </summary>
+	public static bool OnConsole { get; private set; }
+
+	public static void Setup(string saveDir, bool console)
+	{
+		OnConsole = console;
+		Engine.Reset();
+		Engine.PersistentDataPath = saveDir;
+		Engine.RegisterScene("Intro05", MenuScene.Build);
+		Engine.RegisterScene("Restart", MenuScene.Build);
+		Engine.RegisterScene("Load", () => { var b = new Builder(); Builder.Add<Load>(b.Obj("Load")); b.Finish(); });
+		Engine.RegisterScene("World", WorldScene.Build);
+		Engine.LoadScene("Intro05");
+	}
+
+	/// <summary>
+	/// Runs the script to its end or until the game quits. Returns the exit code: 0, or 1 after an
+	/// exception in a frame, whose stack goes to standard error.
+	/// </summary>
+	public static int Run(TextReader script, TextWriter output)
+	{
+		string line;
+		while(!Engine.QuitRequested && (line = script.ReadLine()) != null)
+		{
+			var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if(w.Length == 0 || w[0].StartsWith("#"))
+				continue;
+			try
+			{
+				switch(w[0])
+				{
+				case "frames": Frames(int.Parse(w[1])); break;
+				case "press": Hold(w[1], 1); Frames(1); break;
+				case "hold": Hold(w[1], int.Parse(w[2])); break;
+				case "axis":
+					Engine.SetAxis(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
+					Frames(int.Parse(w[3]));
+					Engine.SetAxis(w[1], 0);
+					break;
+				case "status": output.WriteLine(Status()); break;
+				default: throw new FormatException("Unknown script line: " + line);
+				}
+			}
+			catch(Exception e)
+			{
+				Console.Error.WriteLine(e);
+				return 1;
+			}
+		}
+		return 0;
+	}
+
+	static void Hold(string name, int n)
+	{
+		Engine.SetButton(name, true);
+		Frames(n);
+		Engine.SetButton(name, false);
+	}
+
+	static void Frames(int n)
+	{
+		for(int i = 0; i < n && !Engine.QuitRequested; i++)
+			Engine.Frame();
+	}
+
+	/// <summary>
+	/// One line of what the screen shows: the scene, then the menu's layer and highlighted entry or
+	/// open screen, or the world's place, the player and the pause mode; then the texts shown.
+	/// </summary>
+	public static string Status()
+	{
+		string s = "scene " + Engine.SceneName;
+		var menu = UnityEngine.Object.FindObjectOfType(typeof(MainMenuController)) as MainMenuController;
+		if(menu != null)
+			s += MenuStatus(menu);
+		else if(Services.World != null)
+			s += WorldStatus();
+		var texts = UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>()
+			.Where(t => !string.IsNullOrEmpty(t.text)).Select(t => " \"" + t.text.Replace("\n", "|") + "\"");
+		return s + string.Concat(texts);
+	}
+
+	static string MenuStatus(MainMenuController menu)
+	{
+		string s = " layer " + menu.Layer;
+		foreach(var screen in new[] { "Gallery", "CardsScreen", "TimesScreen" })
+			if(GameObject.Find(screen) != null)
+				s += " screen " + screen;
+		if(menu.Layer != MainMenuLayer.Layer._NUM && menu.ActualLayer.gameObject.active)
+		{
+			var entry = Engine.GetField(menu.ActualLayer, "currentSelectable") as MainMenuSelectable;
+			s += " entry " + (entry == null ? "-" : entry.name);
+		}
+		var global = GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile;
+		s += string.Format(CultureInfo.InvariantCulture, " sound {0:0.0} music {1:0.0} time {2}",
+			AudioManager.SoundMultiplier, MusicPlayer.MusicMultiplier, global.DisplayTime ? "on" : "off");
+		if(IsOuya.WellIsIt)
+			s += IsOuya.BoughtFullgame ? " full" : " demo";
+		return s;
+	}
+
+	static string WorldStatus()
+	{
+		return " mode " + Input.Manager.CurrentLayer;
+	}
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// dotnet run --project start -- [--save DIR] [--console] SCRIPT   (SCRIPT "-" reads standard input)
+/// </summary>
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string save = Path.Combine(Path.GetTempPath(), "game-save"), script = null;
+		bool console = false;
+		for(int i = 0; i < args.Length; i++)
+		{
+			if(args[i] == "--save")
+				save = args[++i];
+			else if(args[i] == "--console")
+				console = true;
+			else
+				script = args[i];
+		}
+		if(script == null)
+		{
+			Console.Error.WriteLine("usage: start [--save DIR] [--console] SCRIPT|-");
+			return 2;
+		}
+		Directory.CreateDirectory(save);
+		Host.Setup(save, console);
+		using(var reader = script == "-" ? Console.In : new StreamReader(script))
+			return Host.Run(reader, Console.Out);
+	}
+}
