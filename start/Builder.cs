@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -69,6 +70,48 @@ public class Builder
 	public T Child<T>(string name, GameObject parent, params object[] fields) where T : Component
 	{
 		return Add<T>(Obj(name, parent), fields);
+	}
+
+	/// <summary>
+	/// Sets each serialized field still null to what the scene file would hold: a component of
+	/// the object itself or, failing that, on a child named after the field (one for an array;
+	/// game components filled in turn, two levels deep), a GameObject child, a blank asset of a
+	/// ScriptableObject type, or a flat curve. A field named "...Prefab" gets an inactive root.
+	/// </summary>
+	public T Fill<T>(T c, int depth = 2) where T : Component
+	{
+		for(var type = c.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if(field.GetValue(c) != null || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
+					continue;
+				var t = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+				bool prefab = field.Name.EndsWith("Prefab");
+				object value = null;
+				if(t == typeof(GameObject))
+					value = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
+				else if(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (value = c.GetComponent(t)) == null && (depth > 0 || t.Namespace == "UnityEngine"))
+				{
+					var child = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
+					value = t == typeof(Transform) ? child.transform : child.AddComponent(t);
+					if(t.Namespace != "UnityEngine")
+						Fill((Component)value, depth - 1);
+				}
+				else if(typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
+					value = Assets.Create(t, t.Name);
+				else if(t == typeof(AnimationCurve))
+					value = new AnimationCurve();
+				if(value == null)
+					continue;
+				if(field.FieldType.IsArray)
+				{
+					var array = System.Array.CreateInstance(t, 1);
+					array.SetValue(value, 0);
+					value = array;
+				}
+				field.SetValue(c, value);
+			}
+		return c;
 	}
 
 	public void Finish()

@@ -1,0 +1,99 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using World.Settings;
+
+/// <summary>
+/// The "World" scene: the update and input managers, "Services" with its managers and every
+/// serialized field, "Rendering" with the cameras, the HUD and its screens, and the pause menu.
+/// The world itself is built at run time from the level files that the settings hold.
+/// </summary>
+public static class WorldScene
+{
+	public static void Build()
+	{
+		var b = new Builder();
+		Builder.Add<Core.UpdateManager>(b.Obj("Update Manager"));
+		Builder.Add<Input.Manager>(b.Obj("Input Manager"));
+
+		var rendering = b.Obj("Rendering");
+		var hudCamera = b.Fill(Builder.Add<HUDCamera>(Camera(b, "HUDCamera", rendering)));
+		var cardScreen = b.Fill(b.Child<CardInfoScreen>("CardInfoScreen", hudCamera.gameObject));
+		var info = b.Obj("InfoScreen", hudCamera.gameObject);
+		Builder.Add<InfoScreen>(info, "_tippsiesTips", b.Fill(b.Child<TippsiesTips>("TippsiesTips", info)), "_cardInfoScreen", cardScreen);
+		b.Fill(info.GetComponent<InfoScreen>());
+		var worldCamera = Camera(b, "WorldCamera", rendering);
+		Builder.Add<WorldCamera>(worldCamera, "_hudCamera", hudCamera, "_curtains", b.Fill(b.Child<Curtains>("Curtains", worldCamera)),
+			"_infoScreen", info.GetComponent<InfoScreen>(), "_topLayerPlane", b.Child<MeshRenderer>("TopLayer", worldCamera));
+		var playerCamera = Builder.Add<PlayerCamera>(Camera(b, "PlayerCamera", rendering));
+		var lightCamera = Builder.Add<LightCamera>(Camera(b, "LightCamera", rendering), "_hudCamera", hudCamera);
+		var post = Camera(b, "PostProcessCamera", rendering);
+		var postProcess = Builder.Add<PostProcessCamera>(post, "_overlayShader", b.Fill(Builder.Add<Overlay>(post)));
+		var hud = b.Obj("HUD", rendering);
+		var tools = ToolButtons(b, hud);
+		b.Fill(Builder.Add<HUD>(hud, "_map", b.Fill(b.Child<Map>("Map", hud)), "_toolButtons", tools));
+
+		var prefabs = Prefabs.All(b);
+		var shadows = Prefabs.WallShadows(b);
+		var services = b.Obj("Services");
+		b.Fill(Builder.Add<Services>(services,
+			"_coroutineManager", b.Child<CoroutineManager>("CoroutineManager", services),
+			"_collisionManager", b.Child<Core.Collision.CollisionManager>("CollisionManager", services),
+			"_audioManager", b.Fill(b.Child<AudioManager>("AudioManager", services)),
+			"_particleSystemManager", b.Child<ParticleSystemManager>("ParticleSystemManager", services, "_entryMap", Assets.Create(typeof(ParticleSystemMap), "ParticleSystemMap")),
+			"_animationManager", b.Child<AnimationManager>("AnimationManager", services, "_animationMap", Assets.Create(typeof(AnimationMap), "AnimationMap")),
+			"_HUD", hud.GetComponent<HUD>(),
+			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
+			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
+			"_cutsceneManager", b.Fill(b.Child<CutsceneManager>("CutsceneManager", services)),
+			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
+			"_postProcessCamera", postProcess, "_hudCamera", hudCamera,
+			"_settings", Settings(prefabs, shadows, false), "_demoSettings", Settings(prefabs, shadows, true),
+			"_cardHolder", b.Child<CardHolder>("CardHolder", services, "_allCards", Assets.Cards)));
+
+		var pause = b.Obj("PauseMenu");
+		Builder.Add<PauseMenuController>(pause, "layers", PauseMenu.Layers(b, pause), "_cardScreen", cardScreen, "_textMesh", b.Child<TextMesh>("PlayTime", pause));
+		b.Finish();
+	}
+
+	static GameObject Camera(Builder b, string name, GameObject parent)
+	{
+		var go = b.Obj(name, parent);
+		Builder.Add<Camera>(go);
+		return go;
+	}
+
+	/// <summary>
+	/// The tool icons, with the renderers ToolButtons switches by name.
+	/// </summary>
+	static ToolButtons ToolButtons(Builder b, GameObject hud)
+	{
+		var root = b.Obj("ToolButtons", hud);
+		var groups = new GameObject[4];
+		string[][] names = { new[] { "Sword", "Stick" }, new[] { "IceWand", "IceWandLocked" }, new[] { "PortalWand", "PortalWandLocked" }, new[] { "PortalBlock", "PortalBlockLocked" } };
+		for(int i = 0; i < 4; i++)
+		{
+			groups[i] = b.Obj(names[i][0] + "Button", root);
+			foreach(var name in i == 0 ? names[i] : names[i].Concat(new[] { "Button", "ButtonLocked", "Empty" }))
+				b.Child<MeshRenderer>(name, groups[i]);
+		}
+		return Builder.Add<ToolButtons>(root, "_weapon", groups[0], "_icewand", groups[1], "_teleportWand", groups[2], "_teleportTarget", groups[3]);
+	}
+
+	/// <summary>
+	/// Full or demo world settings: the prefab list, the level files (the demo has the files whose
+	/// name begins with "demo", the full game the others; either has all if none differ).
+	/// </summary>
+	static WorldFactorySettings Settings(PrefabListItem[] prefabs, World.WallShadowMap shadows, bool demo)
+	{
+		var levels = Directory.GetFiles(Path.Combine(Engine.DataPath, "levels"), "*.txt").OrderBy(f => f)
+			.Select(f => Assets.Text(Path.GetFileNameWithoutExtension(f), f)).ToArray();
+		var own = levels.Where(l => l.name.ToLower().StartsWith("demo") == demo).ToArray();
+		var settings = (WorldFactorySettings)Assets.Create(typeof(WorldFactorySettings), demo ? "DemoSettings" : "Settings");
+		var prefabList = Assets.Create(Builder.Type("World.Settings.PrefabList"), "PrefabList");
+		Builder.Set(prefabList, "_entries", prefabs);
+		Builder.Set(settings, "_prefabMap", prefabList, "_levelFiles", own.Length > 0 ? own : levels,
+			"_localDebug", Core.Constants.LocalDebug, "_debugLevelFiles", new TextAsset[0], "_wallShadowMap", shadows);
+		return settings;
+	}
+}
