@@ -44,13 +44,9 @@ public static class Host
 				switch(w[0])
 				{
 				case "frames": Frames(int.Parse(w[1])); break;
-				case "press": Hold(w[1], 1); Frames(1); break;
-				case "hold": Hold(w[1], int.Parse(w[2])); break;
-				case "axis":
-					Engine.SetAxis(w[1], float.Parse(w[2], CultureInfo.InvariantCulture));
-					Frames(int.Parse(w[3]));
-					Engine.SetAxis(w[1], 0);
-					break;
+				case "press": Hold(w[1], true, 1, 1); break;
+				case "hold": Hold(w[1], true, 1, int.Parse(w[2])); break;
+				case "axis": Hold(w[1], false, float.Parse(w[2], CultureInfo.InvariantCulture), int.Parse(w[3])); break;
 				case "status": output.WriteLine(Status()); break;
 				default: throw new FormatException("Unknown script line: " + line);
 				}
@@ -64,11 +60,18 @@ public static class Host
 		return 0;
 	}
 
-	static void Hold(string name, int n)
+	/// <summary>
+	/// Holds an axis, or a button (with its axis at 1, as the game reads "Attack" both ways), for n
+	/// frames, then lets go for one frame, so that the game sees the release before the next line.
+	/// </summary>
+	static void Hold(string name, bool button, float value, int n)
 	{
-		Engine.SetButton(name, true);
+		Engine.SetButton(name, button);
+		Engine.SetAxis(name, value);
 		Frames(n);
 		Engine.SetButton(name, false);
+		Engine.SetAxis(name, 0);
+		Frames(1);
 	}
 
 	static void Frames(int n)

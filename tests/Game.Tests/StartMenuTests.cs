@@ -1,0 +1,113 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// The main menu as the start program builds and runs it: the same builders, frames and script
+/// lines as `dotnet run --project start`.
+/// </summary>
+[Collection("Engine")]
+public class StartMenuTests
+{
+	const string Down = "axis Vertical -1 1\n", Up = "axis Vertical 1 1\n", Right = "axis Horizontal 1 1\n", Left = "axis Horizontal -1 1\n";
+	const string Accept = "press MenuAccept\nframes 10\n", ToExtras = Down + Down + Accept;
+
+	/// <summary>
+	/// Starts the menu (optionally as the console build, with the global profile changed first),
+	/// waits out the intro, runs the script and returns the status lines.
+	/// </summary>
+	static string[] Run(string script, bool console = false, System.Action<GlobalProfile> global = null, int exit = 0)
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "start-tests", Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		Host.Setup(dir, console);
+		AudioManager.SoundMultiplier = MusicPlayer.MusicMultiplier = 1;
+		if(global != null)
+			global(UnityEngine.GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
+		var output = new StringWriter();
+		Assert.Equal(exit, Host.Run(new StringReader("frames 10\n" + script), output));
+		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	[Theory]
+	[InlineData("MenuAccept")]
+	[InlineData("Attack")]
+	public void NavigatingAndAcceptingRunsTheEntrysCommand(string accept)
+	{
+		var lines = Run(Down + "status\npress " + accept + "\nframes 10\nstatus\n");
+		Assert.Contains("scene Intro05 layer Start entry Options", lines[0]);
+		Assert.Contains("layer Options entry Sound", lines[1]);
+	}
+
+	[Fact]
+	public void GridMovesToTheNearestEntryOnThePressedSide()
+	{
+		var lines = Run(Accept + Right + "status\n" + Down + "status\n" + Left + "status\n" + Down + Down + "status\n" + Accept + "status\n");
+		Assert.Equal(new[] { "Delete1", "Delete2", "Slot2", "Back", "Play" }, lines.Select(l => l.Split(' ')[5]));
+	}
+
+	[Theory]
+	[InlineData(false, false, "Back")]
+	[InlineData(true, false, "Gallery")]
+	[InlineData(false, true, "Times")]
+	public void EntriesWithNothingToShowAreSkipped(bool gallery, bool times, string entry)
+	{
+		var lines = Run(ToExtras + Up + "status\n", global: g => { g.UnlockedGallery = gallery; g.FastestFireIce = times ? 100 : 0; });
+		Assert.Contains("layer Extras entry " + entry, lines[0]);
+	}
+
+	[Theory]
+	[InlineData("", 1, "sound 1.1 music 1.0")]
+	[InlineData("", -1, "sound 0.9 music 1.0")]
+	[InlineData(Down, 1, "sound 1.0 music 1.0")]
+	[InlineData(Down, -1, "sound 1.0 music 0.9")]
+	public void HorizontalOnAVolumeEntryStepsItsVolume(string toEntry, int dir, string volumes)
+	{
+		var lines = Run(Down + Accept + toEntry + "axis Horizontal " + dir + " 1\nstatus\n");
+		Assert.Contains(volumes, lines[0]);
+	}
+
+	[Fact]
+	public void TheTimeEntryTogglesThePlayTimeDisplay()
+	{
+		var lines = Run(Down + Accept + Down + Down + Accept + "status\n" + Accept + "status\n");
+		Assert.Contains("entry Time sound 1.0 music 1.0 time on", lines[0]);
+		Assert.EndsWith("time off", lines[1]);
+	}
+
+	[Theory]
+	[InlineData("Gallery", "screen Gallery")]
+	[InlineData("Times", "screen TimesScreen")]
+	public void ExtrasScreensOpenAndCloseWithMenuBack(string entry, string screen)
+	{
+		var lines = Run(ToExtras + Up + Accept + "status\npress MenuBack\nframes 10\nstatus\n",
+			global: g => { g.UnlockedGallery = entry == "Gallery"; g.FastestAllItems = entry == "Times" ? 3725.5f : 0; });
+		Assert.Contains(screen, lines[0]);
+		Assert.Contains("layer Extras entry " + entry, lines[1]);
+		if(entry == "Times")
+			Assert.Contains("\"01:02:05.50\"", lines[0]);
+	}
+
+	[Fact]
+	public void QuitEndsTheScript()
+	{
+		Assert.Empty(Run(Down + Down + Down + Accept + "status\n"));
+		Assert.True(UnityEngine.Engine.QuitRequested);
+	}
+
+	[Theory]
+	[InlineData(false, "layer Select entry Slot1 sound 1.0 music 1.0 time off")]
+	[InlineData(true, "layer Start entry Buy sound 1.0 music 1.0 time off demo")]
+	public void TheBuyEntryIsOnlyOnTheConsoleAndThePurchaseFails(bool console, string status)
+	{
+		var lines = Run(Right + Accept + "status\n", console);
+		Assert.EndsWith(status, lines[0]);
+		Assert.False(IsOuya.BoughtFullgame);
+	}
+
+	[Fact]
+	public void AnUnknownScriptLineExitsWithOne()
+	{
+		Run("jump\n", exit: 1);
+	}
+}
