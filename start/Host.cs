@@ -100,7 +100,7 @@ public static class Host
 	static string MenuStatus(MainMenuController menu)
 	{
 		string s = " layer " + menu.Layer;
-		foreach(var screen in new[] { "Gallery", "CardsScreen", "TimesScreen" })
+		foreach(var screen in new[] { "GalleryScreen", "CardsScreen", "TimesScreen" })
 			if(GameObject.Find(screen) != null)
 				s += " screen " + screen;
 		if(menu.Layer != MainMenuLayer.Layer._NUM && menu.ActualLayer.gameObject.active)

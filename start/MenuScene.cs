@@ -55,7 +55,7 @@ public static class MenuScene
 		var cardsLayer = Layer<MainMenuLayer>(b, "Cards", "Back", 0, 0, "goto Extras");
 		var timesLayer = Layer<MainMenuLayer>(b, "Times", "Back", 0, 0, "goto Extras");
 
-		var gallery = b.Obj("Gallery", null, false);
+		var gallery = b.Obj("GalleryScreen", null, false);
 		var arrows = b.Obj("Arrows", gallery);
 		b.Child<MeshRenderer>("Left", arrows);
 		b.Child<MeshRenderer>("Right", arrows);
@@ -66,7 +66,9 @@ public static class MenuScene
 		var times = b.Obj("TimesScreen", null, false);
 		Builder.Add<MainMenuTimesScreen>(times, "_all", b.Child<TextMesh>("All", times), "_firePortal", b.Child<TextMesh>("FirePortal", times),
 			"_fireIce", b.Child<TextMesh>("FireIce", times), "_portalIce", b.Child<TextMesh>("PortalIce", times));
-		var cards = CardsScreen.Build(b, "CardsScreen");
+		var cardsMenu = b.Obj("Cards Menu");
+		var cards = Builder.Add<MainMenuCardScreen>(cardsMenu, "_cardScreen", b.Fill(Builder.Add<CardInfoScreen>(b.Obj("CardsScreen", cardsMenu, false))),
+			"_holder", Builder.Add<CardHolder>(cardsMenu, "_allCards", Assets.Cards));
 
 		Builder.Add<MainMenuController>(b.Obj("Main Menu"), "layers", new MainMenuLayer[] { start, select, options, extras, cardsLayer, timesLayer },
 			"_gallery", gallery.GetComponent<MainMenuGalleryScreen>(), "_cards", cards, "_times", times.GetComponent<MainMenuTimesScreen>());

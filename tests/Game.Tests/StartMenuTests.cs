@@ -76,7 +76,7 @@ public class StartMenuTests
 	}
 
 	[Theory]
-	[InlineData("Gallery", "screen Gallery")]
+	[InlineData("Gallery", "screen GalleryScreen")]
 	[InlineData("Times", "screen TimesScreen")]
 	public void ExtrasScreensOpenAndCloseWithMenuBack(string entry, string screen)
 	{
