@@ -35,7 +35,14 @@ public static class Prefabs
 		var player = b.Obj("Player", null, false);
 		Builder.Add<Position2D>(player);
 		b.Fill(Builder.Add<Character>(player));
-		return b.Fill(Builder.Add<Player>(player));
+		return b.Fill(Builder.Add<Player>(player, "_stick", Tool<Stick>(b, player, ETool.Stick), "_fireSword", Tool<MeleeWeapon>(b, player, ETool.FireSword),
+			"_iceWand", Tool<Tool>(b, player, ETool.IceWand), "_teleportWand", Tool<Tool>(b, player, ETool.TeleportWand),
+			"_teleportTarget", Tool<Tool>(b, player, ETool.TeleportWand)));
+	}
+
+	static T Tool<T>(Builder b, GameObject player, ETool tool) where T : Tool
+	{
+		return b.Fill(b.Child<T>(tool.ToString(), player, "_tool", tool));
 	}
 
 	public static World.WallShadowMap WallShadows(Builder b)
