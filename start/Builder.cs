@@ -58,6 +58,17 @@ public class Builder
 		throw new System.ArgumentException("No type " + name);
 	}
 
+	public static object Get(object target, string field)
+	{
+		for(var type = target.GetType(); type != null; type = type.BaseType)
+		{
+			var f = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			if(f != null)
+				return f.GetValue(target);
+		}
+		throw new System.MissingFieldException(target.GetType().Name, field);
+	}
+
 	public static void Set(object target, params object[] fields)
 	{
 		for(int i = 0; i < fields.Length; i += 2)

@@ -86,8 +86,8 @@ public static class Host
 	/// </summary>
 	public static string Status()
 	{
-		string s = "scene " + Engine.SceneName;
-		var menu = UnityEngine.Object.FindObjectOfType(typeof(MainMenuController)) as MainMenuController;
+		string s = "scene " + Engine.LoadedScene;
+		var menu = UnityEngine.Object.FindObjectsOfType(typeof(MainMenuController)).FirstOrDefault() as MainMenuController;
 		if(menu != null)
 			s += MenuStatus(menu);
 		else if(Services.World != null)
@@ -105,7 +105,7 @@ public static class Host
 				s += " screen " + screen;
 		if(menu.Layer != MainMenuLayer.Layer._NUM && menu.ActualLayer.gameObject.active)
 		{
-			var entry = Engine.GetField(menu.ActualLayer, "currentSelectable") as MainMenuSelectable;
+			var entry = Builder.Get(menu.ActualLayer, "currentSelectable") as MainMenuSelectable;
 			s += " entry " + (entry == null ? "-" : entry.name);
 		}
 		var global = GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile;

@@ -23,7 +23,7 @@ public static class Prefabs
 			b.Fill(item);
 			foreach(var pushable in item.GetComponentsInChildren<Pushable>(true))
 				foreach(var name in new[] { "Collider", "Reserver" })
-					b.Child<Core.Collision.RectCollider>(name, (GameObject)Engine.GetField(pushable, "_containerPrefab"));
+					b.Child<Core.Collision.RectCollider>(name, (GameObject)Builder.Get(pushable, "_containerPrefab"));
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
 		}

@@ -49,7 +49,7 @@ public static class WorldScene
 			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
 			"_postProcessCamera", postProcess, "_hudCamera", hudCamera,
 			"_settings", Settings(prefabs, shadows, false), "_demoSettings", Settings(prefabs, shadows, true),
-			"_cardHolder", b.Child<CardHolder>("CardHolder", services, "_allCards", Assets.Cards)));
+			"_cardHolder", b.Child<CardHolder>("CardHolder", services, "_allCards", Assets.Cards())));
 
 		var pause = b.Obj("PauseMenu");
 		Builder.Add<PauseMenuController>(pause, "layers", PauseMenu.Layers(b, pause), "_cardScreen", cardScreen, "_textMesh", b.Child<TextMesh>("PlayTime", pause));
