@@ -118,6 +118,19 @@ public static class Host
 
 	static string WorldStatus()
 	{
-		return " mode " + Input.Manager.CurrentLayer;
+		var world = Services.World;
+		string s = "";
+		if(world.ActiveRoomID != null)
+		{
+			var room = world.ActiveRoomID.Data.Index;
+			s += string.Format(" zone {0} floor {1} room {2},{3}", world.ActiveZone.Name, world.ActiveFloor.Index, room.X, room.Y);
+		}
+		var player = Services.Player;
+		if(player != null)
+		{
+			var tile = Core.Utility.Position.ToTilePosition(player.Position);
+			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
+		}
+		return s + " mode " + Input.Manager.CurrentLayer;
 	}
 }
