@@ -44,9 +44,9 @@ public static class Host
 				switch(w[0])
 				{
 				case "frames": Frames(int.Parse(w[1])); break;
-				case "press": Hold(w[1], true, 1, 1); break;
-				case "hold": Hold(w[1], true, 1, int.Parse(w[2])); break;
-				case "axis": Hold(w[1], false, float.Parse(w[2], CultureInfo.InvariantCulture), int.Parse(w[3])); break;
+				case "press": Hold(Name(w, 0), true, 1, 1); break;
+				case "hold": Hold(Name(w, 1), true, 1, int.Parse(w[w.Length - 1])); break;
+				case "axis": Hold(Name(w, 2), false, float.Parse(w[w.Length - 2], CultureInfo.InvariantCulture), int.Parse(w[w.Length - 1])); break;
 				case "status": output.WriteLine(Status()); break;
 				default: throw new FormatException("Unknown script line: " + line);
 				}
@@ -58,6 +58,15 @@ public static class Host
 			}
 		}
 		return 0;
+	}
+
+	/// <summary>
+	/// The input's name: the words after the command but the last n (names such as "Joy1 Axis 1"
+	/// hold spaces).
+	/// </summary>
+	static string Name(string[] w, int n)
+	{
+		return string.Join(" ", w, 1, w.Length - 1 - n);
 	}
 
 	/// <summary>

@@ -20,8 +20,10 @@ public class StartMenuTests
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "start-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
+		UnityEngine.Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
 		Host.Setup(dir, console);
-		AudioManager.SoundMultiplier = MusicPlayer.MusicMultiplier = 1;
+		AudioManager.SoundMultiplier = MusicPlayer.MusicMultiplier = 0.5f;
+		IsOuya.BoughtFullgame = false;
 		if(global != null)
 			global(UnityEngine.GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
 		var output = new StringWriter();
@@ -57,10 +59,10 @@ public class StartMenuTests
 	}
 
 	[Theory]
-	[InlineData("", 1, "sound 1.1 music 1.0")]
-	[InlineData("", -1, "sound 0.9 music 1.0")]
-	[InlineData(Down, 1, "sound 1.0 music 1.0")]
-	[InlineData(Down, -1, "sound 1.0 music 0.9")]
+	[InlineData("", 1, "sound 0.6 music 0.5")]
+	[InlineData("", -1, "sound 0.4 music 0.5")]
+	[InlineData(Down, 1, "sound 0.5 music 0.6")]
+	[InlineData(Down, -1, "sound 0.5 music 0.4")]
 	public void HorizontalOnAVolumeEntryStepsItsVolume(string toEntry, int dir, string volumes)
 	{
 		var lines = Run(Down + Accept + toEntry + "axis Horizontal " + dir + " 1\nstatus\n");
@@ -71,7 +73,7 @@ public class StartMenuTests
 	public void TheTimeEntryTogglesThePlayTimeDisplay()
 	{
 		var lines = Run(Down + Accept + Down + Down + Accept + "status\n" + Accept + "status\n");
-		Assert.Contains("entry Time sound 1.0 music 1.0 time on", lines[0]);
+		Assert.Contains("entry Time sound 0.5 music 0.5 time on", lines[0]);
 		Assert.EndsWith("time off", lines[1]);
 	}
 
@@ -96,13 +98,22 @@ public class StartMenuTests
 	}
 
 	[Theory]
-	[InlineData(false, "layer Select entry Slot1 sound 1.0 music 1.0 time off")]
-	[InlineData(true, "layer Start entry Buy sound 1.0 music 1.0 time off demo")]
-	public void TheBuyEntryIsOnlyOnTheConsoleAndThePurchaseFails(bool console, string status)
+	[InlineData(false, false, "scene Intro05 layer Select entry Slot1")]
+	[InlineData(true, false, "scene Intro05 layer Start entry Buy")]
+	[InlineData(true, true, "scene Restart layer Start entry Play")]
+	public void TheBuyEntryIsOnlyOnTheConsoleAndAsksTheStore(bool console, bool approve, string status)
 	{
-		var lines = Run(Right + Accept + "status\n", console);
-		Assert.EndsWith(status, lines[0]);
-		Assert.False(IsOuya.BoughtFullgame);
+		OuyaSDK.TestApprovesPurchases = approve;
+		try
+		{
+			var lines = Run((console ? "axis Joy1 Axis 1 1 1\n" : Right) + Accept + "status\n", console);
+			Assert.StartsWith(status, lines[0]);
+			Assert.Equal(approve, IsOuya.BoughtFullgame);
+		}
+		finally
+		{
+			OuyaSDK.TestApprovesPurchases = false;
+		}
 	}
 
 	[Fact]
