@@ -13,8 +13,8 @@ public static class WorldScene
 	public static void Build()
 	{
 		var b = new Builder();
-		Builder.Add<Core.UpdateManager>(b.Obj("Update Manager"));
 		Builder.Add<Input.Manager>(b.Obj("Input Manager"));
+		Builder.Add<Core.UpdateManager>(b.Obj("Update Manager"));
 
 		var rendering = b.Obj("Rendering");
 		var hudCamera = b.Fill(Builder.Add<HUDCamera>(Camera(b, "HUDCamera", rendering)));
