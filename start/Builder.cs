@@ -1,29 +1,19 @@
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Builds one scene's objects as Unity's loader did: every object starts inactive, so the
-/// [SerializeField] fields are set before any Awake, and Finish then switches on those that the
-/// scene holds active: root by root in the order of creation, each one's children before itself,
-/// so a layer's Awake finds its entries awake. Objects made with active false stay inactive:
-/// screens shown later, and prefabs, which Instantiate clones.
+/// Makes a scene's objects as Unity's loader did; the engine's loader holds back Awake until the
+/// builder returns, so fields set here are set before it. Objects made with active false stay
+/// inactive: screens shown later, and prefabs, which Instantiate clones.
 /// </summary>
 public class Builder
 {
-	readonly List<GameObject> roots = new List<GameObject>();
-	readonly HashSet<GameObject> toActivate = new HashSet<GameObject>();
-
 	public GameObject Obj(string name, GameObject parent = null, bool active = true)
 	{
 		var go = new GameObject(name);
-		go.active = false;
 		if(parent != null)
 			go.transform.parent = parent.transform;
-		else
-			roots.Add(go);
-		if(active)
-			toActivate.Add(go);
+		go.active = active;
 		return go;
 	}
 
@@ -123,20 +113,5 @@ public class Builder
 				field.SetValue(c, value);
 			}
 		return c;
-	}
-
-	public void Finish()
-	{
-		foreach(var go in roots)
-			Activate(go.transform);
-	}
-
-	void Activate(Transform t)
-	{
-		if(!toActivate.Contains(t.gameObject))
-			return;
-		for(int i = 0; i < t.childCount; i++)
-			Activate(t.GetChild(i));
-		t.gameObject.active = true;
 	}
 }

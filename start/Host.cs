@@ -22,7 +22,7 @@ public static class Host
 		Engine.PersistentDataPath = saveDir;
 		Engine.RegisterScene("Intro05", MenuScene.Build);
 		Engine.RegisterScene("Restart", MenuScene.Build);
-		Engine.RegisterScene("Load", () => { var b = new Builder(); Builder.Add<Load>(b.Obj("Load")); b.Finish(); });
+		Engine.RegisterScene("Load", () => new GameObject("Load").AddComponent<Load>());
 		Engine.RegisterScene("World", WorldScene.Build);
 		Engine.LoadScene("Intro05");
 	}

@@ -68,17 +68,15 @@ public static class MenuScene
 		var cards = Builder.Add<MainMenuCardScreen>(cardsMenu, "_cardScreen", b.Fill(Builder.Add<CardInfoScreen>(b.Obj("CardsScreen", cardsMenu, false))),
 			"_holder", Builder.Add<CardHolder>(cardsMenu, "_allCards", Assets.Cards()));
 
-		b.Finish();
 
-		// A layer takes the entries awake when it wakes, so it is added once they are (the buy
-		// entry has hidden itself off the console by then); the controller wakes last.
+		// Awake runs in the order of making: a layer takes the entries still active when it wakes,
+		// so it is made after them (the buy entry has hidden itself off the console by then), and
+		// the controller, which begins the Start layer, last.
 		var layers = new[] { Awake<MainMenuLayer>(start), Awake<SelectSaveLayer>(select), Awake<MainMenuLayer>(options),
 			Awake<MainMenuLayer>(extras), Awake<MainMenuLayer>(cardsLayer), Awake<MainMenuLayer>(timesLayer) };
 		Builder.Set(layers[1], "saveFileDisplayers", slots);
-		var last = new Builder();
-		Builder.Add<MainMenuController>(last.Obj("Main Menu"), "layers", layers,
+		Builder.Add<MainMenuController>(b.Obj("Main Menu"), "layers", layers,
 			"_gallery", gallery.GetComponent<MainMenuGalleryScreen>(), "_cards", cards, "_times", times.GetComponent<MainMenuTimesScreen>());
-		last.Finish();
 	}
 
 	/// <summary>

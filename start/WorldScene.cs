@@ -53,7 +53,6 @@ public static class WorldScene
 
 		var pause = b.Obj("PauseMenu");
 		Builder.Add<PauseMenuController>(pause, "layers", PauseMenu.Layers(b, pause), "_cardScreen", cardScreen, "_textMesh", b.Child<TextMesh>("PlayTime", pause));
-		b.Finish();
 	}
 
 	static GameObject Camera(Builder b, string name, GameObject parent)
