@@ -1,0 +1,145 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// Does the host's part: registers the scene builders, starts the first scene, runs the frames a
+/// script asks for with the input it holds, and reads the status line off the game's objects.
+/// </summary>
+public static class Host
+{
+	/// <summary>
+	/// True for the console build: IsOuya on, and the billing objects in the first scene.
+	/// </summary>
+	public static bool OnConsole { get; private set; }
+
+	public static void Setup(string saveDir, bool console)
+	{
+		OnConsole = console;
+		Engine.Reset();
+		Engine.PersistentDataPath = saveDir;
+		Engine.RegisterScene("Intro05", MenuScene.Build);
+		Engine.RegisterScene("Restart", MenuScene.Build);
+		Engine.RegisterScene("Load", () => new GameObject("Load").AddComponent<Load>());
+		Engine.RegisterScene("World", WorldScene.Build);
+		Engine.LoadScene("Intro05");
+	}
+
+	/// <summary>
+	/// Runs the script to its end or until the game quits. Returns the exit code: 0, or 1 after an
+	/// exception in a frame, whose stack goes to standard error.
+	/// </summary>
+	public static int Run(TextReader script, TextWriter output)
+	{
+		string line;
+		while(!Engine.QuitRequested && (line = script.ReadLine()) != null)
+		{
+			var w = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			if(w.Length == 0 || w[0].StartsWith("#"))
+				continue;
+			try
+			{
+				switch(w[0])
+				{
+				case "frames": Frames(int.Parse(w[1])); break;
+				case "press": Hold(Name(w, 0), true, 1, 1); break;
+				case "hold": Hold(Name(w, 1), true, 1, int.Parse(w[w.Length - 1])); break;
+				case "axis": Hold(Name(w, 2), false, float.Parse(w[w.Length - 2], CultureInfo.InvariantCulture), int.Parse(w[w.Length - 1])); break;
+				case "status": output.WriteLine(Status()); break;
+				default: throw new FormatException("Unknown script line: " + line);
+				}
+			}
+			catch(Exception e)
+			{
+				Console.Error.WriteLine(e);
+				return 1;
+			}
+		}
+		return 0;
+	}
+
+	/// <summary>
+	/// The input's name: the words after the command but the last n (names such as "Joy1 Axis 1"
+	/// hold spaces).
+	/// </summary>
+	static string Name(string[] w, int n)
+	{
+		return string.Join(" ", w, 1, w.Length - 1 - n);
+	}
+
+	/// <summary>
+	/// Holds an axis, or a button (with its axis at 1, as the game reads "Attack" both ways), for n
+	/// frames, then lets go for one frame, so that the game sees the release before the next line.
+	/// </summary>
+	static void Hold(string name, bool button, float value, int n)
+	{
+		Engine.SetButton(name, button);
+		Engine.SetAxis(name, value);
+		Frames(n);
+		Engine.SetButton(name, false);
+		Engine.SetAxis(name, 0);
+		Frames(1);
+	}
+
+	static void Frames(int n)
+	{
+		for(int i = 0; i < n && !Engine.QuitRequested; i++)
+			Engine.Frame();
+	}
+
+	/// <summary>
+	/// One line of what the screen shows: the scene, then the menu's layer and highlighted entry or
+	/// open screen, or the world's place, the player and the pause mode; then the texts shown.
+	/// </summary>
+	public static string Status()
+	{
+		string s = "scene " + Engine.LoadedScene;
+		var menu = UnityEngine.Object.FindObjectsOfType(typeof(MainMenuController)).FirstOrDefault() as MainMenuController;
+		if(menu != null)
+			s += MenuStatus(menu);
+		else if(Services.World != null)
+			s += WorldStatus();
+		var texts = UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>()
+			.Where(t => !string.IsNullOrEmpty(t.text)).Select(t => " \"" + t.text.Replace("\n", "|") + "\"");
+		return s + string.Concat(texts);
+	}
+
+	static string MenuStatus(MainMenuController menu)
+	{
+		string s = " layer " + menu.Layer;
+		foreach(var screen in new[] { "GalleryScreen", "CardsScreen", "TimesScreen" })
+			if(GameObject.Find(screen) != null)
+				s += " screen " + screen;
+		if(menu.Layer != MainMenuLayer.Layer._NUM && menu.ActualLayer.gameObject.active)
+		{
+			var entry = Builder.Get(menu.ActualLayer, "currentSelectable") as MainMenuSelectable;
+			s += " entry " + (entry == null ? "-" : entry.name);
+		}
+		var global = GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile;
+		s += string.Format(CultureInfo.InvariantCulture, " sound {0:0.0} music {1:0.0} time {2}",
+			AudioManager.SoundMultiplier, MusicPlayer.MusicMultiplier, global.DisplayTime ? "on" : "off");
+		if(IsOuya.WellIsIt)
+			s += IsOuya.BoughtFullgame ? " full" : " demo";
+		return s;
+	}
+
+	static string WorldStatus()
+	{
+		var world = Services.World;
+		string s = "";
+		if(world.ActiveRoomID != null)
+		{
+			var room = world.ActiveRoomID.Data.Index;
+			s += string.Format(" zone {0} floor {1} room {2},{3}", world.ActiveZone.Name, world.ActiveFloor.Index, room.X, room.Y);
+		}
+		var player = Services.Player;
+		if(player != null)
+		{
+			var tile = Core.Utility.Position.ToTilePosition(player.Position);
+			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
+		}
+		return s + " mode " + Input.Manager.CurrentLayer;
+	}
+}
