@@ -11,6 +11,7 @@ using World.Interfaces;
 using World.Settings;
 using Xunit;
 using WorldImpl = World.Implementations.World;
+using WorldRoom = World.Implementations.Room;
 
 namespace Game.Tests
 {
@@ -96,12 +97,12 @@ namespace Game.Tests
             return new WorldFactory(settings).Build(unlocked ?? new List<ITriggerUnlocked>(), new NoProfile());
         }
 
-        static Room RoomAt(IWorld world, string zone, int floor, int x)
+        static WorldRoom RoomAt(IWorld world, string zone, int floor, int x)
         {
             return ((WorldImpl)world).Zones.Single(z => z.Name == zone).Floors[floor].Rooms[x, 0];
         }
 
-        static ITransportationObject[] Objects(Room room, ObjectType type)
+        static ITransportationObject[] Objects(WorldRoom room, ObjectType type)
         {
             return room.Data.StaticObjects.Where(o => o.Type == type).Cast<ITransportationObject>().ToArray();
         }
@@ -112,7 +113,7 @@ namespace Game.Tests
             var world = Build(null, ("MAINPATH1", Shipped));
             var zone = Assert.Single(((WorldImpl)world).Zones);
             Assert.Equal("MAINPATH", zone.Name);
-            Room a = RoomAt(world, "MAINPATH", 0, 0), b = RoomAt(world, "MAINPATH", 0, 1), c = RoomAt(world, "MAINPATH", 0, 2);
+            WorldRoom a = RoomAt(world, "MAINPATH", 0, 0), b = RoomAt(world, "MAINPATH", 0, 1), c = RoomAt(world, "MAINPATH", 0, 2);
             Assert.Single(Objects(a, ObjectType.PlayerSpawn));
             Assert.Same(b.RoomID, Assert.Single(Objects(a, ObjectType.EdgeScroll)).Target.RoomID);
             Assert.Same(c.RoomID, Assert.Single(Objects(b, ObjectType.Door)).Target.RoomID);
@@ -195,7 +196,7 @@ namespace Game.Tests
                 ("A1", Map("0", "{902 20 14}", "{214 21 14 zone b roomx 1 roomy 1 floordest 1 tag 3 tagdest 4 direction 2}", "{903 22 14 destination 5}")),
                 ("A2", Map("0", "{902 20 14}")),
                 ("B1", Map("0", "{903 20 14 destination 5}", "{214 21 14 zone a roomx 1 roomy 1 floordest 1 tag 4 tagdest 3 direction 2}", "{101 22 14 image 0}")));
-            Room a1 = RoomAt(world, "A", 0, 0), a2 = RoomAt(world, "A", 1, 0), b1 = RoomAt(world, "B", 0, 0);
+            WorldRoom a1 = RoomAt(world, "A", 0, 0), a2 = RoomAt(world, "A", 1, 0), b1 = RoomAt(world, "B", 0, 0);
             Assert.Same(a2.RoomID, Objects(a1, ObjectType.Stair)[0].Target.RoomID);
             Assert.Same(a1.RoomID, Objects(a2, ObjectType.Stair)[0].Target.RoomID);
             Assert.Same(b1.RoomID, Objects(a1, ObjectType.Warp)[0].Target.RoomID);
