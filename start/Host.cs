@@ -15,6 +15,12 @@ public static class Host
 	/// </summary>
 	public static bool OnConsole { get; private set; }
 
+	/// <summary>
+	/// A level file to build the world from instead of the level files: the "Load" scene sets it
+	/// as Load.Path, which the menu clears on starting a game.
+	/// </summary>
+	public static string Level { get; set; }
+
 	public static void Setup(string saveDir, bool console)
 	{
 		OnConsole = console;
@@ -22,7 +28,7 @@ public static class Host
 		Engine.PersistentDataPath = saveDir;
 		Engine.RegisterScene("Intro05", MenuScene.Build);
 		Engine.RegisterScene("Restart", MenuScene.Build);
-		Engine.RegisterScene("Load", () => new GameObject("Load").AddComponent<Load>());
+		Engine.RegisterScene("Load", () => { Load.Path = Level; new GameObject("Load").AddComponent<Load>(); });
 		Engine.RegisterScene("World", WorldScene.Build);
 		Engine.LoadScene("Intro05");
 	}

@@ -2,7 +2,8 @@ using System;
 using System.IO;
 
 /// <summary>
-/// dotnet run --project start -- [--save DIR] [--console] SCRIPT   (SCRIPT "-" reads standard input)
+/// dotnet run --project start -- [--save DIR] [--console] [--level FILE] SCRIPT   (SCRIPT "-" reads
+/// standard input; --level builds the world from that one level file, set as Load.Path after the menu)
 /// </summary>
 public static class Program
 {
@@ -16,12 +17,14 @@ public static class Program
 				save = args[++i];
 			else if(args[i] == "--console")
 				console = true;
+			else if(args[i] == "--level")
+				Host.Level = args[++i];
 			else
 				script = args[i];
 		}
 		if(script == null)
 		{
-			Console.Error.WriteLine("usage: start [--save DIR] [--console] SCRIPT|-");
+			Console.Error.WriteLine("usage: start [--save DIR] [--console] [--level FILE] SCRIPT|-");
 			return 2;
 		}
 		Directory.CreateDirectory(save);

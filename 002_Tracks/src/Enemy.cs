@@ -277,6 +277,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		frozenCoroutine = null;
 		UnregisterColliders();
 		OnDeath();
+		((Room)Services.World.ActiveRoom).CheckMonsterDoors();
 		Services.CoroutineManager.StartCoroutine(Dying(melting ? MeltDieEffect() : launched ? FlyDieEffect() : NormalDieEffect()));
 	}
 

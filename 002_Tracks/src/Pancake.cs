@@ -36,7 +36,7 @@ public class Pancake : Enemy
 
 	private bool hasBeenFrozen;
 
-	public override ObjectType Type => ObjectType.Turnip;
+	public override ObjectType Type => ObjectType.Pancake;
 
 	public override int UpdateOrder => Constants.UpdateOrder.Turnip;
 	public override int StartOrder => Constants.StartupOrder.Turnip;

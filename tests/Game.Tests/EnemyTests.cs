@@ -1,0 +1,75 @@
+using System.IO;
+using System.Linq;
+using Core;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Enemies in a world the start program builds from one level file of a room or two: the player
+/// spawns at tile 20,19 of the first room (tiles 17..33 by 13..25).
+/// </summary>
+[Collection("Engine")]
+public class EnemyTests
+{
+	/// <summary>
+	/// Builds the world from a level of one row of rooms holding the given objects inside walls, enters it
+	/// from the menu and runs the script after.
+	/// </summary>
+	static void World(int rooms, string objects, string script = "")
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "enemy-tests", Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		var header = File.ReadAllLines(Path.Combine(Game.Tests.TestBed.Root, "data", "levels", "CAVE1.txt"))[0];
+		var map = header + "\n" + (rooms + 2) + " 3 17 13\n" + string.Concat(Enumerable.Range(1, rooms).Select(i => "{801 " + 17 * i + " 13 size 0 lighting 0 shadow 0 fill 0}\n"));
+		var walls = Enumerable.Range(17, 17 * rooms).SelectMany(x => new[] { x + " 13", x + " 25" }).Concat(Enumerable.Range(14, 11).SelectMany(y => new[] { "17 " + y, 17 * rooms + 16 + " " + y }));
+		File.WriteAllText(Host.Level = Path.Combine(dir, "CAVE1.txt"), map + string.Concat(walls.Select(w => "{101 " + w + " image 0}\n")) + "{901 20 19}\n" + objects);
+		// The last world's update list outlives Engine.Reset (its end of scene would need the input manager).
+		foreach(var list in new[] { "entries", "bufferedAdd", "bufferedRemove" })
+			((System.Collections.IList)typeof(UpdateManager).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
+		Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
+		Host.Setup(dir, false);
+		Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 30\n" + script);
+		Host.Level = null;
+	}
+
+	/// <summary>
+	/// Runs script lines; an exception in a frame fails the test with its stack.
+	/// </summary>
+	static void Run(string script)
+	{
+		var error = new StringWriter();
+		System.Console.SetError(error);
+		Assert.True(0 == Host.Run(new StringReader(script), TextWriter.Null), error.ToString());
+	}
+
+	static T Find<T>() where T : Object
+	{
+		return (T)Object.FindObjectsOfType(typeof(T)).Single();
+	}
+
+	[Theory]
+	[InlineData(405)] // Turnip
+	[InlineData(406)] // Pancake
+	[InlineData(407)] // Picerate
+	[InlineData(408)] // FlopFlop
+	[InlineData(412)] // Ghost
+	[InlineData(413)] // PetalSlug
+	[InlineData(401)] // JennyRichGreen
+	[InlineData(402)] // JennyRichBlue
+	[InlineData(403)] // JennyRichYellow
+	public void AnEnemyMovesAndDiesFromTheStick(int type)
+	{
+		World(1, "{" + type + " 28 16}\n");
+		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		var start = enemy.Position2D.Position;
+		Run("frames 120\n");
+		Assert.NotEqual(start, enemy.Position2D.Position);
+		for(int i = 0; i < 20 && enemy.IsAlive; i++)
+		{
+			enemy.Character.TakeDamage(Constants.Stick.Damage, new Vector2(0, -1), DamageType.Stick);
+			Run("frames 30\n");
+		}
+		Assert.False(enemy.IsAlive);
+		Run("frames 120\n");
+	}
+}
