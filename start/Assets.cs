@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Core;
+using Core.ConstantTypes;
 using UnityEngine;
 
 /// <summary>
@@ -16,7 +19,70 @@ public static class Assets
 			if(typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
+		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
 		return constants;
+	}
+
+	/// <summary>
+	/// The music and ambience the MusicPlayer names; each a blank clip a minute long.
+	/// </summary>
+	static readonly string[] TrackNames = { "Itan Ambiance", "Itan", "Beach Ambiance", "Field Ambiance", "Overworld Main",
+		"Overworld Forest", "Overworld Mountain", "Swamp Ambiance", "Overworld Swamp", "Castle Ambiance", "Castle Top Ambiance",
+		"Castle", "Temple Ambiance", "Ice Tomb", "Ice Tomb 2", "Volcano Ambiance", "Volcano", "Forest Ambiance", "Forest",
+		"Cave Ambiance", "Tutorial", "Ice Boss", "Fire Boss", "Portal Boss", "Final Boss", "Master Boss", "Master Cave" };
+
+	static Compositions.MusicMapEntry Track(string name)
+	{
+		return new Compositions.MusicMapEntry { Name = name, Clip = new AudioClip { name = name, length = 60f } };
+	}
+
+	/// <summary>
+	/// The sprite ids the code asks AnimationManager for besides the room objects' class names;
+	/// every sprite holds all animations named in data/animations.txt.
+	/// </summary>
+	static readonly string[] SpriteIds = { "Blocks", "Bomb", "Chest", "Coin", "CoinCoin", "CoinNumber", "CoinPaper", "Crystal",
+		"FireBasin", "Gate", "HealthHeart", "HealthPaper", "Heart", "IceMirror", "ShadowBlob", "Sign", "Stair", "TeleportTarget",
+		"TeleportTargetFlatGlow", "Torch", "Track", "TriggerPad", "Door", "Warp", "Player", "Titan", "JennyRichBlue", "JennyRichGreen", "JennyRichYellow" };
+
+	public static AnimationMap Animations(Builder b, IEnumerable<string> objectTypes)
+	{
+		var names = File.ReadAllText(Path.Combine(Engine.DataPath, "animations.txt")).Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
+		var map = (AnimationMap)Create(typeof(AnimationMap), "AnimationMap");
+		var entries = SpriteIds.Concat(objectTypes).Distinct().Select(id => new object[] { "_id", id, "_sprite", Builder.Add<PackedSprite>(Builder.Add<MeshRenderer>(b.Obj(id, null, false)).gameObject,
+			"animations", names.Select(n => new UVAnimation { name = n }).ToArray()) });
+		var tilesets = Enumerable.Range(0, 16).Select(i => new object[] { "_tilesetName", "Tileset" + i, "_entries", Table("AnimationMap+TableEntry") });
+		Builder.Set(map, "_entries", Table("AnimationMap+TableEntry", entries.ToArray()), "_tileSets", Table("AnimationMap+Tileset", tilesets.ToArray()));
+		return map;
+	}
+
+	/// <summary>
+	/// The particle effects by the names the code creates, each an emitter.
+	/// </summary>
+	public static ParticleSystemMap Particles(Builder b)
+	{
+		var names = new[] { "BlockSpark", "BossConfetti", "EnemyDespawn", "EnemyFlySmoke", "EnemyMelt", "Explosion", "IceBreakSmall", "IceMirror",
+			"ItanFlyCutsceneEject", "ItanFlyCutsceneLandForest", "ItanFlyCutsceneLandTemple", "ItanFlyCutsceneLandVolcano", "Torch", "Vapor",
+			"TeleportTargetFrozen", "TeleportTargetGlow", "TeleportTargetTeleport", "TitanFallImpact", "PushBlockDustHorizontal", "PushBlockDustVertical" };
+		var map = (ParticleSystemMap)Create(typeof(ParticleSystemMap), "ParticleSystemMap");
+		Builder.Set(map, "_entries", Table("ParticleSystemMap+TableEntry", names.Select(n => new object[] { "_id", n, "_poolSize", 1,
+			"_sprite", b.Child<ParticleEmitter>("Emitter", b.Obj(n, null, false)).transform.parent }).ToArray()));
+		return map;
+	}
+
+	/// <summary>
+	/// An array of a serialized row class, each row given as field name, value pairs.
+	/// </summary>
+	static System.Array Table(string type, params object[][] rows)
+	{
+		var t = Builder.Type(type);
+		var array = System.Array.CreateInstance(t, rows.Length);
+		for(int i = 0; i < rows.Length; i++)
+		{
+			var row = System.Activator.CreateInstance(t, true);
+			Builder.Set(row, rows[i]);
+			array.SetValue(row, i);
+		}
+		return array;
 	}
 
 	public static GalleryItem[] Gallery()

@@ -24,6 +24,8 @@ public static class Prefabs
 			foreach(var pushable in item.GetComponentsInChildren<Pushable>(true))
 				foreach(var name in new[] { "Collider", "Reserver" })
 					b.Child<Core.Collision.RectCollider>(name, (GameObject)Builder.Get(pushable, "_containerPrefab"));
+			foreach(var map in item.GetComponentsInChildren<LightMap>(true))
+				Builder.Add<MeshRenderer>(map.gameObject);
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
 		}

@@ -17,7 +17,9 @@ public static class WorldScene
 		Builder.Add<Core.UpdateManager>(b.Obj("Update Manager"));
 
 		var rendering = b.Obj("Rendering");
-		var hudCamera = b.Fill(Builder.Add<HUDCamera>(Camera(b, "HUDCamera", rendering)));
+		var hudObject = Camera(b, "HUDCamera", rendering);
+		var hudCamera = b.Fill(Builder.Add<HUDCamera>(hudObject, "_renderPlane", b.Child<MeshRenderer>("RenderPlane", hudObject).transform,
+			"_timeDisplayer", b.Child<TextMesh>("Time", b.Obj("TimeDisplay", hudObject))));
 		var cardScreen = b.Fill(b.Child<CardInfoScreen>("CardInfoScreen", hudCamera.gameObject));
 		var info = b.Obj("InfoScreen", hudCamera.gameObject);
 		Builder.Add<InfoScreen>(info, "_tippsiesTips", b.Fill(b.Child<TippsiesTips>("TippsiesTips", info)), "_cardInfoScreen", cardScreen);
@@ -31,7 +33,8 @@ public static class WorldScene
 		var postProcess = Builder.Add<PostProcessCamera>(post, "_overlayShader", b.Fill(Builder.Add<Overlay>(post)));
 		var hud = b.Obj("HUD", rendering);
 		var tools = ToolButtons(b, hud);
-		b.Fill(Builder.Add<HUD>(hud, "_map", b.Fill(b.Child<Map>("Map", hud)), "_toolButtons", tools));
+		b.Fill(Builder.Add<HUD>(hud, "_map", b.Fill(b.Child<Map>("Map", hud)), "_toolButtons", tools,
+			"_saving", b.Child<MeshRenderer>("Icon", b.Obj("Saving", hud)).transform.parent.gameObject));
 
 		var prefabs = Prefabs.All(b);
 		var shadows = Prefabs.WallShadows(b);
@@ -40,8 +43,8 @@ public static class WorldScene
 			"_coroutineManager", b.Child<CoroutineManager>("CoroutineManager", services),
 			"_collisionManager", b.Child<Core.Collision.CollisionManager>("CollisionManager", services),
 			"_audioManager", b.Fill(b.Child<AudioManager>("AudioManager", services)),
-			"_particleSystemManager", b.Child<ParticleSystemManager>("ParticleSystemManager", services, "_entryMap", Assets.Create(typeof(ParticleSystemMap), "ParticleSystemMap")),
-			"_animationManager", b.Child<AnimationManager>("AnimationManager", services, "_animationMap", Assets.Create(typeof(AnimationMap), "AnimationMap")),
+			"_particleSystemManager", b.Child<ParticleSystemManager>("ParticleSystemManager", services, "_entryMap", Assets.Particles(b)),
+			"_animationManager", b.Child<AnimationManager>("AnimationManager", services, "_animationMap", Assets.Animations(b, prefabs.Select(p => p.GetType().Name))),
 			"_HUD", hud.GetComponent<HUD>(),
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
 			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
