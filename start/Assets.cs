@@ -20,6 +20,7 @@ public static class Assets
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
+		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_moveSpeed", 5f);
 		return constants;
 	}
 

@@ -140,6 +140,10 @@ public static class Host
 			var tile = Core.Utility.Position.ToTilePosition(player.Position);
 			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
 		}
+		var music = Services.AudioManager.MusicPlayer;
+		if(music != null)
+			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
+		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
 		return s + " mode " + Input.Manager.CurrentLayer;
 	}
 }

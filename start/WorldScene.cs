@@ -55,7 +55,8 @@ public static class WorldScene
 			"_cardHolder", b.Child<CardHolder>("CardHolder", services, "_allCards", Assets.Cards())));
 
 		var pause = b.Obj("PauseMenu");
-		Builder.Add<PauseMenuController>(pause, "layers", PauseMenu.Layers(b, pause), "_cardScreen", cardScreen, "_textMesh", b.Child<TextMesh>("PlayTime", pause));
+		var pages = PauseMenu.Layers(b, pause);
+		Builder.Add<PauseMenuController>(pause, "layers", pages, "_cardScreen", cardScreen, "_textMesh", b.Child<TextMesh>("PlayTime", pages[0].gameObject));
 	}
 
 	static GameObject Camera(Builder b, string name, GameObject parent)
