@@ -59,7 +59,7 @@ public static class Prefabs
 	}
 
 	/// <summary>
-	/// Gives the item its Position2D and, for an enemy, its body collider and Character on the root;
+	/// Gives the item its Position2D and, for an enemy, its Character with the body collider on a child;
 	/// every other collider it names goes on a child of its own, and so do those of the projectiles
 	/// and prefabs it names, which are made here first; its sounds have a clip.
 	/// </summary>
@@ -67,7 +67,7 @@ public static class Prefabs
 	{
 		Builder.Add<Position2D>(item.gameObject);
 		if(item is Enemy)
-			b.Fill(Builder.Add<Character>(item.gameObject, "_bodyCollider", Collider(b, item.gameObject, "_bodyCollider", null)));
+			b.Fill(Builder.Add<Character>(item.gameObject, "_bodyCollider", Collider(b, b.Obj("BodyCollider", item.gameObject), "_bodyCollider", null)));
 		for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if(field.FieldType == typeof(Core.Collision.RectCollider))
