@@ -10,7 +10,7 @@ using World.Settings;
 /// <summary>
 /// A bomb that is pushed like a block. A burning weapon or another explosion lights it; after
 /// FuseTime its explosion collider (a child, so enemies find the bomb on its parent) stands for one
-/// frame and hurts the player in it.
+/// frame, hurts the player in it and blows open the room's bombable doors it reaches.
 /// </summary>
 [RequireComponent(typeof(Position2D))]
 public class Bomb : PrefabListItem, IRoomObject
@@ -125,6 +125,7 @@ public class Bomb : PrefabListItem, IRoomObject
 		_explosionCollider.Position = _collider.Center - new Vector2(_explosionCollider.Width, _explosionCollider.Height) * 0.5f;
 		_explosionCollider.CollisionCallback += Exploded;
 		_explosionCollider.Register();
+		((Room)Services.World.ActiveRoom).CheckBombables(_collider.Center);
 		yield return null;
 		_explosionCollider.Unregister();
 		_explosionCollider.CollisionCallback -= Exploded;

@@ -72,4 +72,24 @@ public class EnemyTests
 		Assert.False(enemy.IsAlive);
 		Run("frames 120\n");
 	}
+
+	[Fact]
+	public void AFrozenEnemyStandsStillShakesAndThaws()
+	{
+		World(1, "{405 28 16}\n");
+		var turnip = Find<Turnip>();
+		turnip.Freeze();
+		var at = turnip.Position;
+		var sprite = turnip.Character.ShadowSprite.GameObject.transform.parent.GetComponentsInChildren<PackedSprite>(true).First(p => p.name.StartsWith("Turnip")).transform;
+		var rest = sprite.localPosition;
+		Run("frames 100\n");
+		Assert.True(turnip.IsFrozen);
+		Assert.Equal(at, turnip.Position);
+		Assert.NotEqual(rest, sprite.localPosition);
+		Run("frames 40\n");
+		Assert.False(turnip.IsFrozen);
+		Assert.Equal(rest, sprite.localPosition);
+		Run("frames 30\n");
+		Assert.NotEqual(at, turnip.Position);
+	}
 }
