@@ -92,4 +92,36 @@ public class EnemyTests
 		Run("frames 30\n");
 		Assert.NotEqual(at, turnip.Position);
 	}
+
+	[Fact]
+	public void AMonsterLockedDoorOpensWhenTheRoomsEnemiesAreDead()
+	{
+		World(2, "{201 33 19 trigger 2 facing 0 tag 0}\n{201 34 19 trigger 2 facing 2 tag 0}\n{405 28 16}\n{408 24 22}\n");
+		var door = Find<Door>();
+		var enemies = Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().ToArray();
+		enemies[0].Character.Kill();
+		Run("frames 10\n");
+		Assert.True(door.IsLocked);
+		enemies[1].Character.Kill();
+		Run("frames 10\n");
+		Assert.False(door.IsLocked);
+	}
+
+	[Fact]
+	public void ALitBombExplodesHurtingEnemiesAndOpeningABombableDoor()
+	{
+		World(2, "{201 33 19 trigger 3 facing 0 tag 0}\n{201 34 19 trigger 3 facing 2 tag 0}\n{206 32 19}\n{405 28 16}\n");
+		var door = Find<Door>();
+		Assert.True(door.IsLocked);
+		var bomb = Find<Bomb>();
+		bomb.Light();
+		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 - 30) + "\n");
+		// the turnip, frozen beside the bomb, stays in the blast
+		var turnip = Find<Turnip>();
+		turnip.Freeze();
+		turnip.Position = bomb.GetComponent<Position2D>().Position - new Vector2(1, 0);
+		Run("frames 40\n");
+		Assert.True(turnip.Character.Health < turnip.Character.StartingHealth);
+		Assert.False(door.IsLocked);
+	}
 }
