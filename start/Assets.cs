@@ -15,6 +15,8 @@ public static class Assets
 		foreach(var field in typeof(Constants).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if(typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
+		// The player's asset: three hearts of four quarters, the feet at the body collider's centre.
+		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_feetOffset", new Vector2(0.375f, 0.25f));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		return constants;
 	}

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using Core.Collision;
 using UnityEngine;
 using World.Settings;
+using G = Core.Collision.CollisionGroups;
 
 /// <summary>
 /// The prefabs of the World scene, kept inactive: one for each ObjectType that a class of the
@@ -21,28 +23,81 @@ public static class Prefabs
 			if(type == typeof(PlayerSpawn))
 				Builder.Set(item, "_playerPrefab", Player(b));
 			b.Fill(item);
-			foreach(var pushable in item.GetComponentsInChildren<Pushable>(true))
-				foreach(var name in new[] { "Collider", "Reserver" })
-					b.Child<Core.Collision.RectCollider>(name, (GameObject)Builder.Get(pushable, "_containerPrefab"));
+			Groups(item);
+			Containers(b, item);
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
 		}
 		return items.Values.ToArray();
 	}
 
+	/// <summary>
+	/// The player: its body collider (centred on the feet, which Constants.Player's FeetOffset
+	/// puts at the collider's centre), the "Stick" and the "Sword" with their attack colliders, the
+	/// wands with their bullets, and the portal block tool with the block.
+	/// </summary>
 	static Player Player(Builder b)
 	{
 		var player = b.Obj("Player", null, false);
 		Builder.Add<Position2D>(player);
-		b.Fill(Builder.Add<Character>(player));
-		return b.Fill(Builder.Add<Player>(player, "_stick", Tool<Stick>(b, player, ETool.Stick), "_fireSword", Tool<MeleeWeapon>(b, player, ETool.FireSword),
-			"_iceWand", Tool<Tool>(b, player, ETool.IceWand), "_teleportWand", Tool<Tool>(b, player, ETool.TeleportWand),
-			"_teleportTarget", Tool<Tool>(b, player, ETool.TeleportWand)));
+		b.Fill(Builder.Add<Character>(player, "_bodyCollider", Collider(b, "BodyCollider", player, 0.75f, 0.5f,
+			new[] { G.Player, G.HurtBox, G.PressurePadTriggerer, G.TransitionTriggerer },
+			G.Wall, G.PushBlock, G.IceBlock, G.LockedDoor, G.Crystal, G.Torch, G.Solid, G.BombWall, G.Reserver)));
+		var target = b.Obj("TeleportTarget", null, false);
+		Builder.Add<TeleportTarget>(target, "_collider", Collider(b, "Collider", target, 1f, 1f, null, G.Player, G.Enemy, G.IceBullet, G.PushblockReserver, G.EnemyOnlyReserver));
+		b.Fill(target.GetComponent<TeleportTarget>());
+		Containers(b, target.transform);
+		return b.Fill(Builder.Add<Player>(player, "_stick", Weapon<Stick>(b, player, "Stick", ETool.Stick), "_fireSword", Weapon<MeleeWeapon>(b, player, "Sword", ETool.FireSword),
+			"_iceWand", Tool<Wand>(b, player, ETool.IceWand, "_bulletPrefab", Bullet<IceBullet>(b, G.Enemy, G.Wall, G.PushBlock, G.Torch, G.TeleportTarget, G.Solid, G.Crystal, G.LockedDoor)),
+			"_teleportWand", Tool<Wand>(b, player, ETool.TeleportWand, "_bulletPrefab", Bullet<TeleportWandBullet>(b, G.Enemy, G.Wall, G.PushBlock, G.TeleportTarget, G.Solid, G.Crystal, G.LockedDoor)),
+			"_teleportTarget", Tool<TeleportWandTarget>(b, player, ETool.TeleportWand, "_targetPrefab", target.GetComponent<TeleportTarget>())));
 	}
 
-	static T Tool<T>(Builder b, GameObject player, ETool tool) where T : Tool
+	static T Tool<T>(Builder b, GameObject player, ETool tool, params object[] fields) where T : Tool
 	{
-		return b.Fill(b.Child<T>(tool.ToString(), player, "_tool", tool));
+		return b.Fill(b.Child<T>(tool.ToString(), player, fields.Concat(new object[] { "_tool", tool }).ToArray()));
+	}
+
+	static T Weapon<T>(Builder b, GameObject player, string name, ETool tool) where T : MeleeWeapon
+	{
+		var weapon = b.Obj(name, player);
+		return Builder.Add<T>(weapon, "_tool", tool, "_attackCollider", Collider(b, "AttackCollider", weapon, 1f, 1f, new[] { G.PlayerAttacks },
+			G.Enemy, G.Torch, G.FireBasin, G.IceMirror, G.PushBlock, G.Crystal));
+	}
+
+	static T Bullet<T>(Builder b, params G[] with) where T : Projectile
+	{
+		var bullet = b.Obj(typeof(T).Name, null, false);
+		return b.Fill(Builder.Add<T>(bullet, "_collider", Collider(b, "Collider", bullet, 0.5f, 0.5f, new[] { typeof(T) == typeof(IceBullet) ? G.IceBullet : G.TeleportBullet }, with)));
+	}
+
+	static RectCollider Collider(Builder b, string name, GameObject parent, float width, float height, G[] groups, params G[] with)
+	{
+		return b.Child<RectCollider>(name, parent, "_width", width, "_height", height, "_collisionGroupTags", groups ?? new G[0], "_collidesWithGroupTags", with);
+	}
+
+	/// <summary>
+	/// The "Collider" and "Reserver" that Pushable finds in its container.
+	/// </summary>
+	static void Containers(Builder b, Component item)
+	{
+		foreach(var pushable in item.GetComponentsInChildren<Pushable>(true))
+			foreach(var name in new[] { "Collider", "Reserver" })
+				b.Child<RectCollider>(name, (GameObject)Builder.Get(pushable, "_containerPrefab"));
+	}
+
+	/// <summary>
+	/// The collision groups of the prefabs' own colliders: walls, push blocks (frozen by the ice
+	/// bullet) and torches (lit by a burning weapon, put out by the ice bullet).
+	/// </summary>
+	static void Groups(PrefabListItem item)
+	{
+		if(item is Wall)
+			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
+		else if(item is PushBlock)
+			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.IceBullet });
+		else if(item.Type == World.ObjectType.Torch)
+			Builder.Set(Builder.Get(item, "_triggerCollider"), "_collisionGroupTags", new[] { G.Torch }, "_collidesWithGroupTags", new[] { G.PlayerAttacks, G.IceBullet });
 	}
 
 	public static World.WallShadowMap WallShadows(Builder b)

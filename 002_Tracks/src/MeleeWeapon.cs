@@ -21,7 +21,7 @@ public class MeleeWeapon : Tool
 	protected virtual int Damage { get { return Constants.FireSword.Damage; } }
 	protected virtual float ColliderBegin { get { return Constants.FireSword.AttackColliderBegin; } }
 	protected virtual float ColliderEnd { get { return Constants.FireSword.AttackColliderEnd; } }
-	protected virtual float Cooldown { get { return Constants.FireSword.Cooldown; } }
+	protected override float Cooldown { get { return Constants.FireSword.Cooldown; } }
 
 	void Awake()
 	{

@@ -1,12 +1,14 @@
 using System.Collections;
 using Core;
+using Core.Collision;
 using Input;
 using UnityEngine;
 
 /// <summary>
 /// The player on the player prefab, with its Character and Position2D. It walks by the movement
-/// input through Character.Move, faces the way it walks, swings its weapon on Attack, and at zero
-/// health dies and has the room restarted.
+/// input through Character.Move, faces the way it walks, swings its weapon on Attack, uses the ice
+/// wand on IceWand and the portal block and wand on PortalWand, pushes what it leans on, and at
+/// zero health dies and has the room restarted.
 /// </summary>
 [RequireComponent(typeof(Character))]
 public class Player : MonoBehaviour, IUpdatable
@@ -20,7 +22,8 @@ public class Player : MonoBehaviour, IUpdatable
 
 	private Vector2 moveDirection;
 	private Remarkable remark;
-	private TeleportTarget activeTeleportTarget;
+	private Pushable leanedOn, leaning;
+	private float leanCounter;
 
 	public Character Character { get; private set; }
 	public PlayerAnimator Animator { get; private set; }
@@ -29,6 +32,7 @@ public class Player : MonoBehaviour, IUpdatable
 	public bool IsDying { get; private set; }
 	public bool IgnoreRestartRoom { get; set; }
 	public bool HasOpenedMoneyChestRecently { get; set; }
+	public TeleportTarget ActiveTeleportTarget { get; private set; }
 
 	public Vector2 Position { get { return Character.Position; } }
 	public int Health { get { return Character.Health; } }
@@ -65,9 +69,12 @@ public class Player : MonoBehaviour, IUpdatable
 		Character.IsVisible = true;
 		Character.Collider.Register();
 		Character.DeathCallback += Die;
+		Character.Collider.CollisionCallback += OnBodyCollision;
 		UpdateManager.Add(this, UpdateLayer.Player);
 		Input.Manager.BindMovement(OnMove, Layer.Game);
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
+		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
+		Input.Manager.Bind("PortalWand", OnPortalWand, Layer.Game);
 	}
 
 	void OnDestroy()
@@ -75,17 +82,21 @@ public class Player : MonoBehaviour, IUpdatable
 		UpdateManager.Remove(this, UpdateLayer.Player);
 		Input.Manager.UnbindMovement(OnMove);
 		Input.Manager.Unbind("Attack", OnAttack);
+		Input.Manager.Unbind("IceWand", OnIceWand);
+		Input.Manager.Unbind("PortalWand", OnPortalWand);
 	}
 
 	public void Initialize() { }
 	public void Cleanup() { }
 
 	/// <summary>
-	/// Walks one step by this frame's movement input; the input is used once and cleared.
+	/// Walks one step by this frame's movement input; the input is used once and cleared. Leaning
+	/// on the same pushable for PushWaitTime pushes it one tile the way the player faces.
 	/// </summary>
 	public void Tick()
 	{
 		Character.Tick();
+		leaning = null;
 		if (moveDirection != Vector2.zero && !Character.IsKnocked && !IsDying && !CurrentWeapon.IsAttacking)
 		{
 			Facing = Core.Utility.Position.GeneralDirectionFromVector(moveDirection);
@@ -93,11 +104,44 @@ public class Player : MonoBehaviour, IUpdatable
 			Animator.State = PlayerAnimation.Walk;
 			Character.Move(moveDirection.normalized);
 		}
-		else if (Animator.State == PlayerAnimation.Walk || (Animator.State == PlayerAnimation.Attack && !CurrentWeapon.IsAttacking))
+		else if (Animator.State == PlayerAnimation.Walk || Animator.State == PlayerAnimation.Push || (Animator.State == PlayerAnimation.Attack && !CurrentWeapon.IsAttacking))
 		{
 			Animator.State = PlayerAnimation.Standing;
 		}
+		leanCounter = leaning != null && leaning == leanedOn ? leanCounter + Time.deltaTime : 0f;
+		leanedOn = leaning;
+		if (leaning != null)
+		{
+			Animator.State = PlayerAnimation.Push;
+			if (leanCounter >= Constants.Player.PushWaitTime)
+			{
+				leaning.Push(Facing);
+				leanCounter = 0f;
+			}
+		}
 		moveDirection = Vector2.zero;
+	}
+
+	/// <summary>
+	/// A walk blocked by a pushable leans on it when the pushable lies the way the player faces
+	/// and is lined up with the player within the push thresholds of that axis.
+	/// </summary>
+	private void OnBodyCollision(RectCollider self, RectCollider other)
+	{
+		Pushable pushable = other.Tag as Pushable;
+		if (pushable != null && !pushable.IsMoving)
+		{
+			Vector2 offset = other.Center - self.Center;
+			Vector2 facing = Core.Utility.Position.GetVectorFromDirection(Facing);
+			bool horizontal = facing.x != 0f;
+			float across = Mathf.Abs(horizontal ? offset.y : offset.x);
+			float min = horizontal ? Constants.Player.PushHorizontalMin : Constants.Player.PushVerticalMin;
+			float max = horizontal ? Constants.Player.PushHorizontalMax : Constants.Player.PushVerticalMax;
+			if (offset.x * facing.x + offset.y * facing.y > 0f && across >= min && across <= max)
+			{
+				leaning = pushable;
+			}
+		}
 	}
 
 	public void LateTick()
@@ -116,6 +160,25 @@ public class Player : MonoBehaviour, IUpdatable
 		{
 			Animator.State = PlayerAnimation.Attack;
 			CurrentWeapon.Attack(Facing, Character.Center);
+		}
+	}
+
+	private void OnIceWand(InputAction action)
+	{
+		if (action == InputAction.Pressed && !IsDying)
+		{
+			IceWand.Use(Facing, Character.Center);
+		}
+	}
+
+	/// <summary>
+	/// Lays the portal block on the player's tile while none is placed, else shoots the portal wand.
+	/// </summary>
+	private void OnPortalWand(InputAction action)
+	{
+		if (action == InputAction.Pressed && !IsDying)
+		{
+			(ActiveTeleportTarget == null ? TeleportTarget : TeleportWand).Use(Facing, ActiveTeleportTarget == null ? Character.FeetPosition : Character.Center);
 		}
 	}
 
@@ -153,7 +216,7 @@ public class Player : MonoBehaviour, IUpdatable
 
 	public void SetActiveTeleportTarget(TeleportTarget target)
 	{
-		activeTeleportTarget = target;
+		ActiveTeleportTarget = target;
 	}
 
 	private void Die()
@@ -178,11 +241,15 @@ public class Player : MonoBehaviour, IUpdatable
 	}
 
 	/// <summary>
-	/// Gives back the control and a full health after the room has been restarted.
+	/// Gives back the control and a full health once the restarted room is in.
 	/// </summary>
 	public IEnumerator AfterRestartRoomFadeBack()
 	{
 		yield return null;
+		while (Services.World.TransitionActive)
+		{
+			yield return null;
+		}
 		SetHealth(999);
 		IsDying = false;
 		Alpha = 1f;

@@ -48,7 +48,7 @@ public abstract class Projectile : MonoBehaviour
 		position += velocity * Time.deltaTime;
 	}
 
-	private void Collided(RectCollider self, RectCollider other)
+	protected virtual void Collided(RectCollider self, RectCollider other)
 	{
 		if ((other.CollisionTags & CollisionTags.Player) != 0)
 		{

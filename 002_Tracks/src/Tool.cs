@@ -1,3 +1,6 @@
+using System.Collections;
+using Coroutines;
+using Core;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +10,8 @@ using UnityEngine;
 public class Tool : MonoBehaviour
 {
 	[SerializeField] private ETool _tool;
+
+	private float readyTime;
 
 	public bool IsUnlocked
 	{
@@ -29,8 +34,32 @@ public class Tool : MonoBehaviour
 
 	public bool Unlocked { get { return IsUnlocked; } }
 
+	protected ETool Kind { get { return _tool; } }
+
 	/// <summary>
 	/// While set, the tool button shows its locked art.
 	/// </summary>
 	public bool TemporaryBlock { get; private set; }
+
+	/// <summary>
+	/// Seconds after a use before the tool can be used again.
+	/// </summary>
+	protected virtual float Cooldown { get { return 0f; } }
+
+	/// <summary>
+	/// Uses an unlocked tool toward the direction from the position, once its cooldown is over.
+	/// </summary>
+	public void Use(Direction direction, Vector2 position)
+	{
+		if (IsUnlocked && Time.time >= readyTime)
+		{
+			readyTime = Time.time + Cooldown;
+			Services.CoroutineManager.StartCoroutine(Using(direction, position), null, CoroutineLayer.Player);
+		}
+	}
+
+	protected virtual IEnumerator Using(Direction direction, Vector2 position)
+	{
+		yield break;
+	}
 }
