@@ -23,7 +23,7 @@ public static class Prefabs
 			if(type == typeof(PlayerSpawn))
 				Builder.Set(item, "_playerPrefab", Player(b));
 			b.Fill(item);
-			Groups(item);
+			Groups(b, item);
 			Containers(b, item);
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
@@ -88,16 +88,24 @@ public static class Prefabs
 
 	/// <summary>
 	/// The collision groups of the prefabs' own colliders: walls, push blocks (frozen by the ice
-	/// bullet) and torches (lit by a burning weapon, put out by the ice bullet).
+	/// bullet), an enemy's body (a Character, which Enemy finds on itself) and torches (lit by a
+	/// burning weapon, put out by the ice bullet; with the light and glow they find on themselves).
 	/// </summary>
-	static void Groups(PrefabListItem item)
+	static void Groups(Builder b, PrefabListItem item)
 	{
 		if(item is Wall)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
 		else if(item is PushBlock)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.IceBullet });
+		else if(item is Enemy && item.GetComponent<Character>() == null)
+			Builder.Add<Character>(item.gameObject, "_bodyCollider", Collider(b, "BodyCollider", item.gameObject, 0.75f, 0.5f, new[] { G.Enemy },
+				G.Player, G.Wall, G.PushBlock, G.IceBlock, G.Torch, G.Solid, G.Crystal, G.LockedDoor));
 		else if(item.Type == World.ObjectType.Torch)
+		{
+			b.Fill(Builder.Add<LightSource>(item.gameObject));
+			Builder.Add<Animation>(item.gameObject);
 			Builder.Set(Builder.Get(item, "_triggerCollider"), "_collisionGroupTags", new[] { G.Torch }, "_collidesWithGroupTags", new[] { G.PlayerAttacks, G.IceBullet });
+		}
 	}
 
 	public static World.WallShadowMap WallShadows(Builder b)
