@@ -137,7 +137,7 @@ public static class Host
 		var player = Services.Player;
 		if(player != null)
 		{
-			var tile = Core.Utility.Position.ToTilePosition(player.Position);
+			var tile = Core.Utility.Position.ToTilePosition(player.Character.FeetPosition);
 			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
 		}
 		var music = Services.AudioManager.MusicPlayer;
