@@ -25,6 +25,8 @@ public static class Prefabs
 			if(item is EdgeScroll)
 				Builder.Add<RectCollider>(item.gameObject, "_width", 0.5f, "_height", 0.5f, "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.TransitionTriggerer });
 			b.Fill(item);
+			if(item is Door || item is CutTrigger)
+				((RectCollider)Builder.Get(item, "_collider")).ChangeTags(item is Door ? new[] { G.Door } : new G[0], new[] { G.Player });
 			Groups(b, item);
 			Containers(b, item);
 			foreach(var map in item.GetComponentsInChildren<LightMap>(true))

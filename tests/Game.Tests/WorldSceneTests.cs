@@ -1,0 +1,89 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The World scene entered from the main menu as the start program runs it (start/world.txt):
+/// the player at the spawn, a room's edge, a zone door with the zone's music, and the HUD.
+/// </summary>
+[Collection("Engine")]
+public class WorldSceneTests
+{
+	/// <summary>
+	/// Play, the first save slot, then the Load and World scenes.
+	/// </summary>
+	const string Enter = "frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 10\n";
+	/// <summary>
+	/// From the spawn up a tile and right into the edge of room 0,0.
+	/// </summary>
+	const string ToEdge = "axis Vertical 1 12\naxis Horizontal 1 100\n";
+	const string ToCave = ToEdge + "frames 60\naxis Vertical -1 12\naxis Horizontal 1 180\nframes 120\naxis Horizontal 1 150\n";
+
+	/// <summary>
+	/// Ends the last test's scenes (the player first, as quitting to the menu does), starts the menu with a fresh save folder, lets the global profile be changed, and runs the
+	/// script; returns the status lines.
+	/// </summary>
+	static string[] Run(string script, System.Action<GlobalProfile> global = null)
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "world-tests", Path.GetRandomFileName());
+		Directory.CreateDirectory(dir);
+		if(Services.Player != null)
+		{
+			Object.Destroy(Services.Player.gameObject);
+			Engine.Frame();
+		}
+		Game.Tests.TestBed.NewScene();
+		Host.Setup(dir, false);
+		if(global != null)
+			global(GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
+		return Lines(script);
+	}
+
+	static string[] Lines(string script)
+	{
+		var output = new StringWriter();
+		Assert.Equal(0, Host.Run(new StringReader(script), output));
+		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	[Fact]
+	public void EnteringTheWorldPutsThePlayerAtTheSpawn()
+	{
+		var line = Run(Enter + "frames 60\nstatus\n")[0];
+		Assert.StartsWith("scene World zone MAINPATH floor 0 room 0,0 tile 25,19 facing Down health 12 music  hud health 12 coins 0 mode InGame", line);
+	}
+
+	[Fact]
+	public void WalkingIntoARoomsEdgeSlidesPlayerAndCameraIntoTheNextRoom()
+	{
+		Run(Enter + ToEdge);
+		Assert.True(Services.World.TransitionActive);
+		float before = Services.WorldCamera.transform.position.x;
+		Lines("frames 15\n");
+		float slid = Services.WorldCamera.transform.position.x;
+		var line = Lines("frames 60\nstatus\n")[0];
+		Assert.Contains("room 1,0 tile 35,18", line);
+		Assert.False(Services.World.TransitionActive);
+		Assert.InRange(slid, before + 0.1f, Services.WorldCamera.transform.position.x - 0.1f);
+		Assert.True(Services.WorldCamera.transform.position.x > 34f);
+		Assert.Single(Object.FindObjectsOfType(typeof(global::Room)));
+	}
+
+	[Fact]
+	public void AZoneDoorFadesToTheOtherZoneWithItsMusicAndPutsThePlayerAtTheTarget()
+	{
+		var lines = Run(Enter + ToCave + "frames 60\nstatus\nframes 120\nstatus\n");
+		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 64,19 facing Right health 12 music CAVE:FadeIn", lines[0]);
+		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Right health 12 music CAVE:Playing", lines[1]);
+		Assert.Equal(1f, Services.Player.Animator.Alpha);
+	}
+
+	[Fact]
+	public void TheHudShowsHealthCoinsAndThePlayTimeWhenDisplayTimeIsOn()
+	{
+		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
+		Assert.Contains("hud health 12 coins 0", line);
+		Assert.EndsWith("\"00:00:02\"", line);
+	}
+}
