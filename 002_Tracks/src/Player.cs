@@ -96,14 +96,15 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 	public void Cleanup() { }
 
 	/// <summary>
-	/// Walks one step by this frame's movement input; the input is used once and cleared. Leaning
+	/// Walks one step by this frame's movement input, unless the room is changing; the input is
+	/// used once and cleared. Leaning
 	/// on the same pushable for PushWaitTime pushes it one tile the way the player faces.
 	/// </summary>
 	public void Tick()
 	{
 		Character.Tick();
 		leaning = null;
-		if (moveDirection != Vector2.zero && !Character.IsKnocked && !IsDying && !CurrentWeapon.IsAttacking)
+		if (moveDirection != Vector2.zero && !Character.IsKnocked && !IsDying && !CurrentWeapon.IsAttacking && !Services.World.TransitionActive)
 		{
 			Facing = Core.Utility.Position.GeneralDirectionFromVector(moveDirection);
 			Animator.LookDirection = Facing;

@@ -71,11 +71,13 @@ public class WorldSceneTests
 	}
 
 	[Fact]
-	public void AZoneDoorFadesToTheOtherZoneWithItsMusicAndPutsThePlayerAtTheTarget()
+	public void AZoneDoorFadesToTheOtherZoneWithItsMusicAndBackPutsThePlayerBesideTheDoorTaken()
 	{
-		var lines = Run(Enter + ToCave + "frames 60\nstatus\nframes 120\nstatus\n");
-		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 64,19 facing Right health 12 music CAVE:FadeIn", lines[0]);
+		var lines = Run(Enter + ToCave + "frames 60\nstatus\nframes 120\nstatus\naxis Horizontal -1 20\nframes 60\nstatus\nframes 200\nstatus\n");
+		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Right health 12 music CAVE:FadeIn", lines[0]);
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Right health 12 music CAVE:Playing", lines[1]);
+		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Left health 12 music CAVE:FadeOut", lines[2]);
+		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Left health 12 music  hud", lines[3]);
 		Assert.Equal(1f, Services.Player.Animator.Alpha);
 	}
 
