@@ -48,6 +48,7 @@ public static class Host
 				case "hold": Hold(Name(w, 1), true, 1, int.Parse(w[w.Length - 1])); break;
 				case "axis": Hold(Name(w, 2), false, float.Parse(w[w.Length - 2], CultureInfo.InvariantCulture), int.Parse(w[w.Length - 1])); break;
 				case "status": output.WriteLine(Status()); break;
+				case "quit": Application.Quit(); break;
 				default: throw new FormatException("Unknown script line: " + line);
 				}
 			}
@@ -117,6 +118,14 @@ public static class Host
 			var entry = Builder.Get(menu.ActualLayer, "currentSelectable") as MainMenuSelectable;
 			s += " entry " + (entry == null ? "-" : entry.name);
 		}
+		if(menu.Layer == MainMenuLayer.Layer.Select)
+			for(int i = 1; i <= 3; i++)
+			{
+				var slot = GameObject.Find("Save" + i).transform;
+				var shown = slot.GetComponentsInChildren<Transform>().Where(t => t != slot)
+					.Select(t => t.GetComponent<TextMesh>() != null ? t.GetComponent<TextMesh>().text : t.name).ToArray();
+				s += " save" + i + " " + (shown.Length == 0 ? "empty" : string.Join(",", shown));
+			}
 		var global = GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile;
 		s += string.Format(CultureInfo.InvariantCulture, " sound {0:0.0} music {1:0.0} time {2}",
 			AudioManager.SoundMultiplier, MusicPlayer.MusicMultiplier, global.DisplayTime ? "on" : "off");

@@ -9,7 +9,7 @@ class WindowsProFileInterface : IProFileInterface
     {
         get
         {
-            return Application.persistentDataPath + "\\IttleDew\\";
+            return Path.Combine(Application.persistentDataPath, "IttleDew");
         }
     }
 
