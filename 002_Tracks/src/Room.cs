@@ -205,5 +205,13 @@ public class Room : PrefabListItem, IRoom
 	}
 
 	public void EnterTransitionTick(float f) { ForEach(o => o.EnterTransitionTick(f)); }
-	public void EnterTransitionEnd() { ForEach(o => o.EnterTransitionEnd()); }
+	/// <summary>
+	/// The room entered is kept in the profile with the player's tile, where a continued game
+	/// starts.
+	/// </summary>
+	public void EnterTransitionEnd()
+	{
+		ForEach(o => o.EnterTransitionEnd());
+		Profile.ActiveProfile.CurrentRoom = new RoomVariable<Point>(data.Floor.Zone.Name, data.Floor.Index, data.Index.X, data.Index.Y, Services.Player.Position.ToTilePosition());
+	}
 }
