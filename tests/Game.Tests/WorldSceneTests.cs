@@ -8,7 +8,7 @@ using Xunit;
 /// the player at the spawn, a room's edge, a zone door with the zone's music, and the HUD.
 /// </summary>
 [Collection("Engine")]
-public class WorldSceneTests
+public class WorldSceneTests : System.IDisposable
 {
 	/// <summary>
 	/// Play, the first save slot, then the Load and World scenes.
@@ -21,23 +21,31 @@ public class WorldSceneTests
 	const string ToCave = ToEdge + "frames 60\naxis Vertical -1 12\naxis Horizontal 1 180\nframes 120\naxis Horizontal 1 150\n";
 
 	/// <summary>
-	/// Ends the last test's scenes (the player first, as quitting to the menu does), starts the menu with a fresh save folder, lets the global profile be changed, and runs the
+	/// Starts the menu with a fresh save folder, lets the global profile be changed, and runs the
 	/// script; returns the status lines.
 	/// </summary>
 	static string[] Run(string script, System.Action<GlobalProfile> global = null)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "world-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
+		Game.Tests.TestBed.NewScene();
+		Host.Setup(dir, false);
+		if(global != null)
+			global(GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
+		return Lines(script);
+	}
+
+	/// <summary>
+	/// Ends the world as quitting to the menu does: the player first, then the scene.
+	/// </summary>
+	public void Dispose()
+	{
 		if(Services.Player != null)
 		{
 			Object.Destroy(Services.Player.gameObject);
 			Engine.Frame();
 		}
 		Game.Tests.TestBed.NewScene();
-		Host.Setup(dir, false);
-		if(global != null)
-			global(GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
-		return Lines(script);
 	}
 
 	static string[] Lines(string script)
