@@ -46,7 +46,8 @@ public static class Prefabs
 	/// </summary>
 	static readonly Dictionary<string, G[][]> Tagging = new Dictionary<string, G[][]>
 	{
-		{ "_bodyCollider", Tags(new[] { G.Enemy }, G.zCharacters, G.zSolidObjects, G.zSolidForEnemyAndBlocks, G.IceBullet) },
+		{ "_bodyCollider", Tags(new[] { G.Enemy }, G.zCharacters, G.HurtBox, G.zSolidObjects, G.zSolidForEnemyAndBlocks, G.IceBullet) },
+		{ "FlopFlop._attackCollider", Tags(new[] { G.Enemy }, G.Player) },
 		{ "_attackCollider", Tags(new[] { G.EnemyAttacks }, G.Player, G.Bomb) },
 		{ "_damageBox", Tags(new[] { G.EnemyAttacks }, G.Player) },
 		{ "_reserver", Tags(new[] { G.Reserver }) },
@@ -76,11 +77,11 @@ public static class Prefabs
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if(field.FieldType == typeof(Core.Collision.RectCollider))
 					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item.gameObject), field.Name, type.Name));
-				else if(field.FieldType == typeof(AudioSource[]))
+				else if(field.FieldType == typeof(AudioSource[]) || field.FieldType == typeof(AudioSource))
 				{
 					var sound = b.Child<AudioSource>(field.Name.TrimStart('_'), item.gameObject);
 					sound.clip = new AudioClip { length = 0.5f };
-					field.SetValue(item, new[] { sound });
+					field.SetValue(item, field.FieldType == typeof(AudioSource) ? (object)sound : new[] { sound });
 				}
 				else if(typeof(Projectile).IsAssignableFrom(field.FieldType) || field.FieldType == typeof(Bomb) || field.FieldType == typeof(Block) || typeof(Enemy).IsAssignableFrom(field.FieldType))
 				{

@@ -73,6 +73,19 @@ public class EnemyTests
 		Run("frames 120\n");
 	}
 
+	[Theory]
+	[InlineData(405)] // Turnip
+	[InlineData(408)] // FlopFlop
+	[InlineData(409)] // Cactus
+	[InlineData(401)] // JennyRichGreen
+	[InlineData(402)] // JennyRichBlue
+	[InlineData(403)] // JennyRichYellow
+	public void AnEnemyHurtsThePlayerWhoWalksIntoIt(int type)
+	{
+		World(1, "{" + type + " 22 19}\n", "axis Horizontal 1 40\n");
+		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
+	}
+
 	[Fact]
 	public void AFrozenEnemyStandsStillShakesAndThaws()
 	{
