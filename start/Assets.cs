@@ -23,6 +23,7 @@ public static class Assets
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
 		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
+		Builder.Set(Builder.Get(constants, "_mechaItan"), "_phaseHealths", new[] { 2, 2, 2, 2, 2, 2, 2 });
 		return constants;
 	}
 

@@ -137,4 +137,21 @@ public class EnemyTests
 		Assert.True(turnip.Character.Health < turnip.Character.StartingHealth);
 		Assert.False(door.IsLocked);
 	}
+
+	[Theory]
+	[InlineData(416)] // TheLichousTurnip
+	[InlineData(419)] // Fishbunjin
+	public void ABossFightStartsOnEnteringRunsAndEndsInItsDeath(int type)
+	{
+		World(1, "{" + type + " 26 17}\n", "frames 1500\n");
+		var boss = Enemy.CurrentBoss;
+		Assert.NotNull(boss);
+		for(int i = 0; i < 200 && boss.IsAlive; i++)
+		{
+			boss.Character.TakeDamage(Constants.Stick.Damage, new Vector2(0, -1), DamageType.Stick);
+			Run("frames 60\n");
+		}
+		Assert.False(boss.IsAlive);
+		Run("frames 600\n");
+	}
 }
