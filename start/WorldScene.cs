@@ -48,7 +48,7 @@ public static class WorldScene
 			"_HUD", hud.GetComponent<HUD>(),
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
 			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
-			"_cutsceneManager", b.Fill(b.Child<CutsceneManager>("CutsceneManager", services)),
+			"_cutsceneManager", b.Child<CutsceneManager>("CutsceneManager", services, "_cutscenes", new[] { Cutscene(b, 20, "", "CaveTalk1", "CaveTalk2") }),
 			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
 			"_postProcessCamera", postProcess, "_hudCamera", hudCamera,
 			"_settings", Settings(prefabs, shadows, false), "_demoSettings", Settings(prefabs, shadows, true),
@@ -57,6 +57,25 @@ public static class WorldScene
 		var pause = b.Obj("PauseMenu");
 		var pages = PauseMenu.Layers(b, pause);
 		Builder.Add<PauseMenuController>(pause, "layers", pages, "_cardScreen", cardScreen, "_textMesh", b.Child<TextMesh>("PlayTime", pages[0].gameObject));
+	}
+
+	/// <summary>
+	/// A cutscene prefab of the given id: a step a text (the first, shown during the intro, sets
+	/// the portraits only), the left side speaking first, then they take turns; its fader, text
+	/// background and pointer planes and the four portraits.
+	/// </summary>
+	static CutsceneManager.Entry Cutscene(Builder b, int id, params string[] texts)
+	{
+		var prefab = b.Obj("Cutscene" + id, null, false);
+		var steps = texts.Select((t, i) => new CutsceneSteps.Step { Text = t, LeftFocused = i % 2 == 1, RightFocused = i > 0 && i % 2 == 0 }).ToArray();
+		var text = b.Child<CutsceneText>("Text", prefab);
+		b.Child<TextMesh>("Line", text.gameObject);
+		var fields = new System.Collections.Generic.List<object> { "_cutsceneSteps", b.Child<CutsceneSteps>("Steps", prefab, "_steps", steps), "_cutsceneText", text };
+		foreach(var plane in new[] { "_textBackground", "_faderObject", "_pointer" })
+			fields.AddRange(new object[] { plane, b.Child<MeshRenderer>(plane.TrimStart('_'), prefab).gameObject });
+		foreach(var side in new[] { "_leftSprite", "_leftBackSprite", "_rightSprite", "_rightBackSprite" })
+			fields.AddRange(new object[] { side, Builder.Add<PackedSprite>(b.Child<MeshRenderer>(side.TrimStart('_'), prefab).gameObject) });
+		return new CutsceneManager.Entry { ID = id, Prefab = Builder.Add<CutsceneController>(prefab, fields.ToArray()) };
 	}
 
 	static GameObject Camera(Builder b, string name, GameObject parent)

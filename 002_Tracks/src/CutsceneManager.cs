@@ -6,7 +6,8 @@ using Random = UnityEngine.Random;
 
 /// <summary>
 /// Starts the dialogue cutscenes. Callers may trigger every frame: a cutscene plays once per
-/// profile, and not while another one runs.
+/// profile, and not while another one runs. The camera pans to the cutscene and back in the
+/// pre-cutscene mode; its way back hands the game back.
 /// </summary>
 public class CutsceneManager : MonoBehaviour
 {
@@ -26,6 +27,7 @@ public class CutsceneManager : MonoBehaviour
 
 	private ICoroutineID starting;
 	private CutsceneController running;
+	private bool playing;
 
 	/// <param name="position">Where the camera pans to before the cutscene; null keeps it on the
 	/// player.</param>
@@ -64,6 +66,19 @@ public class CutsceneManager : MonoBehaviour
 			yield return null;
 		}
 		running = (CutsceneController)Instantiate(prefab);
+		playing = true;
 		starting = null;
+	}
+
+	/// <summary>
+	/// Once the cutscene has cleaned up, the camera's return to the player runs.
+	/// </summary>
+	private void Update()
+	{
+		if (playing && running == null)
+		{
+			playing = false;
+			Pauser.PreCutscene();
+		}
 	}
 }

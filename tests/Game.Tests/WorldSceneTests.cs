@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The World scene entered from the main menu as the start program runs it (start/world.txt):
-/// the player at the spawn, a room's edge, a zone door with the zone's music, and the HUD.
+/// the player at the spawn, a room's edge, a zone door with the zone's music, a cutscene, and the
+/// HUD.
 /// </summary>
 [Collection("Engine")]
 public class WorldSceneTests : System.IDisposable
@@ -87,6 +88,18 @@ public class WorldSceneTests : System.IDisposable
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Left health 12 music CAVE:FadeOut", lines[2]);
 		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Left health 12 music  hud", lines[3]);
 		Assert.Equal(1f, Services.Player.Animator.Alpha);
+	}
+
+	[Fact]
+	public void ACutsceneTriggerStartsItsCutsceneOnceItsStepsAdvanceOnAcceptOrAttack()
+	{
+		var lines = Run(Enter + ToCave + "frames 180\naxis Vertical 1 24\naxis Horizontal 1 36\nframes 90\nstatus\npress MenuAccept\nframes 60\nstatus\n"
+			+ "press Attack\nframes 200\nstatus\naxis Horizontal -1 30\naxis Horizontal 1 30\nframes 60\nstatus\n");
+		Assert.EndsWith("mode Cutscene \"It is dark in here.\"", lines[0]);
+		Assert.EndsWith("mode Cutscene \"Better go back to the path.\"", lines[1]);
+		Assert.EndsWith("mode InGame", lines[2]);
+		Assert.EndsWith("tile 23,17 facing Right health 12 music CAVE:Playing hud health 12 coins 0 mode InGame", lines[3]);
+		Assert.True(Profile.ActiveProfile.IsCutsceneWatched(20));
 	}
 
 	[Fact]
