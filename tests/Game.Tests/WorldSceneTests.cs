@@ -103,6 +103,16 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	[Fact]
+	public void TheRoomsLightMapIsLitAroundItsLightSourceOnly()
+	{
+		Run(Enter + ToCave + "frames 180\n");
+		var map = ((global::Room)Object.FindObjectsOfType(typeof(global::Room)).Single()).LightMap;
+		Assert.True(map.GetColorAt(new Core.Point(11, 8)).r > 0.5f);
+		Assert.True(map.GetColorAt(new Core.Point(10, 8)).r > 0f);
+		Assert.Equal(Color.black, map.GetColorAt(new Core.Point(2, 2)));
+	}
+
+	[Fact]
 	public void TheHudShowsHealthCoinsAndThePlayTimeWhenDisplayTimeIsOn()
 	{
 		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
