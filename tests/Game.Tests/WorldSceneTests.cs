@@ -121,5 +121,8 @@ public class WorldSceneTests : System.IDisposable
 		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
 		Assert.Contains("hud health 12 coins 0", line);
 		Assert.EndsWith("\"00:00:02\"", line);
+		Profile.ActiveProfile.Gold = 12;
+		Services.HUD.GetCoins();
+		Assert.Contains("hud health 12 coins 12", Lines("frames 180\nstatus\n")[0]);
 	}
 }
