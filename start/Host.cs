@@ -103,7 +103,7 @@ public static class Host
 		else if(Services.World != null)
 			s += WorldStatus();
 		var texts = UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>()
-			.Where(t => !string.IsNullOrEmpty(t.text)).Select(t => " \"" + t.text.Replace("\n", "|") + "\"");
+			.Where(t => !string.IsNullOrEmpty(t.text) && t.transform.lossyScale.x != 0f).Select(t => " \"" + t.text.Replace("\n", "|") + "\"");
 		return s + string.Concat(texts);
 	}
 

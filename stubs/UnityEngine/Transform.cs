@@ -30,7 +30,7 @@ namespace UnityEngine
 			set { localRot = (object)parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
 		}
 
-		internal Vector3 lossyScale
+		public Vector3 lossyScale
 		{
 			get { return (object)parentT == null ? localScl : Vector3.Scale(parentT.lossyScale, localScl); }
 		}

@@ -80,7 +80,7 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	[Fact]
-	public void AZoneDoorFadesPlayerAndCurtainsToTheOtherZoneWithItsMusicAndBackBesideTheDoorTaken()
+	public void AZoneDoorFadesToTheCaveWithItsMusicWhereASignSpeaksWhileFacedAndBackBesideTheDoor()
 	{
 		var line = Run(Enter + ToCave + "frames 60\nstatus\n")[0];
 		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Right health 12 music CAVE:FadeIn", line);
@@ -88,7 +88,9 @@ public class WorldSceneTests : System.IDisposable
 		Assert.InRange(Services.WorldCamera.Curtains.Left.localScale.x, 0.01f, (float)Builder.Get(Services.WorldCamera.Curtains, "targetWidth") - 0.01f);
 		var lines = new[] { line }.Concat(Lines("frames 120\nstatus\naxis Horizontal -1 20\nframes 60\nstatus\nframes 200\nstatus\n")).ToArray();
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Right health 12 music CAVE:Playing", lines[1]);
+		Assert.EndsWith("mode InGame \"Mind the dark.\"", lines[1]);
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Left health 12 music CAVE:FadeOut", lines[2]);
+		Assert.EndsWith("mode InGame", lines[2]);
 		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Left health 12 music  hud", lines[3]);
 		Assert.Equal(1f, Services.Player.Animator.Alpha);
 	}
