@@ -246,7 +246,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IPauseListener
                     }
                 }
             }
-			else if (Input.Manager.CurrentLayer == Input.Layer.Game && UnityEngine.Input.GetButtonDown("Pause"))
+			else if (Input.Manager.CurrentLayer == Input.Layer.InMenu && UnityEngine.Input.GetButtonDown("Pause"))
 			{
 				// Pause while a layer is open goes to that layer's Escape instead of its Tick.
 				layers[(int)currentLayer].Escape();

@@ -68,6 +68,7 @@ public class Player : MonoBehaviour, IUpdatable
 		UpdateManager.Add(this, UpdateLayer.Player);
 		Input.Manager.BindMovement(OnMove, Layer.Game);
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
+		Input.Manager.Bind("Tippsie", OnTippsie, Layer.Game);
 	}
 
 	void OnDestroy()
@@ -75,6 +76,7 @@ public class Player : MonoBehaviour, IUpdatable
 		UpdateManager.Remove(this, UpdateLayer.Player);
 		Input.Manager.UnbindMovement(OnMove);
 		Input.Manager.Unbind("Attack", OnAttack);
+		Input.Manager.Unbind("Tippsie", OnTippsie);
 	}
 
 	public void Initialize() { }
@@ -116,6 +118,18 @@ public class Player : MonoBehaviour, IUpdatable
 		{
 			Animator.State = PlayerAnimation.Attack;
 			CurrentWeapon.Attack(Facing, Character.Center);
+		}
+	}
+
+	/// <summary>
+	/// The Tippsie button opens Tippsie's tips, unless a room change has locked them.
+	/// </summary>
+	private void OnTippsie(InputAction action)
+	{
+		TippsiesTips tips = Services.WorldCamera.InfoScreen.TippsiesTips;
+		if (action == InputAction.Pressed && !IsDying && !tips.IsLocked)
+		{
+			tips.Begin();
 		}
 	}
 
