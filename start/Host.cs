@@ -140,6 +140,32 @@ public static class Host
 			var tile = Core.Utility.Position.ToTilePosition(player.Position);
 			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
 		}
-		return s + " mode " + Input.Manager.CurrentLayer;
+		s += " mode " + Input.Manager.CurrentLayer;
+		var pause = (PauseMenuController)UnityEngine.Object.FindObjectsOfType(typeof(PauseMenuController)).First();
+		if(GameObject.Find("CardInfoScreen") != null)
+			s += " screen CardInfoScreen";
+		else if(pause.Layer != PauseMenuLayer.Layer._NUM)
+			s += " pause " + pause.Layer + " entry " + ((PauseMenuObject)Builder.Get(pause.ActualLayer, "currentSelectable")).name;
+		return s + (Input.Manager.CurrentLayer == Input.Layer.Map ? MapStatus() : "");
+	}
+
+	/// <summary>
+	/// The rooms the open map draws, read off its texture (one pixel a tile, a room part 17 by 13
+	/// one room in from the edges), the player's room marked with a star.
+	/// </summary>
+	static string MapStatus()
+	{
+		var map = (Map)UnityEngine.Object.FindObjectsOfType(typeof(Map)).First();
+		var pixels = (Color[])Builder.Get(((Renderer)Builder.Get(map, "_renderer")).material.mainTexture, "pixels");
+		var here = (Color)Builder.Get(map, "_playerRoomColor");
+		string s = " map";
+		for(int y = 0; y < 8; y++)
+			for(int x = 0; x < 7; x++)
+			{
+				var part = Enumerable.Range(0, 17 * 13).Select(i => pixels[((y + 1) * 13 - 1 + i / 17) * 153 + (x + 1) * 17 + 1 + i % 17]).Where(c => c.a > 0).ToList();
+				if(part.Count > 0)
+					s += " " + x + "," + y + (part.Contains(here) ? "*" : "");
+			}
+		return s;
 	}
 }

@@ -9,14 +9,14 @@ using Xunit;
 [Collection("Engine")]
 public class StartMenuTests
 {
-	const string Down = "axis Vertical -1 1\n", Up = "axis Vertical 1 1\n", Right = "axis Horizontal 1 1\n", Left = "axis Horizontal -1 1\n";
-	const string Accept = "press MenuAccept\nframes 10\n", ToExtras = Down + Down + Accept;
+	internal const string Down = "axis Vertical -1 1\n", Up = "axis Vertical 1 1\n", Right = "axis Horizontal 1 1\n", Left = "axis Horizontal -1 1\n";
+	internal const string Accept = "press MenuAccept\nframes 10\n", ToExtras = Down + Down + Accept;
 
 	/// <summary>
 	/// Starts the menu (optionally as the console build, with the global profile changed first),
 	/// waits out the intro, runs the script and returns the status lines.
 	/// </summary>
-	static string[] Run(string script, bool console = false, System.Action<GlobalProfile> global = null, int exit = 0)
+	internal static string[] Run(string script, bool console = false, System.Action<GlobalProfile> global = null, int exit = 0)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "start-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
