@@ -158,7 +158,8 @@ public static class Host
 		if(GameObject.Find("CardInfoScreen") != null)
 			s += " screen CardInfoScreen";
 		else if(pause.Layer != PauseMenuLayer.Layer._NUM)
-			s += " pause " + pause.Layer + " entry " + ((PauseMenuObject)Builder.Get(pause.ActualLayer, "currentSelectable")).name;
+			s += string.Format(CultureInfo.InvariantCulture, " pause {0} entry {1} sound {2:0.0} music {3:0.0}", pause.Layer,
+				((PauseMenuObject)Builder.Get(pause.ActualLayer, "currentSelectable")).name, AudioManager.SoundMultiplier, MusicPlayer.MusicMultiplier);
 		return s + (Input.Manager.CurrentLayer == Input.Layer.Map ? MapStatus() : "");
 	}
 

@@ -68,13 +68,13 @@ public class PauseMenuLayer : MonoBehaviour
 		waitForNeutral = true;
 	}
 
-	void Awake()
-	{
-		layerObjects = GetComponentsInChildren<PauseMenuObject>();
-	}
-
+	/// <summary>
+	/// The page's entries are those active as it begins: the console's buy entry has hidden
+	/// itself elsewhere by then.
+	/// </summary>
 	public void Begin()
 	{
+		layerObjects = GetComponentsInChildren<PauseMenuObject>();
 		foreach(var obj in layerObjects)
 		{
 			obj.Begin();
