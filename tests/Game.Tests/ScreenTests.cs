@@ -1,3 +1,4 @@
+using System.IO;
 using Xunit;
 using static StartMenuTests;
 
@@ -8,6 +9,80 @@ using static StartMenuTests;
 [Collection("Engine")]
 public class ScreenTests
 {
+	const string Pause = "press Pause\nframes 10\n", Map = "press Map\nframes 2\n", Tippsie = "press Tippsie\nframes 2\n";
+
+	/// <summary>
+	/// Enters the world on the first slot's new game, changes the profile, runs the script and
+	/// returns its status lines; then ends the world for the next test, its player first, as
+	/// "quit" does (the player's OnDestroy needs the input manager).
+	/// </summary>
+	static string[] World(string script, System.Action<Profile> setup = null)
+	{
+		Run(Accept + Accept + "frames 60\n");
+		if(setup != null)
+			setup(Profile.ActiveProfile);
+		var output = new StringWriter();
+		Assert.Equal(0, Host.Run(new StringReader(script), output));
+		if(Services.Player != null)
+		{
+			UnityEngine.Object.Destroy(Services.Player.gameObject);
+			UnityEngine.Engine.Frame();
+		}
+		Game.Tests.TestBed.NewScene();
+		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	[Fact]
+	public void PauseOpensTheMenuWhosePagesSetVolumesAndTimeAndPauseClosesIt()
+	{
+		var lines = World(Pause + "status\n" + Down + Down + Accept + "axis Horizontal 1 1\n" + Down + "axis Horizontal -1 1\n" + Down + Accept
+			+ "status\n" + Pause + "status\n" + Pause + "status\n");
+		Assert.Contains("mode InMenu pause Start entry Resume sound 0.5 music 0.5", lines[0]);
+		Assert.Contains("pause Options entry Time sound 0.6 music 0.4", lines[1]);
+		Assert.True(GlobalProfile.Instance.DisplayTime);
+		Assert.Contains("pause Start entry Options", lines[2]);
+		Assert.EndsWith("mode InGame \"00:00:01\"", lines[3]);
+	}
+
+	[Theory]
+	[InlineData(true, "")]
+	[InlineData(false, "press Tippsie\nframes 2\n")]
+	public void PauseIsRefusedWhileAPauseLockIsHeldOrOutsideTheGame(bool locked, string before)
+	{
+		var lines = World(before + Pause + "status\n", p => { if(locked) PauseMenuController.LockPausing("info"); });
+		Assert.DoesNotContain(" pause ", lines[0]);
+	}
+
+	[Theory]
+	[InlineData(false, 0, "mode InGame")]
+	[InlineData(true, 1, "pause Start entry Reset")]
+	public void ResetRestartsTheRoomButNotInABossFight(bool boss, int tileFrom, string mode)
+	{
+		var lines = World("status\naxis Horizontal 1 20\nstatus\n" + Pause + Down + Down + Down + "press MenuAccept\nframes 120\nstatus\n",
+			p => Services.Player.IgnoreRestartRoom = boss);
+		var tile = new System.Text.RegularExpressions.Regex("tile [0-9,]+");
+		Assert.NotEqual(tile.Match(lines[0]).Value, tile.Match(lines[1]).Value);
+		Assert.Equal(tile.Match(lines[tileFrom]).Value, tile.Match(lines[2]).Value);
+		Assert.Contains(mode, lines[2]);
+	}
+
+	[Fact]
+	public void QuitSavesAndGoesBackToTheMainMenu()
+	{
+		var lines = World(Pause + Down + Down + Down + Down + Accept + "status\n", p => p.Gold = 7);
+		Assert.StartsWith("scene Intro05 layer Start", lines[0]);
+		Assert.Contains("<Gold>7</Gold>", File.ReadAllText(Directory.GetFiles(UnityEngine.Application.persistentDataPath, "save1*", SearchOption.AllDirectories)[0]));
+	}
+
+	[Fact]
+	public void ThePauseMenusCardsShowTheOwnedCardsAndGoBackToThePage()
+	{
+		var lines = World(Pause + Down + Accept + "status\npress MenuBack\nframes 10\nstatus\n", p => GlobalProfile.Instance.UnlockCard(1));
+		Assert.Contains("screen CardInfoScreen", lines[0]);
+		Assert.Contains("\"CardTurnipname\"", lines[0]);
+		Assert.Contains("pause Start entry Cards", lines[1]);
+	}
+
 	[Fact]
 	public void TheMainMenusCardsBrowseTheOwnedCardsAndCloseOnMenuBack()
 	{
@@ -17,5 +92,30 @@ public class ScreenTests
 		Assert.Contains("\"CardJennyname\"", lines[0]);
 		Assert.EndsWith("\"2/2\"", lines[1]);
 		Assert.Contains("layer Extras entry Cards", lines[2]);
+	}
+
+	[Fact]
+	public void TheMapShowsTheExploredRoomsAndThePlayersRoomAndCloses()
+	{
+		var lines = World(Map + "status\n" + Map + "status\n", p => { p.NumMaps = 1; p.ExploreRoomPart("MAINPATH", 0, 2, 0); });
+		Assert.EndsWith("mode Map map 0,0* 2,0", lines[0]);
+		Assert.EndsWith("mode InGame", lines[1]);
+	}
+
+	[Theory]
+	[InlineData(0, "")]
+	[InlineData(1, Tippsie)]
+	public void TheMapStaysShutWithoutAMapOrWhileTippsieTalks(int maps, string before)
+	{
+		var lines = World(before + Map + "status\n", p => p.NumMaps = maps);
+		Assert.DoesNotContain("mode Map", lines[0]);
+	}
+
+	[Fact]
+	public void TheTippsieButtonShowsTheTipForTheProgressAndClosesAgain()
+	{
+		var lines = World(Tippsie + "status\n" + Tippsie + "status\n");
+		Assert.EndsWith("mode Menu \"Let's try the cave up ahead first.|It should teach us a thing or two.\"", lines[0]);
+		Assert.EndsWith("mode InGame", lines[1]);
 	}
 }
