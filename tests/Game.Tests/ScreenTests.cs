@@ -97,8 +97,9 @@ public class ScreenTests
 	[Fact]
 	public void TheMapShowsTheExploredRoomsAndThePlayersRoomAndCloses()
 	{
-		var lines = World(Map + "status\n" + Map + "status\n", p => { p.NumMaps = 1; p.ExploreRoomPart("MAINPATH", 0, 2, 0); });
-		Assert.EndsWith("mode Map map 0,0* 2,0", lines[0]);
+		var lines = World("axis Vertical 1 15\naxis Horizontal 1 150\nframes 120\naxis Horizontal -1 60\nframes 120\n" + Map + "status\n" + Map + "status\n",
+			p => { p.NumMaps = 1; p.ExploreRoomPart("MAINPATH", 0, 2, 0); });
+		Assert.EndsWith("mode Map map 0,0* 1,0 2,0", lines[0]);
 		Assert.EndsWith("mode InGame", lines[1]);
 	}
 
@@ -111,11 +112,13 @@ public class ScreenTests
 		Assert.DoesNotContain("mode Map", lines[0]);
 	}
 
-	[Fact]
-	public void TheTippsieButtonShowsTheTipForTheProgressAndClosesAgain()
+	[Theory]
+	[InlineData(false, "Let's try the cave up ahead first.|It should teach us a thing or two.")]
+	[InlineData(true, "Follow the path to the castle.")]
+	public void TheTippsieButtonShowsTheTipForTheProgressAndClosesAgain(bool tutorialDone, string tip)
 	{
-		var lines = World(Tippsie + "status\n" + Tippsie + "status\n");
-		Assert.EndsWith("mode Menu \"Let's try the cave up ahead first.|It should teach us a thing or two.\"", lines[0]);
+		var lines = World(Tippsie + "status\n" + Tippsie + "status\n", p => p.EnteredTutorial = p.CompletedTutorial = new Profile.Progress(tutorialDone));
+		Assert.EndsWith("mode Menu \"" + tip + "\"", lines[0]);
 		Assert.EndsWith("mode InGame", lines[1]);
 	}
 }
