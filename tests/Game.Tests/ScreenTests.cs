@@ -13,8 +13,8 @@ public class ScreenTests
 
 	/// <summary>
 	/// Enters the world on the first slot's new game, changes the profile, runs the script and
-	/// returns its status lines; then ends the world for the next test, its player first, as
-	/// "quit" does (the player's OnDestroy needs the input manager).
+	/// returns its status lines. A pause menu left open is closed, as its static flag stops the
+	/// next world's play time.
 	/// </summary>
 	static string[] World(string script, System.Action<Profile> setup = null)
 	{
@@ -23,12 +23,8 @@ public class ScreenTests
 			setup(Profile.ActiveProfile);
 		var output = new StringWriter();
 		Assert.Equal(0, Host.Run(new StringReader(script), output));
-		if(Services.Player != null)
-		{
-			UnityEngine.Object.Destroy(Services.Player.gameObject);
-			UnityEngine.Engine.Frame();
-		}
-		Game.Tests.TestBed.NewScene();
+		if(PauseMenuController.IsShowing)
+			PauseMenuController.Hide();
 		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
 	}
 

@@ -20,6 +20,7 @@ public class StartMenuTests
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "start-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
+		Game.Tests.TestBed.NewScene();
 		UnityEngine.Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
 		Host.Setup(dir, console);
 		AudioManager.SoundMultiplier = MusicPlayer.MusicMultiplier = 0.5f;

@@ -24,10 +24,16 @@ namespace Game.Tests
 
         /// <summary>
         /// Ends the last test's scene as a scene change does (its roots get OnDestroy, which empties
-        /// the UpdateManager), then resets the engine.
+        /// the UpdateManager; a world's player goes first, as the pause menu's quit takes it, since
+        /// its OnDestroy unbinds from the input manager), then resets the engine.
         /// </summary>
         public static void NewScene()
         {
+            if (Services.Player != null)
+            {
+                UnityEngine.Object.Destroy(Services.Player.gameObject);
+                Engine.Frame();
+            }
             Engine.RegisterScene("Empty", () => { });
             Engine.LoadScene("Empty");
             Engine.Reset();
