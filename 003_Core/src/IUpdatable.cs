@@ -18,7 +18,7 @@ namespace Core
         _NumLayers,
         // Other spellings the game uses.
         GameLayers = World, Gameplay = World, Base = World, Camera = World, GuiIngame = Layer7, Top = Layer7,
-        MapPlayerItem = Chest, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
+        MapPlayerItem = Player, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
     }
 
     /// <summary>

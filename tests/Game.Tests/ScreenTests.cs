@@ -32,11 +32,12 @@ public class ScreenTests
 	public void PauseOpensTheMenuWhosePagesSetVolumesAndTimeAndPauseClosesIt()
 	{
 		var lines = World(Pause + "status\n" + Down + Down + Accept + "axis Horizontal 1 1\n" + Down + "axis Horizontal -1 1\n" + Down + Accept
-			+ "status\n" + Pause + "status\n" + Pause + "status\n");
+			+ "status\n" + Pause + "status\n" + Pause + "axis Horizontal 1 20\nstatus\n");
 		Assert.Contains("mode InMenu pause Start entry Resume sound 0.5 music 0.5", lines[0]);
 		Assert.Contains("pause Options entry Time sound 0.6 music 0.4", lines[1]);
 		Assert.True(GlobalProfile.Instance.DisplayTime);
 		Assert.Contains("pause Start entry Options", lines[2]);
+		Assert.Contains("tile 26,19 facing Right", lines[3]);
 		Assert.EndsWith("mode InGame \"00:00:01\"", lines[3]);
 	}
 
