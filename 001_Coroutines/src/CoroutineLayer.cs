@@ -22,7 +22,7 @@ namespace Coroutines
         /// </summary>
         _NumLayers,
         // Other spellings the game uses.
-        GameLayers = World, GuiIngame = Layer8, MapPlayerItem = Chest, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
+        GameLayers = World, GuiIngame = Layer8, MapPlayerItem = Player, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
     }
 
 }
