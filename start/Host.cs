@@ -153,6 +153,33 @@ public static class Host
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
 		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
-		return s + " mode " + Input.Manager.CurrentLayer;
+		s += " mode " + Input.Manager.CurrentLayer;
+		var pause = (PauseMenuController)UnityEngine.Object.FindObjectsOfType(typeof(PauseMenuController)).First();
+		if(GameObject.Find("CardInfoScreen") != null)
+			s += " screen CardInfoScreen";
+		else if(pause.Layer != PauseMenuLayer.Layer._NUM)
+			s += string.Format(CultureInfo.InvariantCulture, " pause {0} entry {1} sound {2:0.0} music {3:0.0}", pause.Layer,
+				((PauseMenuObject)Builder.Get(pause.ActualLayer, "currentSelectable")).name, AudioManager.SoundMultiplier, MusicPlayer.MusicMultiplier);
+		return s + (Input.Manager.CurrentLayer == Input.Layer.Map ? MapStatus() : "");
+	}
+
+	/// <summary>
+	/// The rooms the open map draws, read off its texture (one pixel a tile, a room part 17 by 13
+	/// one room in from the edges), the player's room marked with a star.
+	/// </summary>
+	static string MapStatus()
+	{
+		var map = (Map)UnityEngine.Object.FindObjectsOfType(typeof(Map)).First();
+		var pixels = (Color[])Builder.Get(((Renderer)Builder.Get(map, "_renderer")).material.mainTexture, "pixels");
+		var here = (Color)Builder.Get(map, "_playerRoomColor");
+		string s = " map";
+		for(int y = 0; y < 8; y++)
+			for(int x = 0; x < 7; x++)
+			{
+				var part = Enumerable.Range(0, 17 * 13).Select(i => pixels[((y + 1) * 13 - 1 + i / 17) * 153 + (x + 1) * 17 + 1 + i % 17]).Where(c => c.a > 0).ToList();
+				if(part.Count > 0)
+					s += " " + x + "," + y + (part.Contains(here) ? "*" : "");
+			}
+		return s;
 	}
 }
