@@ -118,6 +118,18 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AnImpactShakesTheCameraUntilItsStrengthIsSpent()
+	{
+		Run(Enter + "frames 60\n");
+		var still = Services.WorldCamera.transform.position;
+		Services.CameraEffects.Impact(0.5f, 1f);
+		Lines("frames 2\n");
+		Assert.NotEqual(still, Services.WorldCamera.transform.position);
+		Lines("frames 60\n");
+		Assert.Equal(still, Services.WorldCamera.transform.position);
+	}
+
+	[Fact]
 	public void TheHudShowsHealthCoinsAndThePlayTimeWhenDisplayTimeIsOn()
 	{
 		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
