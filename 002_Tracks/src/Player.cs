@@ -328,9 +328,16 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Character.Position = Character.CalculatePosition((restarting ? transition : transition.Target).PlayerPosition);
 	}
 
+	/// <summary>
+	/// Off stairs the player fades in after StairFadeInDelay over StairFadeInTime, else over
+	/// DoorFadeInTime.
+	/// </summary>
 	public void ZoneTransitionFadeInTick(float f)
 	{
-		Alpha = Mathf.Clamp(f * Constants.World.FloorTransitionTimeFadeIn / Constants.Player.DoorFadeInTime, 0f, 1f);
+		float t = f * Constants.World.FloorTransitionTimeFadeIn;
+		Alpha = transition.TransportationType == World.Interfaces.TransportationObjectType.Stair
+			? Mathf.Clamp((t - Constants.Player.StairFadeInDelay) / Constants.Player.StairFadeInTime, 0f, 1f)
+			: Mathf.Clamp(t / Constants.Player.DoorFadeInTime, 0f, 1f);
 	}
 
 	public void ZoneTransitionEnd()
