@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The World scene entered from the main menu as the start program runs it (start/world.txt):
-/// the player at the spawn, a room's edge, a zone door with the zone's music, a cutscene, and the
-/// HUD.
+/// the player at the spawn, a room's edge, a zone door with the zone's music and its fades, a
+/// sign, a cutscene, a light map, the camera's shake, and the HUD.
 /// </summary>
 [Collection("Engine")]
 public class WorldSceneTests : System.IDisposable
