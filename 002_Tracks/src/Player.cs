@@ -81,6 +81,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
 		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
 		Input.Manager.Bind("PortalWand", OnPortalWand, Layer.Game);
+		Input.Manager.Bind("Tippsie", OnTippsie, Layer.Game);
 	}
 
 	void OnDestroy()
@@ -90,6 +91,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Unbind("Attack", OnAttack);
 		Input.Manager.Unbind("IceWand", OnIceWand);
 		Input.Manager.Unbind("PortalWand", OnPortalWand);
+		Input.Manager.Unbind("Tippsie", OnTippsie);
 	}
 
 	public void Initialize() { }
@@ -186,6 +188,18 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		if (action == InputAction.Pressed && !IsDying)
 		{
 			(ActiveTeleportTarget == null ? TeleportTarget : TeleportWand).Use(Facing, ActiveTeleportTarget == null ? Character.FeetPosition : Character.Center);
+		}
+	}
+
+	/// <summary>
+	/// The Tippsie button opens Tippsie's tips, unless a room change has locked them.
+	/// </summary>
+	private void OnTippsie(InputAction action)
+	{
+		TippsiesTips tips = Services.WorldCamera.InfoScreen.TippsiesTips;
+		if (action == InputAction.Pressed && !IsDying && !tips.IsLocked)
+		{
+			tips.Begin();
 		}
 	}
 
@@ -314,9 +328,16 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Character.Position = Character.CalculatePosition((restarting ? transition : transition.Target).PlayerPosition);
 	}
 
+	/// <summary>
+	/// Off stairs the player fades in after StairFadeInDelay over StairFadeInTime, else over
+	/// DoorFadeInTime.
+	/// </summary>
 	public void ZoneTransitionFadeInTick(float f)
 	{
-		Alpha = Mathf.Clamp(f * Constants.World.FloorTransitionTimeFadeIn / Constants.Player.DoorFadeInTime, 0f, 1f);
+		float t = f * Constants.World.FloorTransitionTimeFadeIn;
+		Alpha = transition.TransportationType == World.Interfaces.TransportationObjectType.Stair
+			? Mathf.Clamp((t - Constants.Player.StairFadeInDelay) / Constants.Player.StairFadeInTime, 0f, 1f)
+			: Mathf.Clamp(t / Constants.Player.DoorFadeInTime, 0f, 1f);
 	}
 
 	public void ZoneTransitionEnd()

@@ -5,7 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The World scene entered from the main menu as the start program runs it (start/world.txt):
-/// the player at the spawn, a room's edge, a zone door with the zone's music, and the HUD.
+/// the player at the spawn, a room's edge, a zone door with the zone's music and its fades, a
+/// sign, a cutscene, a light map, the camera's shake, and the HUD.
 /// </summary>
 [Collection("Engine")]
 public class WorldSceneTests : System.IDisposable
@@ -79,14 +80,53 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	[Fact]
-	public void AZoneDoorFadesToTheOtherZoneWithItsMusicAndBackPutsThePlayerBesideTheDoorTaken()
+	public void AZoneDoorFadesToTheCaveWithItsMusicWhereASignSpeaksWhileFacedAndBackBesideTheDoor()
 	{
-		var lines = Run(Enter + ToCave + "frames 60\nstatus\nframes 120\nstatus\naxis Horizontal -1 20\nframes 60\nstatus\nframes 200\nstatus\n");
-		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Right health 12 music CAVE:FadeIn", lines[0]);
+		var line = Run(Enter + ToCave + "frames 60\nstatus\n")[0];
+		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Right health 12 music CAVE:FadeIn", line);
+		Assert.InRange(Services.Player.Animator.Alpha, 0f, 0.99f);
+		Assert.InRange(Services.WorldCamera.Curtains.Left.localScale.x, 0.01f, (float)Builder.Get(Services.WorldCamera.Curtains, "targetWidth") - 0.01f);
+		var lines = new[] { line }.Concat(Lines("frames 120\nstatus\naxis Horizontal -1 20\nframes 60\nstatus\nframes 200\nstatus\n")).ToArray();
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Right health 12 music CAVE:Playing", lines[1]);
+		Assert.EndsWith("mode InGame \"Mind the dark.\"", lines[1]);
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Left health 12 music CAVE:FadeOut", lines[2]);
+		Assert.EndsWith("mode InGame", lines[2]);
 		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Left health 12 music  hud", lines[3]);
 		Assert.Equal(1f, Services.Player.Animator.Alpha);
+	}
+
+	[Fact]
+	public void ACutsceneTriggerStartsItsCutsceneOnceItsStepsAdvanceOnAcceptOrAttack()
+	{
+		var lines = Run(Enter + ToCave + "frames 180\naxis Vertical 1 24\naxis Horizontal 1 36\nframes 90\nstatus\npress MenuAccept\nframes 60\nstatus\n"
+			+ "press Attack\nframes 200\nstatus\naxis Horizontal -1 30\naxis Horizontal 1 30\nframes 60\nstatus\n");
+		Assert.EndsWith("mode Cutscene \"It is dark in here.\"", lines[0]);
+		Assert.EndsWith("mode Cutscene \"Better go back to the path.\"", lines[1]);
+		Assert.EndsWith("mode InGame", lines[2]);
+		Assert.EndsWith("tile 23,17 facing Right health 12 music CAVE:Playing hud health 12 coins 0 mode InGame", lines[3]);
+		Assert.True(Profile.ActiveProfile.IsCutsceneWatched(20));
+	}
+
+	[Fact]
+	public void TheRoomsLightMapIsLitAroundItsLightSourceOnly()
+	{
+		Run(Enter + ToCave + "frames 180\n");
+		var map = ((global::Room)Object.FindObjectsOfType(typeof(global::Room)).Single()).LightMap;
+		Assert.True(map.GetColorAt(new Core.Point(11, 8)).r > 0.5f);
+		Assert.True(map.GetColorAt(new Core.Point(10, 8)).r > 0f);
+		Assert.Equal(Color.black, map.GetColorAt(new Core.Point(2, 2)));
+	}
+
+	[Fact]
+	public void AnImpactShakesTheCameraUntilItsStrengthIsSpent()
+	{
+		Run(Enter + "frames 60\n");
+		var still = Services.WorldCamera.transform.position;
+		Services.CameraEffects.Impact(0.5f, 1f);
+		Lines("frames 2\n");
+		Assert.NotEqual(still, Services.WorldCamera.transform.position);
+		Lines("frames 60\n");
+		Assert.Equal(still, Services.WorldCamera.transform.position);
 	}
 
 	[Fact]
@@ -95,5 +135,8 @@ public class WorldSceneTests : System.IDisposable
 		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
 		Assert.Contains("hud health 12 coins 0", line);
 		Assert.EndsWith("\"00:00:02\"", line);
+		Profile.ActiveProfile.Gold = 12;
+		Services.HUD.GetCoins();
+		Assert.Contains("hud health 12 coins 12", Lines("frames 180\nstatus\n")[0]);
 	}
 }
