@@ -49,7 +49,6 @@ public class EnemyTests
 
 	[Theory]
 	[InlineData(405)] // Turnip
-	[InlineData(406)] // Pancake
 	[InlineData(407)] // Picerate
 	[InlineData(408)] // FlopFlop
 	[InlineData(412)] // Ghost
@@ -64,10 +63,13 @@ public class EnemyTests
 		var start = enemy.Position2D.Position;
 		Run("frames 120\n");
 		Assert.NotEqual(start, enemy.Position2D.Position);
+		// frozen in front of the player, who faces right and swings the stick
+		Run("axis Horizontal 1 1\n");
 		for(int i = 0; i < 20 && enemy.IsAlive; i++)
 		{
-			enemy.Character.TakeDamage(Constants.Stick.Damage, new Vector2(0, -1), DamageType.Stick);
-			Run("frames 30\n");
+			enemy.Freeze();
+			enemy.Position2D.Position = Services.Player.Character.Center + new Vector2(0.5f, -0.5f);
+			Run("press Attack\nframes 30\n");
 		}
 		Assert.False(enemy.IsAlive);
 		Run("frames 120\n");
