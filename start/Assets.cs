@@ -24,6 +24,7 @@ public static class Assets
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
 		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
 		Builder.Set(Builder.Get(constants, "_mechaItan"), "_phaseHealths", new[] { 2, 2, 2, 2, 2, 2, 2 });
+		Builder.Set(Builder.Get(constants, "_iceBullet"), "_speed", 10f);
 		return constants;
 	}
 

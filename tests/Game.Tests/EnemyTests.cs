@@ -89,11 +89,13 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void AFrozenEnemyStandsStillShakesAndThaws()
+	public void TheIceWandFreezesAnEnemyThatStandsStillShakesAndThaws()
 	{
-		World(1, "{405 28 16}\n");
+		World(1, "{405 18 19}\n");
 		var turnip = Find<Turnip>();
-		turnip.Freeze();
+		Profile.ActiveProfile.IceWandUnlocked = new Profile.Progress(true);
+		Run("axis Horizontal -1 1\npress IceWand\nframes 15\n");
+		Assert.True(turnip.IsFrozen);
 		var at = turnip.Position;
 		var sprite = turnip.Character.ShadowSprite.GameObject.transform.parent.GetComponentsInChildren<PackedSprite>(true).First(p => p.name.StartsWith("Turnip")).transform;
 		var rest = sprite.localPosition;
