@@ -37,15 +37,10 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	/// <summary>
-	/// Ends the world as quitting to the menu does: the player first, then the scene.
+	/// Ends the world, so that the next test class finds none.
 	/// </summary>
 	public void Dispose()
 	{
-		if(Services.Player != null)
-		{
-			Object.Destroy(Services.Player.gameObject);
-			Engine.Frame();
-		}
 		Game.Tests.TestBed.NewScene();
 	}
 
