@@ -23,10 +23,7 @@ public class EnemyTests
 		var map = header + "\n" + (rooms + 2) + " 3 17 13\n" + string.Concat(Enumerable.Range(1, rooms).Select(i => "{801 " + 17 * i + " 13 size 0 lighting 0 shadow 0 fill 0}\n"));
 		var walls = Enumerable.Range(17, 17 * rooms).SelectMany(x => new[] { x + " 13", x + " 25" }).Concat(Enumerable.Range(14, 11).SelectMany(y => new[] { "17 " + y, 17 * rooms + 16 + " " + y }));
 		File.WriteAllText(Host.Level = Path.Combine(dir, "CAVE1.txt"), map + string.Concat(walls.Select(w => "{101 " + w + " image 0}\n")) + "{901 20 19}\n" + objects);
-		// The last world's update list outlives Engine.Reset (its end of scene would need the input manager).
-		foreach(var list in new[] { "entries", "bufferedAdd", "bufferedRemove" })
-			((System.Collections.IList)typeof(UpdateManager).GetField(list, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-		Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
+		Game.Tests.TestBed.NewScene();
 		Host.Setup(dir, false);
 		Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 30\n" + script);
 		Host.Level = null;
