@@ -44,6 +44,7 @@ public static class WorldScene
 			"_animationManager", b.Child<AnimationManager>("AnimationManager", services, "_animationMap", Assets.Create(typeof(AnimationMap), "AnimationMap")),
 			"_HUD", hud.GetComponent<HUD>(),
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
+			"_itansShoppePrefab", Shop.Prefab(b),
 			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
 			"_cutsceneManager", b.Fill(b.Child<CutsceneManager>("CutsceneManager", services)),
 			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
