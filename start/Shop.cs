@@ -27,6 +27,27 @@ public static class Shop
 	}
 
 	/// <summary>
+	/// Adds the flight's particle prefabs (the eject, the three landings) to the particle map's
+	/// entries.
+	/// </summary>
+	public static ScriptableObject Particles(Builder b, ScriptableObject map)
+	{
+		var entries = (System.Array)Builder.Get(map, "_entries") ?? new object[0];
+		var names = new[] { "ItanFlyCutsceneEject", "ItanFlyCutsceneLandForest", "ItanFlyCutsceneLandTemple", "ItanFlyCutsceneLandVolcano" };
+		var type = Builder.Type("ParticleSystemMap+TableEntry");
+		var all = System.Array.CreateInstance(type, entries.Length + names.Length);
+		entries.CopyTo(all, 0);
+		for(int i = 0; i < names.Length; i++)
+		{
+			var entry = System.Activator.CreateInstance(type, true);
+			Builder.Set(entry, "_id", names[i], "_sprite", b.Obj(names[i], null, false).transform, "_poolSize", 1);
+			all.SetValue(entry, entries.Length + i);
+		}
+		Builder.Set(map, "_entries", all);
+		return map;
+	}
+
+	/// <summary>
 	/// A shown sprite with looping animations of the given names, 14 frames each (the walk's
 	/// footfalls are frames 6 and 13).
 	/// </summary>

@@ -40,7 +40,7 @@ public static class WorldScene
 			"_coroutineManager", b.Child<CoroutineManager>("CoroutineManager", services),
 			"_collisionManager", b.Child<Core.Collision.CollisionManager>("CollisionManager", services),
 			"_audioManager", b.Fill(b.Child<AudioManager>("AudioManager", services)),
-			"_particleSystemManager", b.Child<ParticleSystemManager>("ParticleSystemManager", services, "_entryMap", Assets.Create(typeof(ParticleSystemMap), "ParticleSystemMap")),
+			"_particleSystemManager", b.Child<ParticleSystemManager>("ParticleSystemManager", services, "_entryMap", Shop.Particles(b, Assets.Create(typeof(ParticleSystemMap), "ParticleSystemMap"))),
 			"_animationManager", b.Child<AnimationManager>("AnimationManager", services, "_animationMap", Assets.Create(typeof(AnimationMap), "AnimationMap")),
 			"_HUD", hud.GetComponent<HUD>(),
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
