@@ -86,7 +86,7 @@ namespace UnityEngine
 			try { build(); }
 			finally { building = false; }
 			foreach (var b in objects.OfType<Behaviour>().ToList())
-				if (Object.Alive(b) && !b.awoken && b.go.ActiveInHierarchy) Enable(b);
+				if (Object.Alive(b) && !b.awoken && b.go != null && b.go.ActiveInHierarchy) Enable(b);
 		}
 
 		/// <summary>Forgets every object (they now compare equal to null), scene, input, the time and a pending load.</summary>
@@ -265,7 +265,7 @@ namespace UnityEngine
 		{
 			if (QuitRequested) return;
 			QuitRequested = true;
-			foreach (var b in behaviours.ToArray()) if (Object.Alive(b) && b.go.ActiveInHierarchy) Send(b, "OnApplicationQuit");
+			foreach (var b in behaviours.ToArray()) if (Object.Alive(b) && b.go != null && b.go.ActiveInHierarchy) Send(b, "OnApplicationQuit");
 		}
 
 		internal static void Playing(AudioSource s) { if (!playing.Contains(s)) playing.Add(s); }
