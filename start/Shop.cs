@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The shop's prefab (Services._itansShoppePrefab), kept inactive: the player inside with its
 /// walk animations and dropped tools, the keeper with its speech bubble, the flight over the world
-/// map, the yes/no prompt and the seven parallax layers.
+/// map, the yes/no prompt and the seven parallax layers; each sound a blank clip a second long.
 /// </summary>
 public static class Shop
 {
@@ -23,6 +23,8 @@ public static class Shop
 			"_itanItan", Builder.Add<ItanItan>(itan, "_packedSprite", Sprite(b, "Sprite", itan, "Idle", "Talk"), "_speechBubble", bubble),
 			"_flyCutscene", b.Fill(Builder.Add<ItanFlyCutscene>(fly, "_ittleDew", Sprite(b, "IttleDew", fly, "Fly"), "_tippsie", Sprite(b, "Tippsie", fly, "Fly"))),
 			"_acceptDecline", b.Obj("AcceptDecline", root), "_layers", layers);
+		foreach(var sound in root.GetComponentsInChildren<AudioSource>(true))
+			sound.clip = new AudioClip { name = sound.name, length = 1f };
 		return root.GetComponent<ItansShoppe>();
 	}
 
