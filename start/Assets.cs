@@ -18,9 +18,11 @@ public static class Assets
 		foreach(var field in typeof(Constants).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if(typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
+		// The player's asset: three hearts of four quarters, the feet at the body collider's centre.
+		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_feetOffset", new Vector2(0.375f, 0.25f));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
-		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_moveSpeed", 5f);
+		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
 		return constants;
 	}
 
@@ -66,7 +68,7 @@ public static class Assets
 			"TeleportTargetFrozen", "TeleportTargetGlow", "TeleportTargetTeleport", "TitanFallImpact", "PushBlockDustHorizontal", "PushBlockDustVertical" };
 		var map = (ParticleSystemMap)Create(typeof(ParticleSystemMap), "ParticleSystemMap");
 		Builder.Set(map, "_entries", Table("ParticleSystemMap+TableEntry", names.Select(n => new object[] { "_id", n, "_poolSize", 1,
-			"_sprite", b.Child<ParticleEmitter>("Emitter", b.Obj(n, null, false)).transform.parent }).ToArray()));
+			"_sprite", Builder.Add<ParticleEmitter>(b.Obj(n, null, false)).transform }).ToArray()));
 		return map;
 	}
 

@@ -74,7 +74,6 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 
 	public virtual void DestroyVisuals(IRoom owningRoom)
 	{
-		Character.Cleanup();
 	}
 
 	public virtual void EnterTransitionBegin() { }
@@ -106,6 +105,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 
 	public virtual void Cleanup()
 	{
+		Character.Cleanup();
 		spawnCoroutine.Stop();
 		spawnCoroutine = null;
 		frozenCoroutine.Stop();
