@@ -23,13 +23,14 @@ public class ShopTests : System.IDisposable
 	}
 
 	/// <summary>
-	/// Ends the world as the pause menu's quit does (its kept objects first, so that the player
-	/// unbinds from a live input manager), then the scene.
+	/// Ends a world left running as the pause menu's quit does (its kept objects first, so that
+	/// the player unbinds from a live input manager), then the scene.
 	/// </summary>
 	public void Dispose()
 	{
 		foreach(var name in new[] { "Services", "Rendering", "Player(Clone)" })
-			UnityEngine.Object.Destroy(UnityEngine.GameObject.Find(name));
+			if(UnityEngine.GameObject.Find(name) != null)
+				UnityEngine.Object.Destroy(UnityEngine.GameObject.Find(name));
 		UnityEngine.Engine.Frame();
 		Game.Tests.TestBed.NewScene();
 	}
@@ -40,7 +41,7 @@ public class ShopTests : System.IDisposable
 	/// </summary>
 	void ContinueAt(int room, int x, int y, int gold = 0, bool artifact = false)
 	{
-		UnityEngine.Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
+		Dispose();
 		Host.Setup(save, false);
 		Run(Continue);
 		var profile = Profile.ActiveProfile;

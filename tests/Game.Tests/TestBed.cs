@@ -24,10 +24,12 @@ namespace Game.Tests
 
         /// <summary>
         /// Ends the last test's scene as a scene change does (its roots get OnDestroy, which empties
-        /// the UpdateManager), then resets the engine.
+        /// the UpdateManager), then resets the engine. An update manager of its own goes with it, so
+        /// that entries left by a scene that a reset forgot are dropped too.
         /// </summary>
         public static void NewScene()
         {
+            new GameObject("Update Manager").AddComponent<UpdateManager>();
             Engine.RegisterScene("Empty", () => { });
             Engine.LoadScene("Empty");
             Engine.Reset();
