@@ -196,6 +196,7 @@ public class ItansShoppe : MonoBehaviour, IItansShoppe
 			return;
 		}
 		Profile.Gold -= prices[(int)item];
+		Services.HUD.GetCoins();
 		Profile.Progress got = new Profile.Progress(true);
 		switch (item)
 		{

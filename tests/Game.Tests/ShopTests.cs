@@ -61,12 +61,12 @@ public class ShopTests : System.IDisposable
 	}
 
 	[Theory]
-	[InlineData(3, -1, " room 3,2 ")]
-	[InlineData(3, 1, " room 4,2 ")]
-	public void LeavingOnEitherEdgeGoesBackToItsDoor(int room, int way, string arrival)
+	[InlineData("-1 60", " room 3,2 tile 69,45 ")]
+	[InlineData("1 200", " room 4,2 tile 100,45 ")]
+	public void LeavingOnEitherEdgeGoesBackToItsDoor(string walk, string arrival)
 	{
-		EnterShop(room);
-		var line = Run("axis Horizontal " + way + " 200\nframes 200\nstatus\n")[0];
+		EnterShop(3);
+		var line = Run("axis Horizontal " + walk + "\nframes 200\nstatus\n")[0];
 		Assert.Contains(arrival, line);
 		Assert.DoesNotContain(" shop ", line);
 	}
@@ -79,8 +79,7 @@ public class ShopTests : System.IDisposable
 		EnterShop(3, gold);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\npress MenuAccept\nframes 400\nstatus\n");
 		Assert.Contains("shop Fire mode InGame \"ItanTriesToSellTheSword0\"", lines[0]);
-		Assert.Contains("shop None mode InGame \"" + said + "\"", lines[1]);
-		Assert.Equal(left, Profile.ActiveProfile.Gold);
+		Assert.Contains("coins " + left + " shop None mode InGame \"" + said + "\"", lines[1]);
 		Assert.Equal(sold, Profile.ActiveProfile.FireSwordUnlocked.Value && Profile.ActiveProfile.FireSwordBought.Value);
 	}
 
