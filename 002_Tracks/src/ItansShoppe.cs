@@ -31,7 +31,7 @@ public class ItansShoppe : MonoBehaviour, IItansShoppe
 	[SerializeField]
 	private ItanFlyCutscene _flyCutscene;
 	/// <summary>
-	/// The shown yes/no prompt while an item is selected.
+	/// The yes/no prompt, shown while an item is selected.
 	/// </summary>
 	[SerializeField]
 	private GameObject _acceptDecline;
@@ -144,10 +144,10 @@ public class ItansShoppe : MonoBehaviour, IItansShoppe
 	/// </summary>
 	private EItemSelected ItemInReach()
 	{
-		for (int i = 0; i < _itemPositions.Length; i++)
+		for (int i = 0; i < scene._itemPositions.Length; i++)
 		{
 			EItemSelected item = (EItemSelected)(i + 1);
-			if (Mathf.Abs(scene._itanPlayer.PositionFraction - _itemPositions[i]) <= _reach && !Bought(item).Value)
+			if (Mathf.Abs(scene._itanPlayer.PositionFraction - scene._itemPositions[i]) <= scene._reach && !Bought(item).Value)
 				return item;
 		}
 		return EItemSelected.None;
