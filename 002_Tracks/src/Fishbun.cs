@@ -24,9 +24,12 @@ public class Fishbun : Enemy
 		Set(Constants.Fishbun, sprite.GameObject);
 	}
 
-	public override void Cleanup()
+	/// <summary>
+	/// The sprite goes with the visuals, after the Character has put back its alpha.
+	/// </summary>
+	public override void DestroyVisuals(IRoom owningRoom)
 	{
-		base.Cleanup();
+		base.DestroyVisuals(owningRoom);
 		sprite.Destroy();
 	}
 

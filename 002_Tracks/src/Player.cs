@@ -3,15 +3,17 @@ using Core;
 using Core.Collision;
 using Input;
 using UnityEngine;
+using World.Interfaces;
 
 /// <summary>
 /// The player on the player prefab, with its Character and Position2D. It walks by the movement
 /// input through Character.Move, faces the way it walks, swings its weapon on Attack, uses the ice
 /// wand on IceWand and the portal block and wand on PortalWand, pushes what it leans on, and at
-/// zero health dies and has the room restarted.
+/// zero health dies and has the room restarted. As a world object it is put where it comes out of
+/// a room change or a restart.
 /// </summary>
 [RequireComponent(typeof(Character))]
-public class Player : MonoBehaviour, IUpdatable
+public class Player : MonoBehaviour, IUpdatable, IWorldObject
 {
 	[SerializeField] private MeleeWeapon _stick;
 	[SerializeField] private MeleeWeapon _fireSword;
@@ -24,6 +26,7 @@ public class Player : MonoBehaviour, IUpdatable
 	private Remarkable remark;
 	private Pushable leanedOn, leaning;
 	private float leanCounter;
+	private ITransportationObject entry;
 
 	public Character Character { get; private set; }
 	public PlayerAnimator Animator { get; private set; }
@@ -71,6 +74,7 @@ public class Player : MonoBehaviour, IUpdatable
 		Character.DeathCallback += Die;
 		Character.Collider.CollisionCallback += OnBodyCollision;
 		UpdateManager.Add(this, UpdateLayer.Player);
+		Services.World.AddObject(this);
 		Input.Manager.BindMovement(OnMove, Layer.Game);
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
 		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
@@ -256,4 +260,55 @@ public class Player : MonoBehaviour, IUpdatable
 		Animator.State = PlayerAnimation.Standing;
 		Input.Manager.CurrentLayer = Layer.Game;
 	}
+
+	#region IWorldObject
+	/// <summary>
+	/// The player stands still while it leaves the room.
+	/// </summary>
+	public void PreRoomTransitionBegin(ITransportationObject triggeredObject, bool restartingRoom)
+	{
+		StopFingMoving();
+	}
+
+	public void PreRoomTransitionTick(float f) { }
+	public void PreRoomTransitionEnd() { }
+
+	/// <summary>
+	/// A scroll to the next room carries the player from where it enters to where it stands.
+	/// </summary>
+	public void RoomTransitionBegin(ITransportationObject triggeredObject)
+	{
+		entry = triggeredObject.Target ?? triggeredObject;
+	}
+
+	public void RoomTransitionTick(float f)
+	{
+		Character.SetFeetPosition(Vector2.Lerp(entry.PlayerTransitionPosition, entry.PlayerPosition, f));
+	}
+
+	public void RoomTransitionEnd()
+	{
+		Character.SetFeetPosition(entry.PlayerPosition);
+	}
+
+	/// <summary>
+	/// A floor or zone change puts the player where it comes out once the old room is gone; a
+	/// restart puts it back where it came into the room.
+	/// </summary>
+	public void ZoneTransitionBegin(ITransportationObject triggeredObject, bool restartingRoom)
+	{
+		entry = restartingRoom || triggeredObject.Target == null ? triggeredObject : triggeredObject.Target;
+	}
+
+	public void ZoneTransitionFadeOutTick(float f) { }
+
+	public void ZoneTransitionFadeOutEnd()
+	{
+		Character.SetFeetPosition(entry.PlayerPosition);
+	}
+
+	public void ZoneTransitionFadeInBegin() { }
+	public void ZoneTransitionFadeInTick(float f) { }
+	public void ZoneTransitionEnd() { }
+	#endregion
 }
