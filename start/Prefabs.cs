@@ -22,9 +22,13 @@ public static class Prefabs
 			var item = (PrefabListItem)b.Obj(type.Name, null, false).AddComponent(type);
 			if(type == typeof(PlayerSpawn))
 				Builder.Set(item, "_playerPrefab", Player(b));
+			if(item is EdgeScroll)
+				Builder.Add<RectCollider>(item.gameObject, "_width", 0.5f, "_height", 0.5f, "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.TransitionTriggerer });
 			b.Fill(item);
 			Groups(b, item);
 			Containers(b, item);
+			foreach(var map in item.GetComponentsInChildren<LightMap>(true))
+				Builder.Add<MeshRenderer>(map.gameObject);
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
 		}

@@ -24,12 +24,9 @@ public class Fishbun : Enemy
 		Set(Constants.Fishbun, sprite.GameObject);
 	}
 
-	/// <summary>
-	/// The sprite goes with the visuals, after the Character has put back its alpha.
-	/// </summary>
-	public override void DestroyVisuals(IRoom owningRoom)
+	public override void Cleanup()
 	{
-		base.DestroyVisuals(owningRoom);
+		base.Cleanup();
 		sprite.Destroy();
 	}
 

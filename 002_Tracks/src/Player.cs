@@ -3,17 +3,17 @@ using Core;
 using Core.Collision;
 using Input;
 using UnityEngine;
-using World.Interfaces;
 
 /// <summary>
 /// The player on the player prefab, with its Character and Position2D. It walks by the movement
 /// input through Character.Move, faces the way it walks, swings its weapon on Attack, uses the ice
 /// wand on IceWand and the portal block and wand on PortalWand, pushes what it leans on, and at
-/// zero health dies and has the room restarted. As a world object it is put where it comes out of
-/// a room change or a restart.
+/// zero health dies and has the room restarted. In a room change it slides with the rooms to
+/// where it comes in; through a door or stairs to another floor or zone it fades out, and fades in
+/// where it comes out.
 /// </summary>
 [RequireComponent(typeof(Character))]
-public class Player : MonoBehaviour, IUpdatable, IWorldObject
+public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 {
 	[SerializeField] private MeleeWeapon _stick;
 	[SerializeField] private MeleeWeapon _fireSword;
@@ -26,7 +26,9 @@ public class Player : MonoBehaviour, IUpdatable, IWorldObject
 	private Remarkable remark;
 	private Pushable leanedOn, leaning;
 	private float leanCounter;
-	private ITransportationObject entry;
+	private World.Interfaces.ITransportationObject transition;
+	private bool restarting;
+	private Vector2 slideFrom, slideTo;
 
 	public Character Character { get; private set; }
 	public PlayerAnimator Animator { get; private set; }
@@ -261,54 +263,63 @@ public class Player : MonoBehaviour, IUpdatable, IWorldObject
 		Input.Manager.CurrentLayer = Layer.Game;
 	}
 
-	#region IWorldObject
-	/// <summary>
-	/// The player stands still while it leaves the room.
-	/// </summary>
-	public void PreRoomTransitionBegin(ITransportationObject triggeredObject, bool restartingRoom)
+	public void PreRoomTransitionBegin(World.Interfaces.ITransportationObject triggeredObject, bool restartingRoom)
 	{
-		StopFingMoving();
+		transition = triggeredObject;
+		restarting = restartingRoom;
 	}
 
 	public void PreRoomTransitionTick(float f) { }
 	public void PreRoomTransitionEnd() { }
 
 	/// <summary>
-	/// A scroll to the next room carries the player from where it enters to where it stands.
+	/// The player slides from where it is to where it comes in, e.g. from the edge it walked into
+	/// across the seam, over the room transition.
 	/// </summary>
-	public void RoomTransitionBegin(ITransportationObject triggeredObject)
+	public void RoomTransitionBegin(World.Interfaces.ITransportationObject triggeredObject)
 	{
-		entry = triggeredObject.Target ?? triggeredObject;
+		slideFrom = Position;
+		slideTo = Character.CalculatePosition(triggeredObject.Target.PlayerPosition);
 	}
 
 	public void RoomTransitionTick(float f)
 	{
-		Character.SetFeetPosition(Vector2.Lerp(entry.PlayerTransitionPosition, entry.PlayerPosition, f));
+		Character.Position = Vector2.Lerp(slideFrom, slideTo, f);
 	}
 
 	public void RoomTransitionEnd()
 	{
-		Character.SetFeetPosition(entry.PlayerPosition);
+		Character.Position = slideTo;
 	}
 
-	/// <summary>
-	/// A floor or zone change puts the player where it comes out once the old room is gone; a
-	/// restart puts it back where it came into the room.
-	/// </summary>
-	public void ZoneTransitionBegin(ITransportationObject triggeredObject, bool restartingRoom)
+	public void ZoneTransitionBegin(World.Interfaces.ITransportationObject triggeredObject, bool restartingRoom) { }
+
+	public void ZoneTransitionFadeOutTick(float f)
 	{
-		entry = restartingRoom || triggeredObject.Target == null ? triggeredObject : triggeredObject.Target;
+		Alpha = 1f - Mathf.Clamp(f * Constants.World.FloorTransitionTimeFadeOut / Constants.Player.DoorFadeOutTime, 0f, 1f);
 	}
-
-	public void ZoneTransitionFadeOutTick(float f) { }
 
 	public void ZoneTransitionFadeOutEnd()
 	{
-		Character.SetFeetPosition(entry.PlayerPosition);
+		Alpha = 0f;
 	}
 
-	public void ZoneTransitionFadeInBegin() { }
-	public void ZoneTransitionFadeInTick(float f) { }
-	public void ZoneTransitionEnd() { }
-	#endregion
+	/// <summary>
+	/// The player comes out where the target puts it; a restarted room (and the shop, which picks
+	/// the way out itself) puts it where it last came in.
+	/// </summary>
+	public void ZoneTransitionFadeInBegin()
+	{
+		Character.Position = Character.CalculatePosition((restarting ? transition : transition.Target).PlayerPosition);
+	}
+
+	public void ZoneTransitionFadeInTick(float f)
+	{
+		Alpha = Mathf.Clamp(f * Constants.World.FloorTransitionTimeFadeIn / Constants.Player.DoorFadeInTime, 0f, 1f);
+	}
+
+	public void ZoneTransitionEnd()
+	{
+		Alpha = 1f;
+	}
 }
