@@ -76,8 +76,8 @@ public class Builder
 	/// <summary>
 	/// Sets each serialized field still null to what the scene file would hold: a component of
 	/// the object itself or, failing that, on a child named after the field (one for an array;
-	/// game components filled in turn, two levels deep), a GameObject child, a blank asset of a
-	/// ScriptableObject type, or a flat curve. A field named "...Prefab" gets an inactive root.
+	/// game components filled in turn, two levels deep; a sound with a blank clip), a GameObject
+	/// child, a blank asset of a ScriptableObject type, or a flat curve. A field named "...Prefab" gets an inactive root.
 	/// </summary>
 	public T Fill<T>(T c, int depth = 2) where T : Component
 	{
@@ -97,6 +97,8 @@ public class Builder
 					value = t == typeof(Transform) ? child.transform : child.AddComponent(t);
 					if(t.Namespace != "UnityEngine")
 						Fill((Component)value, depth - 1);
+					else if(t == typeof(AudioSource))
+						((AudioSource)value).clip = new AudioClip { name = child.name, length = 1f };
 				}
 				else if(typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract)
 					value = Assets.Create(t, t.Name);

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -18,6 +19,10 @@ public static class Host
 	public static void Setup(string saveDir, bool console)
 	{
 		OnConsole = console;
+		// The update manager's lists are static: they go with the last run's scene, as its
+		// OnDestroy clears them when Unity unloads it.
+		foreach(var manager in UnityEngine.Object.FindObjectsOfType(typeof(Core.UpdateManager)))
+			typeof(Core.UpdateManager).GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null);
 		Engine.Reset();
 		Engine.PersistentDataPath = saveDir;
 		Engine.RegisterScene("Intro05", MenuScene.Build);
