@@ -91,12 +91,15 @@ public static class Prefabs
 	}
 
 	/// <summary>
-	/// The collision groups of the prefabs' own colliders: walls, push blocks (frozen by the ice
-	/// bullet), an enemy's body (a Character, which Enemy finds on itself) and torches (lit by a
-	/// burning weapon, put out by the ice bullet; with the light and glow they find on themselves).
+	/// The collision groups of the prefabs' own colliders: the hearts enemies and ice blocks drop
+	/// (picked up by the player or its weapon), walls, push blocks (frozen by the ice bullet), an
+	/// enemy's body (a Character, which Enemy finds on itself) and torches (lit by a burning
+	/// weapon, put out by the ice bullet; with the light and glow they find on themselves).
 	/// </summary>
 	static void Groups(Builder b, PrefabListItem item)
 	{
+		if(item is Enemy || item is PushBlock)
+			Builder.Set(Builder.Get(Builder.Get(item, "_heartPrefab"), "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Player, G.PlayerAttacks });
 		if(item is Wall)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
 		else if(item is PushBlock)

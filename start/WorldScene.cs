@@ -48,7 +48,7 @@ public static class WorldScene
 			"_HUD", hud.GetComponent<HUD>(),
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
 			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
-			"_cutsceneManager", b.Fill(b.Child<CutsceneManager>("CutsceneManager", services)),
+			"_cutsceneManager", b.Fill(b.Child<CutsceneManager>("CutsceneManager", services, "_cutscenes", new CutsceneManager.Entry[0])),
 			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
 			"_postProcessCamera", postProcess, "_hudCamera", hudCamera,
 			"_settings", Settings(prefabs, shadows, false), "_demoSettings", Settings(prefabs, shadows, true),

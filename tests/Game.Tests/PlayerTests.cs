@@ -59,6 +59,18 @@ public class PlayerTests
 		Assert.Contains("health 12", lines[0]);
 	}
 
+	/// <summary>
+	/// The fishbun the stick kills drops a heart (the seeded random's first draw), which heals four
+	/// quarters when the player walks onto it.
+	/// </summary>
+	[Fact]
+	public void AHeartPickedUpHeals()
+	{
+		var lines = Run("frames 400\n" + Right + "1\n" + string.Concat(Enumerable.Repeat("press Attack\nframes 28\n", 4)) + "frames 60\n" + Down + "12\n" + Right + "12\nstatus\n",
+			p => Services.Player.SetHealth(5));
+		Assert.Contains("health 9", lines[0]);
+	}
+
 	[Fact]
 	public void TheFireSwordLightsATorch()
 	{
