@@ -19,10 +19,12 @@ public static class Host
 	public static void Setup(string saveDir, bool console)
 	{
 		OnConsole = console;
-		// The update manager's lists are static: they go with the last run's scene, as its
-		// OnDestroy clears them when Unity unloads it.
-		foreach(var manager in UnityEngine.Object.FindObjectsOfType(typeof(Core.UpdateManager)))
-			typeof(Core.UpdateManager).GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null);
+		// A new run starts as a new program does: the update manager's static lists gone with the
+		// last run's scene (its OnDestroy touches only them), and no sprite layer paused.
+		typeof(Core.UpdateManager).GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Core.UpdateManager)), null);
+		foreach(SpriteLayer layer in Enum.GetValues(typeof(SpriteLayer)))
+			SpriteAnimationPump.SetPause(layer, false);
 		Engine.Reset();
 		Engine.PersistentDataPath = saveDir;
 		Engine.RegisterScene("Intro05", MenuScene.Build);

@@ -14,8 +14,8 @@ public class PlayerTests
 	const string Right = "axis Horizontal 1 ", Left = "axis Horizontal -1 ", Up = "axis Vertical 1 ", Down = "axis Vertical -1 ";
 
 	/// <summary>
-	/// Enters the world on a new save, gives the profile the tools named, runs the script and
-	/// returns its status lines.
+	/// Enters the world on a new save, lets the test change the profile or the player (give it
+	/// tools), runs the script and returns its status lines.
 	/// </summary>
 	static string[] Run(string script, System.Action<Profile> profile = null)
 	{
