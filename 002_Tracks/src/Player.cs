@@ -97,8 +97,8 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 
 	/// <summary>
 	/// Walks one step by this frame's movement input, unless the room is changing; the input is
-	/// used once and cleared. Leaning
-	/// on the same pushable for PushWaitTime pushes it one tile the way the player faces.
+	/// used once and cleared. Leaning on the same pushable for PushWaitTime pushes it one tile the
+	/// way the player faces.
 	/// </summary>
 	public void Tick()
 	{
@@ -185,7 +185,14 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 	{
 		if (action == InputAction.Pressed && !IsDying)
 		{
-			(ActiveTeleportTarget == null ? TeleportTarget : TeleportWand).Use(Facing, ActiveTeleportTarget == null ? Character.FeetPosition : Character.Center);
+			if (ActiveTeleportTarget == null)
+			{
+				TeleportTarget.Use(Facing, Character.FeetPosition);
+			}
+			else
+			{
+				TeleportWand.Use(Facing, Character.Center);
+			}
 		}
 	}
 
