@@ -81,6 +81,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
 		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
 		Input.Manager.Bind("PortalWand", OnPortalWand, Layer.Game);
+		Input.Manager.Bind("Tippsie", OnTippsie, Layer.Game);
 	}
 
 	void OnDestroy()
@@ -90,6 +91,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Unbind("Attack", OnAttack);
 		Input.Manager.Unbind("IceWand", OnIceWand);
 		Input.Manager.Unbind("PortalWand", OnPortalWand);
+		Input.Manager.Unbind("Tippsie", OnTippsie);
 	}
 
 	public void Initialize() { }
@@ -193,6 +195,18 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 			{
 				TeleportWand.Use(Facing, Character.Center);
 			}
+		}
+	}
+
+	/// <summary>
+	/// The Tippsie button opens Tippsie's tips, unless a room change has locked them.
+	/// </summary>
+	private void OnTippsie(InputAction action)
+	{
+		TippsiesTips tips = Services.WorldCamera.InfoScreen.TippsiesTips;
+		if (action == InputAction.Pressed && !IsDying && !tips.IsLocked)
+		{
+			tips.Begin();
 		}
 	}
 
