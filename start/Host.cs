@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -18,6 +19,12 @@ public static class Host
 	public static void Setup(string saveDir, bool console)
 	{
 		OnConsole = console;
+		// A new run starts as a new program does: the update manager's static lists gone with the
+		// last run's scene (its OnDestroy touches only them), and no sprite layer paused.
+		typeof(Core.UpdateManager).GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Core.UpdateManager)), null);
+		foreach(SpriteLayer layer in Enum.GetValues(typeof(SpriteLayer)))
+			SpriteAnimationPump.SetPause(layer, false);
 		Engine.Reset();
 		Engine.PersistentDataPath = saveDir;
 		Engine.RegisterScene("Intro05", MenuScene.Build);
@@ -103,7 +110,7 @@ public static class Host
 		else if(Services.World != null)
 			s += WorldStatus();
 		var texts = UnityEngine.Object.FindObjectsOfType(typeof(TextMesh)).Cast<TextMesh>()
-			.Where(t => !string.IsNullOrEmpty(t.text)).Select(t => " \"" + t.text.Replace("\n", "|") + "\"");
+			.Where(t => !string.IsNullOrEmpty(t.text) && t.transform.lossyScale.x != 0f).Select(t => " \"" + t.text.Replace("\n", "|") + "\"");
 		return s + string.Concat(texts);
 	}
 
@@ -153,8 +160,39 @@ public static class Host
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
 		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
+<<<<<<< HEAD
 		if(world.ItansShoppe != null && world.ItansShoppe.IsInItan)
 			s += " shop " + ((ItansShoppe)world.ItansShoppe).SelectedItem;
 		return s + " mode " + Input.Manager.CurrentLayer;
+=======
+		s += " mode " + Input.Manager.CurrentLayer;
+		var pause = (PauseMenuController)UnityEngine.Object.FindObjectsOfType(typeof(PauseMenuController)).First();
+		if(GameObject.Find("CardInfoScreen") != null)
+			s += " screen CardInfoScreen";
+		else if(pause.Layer != PauseMenuLayer.Layer._NUM)
+			s += string.Format(CultureInfo.InvariantCulture, " pause {0} entry {1} sound {2:0.0} music {3:0.0}", pause.Layer,
+				((PauseMenuObject)Builder.Get(pause.ActualLayer, "currentSelectable")).name, AudioManager.SoundMultiplier, MusicPlayer.MusicMultiplier);
+		return s + (Input.Manager.CurrentLayer == Input.Layer.Map ? MapStatus() : "");
+	}
+
+	/// <summary>
+	/// The rooms the open map draws, read off its texture (one pixel a tile, a room part 17 by 13
+	/// one room in from the edges), the player's room marked with a star.
+	/// </summary>
+	static string MapStatus()
+	{
+		var map = (Map)UnityEngine.Object.FindObjectsOfType(typeof(Map)).First();
+		var pixels = (Color[])Builder.Get(((Renderer)Builder.Get(map, "_renderer")).material.mainTexture, "pixels");
+		var here = (Color)Builder.Get(map, "_playerRoomColor");
+		string s = " map";
+		for(int y = 0; y < 8; y++)
+			for(int x = 0; x < 7; x++)
+			{
+				var part = Enumerable.Range(0, 17 * 13).Select(i => pixels[((y + 1) * 13 - 1 + i / 17) * 153 + (x + 1) * 17 + 1 + i % 17]).Where(c => c.a > 0).ToList();
+				if(part.Count > 0)
+					s += " " + x + "," + y + (part.Contains(here) ? "*" : "");
+			}
+		return s;
+>>>>>>> main
 	}
 }

@@ -81,6 +81,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
 		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
 		Input.Manager.Bind("PortalWand", OnPortalWand, Layer.Game);
+		Input.Manager.Bind("Tippsie", OnTippsie, Layer.Game);
 	}
 
 	void OnDestroy()
@@ -90,20 +91,22 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Unbind("Attack", OnAttack);
 		Input.Manager.Unbind("IceWand", OnIceWand);
 		Input.Manager.Unbind("PortalWand", OnPortalWand);
+		Input.Manager.Unbind("Tippsie", OnTippsie);
 	}
 
 	public void Initialize() { }
 	public void Cleanup() { }
 
 	/// <summary>
-	/// Walks one step by this frame's movement input; the input is used once and cleared. Leaning
-	/// on the same pushable for PushWaitTime pushes it one tile the way the player faces.
+	/// Walks one step by this frame's movement input, unless the room is changing; the input is
+	/// used once and cleared. Leaning on the same pushable for PushWaitTime pushes it one tile the
+	/// way the player faces.
 	/// </summary>
 	public void Tick()
 	{
 		Character.Tick();
 		leaning = null;
-		if (moveDirection != Vector2.zero && !Character.IsKnocked && !IsDying && !CurrentWeapon.IsAttacking)
+		if (moveDirection != Vector2.zero && !Character.IsKnocked && !IsDying && !CurrentWeapon.IsAttacking && !Services.World.TransitionActive)
 		{
 			Facing = Core.Utility.Position.GeneralDirectionFromVector(moveDirection);
 			Animator.LookDirection = Facing;
@@ -184,7 +187,26 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 	{
 		if (action == InputAction.Pressed && !IsDying)
 		{
-			(ActiveTeleportTarget == null ? TeleportTarget : TeleportWand).Use(Facing, ActiveTeleportTarget == null ? Character.FeetPosition : Character.Center);
+			if (ActiveTeleportTarget == null)
+			{
+				TeleportTarget.Use(Facing, Character.FeetPosition);
+			}
+			else
+			{
+				TeleportWand.Use(Facing, Character.Center);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The Tippsie button opens Tippsie's tips, unless a room change has locked them.
+	/// </summary>
+	private void OnTippsie(InputAction action)
+	{
+		TippsiesTips tips = Services.WorldCamera.InfoScreen.TippsiesTips;
+		if (action == InputAction.Pressed && !IsDying && !tips.IsLocked)
+		{
+			tips.Begin();
 		}
 	}
 

@@ -5,10 +5,11 @@ using Xunit;
 
 /// <summary>
 /// The World scene entered from the main menu as the start program runs it (start/world.txt):
-/// the player at the spawn, a room's edge, a zone door with the zone's music, and the HUD.
+/// the player at the spawn, a room's edge, a zone door with the zone's music, a cutscene, and the
+/// HUD.
 /// </summary>
 [Collection("Engine")]
-public class WorldSceneTests
+public class WorldSceneTests : System.IDisposable
 {
 	/// <summary>
 	/// Play, the first save slot, then the Load and World scenes.
@@ -21,23 +22,31 @@ public class WorldSceneTests
 	const string ToCave = ToEdge + "frames 60\naxis Vertical -1 12\naxis Horizontal 1 180\nframes 120\naxis Horizontal 1 150\n";
 
 	/// <summary>
-	/// Ends the last test's scenes (the player first, as quitting to the menu does), starts the menu with a fresh save folder, lets the global profile be changed, and runs the
+	/// Starts the menu with a fresh save folder, lets the global profile be changed, and runs the
 	/// script; returns the status lines.
 	/// </summary>
 	static string[] Run(string script, System.Action<GlobalProfile> global = null)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "world-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
+		Game.Tests.TestBed.NewScene();
+		Host.Setup(dir, false);
+		if(global != null)
+			global(GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
+		return Lines(script);
+	}
+
+	/// <summary>
+	/// Ends the world as quitting to the menu does: the player first, then the scene.
+	/// </summary>
+	public void Dispose()
+	{
 		if(Services.Player != null)
 		{
 			Object.Destroy(Services.Player.gameObject);
 			Engine.Frame();
 		}
 		Game.Tests.TestBed.NewScene();
-		Host.Setup(dir, false);
-		if(global != null)
-			global(GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
-		return Lines(script);
 	}
 
 	static string[] Lines(string script)
@@ -71,12 +80,41 @@ public class WorldSceneTests
 	}
 
 	[Fact]
-	public void AZoneDoorFadesToTheOtherZoneWithItsMusicAndPutsThePlayerAtTheTarget()
+	public void AZoneDoorFadesToTheCaveWithItsMusicWhereASignSpeaksWhileFacedAndBackBesideTheDoor()
 	{
-		var lines = Run(Enter + ToCave + "frames 60\nstatus\nframes 120\nstatus\n");
-		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 64,19 facing Right health 12 music CAVE:FadeIn", lines[0]);
+		var line = Run(Enter + ToCave + "frames 60\nstatus\n")[0];
+		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Right health 12 music CAVE:FadeIn", line);
+		Assert.InRange(Services.Player.Animator.Alpha, 0f, 0.99f);
+		Assert.InRange(Services.WorldCamera.Curtains.Left.localScale.x, 0.01f, (float)Builder.Get(Services.WorldCamera.Curtains, "targetWidth") - 0.01f);
+		var lines = new[] { line }.Concat(Lines("frames 120\nstatus\naxis Horizontal -1 20\nframes 60\nstatus\nframes 200\nstatus\n")).ToArray();
 		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Right health 12 music CAVE:Playing", lines[1]);
+		Assert.EndsWith("mode InGame \"Mind the dark.\"", lines[1]);
+		Assert.Contains("zone CAVE floor 0 room 0,0 tile 21,19 facing Left health 12 music CAVE:FadeOut", lines[2]);
+		Assert.EndsWith("mode InGame", lines[2]);
+		Assert.Contains("zone MAINPATH floor 0 room 2,0 tile 63,19 facing Left health 12 music  hud", lines[3]);
 		Assert.Equal(1f, Services.Player.Animator.Alpha);
+	}
+
+	[Fact]
+	public void ACutsceneTriggerStartsItsCutsceneOnceItsStepsAdvanceOnAcceptOrAttack()
+	{
+		var lines = Run(Enter + ToCave + "frames 180\naxis Vertical 1 24\naxis Horizontal 1 36\nframes 90\nstatus\npress MenuAccept\nframes 60\nstatus\n"
+			+ "press Attack\nframes 200\nstatus\naxis Horizontal -1 30\naxis Horizontal 1 30\nframes 60\nstatus\n");
+		Assert.EndsWith("mode Cutscene \"It is dark in here.\"", lines[0]);
+		Assert.EndsWith("mode Cutscene \"Better go back to the path.\"", lines[1]);
+		Assert.EndsWith("mode InGame", lines[2]);
+		Assert.EndsWith("tile 23,17 facing Right health 12 music CAVE:Playing hud health 12 coins 0 mode InGame", lines[3]);
+		Assert.True(Profile.ActiveProfile.IsCutsceneWatched(20));
+	}
+
+	[Fact]
+	public void TheRoomsLightMapIsLitAroundItsLightSourceOnly()
+	{
+		Run(Enter + ToCave + "frames 180\n");
+		var map = ((global::Room)Object.FindObjectsOfType(typeof(global::Room)).Single()).LightMap;
+		Assert.True(map.GetColorAt(new Core.Point(11, 8)).r > 0.5f);
+		Assert.True(map.GetColorAt(new Core.Point(10, 8)).r > 0f);
+		Assert.Equal(Color.black, map.GetColorAt(new Core.Point(2, 2)));
 	}
 
 	[Fact]
@@ -85,5 +123,8 @@ public class WorldSceneTests
 		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
 		Assert.Contains("hud health 12 coins 0", line);
 		Assert.EndsWith("\"00:00:02\"", line);
+		Profile.ActiveProfile.Gold = 12;
+		Services.HUD.GetCoins();
+		Assert.Contains("hud health 12 coins 12", Lines("frames 180\nstatus\n")[0]);
 	}
 }
