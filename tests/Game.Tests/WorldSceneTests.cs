@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The World scene entered from the main menu as the start program runs it (start/world.txt):
-/// the player at the spawn, a room's edge, a zone door with the zone's music, a cutscene, and the
-/// HUD.
+/// the player at the spawn, a room's edge, a zone door with the zone's music and its fades, a
+/// sign, a cutscene, a light map, the camera's shake, and the HUD.
 /// </summary>
 [Collection("Engine")]
 public class WorldSceneTests : System.IDisposable
@@ -37,15 +37,10 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	/// <summary>
-	/// Ends the world as quitting to the menu does: the player first, then the scene.
+	/// Ends the world, so that the next test class finds none.
 	/// </summary>
 	public void Dispose()
 	{
-		if(Services.Player != null)
-		{
-			Object.Destroy(Services.Player.gameObject);
-			Engine.Frame();
-		}
 		Game.Tests.TestBed.NewScene();
 	}
 
@@ -115,6 +110,18 @@ public class WorldSceneTests : System.IDisposable
 		Assert.True(map.GetColorAt(new Core.Point(11, 8)).r > 0.5f);
 		Assert.True(map.GetColorAt(new Core.Point(10, 8)).r > 0f);
 		Assert.Equal(Color.black, map.GetColorAt(new Core.Point(2, 2)));
+	}
+
+	[Fact]
+	public void AnImpactShakesTheCameraUntilItsStrengthIsSpent()
+	{
+		Run(Enter + "frames 60\n");
+		var still = Services.WorldCamera.transform.position;
+		Services.CameraEffects.Impact(0.5f, 1f);
+		Lines("frames 2\n");
+		Assert.NotEqual(still, Services.WorldCamera.transform.position);
+		Lines("frames 60\n");
+		Assert.Equal(still, Services.WorldCamera.transform.position);
 	}
 
 	[Fact]
