@@ -160,11 +160,8 @@ public static class Host
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
 		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
-<<<<<<< HEAD
 		if(world.ItansShoppe != null && world.ItansShoppe.IsInItan)
 			s += " shop " + ((ItansShoppe)world.ItansShoppe).SelectedItem;
-		return s + " mode " + Input.Manager.CurrentLayer;
-=======
 		s += " mode " + Input.Manager.CurrentLayer;
 		var pause = (PauseMenuController)UnityEngine.Object.FindObjectsOfType(typeof(PauseMenuController)).First();
 		if(GameObject.Find("CardInfoScreen") != null)
@@ -193,6 +190,5 @@ public static class Host
 					s += " " + x + "," + y + (part.Contains(here) ? "*" : "");
 			}
 		return s;
->>>>>>> main
 	}
 }
