@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -24,6 +25,12 @@ public static class Host
 	public static void Setup(string saveDir, bool console)
 	{
 		OnConsole = console;
+		// A new run starts as a new program does: the update manager's static lists gone with the
+		// last run's scene (its OnDestroy touches only them), and no sprite layer paused.
+		typeof(Core.UpdateManager).GetMethod("OnDestroy", BindingFlags.Instance | BindingFlags.NonPublic)
+			.Invoke(System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Core.UpdateManager)), null);
+		foreach(SpriteLayer layer in Enum.GetValues(typeof(SpriteLayer)))
+			SpriteAnimationPump.SetPause(layer, false);
 		Engine.Reset();
 		Engine.PersistentDataPath = saveDir;
 		Engine.RegisterScene("Intro05", MenuScene.Build);
@@ -159,6 +166,8 @@ public static class Host
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
 		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
+		if(world.ItansShoppe != null && world.ItansShoppe.IsInItan)
+			s += " shop " + ((ItansShoppe)world.ItansShoppe).SelectedItem;
 		s += " mode " + Input.Manager.CurrentLayer;
 		var pause = (PauseMenuController)UnityEngine.Object.FindObjectsOfType(typeof(PauseMenuController)).First();
 		if(GameObject.Find("CardInfoScreen") != null)
