@@ -46,7 +46,7 @@ public static class Prefabs
 	/// </summary>
 	static readonly Dictionary<string, G[][]> Tagging = new Dictionary<string, G[][]>
 	{
-		{ "_bodyCollider", Tags(new[] { G.Enemy }, G.zCharacters, G.HurtBox, G.zSolidObjects, G.zSolidForEnemyAndBlocks, G.IceBullet) },
+		{ "_bodyCollider", Tags(new[] { G.Enemy }, G.Player, G.HurtBox, G.Wall, G.PushBlock, G.IceBlock, G.Torch, G.Solid, G.Crystal, G.LockedDoor, G.Bomb, G.zSolidForEnemyAndBlocks) },
 		{ "FlopFlop._attackCollider", Tags(new[] { G.Enemy }, G.Player) },
 		{ "_attackCollider", Tags(new[] { G.EnemyAttacks }, G.Player, G.Bomb) },
 		{ "_damageBox", Tags(new[] { G.EnemyAttacks }, G.Player) },
@@ -64,7 +64,8 @@ public static class Prefabs
 	}
 
 	/// <summary>
-	/// Gives the item its Position2D and, for an enemy, its Character with the body collider on a child;
+	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
+	/// player's size) on a child;
 	/// every other collider it names goes on a child of its own, and so do those of the projectiles
 	/// and prefabs it names, which are made here first; its sounds have a clip.
 	/// </summary>
@@ -72,7 +73,11 @@ public static class Prefabs
 	{
 		Builder.Add<Position2D>(item.gameObject);
 		if(item is Enemy)
-			b.Fill(Builder.Add<Character>(item.gameObject, "_bodyCollider", Collider(b, b.Obj("BodyCollider", item.gameObject), "_bodyCollider", null)));
+		{
+			var body = Collider(b, b.Obj("BodyCollider", item.gameObject), "_bodyCollider", null);
+			Builder.Set(body, "_width", 0.75f, "_height", 0.5f);
+			b.Fill(Builder.Add<Character>(item.gameObject, "_bodyCollider", body));
+		}
 		for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if(field.FieldType == typeof(Core.Collision.RectCollider))
