@@ -72,13 +72,13 @@ public class ShopTests : System.IDisposable
 	}
 
 	[Theory]
-	[InlineData(200, "ItanTriesToSellTheSword1", 0, true)]
-	[InlineData(199, "ItanNotEnoughMoney", 199, false)]
+	[InlineData(200, "Will you buy it?", 0, true)]
+	[InlineData(199, "You haven't got the coins for that.", 199, false)]
 	public void TheSwordIsSoldForItsPriceOnly(int gold, string said, int left, bool sold)
 	{
 		EnterShop(3, gold);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\npress MenuAccept\nframes 400\nstatus\n");
-		Assert.Contains("shop Fire mode InGame \"ItanTriesToSellTheSword0\"", lines[0]);
+		Assert.Contains("shop Fire mode InGame \"A fire sword. It burns what it hits.\"", lines[0]);
 		Assert.Contains("coins " + left + " shop None mode InGame \"" + said + "\"", lines[1]);
 		Assert.Equal(sold, Profile.ActiveProfile.FireSwordUnlocked.Value && Profile.ActiveProfile.FireSwordBought.Value);
 	}
@@ -91,7 +91,7 @@ public class ShopTests : System.IDisposable
 	{
 		EnterShop(4, artifact: true);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\n" + choice + "press MenuAccept\nframes 900\nstatus\n");
-		Assert.Contains("shop Raft mode InGame \"ItanTalksAboutTheRaftWithArtifact\"", lines[0]);
+		Assert.Contains("shop Raft mode InGame \"The raft flies to the forest, the temple or the volcano.\"", lines[0]);
 		Assert.Contains(" zone " + zone + " floor 0 room 0,0 ", lines[1]);
 	}
 
@@ -99,7 +99,7 @@ public class ShopTests : System.IDisposable
 	public void TheRaftWantsTheArtifact()
 	{
 		EnterShop(4);
-		Assert.Contains("shop None mode InGame \"ItanTriesToSellTheRaftWithoutArtifact0\"", Run("press MenuAccept\nframes 60\npress MenuAccept\nframes 60\nstatus\n")[0]);
+		Assert.Contains("shop None mode InGame \"Without the artifact the raft won't lift.\"", Run("press MenuAccept\nframes 60\npress MenuAccept\nframes 60\nstatus\n")[0]);
 	}
 
 	[Theory]
