@@ -5,8 +5,9 @@ using Xunit;
 
 /// <summary>
 /// The World scene entered from the main menu as the start program runs it (start/world.txt):
-/// the player at the spawn, a room's edge, a zone door with the zone's music and its fades, a
-/// sign, a cutscene, a light map, the camera's shake, and the HUD.
+/// the player at the spawn, a room's edge, a zone door with the zone's music and its fades, the
+/// main path's music from room to room, a sign, a cutscene, a light map, a torch's particles, a
+/// flash and a fade, a sparkle, the camera's shake, and the HUD.
 /// </summary>
 [Collection("Engine")]
 public class WorldSceneTests : System.IDisposable
@@ -19,7 +20,8 @@ public class WorldSceneTests : System.IDisposable
 	/// From the spawn up a tile and right into the edge of room 0,0.
 	/// </summary>
 	const string ToEdge = "axis Vertical 1 12\naxis Horizontal 1 100\n";
-	const string ToCave = ToEdge + "frames 60\naxis Vertical -1 12\naxis Horizontal 1 180\nframes 120\naxis Horizontal 1 150\n";
+	const string ToRoom2 = ToEdge + "frames 60\naxis Vertical -1 12\naxis Horizontal 1 180\nframes 120\n";
+	const string ToCave = ToRoom2 + "axis Horizontal 1 150\n";
 
 	/// <summary>
 	/// Starts the menu with a fresh save folder, lets the global profile be changed, and runs the
@@ -100,6 +102,63 @@ public class WorldSceneTests : System.IDisposable
 		Assert.EndsWith("mode InGame", lines[2]);
 		Assert.EndsWith("tile 23,17 facing Right health 12 music CAVE:Playing hud health 12 coins 0 mode InGame", lines[3]);
 		Assert.True(Profile.ActiveProfile.IsCutsceneWatched(20));
+	}
+
+	[Fact]
+	public void TheMainPathsMusicFadesInInItsRoomsAndOutInAnother()
+	{
+		var lines = Run(Enter + ToRoom2 + "axis Vertical -1 60\naxis Horizontal 1 200\nframes 60\naxis Vertical -1 40\nframes 60\nstatus\naxis Vertical -1 160\nframes 60\nstatus\n"
+			+ "axis Horizontal 1 200\nstatus\nframes 100\nstatus\naxis Horizontal -1 40\nframes 10\nstatus\n");
+		Assert.Contains("room 3,1 tile 69,27 facing Down health 12 music  hud", lines[0]);
+		Assert.Contains("room 3,2 tile 69,40 facing Down health 12 music MAINPATH_AMB:Playing,MAINPATH:Playing hud", lines[1]);
+		Assert.Contains("room 3,2 tile 84,40 facing Right health 12 music MAINPATH_AMB:Playing,MAINPATH:FadeOut hud", lines[2]);
+		Assert.Contains("room 4,2 tile 86,40 facing Right health 12 music MAINPATH_AMB:Playing hud", lines[3]);
+		Assert.Contains("room 4,2 tile 84,40 facing Left health 12 music MAINPATH_AMB:Playing,MAINPATH:FadeIn hud", lines[4]);
+	}
+
+	[Fact]
+	public void ATorchsParticlesComeAndGoWithItsRoom()
+	{
+		Run(Enter + "frames 60\n");
+		var emitter = Object.FindObjectsOfType(typeof(ParticleEmitter)).Cast<ParticleEmitter>().Single(e => e.name == "Torch(Clone)");
+		Assert.False(emitter.emit);
+		Lines(ToEdge + "frames 60\n");
+		Assert.True(emitter == null);
+	}
+
+	[Fact]
+	public void AFlashFallsBackAndAFadeOutDarkensTheOverlayUntilAFadeIn()
+	{
+		Run(Enter + "frames 60\n");
+		var overlay = Services.PostProcessCamera.Overlay;
+		overlay.Flash(2f, 0.1f);
+		Services.PostProcessCamera.FadeOut(0.5f);
+		Lines("frames 3\n");
+		Assert.InRange((float)Builder.Get(overlay, "flashMix"), 0.1f, 1.9f);
+		Assert.InRange(overlay.Multiplier, 0.1f, 0.9f);
+		Lines("frames 60\n");
+		Assert.Equal(0f, (float)Builder.Get(overlay, "flashMix"));
+		Assert.Equal(0f, overlay.Multiplier);
+		Services.PostProcessCamera.FadeIn(0.5f);
+		Lines("frames 60\n");
+		Assert.Equal(1f, overlay.Multiplier);
+	}
+
+	/// <summary>
+	/// The pad's trigger is activated at once: stepping on a pad is the room objects' job.
+	/// </summary>
+	[Fact]
+	public void APadsTriggerUnlockingSendsASparkleToTheGateItOpens()
+	{
+		Run(Enter + ToRoom2);
+		((TriggerPad)Object.FindObjectsOfType(typeof(TriggerPad)).Single()).Trigger.Activate();
+		Lines("frames 5\n");
+		var sparkle = (Sparkle)Object.FindObjectsOfType(typeof(Sparkle)).Single();
+		Assert.False(sparkle.HasEnded);
+		Lines("frames 60\n");
+		Assert.True(sparkle.HasEnded);
+		var gate = (Gate)Object.FindObjectsOfType(typeof(Gate)).Single();
+		Assert.Equal(gate.transform.position + new Vector3(0.5f, -0.5f), sparkle.transform.position);
 	}
 
 	[Fact]
