@@ -88,10 +88,10 @@ public class EnemyTests
 	[Fact]
 	public void TheIceWandFreezesAnEnemyThatStandsStillShakesAndThaws()
 	{
-		World(1, "{405 18 19}\n");
+		World(1, "{405 22 19}\n");
 		var turnip = Find<Turnip>();
 		Profile.ActiveProfile.IceWandUnlocked = new Profile.Progress(true);
-		Run("axis Horizontal -1 1\npress IceWand\nframes 15\n");
+		Run("axis Horizontal 1 1\npress IceWand\nframes 30\n");
 		Assert.True(turnip.IsFrozen);
 		var at = turnip.Position;
 		var sprite = turnip.Character.ShadowSprite.GameObject.transform.parent.GetComponentsInChildren<PackedSprite>(true).First(p => p.name.StartsWith("Turnip")).transform;
