@@ -12,8 +12,8 @@ using Xunit;
 public class EnemyTests
 {
 	/// <summary>
-	/// Builds the world from a level of one row of rooms holding the given objects inside walls, enters it
-	/// from the menu and runs the script after.
+	/// Builds the world from a level of one row of rooms inside walls holding the given objects,
+	/// enters it from the menu and runs the script after.
 	/// </summary>
 	static void World(int rooms, string objects, string script = "")
 	{
@@ -25,8 +25,14 @@ public class EnemyTests
 		File.WriteAllText(Host.Level = Path.Combine(dir, "CAVE1.txt"), map + string.Concat(walls.Select(w => "{101 " + w + " image 0}\n")) + "{901 20 19}\n" + objects);
 		Game.Tests.TestBed.NewScene();
 		Host.Setup(dir, false);
-		Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 30\n" + script);
-		Host.Level = null;
+		try
+		{
+			Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 30\n" + script);
+		}
+		finally
+		{
+			Host.Level = null;
+		}
 	}
 
 	/// <summary>
