@@ -65,9 +65,9 @@ public static class Prefabs
 
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
-	/// player's size) on a child;
-	/// every other collider it names goes on a child of its own, and so do those of the projectiles
-	/// and prefabs it names, which are made here first; its sounds have a clip.
+	/// player's size) on a child; every other collider it names goes on a child of its own, and so
+	/// do those of the projectiles and prefabs it names, which are made here first; its sounds have
+	/// a clip.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{
@@ -80,7 +80,7 @@ public static class Prefabs
 		}
 		for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if(field.FieldType == typeof(Core.Collision.RectCollider))
+				if(field.FieldType == typeof(RectCollider))
 					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item.gameObject), field.Name, type.Name));
 				else if(field.FieldType == typeof(AudioSource[]) || field.FieldType == typeof(AudioSource))
 				{
@@ -96,12 +96,12 @@ public static class Prefabs
 				}
 	}
 
-	static Core.Collision.RectCollider Collider(Builder b, GameObject go, string field, string owner)
+	static RectCollider Collider(Builder b, GameObject go, string field, string owner)
 	{
 		if(go.GetComponent<Position2D>() == null)
 			Builder.Add<Position2D>(go);
 		var groups = Tagging.ContainsKey(owner + "." + field) ? Tagging[owner + "." + field] : Tagging.ContainsKey(field) ? Tagging[field] : Tags(new G[0]);
-		return Builder.Add<Core.Collision.RectCollider>(go, "_collisionGroupTags", groups[0], "_collidesWithGroupTags", groups[1]);
+		return Builder.Add<RectCollider>(go, "_collisionGroupTags", groups[0], "_collidesWithGroupTags", groups[1]);
 	}
 
 	/// <summary>
