@@ -161,4 +161,17 @@ public class EnemyTests
 		Assert.False(boss.IsAlive);
 		Run("frames 600\n");
 	}
+
+	[Fact]
+	public void AnExplosionLightsTheBombBesideIt()
+	{
+		World(1, "{206 24 19}\n{206 25 19}\n");
+		var bombs = Object.FindObjectsOfType(typeof(Bomb)).Cast<Bomb>().OrderBy(b => b.transform.position.x).ToArray();
+		bombs[0].Light();
+		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 5) + "\n");
+		Assert.True(bombs[0].IsDestroying);
+		Assert.False(bombs[1].IsDestroying);
+		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 30) + "\n");
+		Assert.True(bombs[1].IsDestroying);
+	}
 }
