@@ -1,3 +1,5 @@
+using System.Collections;
+using Coroutines;
 using Core;
 using Core.Collision;
 using UnityEngine;
@@ -14,6 +16,7 @@ public class Chest : PrefabListItem, IChest
 	[SerializeField] private RectCollider _collider;
 
 	private SpriteAnimation sprite;
+	private bool isOpen;
 
 	public override ObjectType Type { get { return ObjectType.Chest; } }
 	public Transform Transform { get { return transform; } }
@@ -30,7 +33,8 @@ public class Chest : PrefabListItem, IChest
 	{
 		Position2D.Set2DPositionAutoDepth(transform, tilePosition);
 		sprite = Services.AnimationManager.CreateAnimation("Chest", transform);
-		sprite.Play(Profile.ActiveProfile.IsChestOpen(owningRoom) ? "Open" : "Closed");
+		isOpen = Profile.ActiveProfile.IsChestOpen(owningRoom);
+		sprite.Play(isOpen ? "Open" : "Closed");
 		_collider.Tag = this;
 		MechaItan.Chest = this;
 	}
@@ -71,18 +75,80 @@ public class Chest : PrefabListItem, IChest
 
 	private void Collided(RectCollider self, RectCollider other)
 	{
-		if (other.Tag is MeleeWeapon)
+		if (other.Tag is MeleeWeapon && !isOpen)
 		{
 			Open();
 		}
 	}
 
 	/// <summary>
-	/// Opens the chest and hands out its prize (Pauser.Chest and the InfoScreen for items, gold
-	/// for coins, then Profile.OpenChestInCurrentRoom).
+	/// Opens the chest for good (Profile.OpenChestInCurrentRoom) and hands out its prize: gold for
+	/// coins, the item itself and its InfoScreen for the others.
 	/// </summary>
 	private void Open()
 	{
-		throw new System.NotImplementedException();
+		isOpen = true;
+		sprite.Play("Open");
+		Profile profile = Profile.ActiveProfile;
+		profile.OpenChestInCurrentRoom();
+		switch ((ChestPrize)Contents)
+		{
+			case ChestPrize.OneHundred:
+			case ChestPrize.TwoHundred:
+				profile.Gold += Contents * 100;
+				Services.HUD.GetCoins();
+				Services.Player.HasOpenedMoneyChestRecently = true;
+				break;
+			case ChestPrize.Artifact:
+				profile.GotArtifact = new Profile.Progress(true);
+				break;
+			case ChestPrize.HeartPiece:
+				ShowItem(InfoScreen.Screen.Paper);
+				break;
+			case ChestPrize.Map:
+				profile.NumMaps++;
+				ShowItem(InfoScreen.Screen.Map);
+				break;
+			case ChestPrize.Fire:
+				profile.FireSwordUnlocked = new Profile.Progress(true);
+				ShowItem(InfoScreen.Screen.FireSword);
+				break;
+			case ChestPrize.Portal:
+				profile.PortalWandUnlocked = new Profile.Progress(true);
+				ShowItem(InfoScreen.Screen.PortalWand);
+				break;
+			case ChestPrize.Ice:
+				profile.IceWandUnlocked = new Profile.Progress(true);
+				ShowItem(InfoScreen.Screen.IceWand);
+				break;
+			default:
+				if (Contents >= (int)ChestPrize.CardStart && Contents <= (int)ChestPrize.CardEnd)
+				{
+					GlobalProfile.Instance.UnlockCard(CardIndex);
+					ShowItem(InfoScreen.Screen.Card);
+				}
+				break;
+		}
+	}
+
+	/// <summary>
+	/// The player holds the item up while the game stands in chest mode, until the InfoScreen ends
+	/// the pose.
+	/// </summary>
+	private void ShowItem(InfoScreen.Screen screen)
+	{
+		Services.Player.Animator.State = PlayerAnimation.GainItem;
+		Pauser.Chest();
+		Services.WorldCamera.InfoScreen.Begin(screen, this);
+		Services.CoroutineManager.StartCoroutine(WaitForItemShown(), null, CoroutineLayer.MapPlayerItem);
+	}
+
+	private IEnumerator WaitForItemShown()
+	{
+		while (Services.Player.Animator.State == PlayerAnimation.GainItem)
+		{
+			yield return null;
+		}
+		Pauser.Game();
 	}
 }
