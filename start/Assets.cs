@@ -15,6 +15,8 @@ public static class Assets
 		foreach(var field in typeof(Constants).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
 			if(typeof(ScriptableObject).IsAssignableFrom(field.FieldType))
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
+		// The player steps off a stair one tile below it, not onto it (the asset's defaults are zero).
+		Builder.Set(Builder.Get(constants, "_stair"), "_stairUpExitOffset", new Vector2(0f, 1f), "_stairDownExitOffset", new Vector2(0f, 1f));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		return constants;
 	}

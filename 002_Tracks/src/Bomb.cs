@@ -125,6 +125,7 @@ public class Bomb : PrefabListItem, IRoomObject
 		_explosionCollider.Position = _collider.Center - new Vector2(_explosionCollider.Width, _explosionCollider.Height) * 0.5f;
 		_explosionCollider.CollisionCallback += Exploded;
 		_explosionCollider.Register();
+		((Room)Services.World.ActiveRoom).CheckBombables(_collider.Center);
 		yield return null;
 		_explosionCollider.Unregister();
 		_explosionCollider.CollisionCallback -= Exploded;

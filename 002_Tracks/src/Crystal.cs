@@ -48,14 +48,19 @@ public class Crystal : PrefabListItem, ICrystal, ITriggerObject
 	{
 		_collider.CollisionCallback += Collided;
 		_collider.Register();
+		Trigger.Group.TriggerObjects.Add(this);
 	}
 
 	public void PreExitBegin()
 	{
+		Trigger.Group.TriggerObjects.Remove(this);
 		_collider.CollisionCallback -= Collided;
 		_collider.Unregister();
-		activeCoroutine.Stop();
-		activeCoroutine = null;
+		if (activeCoroutine != null)
+		{
+			activeCoroutine.Stop();
+			activeCoroutine = null;
+		}
 	}
 
 	public void PreExitTick(float f) { }

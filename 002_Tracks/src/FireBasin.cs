@@ -55,10 +55,18 @@ public class FireBasin : PrefabListItem, ITriggerObject
 	{
 		_triggerCollider.CollisionCallback += Collided;
 		_triggerCollider.Register();
+		if (Trigger != null)
+		{
+			Trigger.Group.TriggerObjects.Add(this);
+		}
 	}
 
 	public void PreExitBegin()
 	{
+		if (Trigger != null)
+		{
+			Trigger.Group.TriggerObjects.Remove(this);
+		}
 		_triggerCollider.CollisionCallback -= Collided;
 		_triggerCollider.Unregister();
 	}
