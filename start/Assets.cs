@@ -22,6 +22,7 @@ public static class Assets
 		Builder.Set(Builder.Get(constants, "_stair"), "_stairUpExitOffset", new Vector2(0f, 1f), "_stairDownExitOffset", new Vector2(0f, 1f));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
+		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_moveSpeed", 5f);
 		return constants;
 	}
 
