@@ -68,7 +68,7 @@ public static class Assets
 			"TeleportTargetFrozen", "TeleportTargetGlow", "TeleportTargetTeleport", "TitanFallImpact", "PushBlockDustHorizontal", "PushBlockDustVertical" };
 		var map = (ParticleSystemMap)Create(typeof(ParticleSystemMap), "ParticleSystemMap");
 		Builder.Set(map, "_entries", Table("ParticleSystemMap+TableEntry", names.Select(n => new object[] { "_id", n, "_poolSize", 1,
-			"_sprite", b.Child<ParticleEmitter>("Emitter", b.Obj(n, null, false)).transform.parent }).ToArray()));
+			"_sprite", Builder.Add<ParticleEmitter>(b.Obj(n, null, false)).transform }).ToArray()));
 		return map;
 	}
 

@@ -77,7 +77,7 @@ public class Builder
 	/// Sets each serialized field still null to what the scene file would hold: a component of
 	/// the object itself or, failing that, on a child named after the field (one for an array;
 	/// game components filled in turn, two levels deep), a GameObject child, a blank asset of a
-	/// ScriptableObject type, or a flat curve. A field named "...Prefab" gets an inactive root.
+	/// ScriptableObject type, or a flat curve. A sound gets a blank clip a second long. A field named "...Prefab" gets an inactive root.
 	/// </summary>
 	public T Fill<T>(T c, int depth = 2) where T : Component
 	{
@@ -95,6 +95,8 @@ public class Builder
 				{
 					var child = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
 					value = t == typeof(Transform) ? child.transform : child.AddComponent(t);
+					if(value is AudioSource)
+						((AudioSource)value).clip = new AudioClip { name = child.name, length = 1f };
 					if(t.Namespace != "UnityEngine")
 						Fill((Component)value, depth - 1);
 				}

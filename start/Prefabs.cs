@@ -19,6 +19,11 @@ public static class Prefabs
 		foreach(var type in types)
 		{
 			var item = (PrefabListItem)b.Obj(type.Name, null, false).AddComponent(type);
+			if(type.Name == "Torch")
+			{
+				Builder.Add<LightSource>(item.gameObject);
+				Builder.Add<Animation>(item.gameObject);
+			}
 			if(type == typeof(PlayerSpawn))
 				Builder.Set(item, "_playerPrefab", Player(b));
 			b.Fill(item);
