@@ -20,9 +20,11 @@ public static class Assets
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
 		// The player steps off a stair one tile below it, not onto it (the asset's defaults are zero).
 		Builder.Set(Builder.Get(constants, "_stair"), "_stairUpExitOffset", new Vector2(0f, 1f), "_stairDownExitOffset", new Vector2(0f, 1f));
+		// The player's asset: three hearts of four quarters, the feet at the body collider's centre.
+		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_feetOffset", new Vector2(0.375f, 0.25f));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
-		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_moveSpeed", 5f);
+		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
 		return constants;
 	}
 

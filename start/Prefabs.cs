@@ -3,6 +3,7 @@ using System.Linq;
 using Core.Collision;
 using UnityEngine;
 using World.Settings;
+using G = Core.Collision.CollisionGroups;
 
 /// <summary>
 /// The prefabs of the World scene, kept inactive: one for each ObjectType that a class of the
@@ -19,18 +20,13 @@ public static class Prefabs
 		foreach(var type in types)
 		{
 			var item = (PrefabListItem)b.Obj(type.Name, null, false).AddComponent(type);
-			if(type.Name == "Torch")
-			{
-				Builder.Add<LightSource>(item.gameObject);
-				Builder.Add<Animation>(item.gameObject);
-			}
 			if(type == typeof(PlayerSpawn))
 				Builder.Set(item, "_playerPrefab", Player(b));
+			if(item is EdgeScroll)
+				Builder.Add<RectCollider>(item.gameObject, "_width", 0.5f, "_height", 0.5f, "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.TransitionTriggerer });
 			b.Fill(item);
-			Groups(item);
-			foreach(var pushable in item.GetComponentsInChildren<Pushable>(true))
-				foreach(var name in new[] { "Collider", "Reserver" })
-					b.Child<Core.Collision.RectCollider>(name, (GameObject)Builder.Get(pushable, "_containerPrefab"));
+			Groups(b, item);
+			Containers(b, item);
 			foreach(var map in item.GetComponentsInChildren<LightMap>(true))
 				Builder.Add<MeshRenderer>(map.gameObject);
 			if(!items.ContainsKey(item.Type))
@@ -39,59 +35,105 @@ public static class Prefabs
 		return items.Values.ToArray();
 	}
 
+	/// <summary>
+	/// The player: its body collider (centred on the feet, which Constants.Player's FeetOffset
+	/// puts at the collider's centre), the "Stick" and the "Sword" with their attack colliders, the
+	/// wands with their bullets, and the portal block tool with the block.
+	/// </summary>
 	static Player Player(Builder b)
 	{
 		var player = b.Obj("Player", null, false);
 		Builder.Add<Position2D>(player);
-		Groups(b.Fill(Builder.Add<Character>(player)));
-		return b.Fill(Builder.Add<Player>(player, "_stick", Tool<Stick>(b, player, ETool.Stick), "_fireSword", Tool<MeleeWeapon>(b, player, ETool.FireSword),
-			"_iceWand", Tool<Tool>(b, player, ETool.IceWand), "_teleportWand", Tool<Tool>(b, player, ETool.TeleportWand),
-			"_teleportTarget", Tool<Tool>(b, player, ETool.TeleportWand)));
+		b.Fill(Builder.Add<Character>(player, "_bodyCollider", Collider(b, "BodyCollider", player, 0.75f, 0.5f,
+			new[] { G.Player, G.HurtBox, G.PressurePadTriggerer, G.TransitionTriggerer },
+			G.Wall, G.PushBlock, G.IceBlock, G.LockedDoor, G.Crystal, G.Torch, G.Solid, G.BombWall, G.Reserver)));
+		var target = b.Obj("TeleportTarget", null, false);
+		Builder.Add<TeleportTarget>(target, "_collider", Collider(b, "Collider", target, 1f, 1f, null, G.Player, G.Enemy, G.IceBullet, G.PushblockReserver, G.EnemyOnlyReserver));
+		b.Fill(target.GetComponent<TeleportTarget>());
+		Containers(b, target.transform);
+		return b.Fill(Builder.Add<Player>(player, "_stick", Weapon<Stick>(b, player, "Stick", ETool.Stick), "_fireSword", Weapon<MeleeWeapon>(b, player, "Sword", ETool.FireSword),
+			"_iceWand", Tool<Wand>(b, player, ETool.IceWand, "_bulletPrefab", Bullet<IceBullet>(b, G.Enemy, G.Wall, G.PushBlock, G.Torch, G.TeleportTarget, G.Solid, G.Crystal, G.LockedDoor)),
+			"_teleportWand", Tool<Wand>(b, player, ETool.TeleportWand, "_bulletPrefab", Bullet<TeleportWandBullet>(b, G.Enemy, G.Wall, G.PushBlock, G.TeleportTarget, G.Solid, G.Crystal, G.LockedDoor)),
+			"_teleportTarget", Tool<TeleportWandTarget>(b, player, ETool.TeleportWand, "_targetPrefab", target.GetComponent<TeleportTarget>())));
 	}
 
-	static T Tool<T>(Builder b, GameObject player, ETool tool) where T : Tool
+	static T Tool<T>(Builder b, GameObject player, ETool tool, params object[] fields) where T : Tool
 	{
-		return Groups(b.Fill(b.Child<T>(tool.ToString(), player, "_tool", tool)));
+		return b.Fill(b.Child<T>(tool.ToString(), player, fields.Concat(new object[] { "_tool", tool }).ToArray()));
 	}
 
-	static CollisionGroups[] G(params CollisionGroups[] groups)
+	static T Weapon<T>(Builder b, GameObject player, string name, ETool tool) where T : MeleeWeapon
 	{
-		return groups;
+		var weapon = b.Obj(name, player);
+		return Builder.Add<T>(weapon, "_tool", tool, "_attackCollider", Collider(b, "AttackCollider", weapon, 1f, 1f, new[] { G.PlayerAttacks },
+			G.Enemy, G.Torch, G.FireBasin, G.IceMirror, G.PushBlock, G.Crystal));
+	}
+
+	static T Bullet<T>(Builder b, params G[] with) where T : Projectile
+	{
+		var bullet = b.Obj(typeof(T).Name, null, false);
+		return b.Fill(Builder.Add<T>(bullet, "_collider", Collider(b, "Collider", bullet, 0.5f, 0.5f, new[] { typeof(T) == typeof(IceBullet) ? G.IceBullet : G.TeleportBullet }, with)));
+	}
+
+	static RectCollider Collider(Builder b, string name, GameObject parent, float width, float height, G[] groups, params G[] with)
+	{
+		return b.Child<RectCollider>(name, parent, "_width", width, "_height", height, "_collisionGroupTags", groups ?? new G[0], "_collidesWithGroupTags", with);
 	}
 
 	/// <summary>
-	/// The collision groups of the prefabs' colliders: the component, its collider field, the
+	/// The "Collider" and "Reserver" that Pushable finds in its container.
+	/// </summary>
+	static void Containers(Builder b, Component item)
+	{
+		foreach(var pushable in item.GetComponentsInChildren<Pushable>(true))
+			foreach(var name in new[] { "Collider", "Reserver" })
+				b.Child<RectCollider>(name, (GameObject)Builder.Get(pushable, "_containerPrefab"));
+	}
+
+	/// <summary>
+	/// The collision groups of the room objects' colliders: the component, its collider field, the
 	/// groups the collider is in and the groups it collides with.
 	/// </summary>
-	static readonly (System.Type type, string field, CollisionGroups[] groups, CollisionGroups[] with)[] Colliders =
+	static readonly (System.Type type, string field, G[] groups, G[] with)[] RoomObjects =
 	{
-		(typeof(Character), "_bodyCollider", G(CollisionGroups.Player, CollisionGroups.PressurePadTriggerer), G(CollisionGroups.zSolidObjects)),
-		(typeof(MeleeWeapon), "_attackCollider", G(CollisionGroups.PlayerAttacks), G(CollisionGroups.Enemy, CollisionGroups.Torch, CollisionGroups.FireBasin)),
-		(typeof(Door), "_collider", G(CollisionGroups.Door), G(CollisionGroups.Player)),
-		(typeof(Door), "_lockCollider", G(CollisionGroups.LockedDoor), G()),
-		(typeof(NewStair), "_collider", G(CollisionGroups.Stair), G(CollisionGroups.Player)),
-		(typeof(Chest), "_collider", G(CollisionGroups.Solid), G(CollisionGroups.PlayerAttacks)),
-		(typeof(Gate), "_collider", G(CollisionGroups.Solid), G()),
-		(typeof(Sign), "_collider", G(CollisionGroups.Solid), G()),
-		(typeof(TriggerPad), "_collider", G(CollisionGroups.PressurePad), G(CollisionGroups.PressurePadTriggerer)),
-		(typeof(FireBasin), "_triggerCollider", G(CollisionGroups.FireBasin), G(CollisionGroups.PlayerAttacks)),
-		(Builder.Type("Torch"), "_triggerCollider", G(CollisionGroups.Torch), G(CollisionGroups.PlayerAttacks, CollisionGroups.IceBullet)),
-		(typeof(Crystal), "_collider", G(CollisionGroups.Crystal), G(CollisionGroups.PlayerAttacks)),
-		(typeof(CutTrigger), "_collider", G(), G(CollisionGroups.Player)),
-		(typeof(Block), "_collider", G(CollisionGroups.Solid), G()),
-		(typeof(Wall), "_collider", G(CollisionGroups.Wall), G()),
-		(typeof(Statue), "_collider", G(CollisionGroups.Solid), G()),
-		(typeof(Tree), "_collider", G(CollisionGroups.Solid), G()),
-		(typeof(Mirror), "_collider", G(CollisionGroups.Mirror), G()),
-		(typeof(Sand), "_collider", G(CollisionGroups.Sand), G()),
-		(typeof(SpikeFloor), "_collider", G(CollisionGroups.SpikeFloor), G()),
+		(typeof(Door), "_collider", new[] { G.Door }, new[] { G.Player }),
+		(typeof(Door), "_lockCollider", new[] { G.LockedDoor }, new G[0]),
+		(typeof(NewStair), "_collider", new[] { G.Stair }, new[] { G.Player }),
+		(typeof(Chest), "_collider", new[] { G.Solid }, new[] { G.PlayerAttacks }),
+		(typeof(Gate), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Sign), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(TriggerPad), "_collider", new[] { G.PressurePad }, new[] { G.PressurePadTriggerer }),
+		(typeof(FireBasin), "_triggerCollider", new[] { G.FireBasin }, new[] { G.PlayerAttacks }),
+		(typeof(Crystal), "_collider", new[] { G.Crystal }, new[] { G.PlayerAttacks }),
+		(typeof(CutTrigger), "_collider", new G[0], new[] { G.Player }),
+		(typeof(Block), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Statue), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Tree), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Mirror), "_collider", new[] { G.Mirror }, new G[0]),
 	};
 
-	static T Groups<T>(T c) where T : Component
+	/// <summary>
+	/// The collision groups of the prefabs' own colliders: walls, push blocks (frozen by the ice
+	/// bullet), an enemy's body (a Character, which Enemy finds on itself) and torches (lit by a
+	/// burning weapon, put out by the ice bullet; with the light and glow they find on themselves).
+	/// </summary>
+	static void Groups(Builder b, PrefabListItem item)
 	{
-		foreach(var collider in Colliders.Where(e => e.type.IsInstanceOfType(c)))
-			((RectCollider)Builder.Get(c, collider.field)).ChangeTags(collider.groups, collider.with);
-		return c;
+		foreach(var c in RoomObjects.Where(e => e.type.IsInstanceOfType(item)))
+			Builder.Set(Builder.Get(item, c.field), "_collisionGroupTags", c.groups, "_collidesWithGroupTags", c.with);
+		if(item is Wall)
+			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
+		else if(item is PushBlock)
+			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.IceBullet });
+		else if(item is Enemy && item.GetComponent<Character>() == null)
+			Builder.Add<Character>(item.gameObject, "_bodyCollider", Collider(b, "BodyCollider", item.gameObject, 0.75f, 0.5f, new[] { G.Enemy },
+				G.Player, G.Wall, G.PushBlock, G.IceBlock, G.Torch, G.Solid, G.Crystal, G.LockedDoor));
+		else if(item.Type == World.ObjectType.Torch)
+		{
+			b.Fill(Builder.Add<LightSource>(item.gameObject));
+			Builder.Add<Animation>(item.gameObject);
+			Builder.Set(Builder.Get(item, "_triggerCollider"), "_collisionGroupTags", new[] { G.Torch }, "_collidesWithGroupTags", new[] { G.PlayerAttacks, G.IceBullet });
+		}
 	}
 
 	public static World.WallShadowMap WallShadows(Builder b)
