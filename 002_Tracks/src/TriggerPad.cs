@@ -139,8 +139,12 @@ public class TriggerPad : PrefabListItem, IUpdatable, ITriggerObject
 		Trigger.Group.TriggerObjects.Add(this);
 	}
 
+	/// <summary>
+	/// Leaving the room lifts nothing: the group stays as it was left.
+	/// </summary>
 	public void PreExitBegin()
 	{
+		pressed = pressedThisFrame = false;
 		Trigger.Group.TriggerObjects.Remove(this);
 		_collider.CollisionCallback -= Collided;
 		_collider.Unregister();
