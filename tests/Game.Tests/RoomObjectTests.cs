@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using Core;
+using Core.Collision;
 using UnityEngine;
 using World.Interfaces;
 using Xunit;
@@ -12,33 +14,100 @@ using Xunit;
 public class RoomObjectTests
 {
 	/// <summary>
-	/// Saves slot 1 standing on the tile of the western zone's room (floor 0, row 0), set up as
-	/// asked, continues it from the menu, runs the script and returns the status lines.
+	/// Saves slot 1 standing on the tile of the western zone's room (floor 0, row 0), continues
+	/// it from the menu and runs the script.
 	/// </summary>
-	static string[] Play(int room, int x, int y, string script, System.Action<Profile> setup = null)
+	static string[] Play(int room, int x, int y, string script)
 	{
-		var dir = "/tmp/ro/rsave";
+		var dir = Path.Combine(Path.GetTempPath(), "room-tests", Path.GetRandomFileName());
+		// The last test's update manager goes, and its entries with it.
+		foreach(var updates in Object.FindObjectsOfType(typeof(Core.UpdateManager)))
+			Object.Destroy(((Component)updates).gameObject);
+		Engine.Frame();
 		Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
 		Host.Setup(dir, false);
 		var manager = GameObject.Find("Profile Manager").GetComponent<ProfileManager>();
 		ProfileManager.SelectedSaveIndex = 1;
 		manager.Restart();
 		manager.ActiveProfile.CurrentRoom = new RoomVariable<Point>("WESTERN", 0, room, 0, new Point(x, y));
-		if(setup != null)
-			setup(manager.ActiveProfile);
 		manager.SaveActive(true, false);
 		Host.Setup(dir, false);
+		return Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 60\n" + script);
+	}
+
+	/// <summary>
+	/// Runs more of the script; returns the status lines.
+	/// </summary>
+	static string[] Run(string script)
+	{
 		var output = new StringWriter();
-		var err = new StringWriter(); System.Console.SetError(err); var rc = Host.Run(new StringReader("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 60\n" + script), output); File.WriteAllText("/tmp/ro/err.txt", err.ToString()); Assert.Equal(0, rc);
+		Assert.Equal(0, Host.Run(new StringReader(script), output));
 		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
 	}
 
-	[Fact]
-	public void Explore()
+	static T Find<T>() where T : Object
 	{
-		var lines = Play(1, 35, 19, File.ReadAllText("/tmp/ro/script.txt"));
-		System.IO.File.WriteAllLines("/tmp/ro/explore.txt", lines);
-		foreach (var g in Object.FindObjectsOfType(typeof(Gate))) File.AppendAllText("/tmp/ro/explore.txt", "gate " + ((Gate)g).transform.position + " solid " + ((Core.Collision.RectCollider)Builder.Get(g, "_collider")).IsRegistered + " unlocked " + Profile.ActiveProfile.IsTriggerUnlocked(1, "WESTERN", 0, 1, 0) + "\n");
-		foreach (var sign in Object.FindObjectsOfType(typeof(Sign))) File.AppendAllText("/tmp/ro/explore.txt", "sign " + ((Sign)sign).transform.position + " read " + Builder.Get(sign, "isRead") + " bubble " + ((SpeechBubble)Builder.Get(sign, "speechBubble")).gameObject.active + " text " + ((TextMesh)Builder.Get(Builder.Get(sign, "speechBubble"), "_text")).text + " player " + Services.Player.Character.Center + "\n");
+		return (T)Object.FindObjectsOfType(typeof(T)).Single();
+	}
+
+	static bool Solid(Component c)
+	{
+		return ((RectCollider)Builder.Get(c, "_collider")).IsRegistered;
+	}
+
+	static bool Unlocked(int room, int group)
+	{
+		return Profile.ActiveProfile.IsTriggerUnlocked(group, "WESTERN", 0, room, 0);
+	}
+
+	[Fact]
+	public void StairsAWarpAndADoorTakeThePlayerToTheLinkedSide()
+	{
+		var lines = Play(0, 30, 15, "axis Horizontal -1 40\nframes 200\nstatus\naxis Vertical 1 30\nframes 200\nstatus\n"
+			+ "axis Vertical 1 30\nframes 200\naxis Horizontal -1 70\naxis Vertical 1 14\nframes 200\nstatus\naxis Vertical 1 36\naxis Horizontal 1 70\nframes 100\nstatus\n");
+		Assert.Contains("floor 1 room 0,0 tile 30,18 ", lines[0]);
+		Assert.Contains("floor 0 room 0,0 tile 26,16 ", lines[1]);
+		Assert.Contains("floor 0 room 1,0 tile 45,22 ", lines[2]);
+		Assert.Contains("floor 0 room 2,0 tile 52,19 ", lines[3]);
+		Assert.Contains(7, Profile.ActiveProfile.ActiveWarps);
+	}
+
+	[Fact]
+	public void APushedBlockOnThePadOpensTheGateWhichStaysOpenAfterLeavingAndComingBack()
+	{
+		Play(1, 35, 19, "");
+		Assert.True(Solid(Find<Gate>()));
+		Run("axis Horizontal 1 120\nframes 30\n");
+		Assert.False(Solid(Find<Gate>()));
+		Assert.True(Unlocked(1, 1));
+		var lines = Run("axis Horizontal -1 50\nframes 90\nstatus\naxis Horizontal 1 20\nframes 90\nstatus\n");
+		Assert.Contains("room 0,0", lines[0]);
+		Assert.Contains("room 1,0", lines[1]);
+		Assert.False(Solid(Find<Gate>()));
+	}
+
+	[Theory]
+	[InlineData(52, "room 3,0")]
+	[InlineData(56, "room 2,0 tile 66,19")]
+	public void TheLockedDoorOpensOnceThePadOfItsGroupIsPressed(int x, string reached)
+	{
+		var lines = Play(2, x, 19, "axis Horizontal 1 170\nframes 100\nstatus\n");
+		Assert.Contains(reached, lines[0]);
+		Assert.Equal(x == 52, Unlocked(2, 2));
+	}
+
+	[Theory]
+	[InlineData(0, 32, 17, "mode InGame")]
+	[InlineData(1, 46, 18, "mode Chest \"A map of this place!")]
+	[InlineData(3, 82, 16, "mode Chest \"The fire sword!")]
+	[InlineData(4, 96, 17, "mode Chest")]
+	public void HittingAChestOpensItForGoodAndGivesItsPrize(int room, int x, int y, string shown)
+	{
+		var lines = Play(room, x, y, "axis Vertical 1 20\npress Attack\nframes 120\nstatus\npress Attack\nframes 10\nstatus\n");
+		Assert.Contains(shown, lines[0]);
+		Assert.Contains("mode InGame", lines[1]);
+		Assert.True(Profile.ActiveProfile.IsChestOpen("WESTERN", 0, new Point(room, 0)));
+		var profile = Profile.ActiveProfile;
+		Assert.True(room switch { 0 => profile.Gold == 100, 1 => profile.NumMaps == 1, 3 => profile.FireSwordUnlocked.Value, _ => profile.OwnedCards.Contains(0) });
 	}
 }
