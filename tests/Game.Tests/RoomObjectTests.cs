@@ -110,4 +110,25 @@ public class RoomObjectTests
 		var profile = Profile.ActiveProfile;
 		Assert.True(room switch { 0 => profile.Gold == 100, 1 => profile.NumMaps == 1, 3 => profile.FireSwordUnlocked.Value, _ => profile.OwnedCards.Contains(0) });
 	}
+
+	[Fact]
+	public void TheStickLitAtTheTorchLightsTheBasinAndAHitCrystalStaysOnForItsTime()
+	{
+		Play(3, 69, 16, "axis Horizontal 1 1\npress Attack\nframes 30\naxis Vertical -1 12\naxis Horizontal 1 1\npress Attack\nframes 20\n");
+		Assert.True(Find<FireBasin>().IsBurning);
+		Assert.True(Unlocked(3, 3));
+		Assert.NotEmpty((System.Collections.IList)Builder.Get(Services.SparkleManager, "sparkleCollections"));
+		Run("frames 10\naxis Vertical 1 40\npress Attack\nframes 20\n");
+		var crystal = Find<Crystal>();
+		Assert.True(crystal.Trigger.IsActivated);
+		Run("frames 120\n");
+		Assert.False(crystal.Trigger.IsActivated);
+	}
+
+	[Fact]
+	public void FacingTheSignShowsItsMessage()
+	{
+		var lines = Play(0, 30, 15, "axis Horizontal -1 6\naxis Vertical -1 20\nstatus\n");
+		Assert.Contains("\"West of here the path turns to stone.\"", lines[0]);
+	}
 }
