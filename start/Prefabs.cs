@@ -25,6 +25,8 @@ public static class Prefabs
 			if(item is EdgeScroll)
 				Builder.Add<RectCollider>(item.gameObject, "_width", 0.5f, "_height", 0.5f, "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.TransitionTriggerer });
 			b.Fill(item);
+			if(item is Door || item is CutTrigger)
+				((RectCollider)Builder.Get(item, "_collider")).ChangeTags(item is Door ? new[] { G.Door } : new G[0], new[] { G.Player });
 			Groups(b, item);
 			Containers(b, item);
 			foreach(var map in item.GetComponentsInChildren<LightMap>(true))
@@ -113,14 +115,17 @@ public static class Prefabs
 	};
 
 	/// <summary>
-	/// The collision groups of the prefabs' own colliders: walls, push blocks (frozen by the ice
-	/// bullet), an enemy's body (a Character, which Enemy finds on itself) and torches (lit by a
-	/// burning weapon, put out by the ice bullet; with the light and glow they find on themselves).
+	/// The collision groups of the prefabs' own colliders: the hearts enemies and ice blocks drop
+	/// (picked up by the player or its weapon), walls, push blocks (frozen by the ice bullet), an
+	/// enemy's body (a Character, which Enemy finds on itself) and torches (lit by a burning
+	/// weapon, put out by the ice bullet; with the light and glow they find on themselves).
 	/// </summary>
 	static void Groups(Builder b, PrefabListItem item)
 	{
 		foreach(var c in RoomObjects.Where(e => e.type.IsInstanceOfType(item)))
 			Builder.Set(Builder.Get(item, c.field), "_collisionGroupTags", c.groups, "_collidesWithGroupTags", c.with);
+		if(item is Enemy || item is PushBlock)
+			Builder.Set(Builder.Get(Builder.Get(item, "_heartPrefab"), "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Player, G.PlayerAttacks });
 		if(item is Wall)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
 		else if(item is PushBlock)
