@@ -98,7 +98,6 @@ public static class Prefabs
 	/// </summary>
 	static readonly (System.Type type, string field, G[] groups, G[] with)[] RoomObjects =
 	{
-		(typeof(Door), "_collider", new[] { G.Door }, new[] { G.Player }),
 		(typeof(Door), "_lockCollider", new[] { G.LockedDoor }, new G[0]),
 		(typeof(NewStair), "_collider", new[] { G.Stair }, new[] { G.Player }),
 		(typeof(Chest), "_collider", new[] { G.Solid }, new[] { G.PlayerAttacks }),
@@ -107,7 +106,6 @@ public static class Prefabs
 		(typeof(TriggerPad), "_collider", new[] { G.PressurePad }, new[] { G.PressurePadTriggerer }),
 		(typeof(FireBasin), "_triggerCollider", new[] { G.FireBasin }, new[] { G.PlayerAttacks }),
 		(typeof(Crystal), "_collider", new[] { G.Crystal }, new[] { G.PlayerAttacks }),
-		(typeof(CutTrigger), "_collider", new G[0], new[] { G.Player }),
 		(typeof(Block), "_collider", new[] { G.Solid }, new G[0]),
 		(typeof(Statue), "_collider", new[] { G.Solid }, new G[0]),
 		(typeof(Tree), "_collider", new[] { G.Solid }, new G[0]),
