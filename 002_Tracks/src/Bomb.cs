@@ -61,10 +61,16 @@ public class Bomb : PrefabListItem, IRoomObject
 		_collider.Register();
 	}
 
+	/// <summary>
+	/// A lit bomb goes out with the room.
+	/// </summary>
 	public void PreExitBegin()
 	{
-		fuseCoroutine.Stop();
-		fuseCoroutine = null;
+		if (fuseCoroutine != null)
+		{
+			fuseCoroutine.Stop();
+			fuseCoroutine = null;
+		}
 		Despawn();
 	}
 
