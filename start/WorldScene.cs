@@ -47,6 +47,7 @@ public static class WorldScene
 			"_animationManager", b.Child<AnimationManager>("AnimationManager", services, "_animationMap", Assets.Animations(b, prefabs.Select(p => p.GetType().Name))),
 			"_HUD", hud.GetComponent<HUD>(),
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
+			"_itansShoppePrefab", Shop.Prefab(b),
 			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
 			"_cutsceneManager", b.Child<CutsceneManager>("CutsceneManager", services, "_cutscenes", new[] { Cutscene(b, 20, "", "CaveTalk1", "CaveTalk2") }),
 			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
