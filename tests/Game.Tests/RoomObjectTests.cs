@@ -112,6 +112,13 @@ public class RoomObjectTests
 	}
 
 	[Fact]
+	public void AnOpenedChestGivesNothingMore()
+	{
+		Play(0, 32, 17, "axis Vertical 1 20\npress Attack\nframes 40\npress Attack\nframes 40\n");
+		Assert.Equal(100, Profile.ActiveProfile.Gold);
+	}
+
+	[Fact]
 	public void TheStickLitAtTheTorchLightsTheBasinAndAHitCrystalStaysOnForItsTime()
 	{
 		Play(3, 69, 16, "axis Horizontal 1 1\npress Attack\nframes 30\naxis Vertical -1 12\naxis Horizontal 1 1\npress Attack\nframes 20\n");
