@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Core;
+using Core.Collision;
 using Core.Utility;
 using UnityEngine;
 using World;
@@ -53,6 +54,33 @@ public class Room : PrefabListItem, IRoom
 		_lightMap.Setup(data.Width, data.Height, data.LightIndex);
 		objects.Add(_lightMap);
 		ShadowFactory.CreateShadows(data.ID, _wallShadowMap);
+		CreateWalls();
+	}
+
+	/// <summary>
+	/// A "Walls" child with a collider for each wall tile of the room, corners included, which its
+	/// WallContainer registers on Start.
+	/// </summary>
+	private void CreateWalls()
+	{
+		Transform walls = new GameObject("Walls").transform;
+		walls.parent = transform;
+		Point topLeft = data.Index.ToTilePositionFromRoom();
+		for (int x = topLeft.X; x < topLeft.X + data.Width; x++)
+		{
+			for (int y = topLeft.Y; y < topLeft.Y + data.Height; y++)
+			{
+				TileType tile = ((World.Implementations.RoomID)data.ID).Room.GetTileTypeAt(new Point(x, y));
+				if (tile >= TileType.Wall && tile <= TileType.WallCornerDownRight)
+				{
+					GameObject wall = new GameObject("Wall");
+					Position2D.Set2DPosition(wall.AddComponent<Position2D>().transform, new Point(x, y), 0f);
+					wall.AddComponent<RectCollider>().ChangeTags(new[] { CollisionGroups.Wall }, new CollisionGroups[0]);
+					wall.transform.parent = walls;
+				}
+			}
+		}
+		walls.gameObject.AddComponent<WallContainer>();
 	}
 
 	public void Destroy()

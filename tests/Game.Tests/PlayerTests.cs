@@ -5,8 +5,8 @@ using Xunit;
 
 /// <summary>
 /// The player in the first room of the shipped level, entered from the menu as the start program
-/// does: spawn 25,19, a push block at 27,19, a torch at 23,19 and a fishbun at 32,25 that walks at
-/// the player and reaches it after about 450 frames.
+/// does: spawn 25,19, a push block at 27,19, a torch at 23,19, a wall tile at 24,16 and a fishbun
+/// at 32,25 that walks at the player and reaches it after about 450 frames.
 /// </summary>
 [Collection("Engine")]
 public class PlayerTests
@@ -40,6 +40,12 @@ public class PlayerTests
 		var lines = Run(Right + "30\nstatus\n" + Left + "60\nstatus\n");
 		Assert.Contains("tile 26,19 facing Right health 12", lines[0]);
 		Assert.Contains("tile 24,19 facing Left", lines[1]);
+	}
+
+	[Fact]
+	public void AWallTileStopsThePlayer()
+	{
+		Assert.Contains("tile 24,17", Run(Left + "60\n" + Up + "60\nstatus\n")[0]);
 	}
 
 	[Theory]

@@ -19,7 +19,7 @@ public class WorldSceneTests : System.IDisposable
 	/// From the spawn up a tile and right into the edge of room 0,0.
 	/// </summary>
 	const string ToEdge = "axis Vertical 1 12\naxis Horizontal 1 100\n";
-	const string ToCave = ToEdge + "frames 60\naxis Vertical -1 12\naxis Horizontal 1 180\nframes 120\naxis Horizontal 1 150\n";
+	const string ToCave = ToEdge + "frames 60\naxis Horizontal 1 10\naxis Vertical -1 12\naxis Horizontal 1 170\nframes 120\naxis Horizontal 1 150\n";
 
 	/// <summary>
 	/// Starts the menu with a fresh save folder, lets the global profile be changed, and runs the
