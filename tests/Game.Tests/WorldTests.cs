@@ -216,5 +216,25 @@ namespace Game.Tests
             Assert.False(data.TriggerGroups.Single(g => g.GroupID == 3).IsAllTriggersOn);
             Assert.True(data.MonsterTriggerGroup.IsAllTriggersOn);
         }
+
+        /// <summary>
+        /// Walls along 20..22,14 and 20,14..16 of a shadowed room: each floor tile below, right or
+        /// below-right of them gets the shape its casters above, left and above-left make.
+        /// </summary>
+        [Fact]
+        public void WallsCastShadowsShapedByTheCastersAboveAndLeft()
+        {
+            var walls = new[] { "20 14", "21 14", "22 14", "20 15", "20 16" }.Select(p => "{101 " + p + " image 0}").ToArray();
+            var room = RoomAt(Build(null, ("Z1", Map("0", walls).Replace("shadow 0", "shadow 1"))), "Z", 0, 0);
+            var map = ScriptableObject.CreateInstance<WallShadowMap>();
+            foreach (var name in new[] { "lShape", "horizontalEdge", "verticalEdge", "box", "horizontal", "vertical" })
+                Engine.SetField(map, "_" + name, new GameObject(name).transform);
+            room.Create();
+            World.Factories.ShadowFactory.CreateShadows(room.RoomID, map);
+            var holder = room.RoomComponent.Transform.GetChild(0);
+            var shadows = Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i)).Select(t => t.name + " " + t.position.x + "," + -t.position.y);
+            Assert.Equal(new[] { "box(Clone) 21,17", "box(Clone) 23,15", "horizontal(Clone) 22,15", "horizontalEdge(Clone) 20,17", "lShape(Clone) 21,15",
+                "vertical(Clone) 21,16", "verticalEdge(Clone) 23,14" }, shadows.OrderBy(n => n, StringComparer.Ordinal));
+        }
     }
 }

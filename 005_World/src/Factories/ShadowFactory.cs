@@ -22,8 +22,37 @@ namespace World.Factories
 			}
 		}
 
+		/// <summary>
+		/// Gives each floor tile of the room with a shadow caster (a wall tile or one of the given
+		/// door tiles) above, left or above-left of it the shadow shape those casters make, and keeps
+		/// the shadows in the room's data for CreateShadows.
+		/// </summary>
 		internal static void FindShadowTypes(List<Point> shadowCasters, Room room)
 		{
+			HashSet<Point> casters = new HashSet<Point>(shadowCasters, PointComparer.Comparer);
+			Point topLeft = Core.Utility.Position.ToTilePositionFromRoom(room.Data.Index);
+			for (int x = topLeft.X; x < topLeft.X + room.Data.Width; x++)
+			{
+				for (int y = topLeft.Y; y < topLeft.Y + room.Data.Height; y++)
+				{
+					TileType tile = room.GetTileTypeAt(new Point(x, y));
+					if (tile >= TileType.Wall && tile <= TileType.WallCornerDownRight)
+						casters.Add(new Point(x, y));
+				}
+			}
+			room.Data.Shadows = new List<Shadow>();
+			for (int x = topLeft.X; x < topLeft.X + room.Data.Width; x++)
+			{
+				for (int y = topLeft.Y; y < topLeft.Y + room.Data.Height; y++)
+				{
+					bool up = casters.Contains(new Point(x, y - 1)), left = casters.Contains(new Point(x - 1, y)), upLeft = casters.Contains(new Point(x - 1, y - 1));
+					if (casters.Contains(new Point(x, y)) || !up && !left && !upLeft)
+						continue;
+					room.Data.Shadows.Add(new Shadow(new Point(x, y), up && left ? ShadowShape.LShape
+						: up ? (upLeft ? ShadowShape.Horizontal : ShadowShape.HorizontalEdge)
+						: left ? (upLeft ? ShadowShape.Vertical : ShadowShape.VerticalEdge) : ShadowShape.Box));
+				}
+			}
 		}
 
 		public static void CreateShadows(IRoomID roomID, WallShadowMap wallShadowMap)
