@@ -160,6 +160,26 @@ public static class Prefabs
 	}
 
 	/// <summary>
+	/// The collision groups of the room objects' colliders: the component, its collider field, the
+	/// groups the collider is in and the groups it collides with.
+	/// </summary>
+	static readonly (System.Type type, string field, G[] groups, G[] with)[] RoomObjects =
+	{
+		(typeof(Door), "_lockCollider", new[] { G.LockedDoor }, new G[0]),
+		(typeof(NewStair), "_collider", new[] { G.Stair }, new[] { G.Player }),
+		(typeof(Chest), "_collider", new[] { G.Solid }, new[] { G.PlayerAttacks }),
+		(typeof(Gate), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Sign), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(TriggerPad), "_collider", new[] { G.PressurePad }, new[] { G.PressurePadTriggerer }),
+		(typeof(FireBasin), "_triggerCollider", new[] { G.FireBasin }, new[] { G.PlayerAttacks }),
+		(typeof(Crystal), "_collider", new[] { G.Crystal }, new[] { G.PlayerAttacks }),
+		(typeof(Block), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Statue), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Tree), "_collider", new[] { G.Solid }, new G[0]),
+		(typeof(Mirror), "_collider", new[] { G.Mirror }, new G[0]),
+	};
+
+	/// <summary>
 	/// The collision groups of the prefabs' own colliders: the hearts enemies and ice blocks drop
 	/// (picked up by the player or its weapon), walls, push blocks (frozen by the ice bullet), an
 	/// enemy's body (a Character, which Enemy finds on itself) and torches (lit by a burning
@@ -167,6 +187,8 @@ public static class Prefabs
 	/// </summary>
 	static void Groups(Builder b, PrefabListItem item)
 	{
+		foreach(var c in RoomObjects.Where(e => e.type.IsInstanceOfType(item)))
+			Builder.Set(Builder.Get(item, c.field), "_collisionGroupTags", c.groups, "_collidesWithGroupTags", c.with);
 		if(item is Enemy || item is PushBlock)
 			Builder.Set(Builder.Get(Builder.Get(item, "_heartPrefab"), "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Player, G.PlayerAttacks });
 		if(item is Wall)

@@ -1,0 +1,141 @@
+using System.IO;
+using System.Linq;
+using Core;
+using Core.Collision;
+using UnityEngine;
+using World.Interfaces;
+using Xunit;
+
+/// <summary>
+/// The rooms' objects in the western zone (data/levels/WESTERN1.txt and WESTERN2.txt), played
+/// through the start program from a saved game that stands in one of its rooms.
+/// </summary>
+[Collection("Engine")]
+public class RoomObjectTests
+{
+	/// <summary>
+	/// Saves slot 1 standing on the tile of the western zone's room (floor 0, row 0), continues
+	/// it from the menu and runs the script.
+	/// </summary>
+	static string[] Play(int room, int x, int y, string script)
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "room-tests", Path.GetRandomFileName());
+		// The last test's update manager goes, and its entries with it.
+		foreach(var updates in Object.FindObjectsOfType(typeof(Core.UpdateManager)))
+			Object.Destroy(((Component)updates).gameObject);
+		Engine.Frame();
+		Engine.DataPath = Path.Combine(Game.Tests.TestBed.Root, "data");
+		Host.Setup(dir, false);
+		var manager = GameObject.Find("Profile Manager").GetComponent<ProfileManager>();
+		ProfileManager.SelectedSaveIndex = 1;
+		manager.Restart();
+		manager.ActiveProfile.CurrentRoom = new RoomVariable<Point>("WESTERN", 0, room, 0, new Point(x, y));
+		manager.SaveActive(true, false);
+		Host.Setup(dir, false);
+		return Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 60\n" + script);
+	}
+
+	/// <summary>
+	/// Runs more of the script; returns the status lines.
+	/// </summary>
+	static string[] Run(string script)
+	{
+		var output = new StringWriter();
+		Assert.Equal(0, Host.Run(new StringReader(script), output));
+		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
+	}
+
+	static T Find<T>() where T : Object
+	{
+		return (T)Object.FindObjectsOfType(typeof(T)).Single();
+	}
+
+	static bool Solid(Component c)
+	{
+		return ((RectCollider)Builder.Get(c, "_collider")).IsRegistered;
+	}
+
+	static bool Unlocked(int room, int group)
+	{
+		return Profile.ActiveProfile.IsTriggerUnlocked(group, "WESTERN", 0, room, 0);
+	}
+
+	[Fact]
+	public void StairsAWarpAndADoorTakeThePlayerToTheLinkedSide()
+	{
+		var lines = Play(0, 30, 15, "axis Horizontal -1 40\nframes 200\nstatus\naxis Vertical 1 30\nframes 200\nstatus\n"
+			+ "axis Vertical 1 30\nframes 200\naxis Horizontal -1 70\naxis Vertical 1 14\nframes 200\nstatus\naxis Vertical 1 36\naxis Horizontal 1 70\nframes 100\nstatus\n");
+		Assert.Contains("floor 1 room 0,0 tile 30,18 ", lines[0]);
+		Assert.Contains("floor 0 room 0,0 tile 26,16 ", lines[1]);
+		Assert.Contains("floor 0 room 1,0 tile 45,22 ", lines[2]);
+		Assert.Contains("floor 0 room 2,0 tile 52,19 ", lines[3]);
+		Assert.Contains(7, Profile.ActiveProfile.ActiveWarps);
+	}
+
+	[Fact]
+	public void APushedBlockOnThePadOpensTheGateWhichStaysOpenAfterLeavingAndComingBack()
+	{
+		Play(1, 35, 19, "");
+		Assert.True(Solid(Find<Gate>()));
+		Run("axis Horizontal 1 120\nframes 30\n");
+		Assert.False(Solid(Find<Gate>()));
+		Assert.True(Unlocked(1, 1));
+		var lines = Run("axis Horizontal -1 50\nframes 90\nstatus\naxis Horizontal 1 20\nframes 90\nstatus\n");
+		Assert.Contains("room 0,0", lines[0]);
+		Assert.Contains("room 1,0", lines[1]);
+		Assert.False(Solid(Find<Gate>()));
+	}
+
+	[Theory]
+	[InlineData(52, "room 3,0")]
+	[InlineData(56, "room 2,0 tile 66,19")]
+	public void TheLockedDoorOpensOnceThePadOfItsGroupIsPressed(int x, string reached)
+	{
+		var lines = Play(2, x, 19, "axis Horizontal 1 170\nframes 100\nstatus\n");
+		Assert.Contains(reached, lines[0]);
+		Assert.Equal(x == 52, Unlocked(2, 2));
+	}
+
+	[Theory]
+	[InlineData(0, 32, 17, "mode InGame")]
+	[InlineData(1, 46, 18, "mode Chest \"A map of this place!")]
+	[InlineData(3, 82, 16, "mode Chest \"The fire sword!")]
+	[InlineData(4, 96, 17, "mode Chest")]
+	public void HittingAChestOpensItForGoodAndGivesItsPrize(int room, int x, int y, string shown)
+	{
+		var lines = Play(room, x, y, "axis Vertical 1 20\npress Attack\nframes 120\nstatus\npress Attack\nframes 10\nstatus\n");
+		Assert.Contains(shown, lines[0]);
+		Assert.Contains("mode InGame", lines[1]);
+		Assert.True(Profile.ActiveProfile.IsChestOpen("WESTERN", 0, new Point(room, 0)));
+		var profile = Profile.ActiveProfile;
+		Assert.True(room switch { 0 => profile.Gold == 100, 1 => profile.NumMaps == 1, 3 => profile.FireSwordUnlocked.Value, _ => profile.OwnedCards.Contains(0) });
+	}
+
+	[Fact]
+	public void AnOpenedChestGivesNothingMore()
+	{
+		Play(0, 32, 17, "axis Vertical 1 20\npress Attack\nframes 40\npress Attack\nframes 40\n");
+		Assert.Equal(100, Profile.ActiveProfile.Gold);
+	}
+
+	[Fact]
+	public void TheStickLitAtTheTorchLightsTheBasinAndAHitCrystalStaysOnForItsTime()
+	{
+		Play(3, 69, 16, "axis Horizontal 1 1\npress Attack\nframes 30\naxis Vertical -1 12\naxis Horizontal 1 1\npress Attack\nframes 20\n");
+		Assert.True(Find<FireBasin>().IsBurning);
+		Assert.True(Unlocked(3, 3));
+		Assert.NotEmpty((System.Collections.IList)Builder.Get(Services.SparkleManager, "sparkleCollections"));
+		Run("frames 10\naxis Vertical 1 40\npress Attack\nframes 20\n");
+		var crystal = Find<Crystal>();
+		Assert.True(crystal.Trigger.IsActivated);
+		Run("frames 120\n");
+		Assert.False(crystal.Trigger.IsActivated);
+	}
+
+	[Fact]
+	public void FacingTheSignShowsItsMessage()
+	{
+		var lines = Play(0, 30, 15, "axis Horizontal -1 6\naxis Vertical -1 20\nstatus\n");
+		Assert.Contains("\"West of here the path turns to stone.\"", lines[0]);
+	}
+}
