@@ -91,6 +91,21 @@ public class EnemyTests
 		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
 	}
 
+	[Theory]
+	[InlineData(409, "_thornPrefab")] // Cactus
+	[InlineData(402, "_laserPrefab")] // JennyRichBlue
+	[InlineData(403, "_axePrefab")] // JennyRichYellow
+	public void AnEnemysProjectileHurtsThePlayerItHits(int type, string field)
+	{
+		World(1, "{" + type + " 31 23}\n");
+		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		enemy.Freeze();
+		var shot = (Projectile)Object.Instantiate((Projectile)enemy.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy));
+		shot.Fire(new Vector2(-1, 0), Services.Player.Character.Center + new Vector2(1, 0));
+		Run("frames 120\n");
+		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
+	}
+
 	[Fact]
 	public void TheIceWandFreezesAnEnemyThatStandsStillShakesAndThaws()
 	{
