@@ -47,6 +47,7 @@ public static class Prefabs
 	static readonly Dictionary<string, G[][]> Tagging = new Dictionary<string, G[][]>
 	{
 		{ "_bodyCollider", Tags(new[] { G.Enemy }, G.Player, G.HurtBox, G.Wall, G.PushBlock, G.IceBlock, G.Torch, G.Solid, G.Crystal, G.LockedDoor, G.Bomb, G.zSolidForEnemyAndBlocks) },
+		{ "OldMan._bodyCollider", Tags(new[] { G.Enemy }, G.PlayerAttacks, G.IceBullet, G.Bomb) },
 		{ "FlopFlop._attackCollider", Tags(new[] { G.Enemy }, G.Player) },
 		{ "_attackCollider", Tags(new[] { G.EnemyAttacks }, G.Player, G.Bomb) },
 		{ "_damageBox", Tags(new[] { G.EnemyAttacks }, G.Player) },

@@ -107,6 +107,16 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void TheOldManSaysHisMessageAndComplainsOfTheStick()
+	{
+		World(1, "{410 22 19 insane 0 message OldManThawed}\n");
+		var text = ((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).GetComponentInChildren<TextMesh>();
+		Assert.Equal("Ah, warm again.", text.text);
+		Run("axis Horizontal 1 10\npress Attack\nframes 60\n");
+		Assert.Equal("Ouch! Mind the stick.", text.text);
+	}
+
+	[Fact]
 	public void TheIceWandFreezesAnEnemyThatStandsStillShakesAndThaws()
 	{
 		World(1, "{405 22 19}\n");
