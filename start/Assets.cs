@@ -20,8 +20,10 @@ public static class Assets
 				field.SetValue(constants, Create(field.FieldType, field.FieldType.Name));
 		// The player steps off a stair one tile below it, not onto it (the asset's defaults are zero).
 		Builder.Set(Builder.Get(constants, "_stair"), "_stairUpExitOffset", new Vector2(0f, 1f), "_stairDownExitOffset", new Vector2(0f, 1f));
-		// The player's asset: three hearts of four quarters, the feet at the body collider's centre.
+		// The player's asset: three hearts of four quarters, the feet at the body collider's centre; so
+		// the pancake's, which walks whole tiles and so keeps its body on one tile.
 		Builder.Set(Builder.Get(constants, "_player"), "_startingHealth", 12, "_feetOffset", new Vector2(0.375f, 0.25f));
+		Builder.Set(Builder.Get(constants, "_pancake"), "_feetOffset", new Vector2(0.375f, 0.25f));
 		Builder.Set(constants, "_textAssets", new[] { Text("English", Path.Combine(Engine.DataPath, "text", "English.txt")) });
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
 		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
@@ -45,7 +47,8 @@ public static class Assets
 
 	/// <summary>
 	/// The sprite ids the code asks AnimationManager for besides the room objects' class names;
-	/// every sprite holds all animations named in data/animations.txt.
+	/// every sprite holds all animations named in data/animations.txt, one frame each but the "Eat"
+	/// ones (the pancake eats a bomb on frame 2).
 	/// </summary>
 	static readonly string[] SpriteIds = { "Blocks", "Bomb", "Chest", "Coin", "CoinCoin", "CoinNumber", "CoinPaper", "Crystal",
 		"FireBasin", "Gate", "HealthHeart", "HealthPaper", "Heart", "IceMirror", "ShadowBlob", "Sign", "Stair", "TeleportTarget",
@@ -56,7 +59,7 @@ public static class Assets
 		var names = File.ReadAllText(Path.Combine(Engine.DataPath, "animations.txt")).Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
 		var map = (AnimationMap)Create(typeof(AnimationMap), "AnimationMap");
 		var entries = SpriteIds.Concat(objectTypes).Distinct().Select(id => new object[] { "_id", id, "_sprite", Builder.Add<PackedSprite>(Builder.Add<MeshRenderer>(b.Obj(id, null, false)).gameObject,
-			"animations", names.Select(n => new UVAnimation { name = n }).ToArray()) });
+			"animations", names.Select(n => new UVAnimation { name = n, frameCount = n.StartsWith("Eat") ? 4 : 1 }).ToArray()) });
 		var tilesets = Enumerable.Range(0, 16).Select(i => new object[] { "_tilesetName", "Tileset" + i, "_entries", Table("AnimationMap+TableEntry") });
 		Builder.Set(map, "_entries", Table("AnimationMap+TableEntry", entries.ToArray()), "_tileSets", Table("AnimationMap+Tileset", tilesets.ToArray()));
 		return map;

@@ -188,6 +188,13 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void APancakeEatsTheBombBesideIt()
+	{
+		World(1, "{406 28 19}\n{206 29 19}\n", "frames 60\n");
+		Assert.True(Find<Bomb>().IsDestroying);
+	}
+
+	[Fact]
 	public void AnExplosionLightsTheBombBesideIt()
 	{
 		World(1, "{206 24 19}\n{206 25 19}\n");
