@@ -195,6 +195,14 @@ public class EnemyTests
 	}
 
 	[Fact]
+	public void MechaItanWithoutToolsSkipsHisPhasesDiesAndThrowsInTheChest()
+	{
+		World(1, "{417 26 17}\n{207 30 22 prize 0}\n{902 22 22}\n", "frames 1500\n" + string.Concat(Enumerable.Repeat("press MenuAccept\nframes 60\n", 8)) + "frames 600\n");
+		Assert.False(Find<MechaItan>().IsAlive);
+		Assert.Equal(77f, MechaItan.Chest.transform.position.x);
+	}
+
+	[Fact]
 	public void AnExplosionLightsTheBombBesideIt()
 	{
 		World(1, "{206 24 19}\n{206 25 19}\n");
