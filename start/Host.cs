@@ -160,6 +160,10 @@ public static class Host
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
 		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
+		int lit = UnityEngine.Object.FindObjectsOfType(typeof(World.Settings.PrefabListItem)).Cast<World.Settings.PrefabListItem>().Where(o => o.Type == World.ObjectType.Torch)
+			.Cast<World.Interfaces.ITriggerObject>().Count(t => t.Trigger != null && (t.Trigger.IsActivated || t.Trigger.IsGroupActivated));
+		if(lit > 0)
+			s += " torches lit " + lit;
 		if(world.ItansShoppe != null && world.ItansShoppe.IsInItan)
 			s += " shop " + ((ItansShoppe)world.ItansShoppe).SelectedItem;
 		s += " mode " + Input.Manager.CurrentLayer;
