@@ -64,7 +64,8 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 	}
 
 	/// <summary>
-	/// Runs after PlayerSpawn has placed the player, so Set puts the feet on that tile.
+	/// Runs after PlayerSpawn has placed the player, so Set puts the feet on that tile, and after
+	/// the HUD's Initialize, so the HUD's paper can show the profile's paper pieces.
 	/// </summary>
 	void Start()
 	{
@@ -82,6 +83,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
 		Input.Manager.Bind("PortalWand", OnPortalWand, Layer.Game);
 		Input.Manager.Bind("Tippsie", OnTippsie, Layer.Game);
+		Services.HUD.Paper = Profile.ActiveProfile.PaperPieces;
 	}
 
 	void OnDestroy()

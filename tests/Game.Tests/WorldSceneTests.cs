@@ -188,6 +188,7 @@ public class WorldSceneTests : System.IDisposable
 	{
 		var line = Run(Enter + "frames 120\nstatus\n", g => g.DisplayTime = true)[0];
 		Assert.Contains("hud health 12 coins 0", line);
+		Assert.Equal(Profile.ActiveProfile.PaperPieces, Services.HUD.Paper);
 		Assert.EndsWith("\"00:00:02\"", line);
 		Profile.ActiveProfile.Gold = 12;
 		Services.HUD.GetCoins();
