@@ -86,14 +86,13 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Services.HUD.Paper = Profile.ActiveProfile.PaperPieces;
 	}
 
+	/// <summary>
+	/// The input bindings go with the scene's input manager, which may be gone already when the
+	/// scene ends.
+	/// </summary>
 	void OnDestroy()
 	{
 		UpdateManager.Remove(this, UpdateLayer.Player);
-		Input.Manager.UnbindMovement(OnMove);
-		Input.Manager.Unbind("Attack", OnAttack);
-		Input.Manager.Unbind("IceWand", OnIceWand);
-		Input.Manager.Unbind("PortalWand", OnPortalWand);
-		Input.Manager.Unbind("Tippsie", OnTippsie);
 	}
 
 	public void Initialize() { }

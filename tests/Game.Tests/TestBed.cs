@@ -24,18 +24,12 @@ namespace Game.Tests
 
         /// <summary>
         /// Ends the last test's scene as a scene change does (its roots get OnDestroy, which empties
-        /// the UpdateManager; a world's player goes first, as the pause menu's quit takes it, since
-        /// its OnDestroy unbinds from the input manager), then resets the engine. An update manager
+        /// the UpdateManager), then resets the engine. An update manager
         /// of its own goes with the scene, so that entries left by a scene that a reset forgot are
         /// dropped too.
         /// </summary>
         public static void NewScene()
         {
-            if (Services.Player != null)
-            {
-                UnityEngine.Object.Destroy(Services.Player.gameObject);
-                Engine.Frame();
-            }
             new GameObject("Update Manager").AddComponent<UpdateManager>();
             Engine.RegisterScene("Empty", () => { });
             Engine.LoadScene("Empty");
