@@ -51,7 +51,7 @@ public static class Assets
 	/// ones (the pancake eats a bomb on frame 2).
 	/// </summary>
 	static readonly string[] SpriteIds = { "Blocks", "Bomb", "Chest", "Coin", "CoinCoin", "CoinNumber", "CoinPaper", "Crystal",
-		"FireBasin", "Gate", "HealthHeart", "HealthPaper", "Heart", "IceMirror", "ShadowBlob", "Sign", "Stair", "TeleportTarget",
+		"FireBasin", "Gate", "HealthHeart", "HealthPaper", "Heart", "IceMirror", "ShadowBlob", "Sign", "TeleportTarget",
 		"TeleportTargetFlatGlow", "Torch", "Track", "TriggerPad", "Door", "Warp", "Player", "Titan", "JennyRichBlue", "JennyRichGreen", "JennyRichYellow" };
 
 	public static AnimationMap Animations(Builder b, IEnumerable<string> objectTypes)

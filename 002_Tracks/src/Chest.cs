@@ -5,43 +5,33 @@ using Core.Collision;
 using UnityEngine;
 using World;
 using World.Interfaces;
-using World.Settings;
 
 /// <summary>
 /// A chest holding its prize (a ChestPrize value). It registers itself as the castle boss's chest,
 /// which the boss throws in and then activates.
 /// </summary>
-public class Chest : PrefabListItem, IChest
+public class Chest : TileObject, IChest
 {
-	[SerializeField] private RectCollider _collider;
-
-	private SpriteAnimation sprite;
 	private bool isOpen;
 
 	public override ObjectType Type { get { return ObjectType.Chest; } }
-	public Transform Transform { get { return transform; } }
 	public int Contents { get; set; }
-	public SpriteAnimation Sprite { get { return sprite; } }
-	public RectCollider Collider { get { return _collider; } }
 
 	/// <summary>
 	/// The card of a card prize, counted from ChestPrize.CardStart.
 	/// </summary>
 	public int CardIndex { get { return Contents - (int)ChestPrize.CardStart; } }
 
-	public void CreateVisuals(Point tilePosition, IRoom owningRoom)
+	public override void CreateVisuals(Point tilePosition, IRoom owningRoom)
 	{
-		Position2D.Set2DPositionAutoDepth(transform, tilePosition);
-		sprite = Services.AnimationManager.CreateAnimation("Chest", transform);
 		isOpen = Profile.ActiveProfile.IsChestOpen(owningRoom);
-		sprite.Play(isOpen ? "Open" : "Closed");
-		_collider.Tag = this;
+		base.CreateVisuals(tilePosition, owningRoom);
 		MechaItan.Chest = this;
 	}
 
-	public void DestroyVisuals(IRoom owningRoom)
+	protected override void Play(SpriteAnimation sprite)
 	{
-		sprite.Destroy();
+		sprite.Play(isOpen ? "Open" : "Closed");
 	}
 
 	/// <summary>
@@ -49,31 +39,10 @@ public class Chest : PrefabListItem, IChest
 	/// </summary>
 	public void Activate()
 	{
-		_collider.Register();
+		Collider.Register();
 	}
 
-	public void EnterTransitionBegin() { }
-	public void EnterTransitionTick(float f) { }
-
-	public void EnterTransitionEnd()
-	{
-		_collider.CollisionCallback += Collided;
-		_collider.Register();
-	}
-
-	public void PreExitBegin()
-	{
-		_collider.CollisionCallback -= Collided;
-		_collider.Unregister();
-	}
-
-	public void PreExitTick(float f) { }
-	public void PreExitEnd() { }
-	public void ExitTransitionBegin() { }
-	public void ExitTransitionTick(float f) { }
-	public void ExitTransitionEnd() { }
-
-	private void Collided(RectCollider self, RectCollider other)
+	protected override void Collided(RectCollider self, RectCollider other)
 	{
 		if (other.Tag is MeleeWeapon && !isOpen)
 		{
@@ -88,7 +57,7 @@ public class Chest : PrefabListItem, IChest
 	private void Open()
 	{
 		isOpen = true;
-		sprite.Play("Open");
+		Sprite.Play("Open");
 		Profile profile = Profile.ActiveProfile;
 		profile.OpenChestInCurrentRoom();
 		switch ((ChestPrize)Contents)

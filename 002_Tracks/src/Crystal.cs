@@ -5,21 +5,16 @@ using Core.Collision;
 using UnityEngine;
 using World;
 using World.Interfaces;
-using World.Settings;
 
 /// <summary>
 /// A crystal switch: a hit turns its trigger on for ActiveTime seconds, unless the group is solved
 /// by then.
 /// </summary>
-public class Crystal : PrefabListItem, ICrystal, ITriggerObject
+public class Crystal : TileObject, ICrystal, ITriggerObject
 {
-	[SerializeField] private RectCollider _collider;
-
-	private SpriteAnimation sprite;
 	private ICoroutineID activeCoroutine;
 
 	public override ObjectType Type { get { return ObjectType.TriggerCrystal; } }
-	public Transform Transform { get { return transform; } }
 	public ITrigger Trigger { get; set; }
 	public float ActiveTime { get; set; }
 
@@ -28,34 +23,16 @@ public class Crystal : PrefabListItem, ICrystal, ITriggerObject
 		get { return transform.position + new Vector3(0.5f, -0.5f, 0f); }
 	}
 
-	public void CreateVisuals(Point tilePosition, IRoom owningRoom)
+	public override void EnterTransitionEnd()
 	{
-		Position2D.Set2DPositionAutoDepth(transform, tilePosition);
-		sprite = Services.AnimationManager.CreateAnimation("Crystal", transform);
-		sprite.Play("Idle");
-		_collider.Tag = this;
-	}
-
-	public void DestroyVisuals(IRoom owningRoom)
-	{
-		sprite.Destroy();
-	}
-
-	public void EnterTransitionBegin() { }
-	public void EnterTransitionTick(float f) { }
-
-	public void EnterTransitionEnd()
-	{
-		_collider.CollisionCallback += Collided;
-		_collider.Register();
+		base.EnterTransitionEnd();
 		Trigger.Group.TriggerObjects.Add(this);
 	}
 
-	public void PreExitBegin()
+	public override void PreExitBegin()
 	{
 		Trigger.Group.TriggerObjects.Remove(this);
-		_collider.CollisionCallback -= Collided;
-		_collider.Unregister();
+		base.PreExitBegin();
 		if (activeCoroutine != null)
 		{
 			activeCoroutine.Stop();
@@ -63,13 +40,7 @@ public class Crystal : PrefabListItem, ICrystal, ITriggerObject
 		}
 	}
 
-	public void PreExitTick(float f) { }
-	public void PreExitEnd() { }
-	public void ExitTransitionBegin() { }
-	public void ExitTransitionTick(float f) { }
-	public void ExitTransitionEnd() { }
-
-	private void Collided(RectCollider self, RectCollider other)
+	protected override void Collided(RectCollider self, RectCollider other)
 	{
 		if (other.Tag is MeleeWeapon)
 		{
@@ -91,12 +62,12 @@ public class Crystal : PrefabListItem, ICrystal, ITriggerObject
 	private IEnumerator Active()
 	{
 		Trigger.Activate();
-		sprite.Play("Active");
+		Sprite.Play("Active");
 		yield return Core.Utility.Coroutines.WaitForTime(ActiveTime);
 		if (!Trigger.IsGroupActivated)
 		{
 			Trigger.Deactivate();
-			sprite.Play("Idle");
+			Sprite.Play("Idle");
 		}
 		activeCoroutine = null;
 	}

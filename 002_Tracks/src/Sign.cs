@@ -1,42 +1,34 @@
 using Core;
-using Core.Collision;
 using UnityEngine;
 using World;
 using World.Interfaces;
-using World.Settings;
 
 /// <summary>
 /// A sign: solid, and read by the player who stands within its activation range and faces it,
 /// which shows its message from the text table in a speech bubble until the player turns away.
 /// </summary>
-public class Sign : PrefabListItem, IUpdatable, ISign
+public class Sign : TileObject, IUpdatable, ISign
 {
-	[SerializeField] private RectCollider _collider;
 	[SerializeField] private SpeechBubble _speechBubblePrefab;
 
-	private SpriteAnimation sprite;
 	private SpeechBubble speechBubble;
 	private bool isRead;
 
 	public override ObjectType Type { get { return ObjectType.Sign; } }
-	public Transform Transform { get { return transform; } }
 	public string MessageID { get; set; }
 	public int UpdateOrder { get { return Constants.UpdateOrder.Sign; } }
 	public int StartOrder { get { return Constants.StartupOrder.Sign; } }
 
-	public void CreateVisuals(Point tilePosition, IRoom owningRoom)
+	public override void CreateVisuals(Point tilePosition, IRoom owningRoom)
 	{
-		Position2D.Set2DPositionAutoDepth(transform, tilePosition);
-		sprite = Services.AnimationManager.CreateAnimation("Sign", transform);
-		sprite.Play("Idle");
+		base.CreateVisuals(tilePosition, owningRoom);
 		speechBubble = (SpeechBubble)Instantiate(_speechBubblePrefab);
 		speechBubble.transform.parent = transform;
-		_collider.Tag = this;
 	}
 
-	public void DestroyVisuals(IRoom owningRoom)
+	public override void DestroyVisuals(IRoom owningRoom)
 	{
-		sprite.Destroy();
+		base.DestroyVisuals(owningRoom);
 		Destroy(speechBubble.gameObject);
 	}
 
@@ -77,26 +69,17 @@ public class Sign : PrefabListItem, IUpdatable, ISign
 			&& delta.normalized.x * facing.x + delta.normalized.y * facing.y > Constants.Sign.ActivationSpread;
 	}
 
-	public void EnterTransitionBegin() { }
-	public void EnterTransitionTick(float f) { }
-
-	public void EnterTransitionEnd()
+	public override void EnterTransitionEnd()
 	{
-		_collider.Register();
+		base.EnterTransitionEnd();
 		UpdateManager.Add(this);
 	}
 
-	public void PreExitBegin()
+	public override void PreExitBegin()
 	{
-		_collider.Unregister();
+		base.PreExitBegin();
 		UpdateManager.Remove(this);
 		isRead = false;
 		speechBubble.Deactivate(true, false);
 	}
-
-	public void PreExitTick(float f) { }
-	public void PreExitEnd() { }
-	public void ExitTransitionBegin() { }
-	public void ExitTransitionTick(float f) { }
-	public void ExitTransitionEnd() { }
 }

@@ -6,8 +6,9 @@ using World.Settings;
 
 /// <summary>
 /// The base of the plain tile objects (statues, trees, mirrors, walls, decorations, sand, spikes,
-/// animated tiles): one sprite from the animation group named after the class, and a collider
-/// that stands while the room is entered, colliding as its tags say.
+/// animated tiles, chests, stairs, crystals, signs): one sprite from the animation group named after the
+/// class, and a collider that stands while the room is entered, colliding as its tags say and
+/// telling Collided what it meets.
 /// </summary>
 public abstract class TileObject : PrefabListItem, IRoomObject
 {
@@ -16,8 +17,10 @@ public abstract class TileObject : PrefabListItem, IRoomObject
 	private SpriteAnimation sprite;
 
 	public Transform Transform { get { return transform; } }
+	public SpriteAnimation Sprite { get { return sprite; } }
+	public RectCollider Collider { get { return _collider; } }
 
-	public void CreateVisuals(Point tilePosition, IRoom owningRoom)
+	public virtual void CreateVisuals(Point tilePosition, IRoom owningRoom)
 	{
 		Position2D.Set2DPositionAutoDepth(transform, tilePosition);
 		sprite = Services.AnimationManager.CreateAnimation(GetType().Name, transform);
@@ -33,7 +36,7 @@ public abstract class TileObject : PrefabListItem, IRoomObject
 		sprite.Play("Idle");
 	}
 
-	public void DestroyVisuals(IRoom owningRoom)
+	public virtual void DestroyVisuals(IRoom owningRoom)
 	{
 		sprite.Destroy();
 	}
@@ -41,13 +44,15 @@ public abstract class TileObject : PrefabListItem, IRoomObject
 	public void EnterTransitionBegin() { }
 	public void EnterTransitionTick(float f) { }
 
-	public void EnterTransitionEnd()
+	public virtual void EnterTransitionEnd()
 	{
+		_collider.CollisionCallback += Collided;
 		_collider.Register();
 	}
 
-	public void PreExitBegin()
+	public virtual void PreExitBegin()
 	{
+		_collider.CollisionCallback -= Collided;
 		_collider.Unregister();
 	}
 
@@ -56,4 +61,6 @@ public abstract class TileObject : PrefabListItem, IRoomObject
 	public void ExitTransitionBegin() { }
 	public void ExitTransitionTick(float f) { }
 	public void ExitTransitionEnd() { }
+
+	protected virtual void Collided(RectCollider self, RectCollider other) { }
 }
