@@ -159,13 +159,14 @@ public class EnemyTests
 		var door = Find<Door>();
 		Assert.True(door.IsLocked);
 		var bomb = Find<Bomb>();
-		bomb.Light();
-		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 - 30) + "\n");
-		// the turnip, frozen beside the bomb, stays in the blast
+		// the player walks up to the bomb and swings the fire sword at it
+		Profile.ActiveProfile.FireSwordUnlocked = new Profile.Progress(true);
+		Run("axis Horizontal 1 130\npress Attack\nframes " + (int)(Constants.Bomb.FuseTime * 60 - 30) + "\n");
+		// the turnip, frozen a tile off the bomb's corner (not touching it), stays in the blast
 		var turnip = Find<Turnip>();
 		turnip.Freeze();
-		turnip.Position = bomb.GetComponent<Position2D>().Position - new Vector2(1, 0);
-		Run("frames 40\n");
+		turnip.Position = bomb.GetComponent<Position2D>().Position - new Vector2(1, 1);
+		Run("frames 60\n");
 		Assert.True(turnip.Character.Health < turnip.Character.StartingHealth);
 		Assert.False(door.IsLocked);
 	}
@@ -213,5 +214,42 @@ public class EnemyTests
 		Assert.False(bombs[1].IsDestroying);
 		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 30) + "\n");
 		Assert.True(bombs[1].IsDestroying);
+	}
+
+	/// <summary>
+	/// The fishbun walks at the player standing on the flat portal block and bumps it off: the
+	/// block inflates under the fishbun, which flies up and dies.
+	/// </summary>
+	[Fact]
+	public void ThePortalBlockInflatingUnderAnEnemyLaunchesIt()
+	{
+		World(1, "{411 23 19}\n");
+		Profile.ActiveProfile.PortalWandUnlocked = new Profile.Progress(true);
+		var fishbun = Find<Fishbun>();
+		Run("press PortalWand\nframes 300\n");
+		Assert.False(fishbun.IsAlive);
+		Assert.True(fishbun.Position2D.Position.y < 15);
+	}
+
+	/// <summary>
+	/// The portal wand's shot is slow: the enemy, frozen two tiles ahead of the player, waits for it.
+	/// </summary>
+	[Theory]
+	[InlineData(411)] // Fishbun
+	[InlineData(405)] // Turnip
+	[InlineData(408)] // FlopFlop
+	public void ThePortalWandSendsTheEnemyItHitsOntoItsBlock(int type)
+	{
+		World(1, "{" + type + " 22 17}\n");
+		Profile.ActiveProfile.PortalWandUnlocked = new Profile.Progress(true);
+		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		enemy.Freeze();
+		Run("press PortalWand\nframes 30\naxis Vertical 1 24\naxis Horizontal 1 1\npress PortalWand\n");
+		for(int i = 0; i < 6 && Services.Player.ActiveTeleportTarget != null; i++)
+		{
+			enemy.Freeze();
+			Run("frames 60\n");
+		}
+		Assert.Equal(new Point(20, 19), Core.Utility.Position.ToTilePosition(enemy.Character.FeetPosition));
 	}
 }
