@@ -66,9 +66,10 @@ public static class Prefabs
 
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
-	/// player's size) on a child; every other collider it names goes on a child of its own, and so
-	/// do those of the projectiles and prefabs it names, which are made here first; its sounds have
-	/// a clip.
+	/// player's size) on a child; every other collider it names goes on a child of its own (a bomb's
+	/// body one deeper: enemies take a Bomb-group collider whose parent is a Bomb for its explosion),
+	/// and so do those of the projectiles and prefabs it names, which are made here first; its
+	/// sounds have a clip.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{
@@ -82,7 +83,7 @@ public static class Prefabs
 		for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if(field.FieldType == typeof(RectCollider))
-					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item.gameObject), field.Name, type.Name));
+					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item is Bomb && field.Name == "_collider" ? b.Obj("Body", item.gameObject) : item.gameObject), field.Name, type.Name));
 				else if(field.FieldType == typeof(AudioSource[]) || field.FieldType == typeof(AudioSource))
 				{
 					var sound = b.Child<AudioSource>(field.Name.TrimStart('_'), item.gameObject);

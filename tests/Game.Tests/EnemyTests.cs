@@ -252,4 +252,15 @@ public class EnemyTests
 		}
 		Assert.Equal(new Point(20, 19), Core.Utility.Position.ToTilePosition(enemy.Character.FeetPosition));
 	}
+
+	/// <summary>
+	/// The flopflop hops into the bomb: only the explosion hurts, not the bomb's body.
+	/// </summary>
+	[Fact]
+	public void AnUnlitBombHurtsNoEnemyThatTouchesIt()
+	{
+		World(1, "{408 26 22}\n{206 28 22}\n", "frames 300\n");
+		var flopflop = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		Assert.Equal(flopflop.Character.StartingHealth, flopflop.Character.Health);
+	}
 }
