@@ -8,9 +8,10 @@ using World.Interfaces;
 using World.Settings;
 
 /// <summary>
-/// A bomb that is pushed like a block. A burning weapon or another explosion lights it; after
-/// FuseTime its explosion collider (a child, so enemies find the bomb on its parent) stands for one
-/// frame, hurts the player in it and blows open the room's bombable doors it reaches.
+/// A bomb that is pushed like a block. A burning weapon lights it for FuseTime, another explosion
+/// for ChainReactionDelayTime; then its explosion collider (a child, so enemies find the bomb on
+/// its parent) stands for one frame, hurts the player in it and blows open the room's bombable
+/// doors it reaches.
 /// </summary>
 [RequireComponent(typeof(Position2D))]
 public class Bomb : PrefabListItem, IRoomObject
@@ -96,27 +97,36 @@ public class Bomb : PrefabListItem, IRoomObject
 	private void Collided(RectCollider self, RectCollider other)
 	{
 		MeleeWeapon weapon = other.Tag as MeleeWeapon;
-		if ((weapon != null && weapon.IsBurning) || (other.CollisionTags & CollisionTags.Explosion) != 0)
+		if (weapon != null && weapon.IsBurning)
 		{
 			Light();
 		}
-	}
-
-	/// <summary>
-	/// Starts the fuse; a lit bomb is not lit again.
-	/// </summary>
-	public void Light()
-	{
-		if (fuseCoroutine == null && !IsDestroying)
+		else if ((other.CollisionTags & CollisionTags.Explosion) != 0)
 		{
-			fuseCoroutine = Services.CoroutineManager.StartCoroutine(Fuse());
+			Light(Constants.Bomb.ChainReactionDelayTime);
 		}
 	}
 
-	private IEnumerator Fuse()
+	public void Light()
+	{
+		Light(Constants.Bomb.FuseTime);
+	}
+
+	/// <summary>
+	/// Starts the fuse of the given seconds; a lit bomb is not lit again.
+	/// </summary>
+	private void Light(float fuseTime)
+	{
+		if (fuseCoroutine == null && !IsDestroying)
+		{
+			fuseCoroutine = Services.CoroutineManager.StartCoroutine(Fuse(fuseTime));
+		}
+	}
+
+	private IEnumerator Fuse(float fuseTime)
 	{
 		sprite.Play("Lit");
-		yield return Core.Utility.Coroutines.WaitForTime(Constants.Bomb.FuseTime);
+		yield return Core.Utility.Coroutines.WaitForTime(fuseTime);
 		IsDestroying = true;
 		Despawn();
 		sprite.Visible = false;

@@ -212,7 +212,7 @@ public class EnemyTests
 		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 5) + "\n");
 		Assert.True(bombs[0].IsDestroying);
 		Assert.False(bombs[1].IsDestroying);
-		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 30) + "\n");
+		Run("frames " + (int)(Constants.Bomb.ChainReactionDelayTime * 60 + 5) + "\n");
 		Assert.True(bombs[1].IsDestroying);
 	}
 
