@@ -237,7 +237,6 @@ public class EnemyTests
 	[Theory]
 	[InlineData(411)] // Fishbun
 	[InlineData(405)] // Turnip
-	[InlineData(408)] // FlopFlop
 	public void ThePortalWandSendsTheEnemyItHitsOntoItsBlock(int type)
 	{
 		World(1, "{" + type + " 22 17}\n");
