@@ -47,8 +47,9 @@ public static class Assets
 
 	/// <summary>
 	/// The sprite ids the code asks AnimationManager for besides the room objects' class names;
-	/// every sprite holds all animations named in data/animations.txt, one frame each but the "Eat"
-	/// ones (the pancake eats a bomb on frame 2).
+	/// every sprite holds all animations named in data/animations.txt, one frame each but four for
+	/// the "Eat" ones (the pancake eats a bomb on frame 2), the cactus's "Walk" (it jumps on frame 2)
+	/// and the knights' "Attack" ones (the yellow one throws its axe three quarters in).
 	/// </summary>
 	static readonly string[] SpriteIds = { "Blocks", "Bomb", "Chest", "Coin", "CoinCoin", "CoinNumber", "CoinPaper", "Crystal",
 		"FireBasin", "Gate", "HealthHeart", "HealthPaper", "Heart", "IceMirror", "ShadowBlob", "Sign", "Stair", "TeleportTarget",
@@ -59,7 +60,7 @@ public static class Assets
 		var names = File.ReadAllText(Path.Combine(Engine.DataPath, "animations.txt")).Split((char[])null, System.StringSplitOptions.RemoveEmptyEntries);
 		var map = (AnimationMap)Create(typeof(AnimationMap), "AnimationMap");
 		var entries = SpriteIds.Concat(objectTypes).Distinct().Select(id => new object[] { "_id", id, "_sprite", Builder.Add<PackedSprite>(Builder.Add<MeshRenderer>(b.Obj(id, null, false)).gameObject,
-			"animations", names.Select(n => new UVAnimation { name = n, frameCount = n.StartsWith("Eat") ? 4 : 1 }).ToArray()) });
+			"animations", names.Select(n => new UVAnimation { name = n, frameCount = n.StartsWith("Eat") || id == "Cactus" && n == "Walk" || id.StartsWith("JennyRich") && n.StartsWith("Attack") ? 4 : 1 }).ToArray()) });
 		var tilesets = Enumerable.Range(0, 16).Select(i => new object[] { "_tilesetName", "Tileset" + i, "_entries", Table("AnimationMap+TableEntry") });
 		Builder.Set(map, "_entries", Table("AnimationMap+TableEntry", entries.ToArray()), "_tileSets", Table("AnimationMap+Tileset", tilesets.ToArray()));
 		return map;

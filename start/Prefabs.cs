@@ -66,9 +66,9 @@ public static class Prefabs
 
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
-	/// player's size) on a child; every other collider it names goes on a child of its own, and so
-	/// do those of the projectiles and prefabs it names, which are made here first; its sounds have
-	/// a clip.
+	/// player's size) on a child; every other collider it names goes on a child of its own (a
+	/// projectile's centred on the point it flies from), and so do those of the projectiles and
+	/// prefabs it names, which are made here first; its sounds have a clip.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{
@@ -95,6 +95,8 @@ public static class Prefabs
 					Body(b, prefab);
 					field.SetValue(item, b.Fill(prefab));
 				}
+		if(item is Projectile)
+			((RectCollider)Builder.Get(item, "_collider")).transform.localPosition = new Vector3(-0.5f, 0.5f);
 	}
 
 	static RectCollider Collider(Builder b, GameObject go, string field, string owner)

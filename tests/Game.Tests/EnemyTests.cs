@@ -59,10 +59,13 @@ public class EnemyTests
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
-	public void AnEnemyMovesAndDiesFromTheStick(int type)
+	[InlineData(409, true)] // Cactus, which sleeps till hit
+	public void AnEnemyMovesAndDiesFromTheStick(int type, bool wake = false)
 	{
 		World(1, "{" + type + " 28 16}\n");
 		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		if(wake)
+			enemy.Character.TakeDamage(Constants.Stick.Damage, Vector2.zero, DamageType.Stick);
 		var start = enemy.Position2D.Position;
 		Run("frames 120\n");
 		Assert.NotEqual(start, enemy.Position2D.Position);
@@ -82,28 +85,42 @@ public class EnemyTests
 	[InlineData(405)] // Turnip
 	[InlineData(408)] // FlopFlop
 	[InlineData(409)] // Cactus
+	[InlineData(406)] // Pancake
+	[InlineData(407)] // Picerate
+	[InlineData(413)] // PetalSlug
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
 	public void AnEnemyHurtsThePlayerWhoWalksIntoIt(int type)
 	{
-		World(1, "{" + type + " 22 19}\n", "axis Horizontal 1 40\n");
+		World(1, "{" + type + " 22 19}\n");
+		// put a tile ahead as the player sets off, before a wanderer walks away
+		((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).Character.Teleport(new Point(21, 19));
+		Run("axis Horizontal 1 40\n");
 		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
 	}
 
-	[Theory]
-	[InlineData(409, "_thornPrefab")] // Cactus
-	[InlineData(402, "_laserPrefab")] // JennyRichBlue
-	[InlineData(403, "_axePrefab")] // JennyRichYellow
-	public void AnEnemysProjectileHurtsThePlayerItHits(int type, string field)
+	[Fact]
+	public void TheGhostCatchesThePlayerWhoStandsAndTheRoomStartsOver()
 	{
-		World(1, "{" + type + " 31 23}\n");
-		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
-		enemy.Freeze();
-		var shot = (Projectile)Object.Instantiate((Projectile)enemy.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy));
-		shot.Fire(new Vector2(-1, 0), Services.Player.Character.Center + new Vector2(1, 0));
-		Run("frames 120\n");
-		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
+		World(1, "{412 28 16}\n");
+		var spawn = Services.Player.Character.FeetPosition.x;
+		Run("axis Horizontal 1 20\nframes 700\n");
+		Assert.Equal(spawn, Services.Player.Character.FeetPosition.x, 3);
+	}
+
+	[Theory]
+	[InlineData(409, "axis Horizontal 1 10\npress Attack\n")] // Cactus, woken by the stick
+	[InlineData(402, "")] // JennyRichBlue
+	[InlineData(403, "")] // JennyRichYellow
+	public void AnEnemyFiresByItsRuleAndItsShotHurtsThePlayer(int type, string script)
+	{
+		World(1, "{" + type + " 22 19}\n", script);
+		var shot = false;
+		// a shot hurts as Misc, a bump as Bump
+		Services.Player.Character.TakeDamageCallback += (damage, force, kind) => shot |= kind == DamageType.Misc;
+		Run("frames 1200\n");
+		Assert.True(shot);
 	}
 
 	[Fact]
