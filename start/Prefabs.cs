@@ -52,7 +52,7 @@ public static class Prefabs
 		{ "_attackCollider", Tags(new[] { G.EnemyAttacks }, G.Player, G.Bomb) },
 		{ "_damageBox", Tags(new[] { G.EnemyAttacks }, G.Player) },
 		{ "_reserver", Tags(new[] { G.Reserver }) },
-		{ "_hurtBox", Tags(new G[0]) },
+		{ "_hurtBox", Tags(new[] { G.Enemy }) },
 		{ "Bomb._collider", Tags(new[] { G.Bomb, G.Pushable }, G.PlayerAttacks, G.Bomb, G.FireBasin) },
 		{ "Bomb._explosionCollider", Tags(new[] { G.Bomb }, G.zCharacters, G.Bomb, G.BombWall) },
 		{ "Block._collider", Tags(new[] { G.Solid }) },
@@ -67,8 +67,8 @@ public static class Prefabs
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
 	/// player's size) on a child; every other collider it names goes on a child of its own (a
-	/// projectile's centred on the point it flies from), and so do those of the projectiles and
-	/// prefabs it names, which are made here first; its sounds have a clip.
+	/// projectile's, half a tile wide, centred on the point it flies from), and so do those of the
+	/// projectiles and prefabs it names, which are made here first; its sounds have a clip.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{
@@ -96,7 +96,11 @@ public static class Prefabs
 					field.SetValue(item, b.Fill(prefab));
 				}
 		if(item is Projectile)
-			((RectCollider)Builder.Get(item, "_collider")).transform.localPosition = new Vector3(-0.5f, 0.5f);
+		{
+			var collider = (RectCollider)Builder.Get(item, "_collider");
+			Builder.Set(collider, "_width", 0.5f, "_height", 0.5f);
+			collider.transform.localPosition = new Vector3(-0.25f, 0.25f);
+		}
 	}
 
 	static RectCollider Collider(Builder b, GameObject go, string field, string owner)

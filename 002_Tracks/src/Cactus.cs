@@ -346,6 +346,7 @@ public class Cactus : Enemy
     protected override void OnDeath()
     {
         base.OnDeath();
+        moveCoroutine.Stop();
     }
 
     public override void Launch()

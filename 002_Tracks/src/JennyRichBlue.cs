@@ -413,6 +413,7 @@ public class JennyRichBlue : Enemy {
     /// </summary>
     protected override void OnDeath() {
         base.OnDeath();
+        moveCoroutine.Stop();
         Services.ProfileManager.ActiveProfile.JennysKilled++;
         GlobalProfile.Instance.JennysKilled++;
     }

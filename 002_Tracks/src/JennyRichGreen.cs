@@ -295,6 +295,7 @@ public class JennyRichGreen : Enemy {
     /// </summary>
     protected override void OnDeath() {
         base.OnDeath();
+        moveCoroutine.Stop();
         Services.ProfileManager.ActiveProfile.JennysKilled++;
         GlobalProfile.Instance.JennysKilled++;
     }

@@ -374,6 +374,7 @@ public class JennyRichYellow : Enemy
     protected override void OnDeath()
     {
         base.OnDeath();
+        this.moveCoroutine.Stop();
         // The kill is added to both the active profile and the global profile; both counts always
         // rise together.
         Services.ProfileManager.ActiveProfile.JennysKilled++;

@@ -268,6 +268,7 @@ public class PetalSlug : Enemy, IBlockableEnemy
 
 	protected override void OnDeath() {
 		base.OnDeath();
+		moveCoroutine.Stop();
 	}
 
 	public override void Launch() {

@@ -411,6 +411,7 @@ public class Picerate : Enemy, IBlockableEnemy
     protected override void OnDeath()
     {
         base.OnDeath();
+        moveCoroutine.Stop();
 	}
 
 	public override void Launch() {

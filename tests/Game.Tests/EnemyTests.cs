@@ -52,6 +52,7 @@ public class EnemyTests
 
 	[Theory]
 	[InlineData(405)] // Turnip
+	[InlineData(406)] // Pancake
 	[InlineData(407)] // Picerate
 	[InlineData(408)] // FlopFlop
 	[InlineData(412)] // Ghost
@@ -59,13 +60,13 @@ public class EnemyTests
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
-	[InlineData(409, true)] // Cactus, which sleeps till hit
+	[InlineData(409, true)] // Cactus, which sleeps till hit or bumped
 	public void AnEnemyMovesAndDiesFromTheStick(int type, bool wake = false)
 	{
 		World(1, "{" + type + " 28 16}\n");
 		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
-		if(wake)
-			enemy.Character.TakeDamage(Constants.Stick.Damage, Vector2.zero, DamageType.Stick);
+		if(wake) // onto the player, whose bump wakes it
+			enemy.Character.Teleport(new Point(20, 19));
 		var start = enemy.Position2D.Position;
 		Run("frames 120\n");
 		Assert.NotEqual(start, enemy.Position2D.Position);
@@ -79,6 +80,26 @@ public class EnemyTests
 		}
 		Assert.False(enemy.IsAlive);
 		Run("frames 120\n");
+	}
+
+	[Theory]
+	[InlineData(401)] // JennyRichGreen
+	[InlineData(402)] // JennyRichBlue
+	[InlineData(403)] // JennyRichYellow
+	[InlineData(407)] // Picerate
+	[InlineData(413)] // PetalSlug
+	[InlineData(409, true)] // Cactus
+	public void AKilledEnemyWalksAndFiresNoMore(int type, bool wake = false)
+	{
+		World(1, "{" + type + " 28 16}\n");
+		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		if(wake) // onto the player, whose bump wakes it
+			enemy.Character.Teleport(new Point(20, 19));
+		Run("frames 60\n");
+		enemy.Character.Kill();
+		var at = enemy.Position2D.Position;
+		Run("frames 300\n");
+		Assert.Equal(at, enemy.Position2D.Position);
 	}
 
 	[Theory]
@@ -110,17 +131,17 @@ public class EnemyTests
 	}
 
 	[Theory]
-	[InlineData(409, "axis Horizontal 1 10\npress Attack\n")] // Cactus, woken by the stick
-	[InlineData(402, "")] // JennyRichBlue
-	[InlineData(403, "")] // JennyRichYellow
-	public void AnEnemyFiresByItsRuleAndItsShotHurtsThePlayer(int type, string script)
+	[InlineData(409)] // Cactus
+	[InlineData(402)] // JennyRichBlue
+	[InlineData(403)] // JennyRichYellow
+	public void AnEnemyFiresByItsRuleAndItsShotHurtsThePlayer(int type)
 	{
-		World(1, "{" + type + " 22 19}\n", script);
-		var shot = false;
-		// a shot hurts as Misc, a bump as Bump
-		Services.Player.Character.TakeDamageCallback += (damage, force, kind) => shot |= kind == DamageType.Misc;
-		Run("frames 1200\n");
-		Assert.True(shot);
+		// along the player's corridor, past a torch that stops the enemy but not its shots
+		World(1, string.Concat(Enumerable.Range(18, 15).Select(x => "{101 " + x + " 18 image 0}\n{101 " + x + " 20 image 0}\n")) + "{303 22 19 tag 0}\n{" + type + " 23 19}\n");
+		// a cactus sleeps till hit, bumped or thawed
+		((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).Freeze();
+		Run("frames 1500\n");
+		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
 	}
 
 	[Fact]
