@@ -132,6 +132,7 @@ public class EnemyTests
 
 	[Theory]
 	[InlineData(409)] // Cactus
+	[InlineData(413)] // PetalSlug
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
 	public void AnEnemyFiresByItsRuleAndItsShotHurtsThePlayer(int type)
