@@ -66,9 +66,9 @@ public static class Prefabs
 
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
-	/// player's size) on a child; every other collider it names goes on a child of its own (a
-	/// projectile's, half a tile wide, centred on the point it flies from), and so do those of the
-	/// projectiles and prefabs it names, which are made here first; its sounds have a clip.
+	/// player's size) on a child; every other collider it names goes on a child of its own, and so
+	/// do those of the projectiles and prefabs it names, which are made here first; its sounds have
+	/// a clip.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{
@@ -95,6 +95,7 @@ public static class Prefabs
 					Body(b, prefab);
 					field.SetValue(item, b.Fill(prefab));
 				}
+		// a projectile's collider, half a tile wide, is centred on the point it flies from
 		if(item is Projectile)
 		{
 			var collider = (RectCollider)Builder.Get(item, "_collider");
