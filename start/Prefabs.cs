@@ -52,7 +52,7 @@ public static class Prefabs
 		{ "_attackCollider", Tags(new[] { G.EnemyAttacks }, G.Player, G.Bomb) },
 		{ "_damageBox", Tags(new[] { G.EnemyAttacks }, G.Player) },
 		{ "_reserver", Tags(new[] { G.Reserver }) },
-		{ "_hurtBox", Tags(new G[0]) },
+		{ "_hurtBox", Tags(new[] { G.Enemy }) },
 		{ "Bomb._collider", Tags(new[] { G.Bomb, G.Pushable }, G.PlayerAttacks, G.Bomb, G.FireBasin) },
 		{ "Bomb._explosionCollider", Tags(new[] { G.Bomb }, G.zCharacters, G.Bomb, G.BombWall) },
 		{ "Block._collider", Tags(new[] { G.Solid }) },
@@ -96,6 +96,13 @@ public static class Prefabs
 					Body(b, prefab);
 					field.SetValue(item, b.Fill(prefab));
 				}
+		// a projectile's collider, half a tile wide, is centred on the point it flies from
+		if(item is Projectile)
+		{
+			var collider = (RectCollider)Builder.Get(item, "_collider");
+			Builder.Set(collider, "_width", 0.5f, "_height", 0.5f);
+			collider.transform.localPosition = new Vector3(-0.25f, 0.25f);
+		}
 	}
 
 	static RectCollider Collider(Builder b, GameObject go, string field, string owner)

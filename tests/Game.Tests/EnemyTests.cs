@@ -52,6 +52,7 @@ public class EnemyTests
 
 	[Theory]
 	[InlineData(405)] // Turnip
+	[InlineData(406)] // Pancake
 	[InlineData(407)] // Picerate
 	[InlineData(408)] // FlopFlop
 	[InlineData(412)] // Ghost
@@ -59,10 +60,13 @@ public class EnemyTests
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
-	public void AnEnemyMovesAndDiesFromTheStick(int type)
+	[InlineData(409, true)] // Cactus, which sleeps till hit or bumped
+	public void AnEnemyMovesAndDiesFromTheStick(int type, bool wake = false)
 	{
 		World(1, "{" + type + " 28 16}\n");
 		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		if(wake) // onto the player, whose bump wakes it
+			enemy.Character.Teleport(new Point(20, 19));
 		var start = enemy.Position2D.Position;
 		Run("frames 120\n");
 		Assert.NotEqual(start, enemy.Position2D.Position);
@@ -79,30 +83,65 @@ public class EnemyTests
 	}
 
 	[Theory]
+	[InlineData(401)] // JennyRichGreen
+	[InlineData(402)] // JennyRichBlue
+	[InlineData(403)] // JennyRichYellow
+	[InlineData(407)] // Picerate
+	[InlineData(413)] // PetalSlug
+	[InlineData(409, true)] // Cactus
+	public void AKilledEnemyWalksAndFiresNoMore(int type, bool wake = false)
+	{
+		World(1, "{" + type + " 28 16}\n");
+		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
+		if(wake) // onto the player, whose bump wakes it
+			enemy.Character.Teleport(new Point(20, 19));
+		Run("frames 60\n");
+		enemy.Character.Kill();
+		var at = enemy.Position2D.Position;
+		Run("frames 300\n");
+		Assert.Equal(at, enemy.Position2D.Position);
+	}
+
+	[Theory]
 	[InlineData(405)] // Turnip
 	[InlineData(408)] // FlopFlop
 	[InlineData(409)] // Cactus
+	[InlineData(406)] // Pancake
+	[InlineData(407)] // Picerate
+	[InlineData(413)] // PetalSlug
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
 	public void AnEnemyHurtsThePlayerWhoWalksIntoIt(int type)
 	{
-		World(1, "{" + type + " 22 19}\n", "axis Horizontal 1 40\n");
+		World(1, "{" + type + " 22 19}\n");
+		// put a tile ahead as the player sets off, before a wanderer walks away
+		((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).Character.Teleport(new Point(21, 19));
+		Run("axis Horizontal 1 40\n");
 		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
 	}
 
-	[Theory]
-	[InlineData(409, "_thornPrefab")] // Cactus
-	[InlineData(402, "_laserPrefab")] // JennyRichBlue
-	[InlineData(403, "_axePrefab")] // JennyRichYellow
-	public void AnEnemysProjectileHurtsThePlayerItHits(int type, string field)
+	[Fact]
+	public void TheGhostCatchesThePlayerWhoStandsAndTheRoomStartsOver()
 	{
-		World(1, "{" + type + " 31 23}\n");
-		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
-		enemy.Freeze();
-		var shot = (Projectile)Object.Instantiate((Projectile)enemy.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(enemy));
-		shot.Fire(new Vector2(-1, 0), Services.Player.Character.Center + new Vector2(1, 0));
-		Run("frames 120\n");
+		World(1, "{412 28 16}\n");
+		var spawn = Services.Player.Character.FeetPosition.x;
+		Run("axis Horizontal 1 20\nframes 700\n");
+		Assert.Equal(spawn, Services.Player.Character.FeetPosition.x, 3);
+	}
+
+	[Theory]
+	[InlineData(409)] // Cactus
+	[InlineData(413)] // PetalSlug
+	[InlineData(402)] // JennyRichBlue
+	[InlineData(403)] // JennyRichYellow
+	public void AnEnemyFiresByItsRuleAndItsShotHurtsThePlayer(int type)
+	{
+		// along the player's corridor, past a torch that stops the enemy but not its shots
+		World(1, string.Concat(Enumerable.Range(18, 15).Select(x => "{101 " + x + " 18 image 0}\n{101 " + x + " 20 image 0}\n")) + "{303 22 19 tag 0}\n{" + type + " 23 19}\n");
+		// a cactus sleeps till hit, bumped or thawed
+		((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).Freeze();
+		Run("frames 1500\n");
 		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
 	}
 
