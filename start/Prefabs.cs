@@ -37,6 +37,12 @@ public static class Prefabs
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
 		}
+		// A prefab that an item's field names is the level's own prefab of that class.
+		var own = items.Values.ToDictionary(i => i.GetType());
+		foreach(var item in own.Values)
+			for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+				foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => f.Name.EndsWith("Prefab") && own.ContainsKey(f.FieldType)))
+					field.SetValue(item, own[field.FieldType]);
 		return items.Values.ToArray();
 	}
 

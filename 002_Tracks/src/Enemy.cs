@@ -55,7 +55,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		Character.Set(data, drawerObject, this);
 		Character.IsVisible = isVisible;
 		Character.TakeDamageCallback += OnTakeDamage;
-		Character.DeathCallback += Died;
+		Character.DeathCallback += OnDeath;
 		Character.TeleportCallback += OnTeleport;
 		Character.Collider.CollisionCallback += OnBodyCollision;
 		if (_hurtBox != null)
@@ -271,12 +271,15 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		Character.Kill();
 	}
 
-	private void Died()
+	/// <summary>
+	/// The death the Character reports: an override that does not call it (a boss between its
+	/// phases) stays alive.
+	/// </summary>
+	protected virtual void OnDeath()
 	{
 		frozenCoroutine.Stop();
 		frozenCoroutine = null;
 		UnregisterColliders();
-		OnDeath();
 		((Room)Services.World.ActiveRoom).CheckMonsterDoors();
 		Services.CoroutineManager.StartCoroutine(Dying(melting ? MeltDieEffect() : launched ? FlyDieEffect() : NormalDieEffect()));
 	}
@@ -286,9 +289,14 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		yield return dieEffect;
 		PostDeathEffect();
 		OnDied();
+		// One that a boss threw leaves the room, as the old man does.
+		if (SpawnedByBoss)
+		{
+			PreExitBegin();
+			Destroy(gameObject, 2f);
+		}
 	}
 
-	protected virtual void OnDeath() { }
 	protected virtual void OnDied() { }
 
 	protected virtual IEnumerator NormalDieEffect()

@@ -15,14 +15,14 @@ public class EnemyTests
 	/// Builds the world from a level of one row of rooms inside walls holding the given objects,
 	/// enters it from the menu and runs the script after.
 	/// </summary>
-	static void World(int rooms, string objects, string script = "")
+	static void World(int rooms, string objects, string script = "", int left = 17, int top = 13)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "enemy-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
 		var header = File.ReadAllLines(Path.Combine(Game.Tests.TestBed.Root, "data", "levels", "CAVE1.txt"))[0];
-		var map = header + "\n" + (rooms + 2) + " 3 17 13\n" + string.Concat(Enumerable.Range(1, rooms).Select(i => "{801 " + 17 * i + " 13 size 0 lighting 0 shadow 0 fill 0}\n"));
-		var walls = Enumerable.Range(17, 17 * rooms).SelectMany(x => new[] { x + " 13", x + " 25" }).Concat(Enumerable.Range(14, 11).SelectMany(y => new[] { "17 " + y, 17 * rooms + 16 + " " + y }));
-		File.WriteAllText(Host.Level = Path.Combine(dir, "CAVE1.txt"), map + string.Concat(walls.Select(w => "{101 " + w + " image 0}\n")) + "{901 20 19}\n" + objects);
+		var map = header + "\n" + (left / 17 + rooms + 1) + " " + (top / 13 + 2) + " 17 13\n" + string.Concat(Enumerable.Range(1, top / 13).SelectMany(y => Enumerable.Range(1, left / 17 + rooms - 1).Select(x => "{801 " + 17 * x + " " + 13 * y + " size 0 lighting 0 shadow 0 fill 0}\n")));
+		var walls = Enumerable.Range(left, 17 * rooms).SelectMany(x => new[] { x + " " + top, x + " " + (top + 12) }).Concat(Enumerable.Range(top + 1, 11).SelectMany(y => new[] { left + " " + y, left + 17 * rooms - 1 + " " + y }));
+		File.WriteAllText(Host.Level = Path.Combine(dir, "CAVE1.txt"), map + string.Concat(walls.Select(w => "{101 " + w + " image 0}\n")) + "{901 " + (left + 3) + " " + (top + 6) + "}\n" + objects);
 		Game.Tests.TestBed.NewScene();
 		Host.Setup(dir, false);
 		try
@@ -213,5 +213,31 @@ public class EnemyTests
 		Assert.False(bombs[1].IsDestroying);
 		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 30) + "\n");
 		Assert.True(bombs[1].IsDestroying);
+	}
+
+	[Fact]
+	public void MechaItanWithAllToolsRunsHisSevenPhasesDiesAndThrowsInTheChest()
+	{
+		World(1, "{417 76 43}\n{207 80 48 prize 0}\n{902 72 48}\n", "", 68, 39);
+		Profile.ActiveProfile.FireSwordUnlocked = Profile.ActiveProfile.PortalWandUnlocked = Profile.ActiveProfile.IceWandUnlocked = new Profile.Progress(true);
+		Run("frames 1500\n" + string.Concat(Enumerable.Repeat("press MenuAccept\nframes 60\n", 8)));
+		var boss = Find<MechaItan>();
+		var phases = new System.Collections.Generic.HashSet<MechaItan.Phases>();
+		for(int i = 0; i < 300 && boss.IsAlive; i++)
+		{
+			phases.Add(boss.CurrentPhase);
+			// the blast of a bomb he throws hurts him; what he throws that has landed is killed, the old men burned
+			if(Object.FindObjectsOfType(typeof(Bomb)).Length > 0)
+				boss.Character.TakeDamage(1, Vector2.zero, DamageType.Explosion);
+			foreach(Enemy e in Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().Where(e => e.SpawnedByBoss && e.IsAlive && e.GetComponentsInChildren<Core.Collision.RectCollider>().Any(c => c.IsRegistered)))
+				if(e.Type == global::World.ObjectType.OldMan)
+					e.GetType().GetMethod("Burned", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(e, null);
+				else
+					e.Character.Kill();
+			Run("frames 60\n");
+		}
+		Run("frames 600\n");
+		Assert.Equal(7, phases.Count);
+		Assert.Equal(77f, MechaItan.Chest.transform.position.x);
 	}
 }
