@@ -162,6 +162,9 @@ public static class Host
 			var tile = Core.Utility.Position.ToTilePosition(player.Character.FeetPosition);
 			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
 		}
+		var mecha = Enemy.CurrentBoss as MechaItan;
+		if(mecha != null && MechaItan.IsSpawned)
+			s += " boss " + mecha.CurrentPhase + " health " + mecha.Character.Health;
 		var music = Services.AudioManager.MusicPlayer;
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
