@@ -164,7 +164,10 @@ public static class Host
 		}
 		var mecha = Enemy.CurrentBoss as MechaItan;
 		if(mecha != null && MechaItan.IsSpawned)
-			s += " boss " + mecha.CurrentPhase + " health " + mecha.Character.Health;
+		{
+			var at = Core.Utility.Position.ToTilePosition(mecha.Character.FeetPosition);
+			s += string.Format(" boss {0} health {1} at {2},{3}", mecha.CurrentPhase, mecha.Character.Health, at.X, at.Y);
+		}
 		var music = Services.AudioManager.MusicPlayer;
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
