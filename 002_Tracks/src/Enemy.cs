@@ -21,7 +21,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	[SerializeField] private Heart _heartPrefab;
 
 	protected ICoroutineID spawnCoroutine;
-	private ICoroutineID frozenCoroutine;
+	private ICoroutineID frozenCoroutine, chaseCoroutine;
 	private float freezeCounter;
 	private bool spawned, launched, melting, postDeathDone;
 
@@ -134,6 +134,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	{
 		spawnCoroutine.Stop();
 		spawnCoroutine = null;
+		StopChase();
 		UnregisterColliders();
 		Character.ShadowSprite.Visible = false;
 	}
@@ -158,6 +159,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	protected virtual void OnDespawn()
 	{
 		spawned = false;
+		StopChase();
 		UnregisterColliders();
 	}
 
@@ -171,9 +173,15 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	}
 
 	/// <summary>
-	/// Walks at the player for as long as it runs, telling look the way it goes.
+	/// Walks at the player until it dies, despawns or stops, telling look the way it goes; freezing
+	/// holds it.
 	/// </summary>
-	protected IEnumerator ChasePlayer(System.Action<Direction> look)
+	protected void ChasePlayer(System.Action<Direction> look)
+	{
+		chaseCoroutine = Services.CoroutineManager.StartCoroutine(Chasing(look));
+	}
+
+	private IEnumerator Chasing(System.Action<Direction> look)
 	{
 		while (true)
 		{
@@ -185,6 +193,12 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 			}
 			yield return null;
 		}
+	}
+
+	private void StopChase()
+	{
+		chaseCoroutine.Stop();
+		chaseCoroutine = null;
 	}
 
 	/// <summary>
@@ -242,8 +256,22 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		OnThaw();
 	}
 
-	protected virtual void OnFreeze() { }
-	protected virtual void OnThaw() { }
+	protected virtual void OnFreeze()
+	{
+		if (chaseCoroutine != null)
+		{
+			chaseCoroutine.Pause();
+		}
+	}
+
+	protected virtual void OnThaw()
+	{
+		if (chaseCoroutine != null)
+		{
+			chaseCoroutine.Resume();
+		}
+	}
+
 	protected virtual void OnFreezeShake(Vector2 vector) { }
 
 	/// <summary>
@@ -279,6 +307,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	{
 		frozenCoroutine.Stop();
 		frozenCoroutine = null;
+		StopChase();
 		UnregisterColliders();
 		((Room)Services.World.ActiveRoom).CheckMonsterDoors();
 		Services.CoroutineManager.StartCoroutine(Dying(melting ? MeltDieEffect() : launched ? FlyDieEffect() : NormalDieEffect()));

@@ -1,4 +1,3 @@
-using Coroutines;
 using Core;
 using Core.Collision;
 using UnityEngine;
@@ -11,7 +10,6 @@ using World.Interfaces;
 public class Fishbun : Enemy
 {
 	private SpriteAnimation sprite;
-	private ICoroutineID moveCoroutine;
 	private Direction walkDirection = Direction.None;
 
 	public override ObjectType Type { get { return ObjectType.Fishbun; } }
@@ -33,7 +31,7 @@ public class Fishbun : Enemy
 	protected override void OnSpawn()
 	{
 		base.OnSpawn();
-		moveCoroutine = Services.CoroutineManager.StartCoroutine(ChasePlayer(Walk));
+		ChasePlayer(Walk);
 	}
 
 	/// <summary>
@@ -48,41 +46,10 @@ public class Fishbun : Enemy
 		}
 	}
 
-	protected override void OnDespawn()
-	{
-		base.OnDespawn();
-		moveCoroutine.Stop();
-		moveCoroutine = null;
-	}
-
 	public override void Stop()
 	{
 		base.Stop();
 		sprite.Visible = false;
-		moveCoroutine.Stop();
-		moveCoroutine = null;
-	}
-
-	protected override void OnDeath()
-	{
-		base.OnDeath();
-		moveCoroutine.Stop();
-		moveCoroutine = null;
-	}
-
-	protected override void OnFreeze()
-	{
-		base.OnFreeze();
-		moveCoroutine.Pause();
-	}
-
-	protected override void OnThaw()
-	{
-		base.OnThaw();
-		if (moveCoroutine != null)
-		{
-			moveCoroutine.Resume();
-		}
 	}
 
 	protected override void OnBodyCollision(RectCollider self, RectCollider other)

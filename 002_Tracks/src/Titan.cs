@@ -1,5 +1,4 @@
 using System.Collections;
-using Coroutines;
 using Core;
 using Core.Collision;
 using UnityEngine;
@@ -11,7 +10,6 @@ using World.Interfaces;
 /// </summary>
 public class Titan : Enemy
 {
-	private ICoroutineID moveCoroutine;
 
 	public override ObjectType Type { get { return ObjectType.Titan; } }
 	public TitanAnimator TheAnimator { get; private set; }
@@ -34,44 +32,13 @@ public class Titan : Enemy
 	protected override void OnSpawn()
 	{
 		base.OnSpawn();
-		moveCoroutine = Services.CoroutineManager.StartCoroutine(ChasePlayer(TheAnimator.Look));
-	}
-
-	protected override void OnDespawn()
-	{
-		base.OnDespawn();
-		moveCoroutine.Stop();
-		moveCoroutine = null;
+		ChasePlayer(TheAnimator.Look);
 	}
 
 	public override void Stop()
 	{
 		base.Stop();
 		Sprite.Visible = false;
-		moveCoroutine.Stop();
-		moveCoroutine = null;
-	}
-
-	protected override void OnDeath()
-	{
-		base.OnDeath();
-		moveCoroutine.Stop();
-		moveCoroutine = null;
-	}
-
-	protected override void OnFreeze()
-	{
-		base.OnFreeze();
-		moveCoroutine.Pause();
-	}
-
-	protected override void OnThaw()
-	{
-		base.OnThaw();
-		if (moveCoroutine != null)
-		{
-			moveCoroutine.Resume();
-		}
 	}
 
 	protected override void OnBodyCollision(RectCollider self, RectCollider other)

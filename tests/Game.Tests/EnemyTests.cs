@@ -59,6 +59,8 @@ public class EnemyTests
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
+	[InlineData(404)] // Titan
+	[InlineData(411)] // Fishbun
 	public void AnEnemyMovesAndDiesFromTheStick(int type)
 	{
 		World(1, "{" + type + " 28 16}\n");
