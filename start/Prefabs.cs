@@ -74,7 +74,8 @@ public static class Prefabs
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
 	/// player's size) on a child; every other collider it names goes on a child of its own, and so
 	/// do those of the projectiles and prefabs it names, which are made here first; its sounds have
-	/// a clip.
+	/// a clip. A bomb's own collider sits a child deeper, so that the enemies, which take a collider
+	/// whose parent is a bomb for its blast, do not take the bomb for one.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{
@@ -88,7 +89,7 @@ public static class Prefabs
 		for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				if(field.FieldType == typeof(RectCollider))
-					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item.gameObject), field.Name, type.Name));
+					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item is Bomb && field.Name == "_collider" ? b.Obj("Body", item.gameObject) : item.gameObject), field.Name, type.Name));
 				else if(field.FieldType == typeof(AudioSource[]) || field.FieldType == typeof(AudioSource))
 				{
 					var sound = b.Child<AudioSource>(field.Name.TrimStart('_'), item.gameObject);
@@ -198,6 +199,8 @@ public static class Prefabs
 			Builder.Set(Builder.Get(item, c.field), "_collisionGroupTags", c.groups, "_collidesWithGroupTags", c.with);
 		if(item is Enemy || item is PushBlock)
 			Builder.Set(Builder.Get(Builder.Get(item, "_heartPrefab"), "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Player, G.PlayerAttacks });
+		if(item is MechaItan)
+			Builder.Set(Builder.Get(item, "_hurtBox"), "_collidesWithGroupTags", new[] { G.Bomb });
 		if(item is Wall)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
 		else if(item is PushBlock)
