@@ -72,10 +72,10 @@ public static class Prefabs
 
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
-	/// player's size) on a child; every other collider it names goes on a child of its own, and so
-	/// do those of the projectiles and prefabs it names, which are made here first; its sounds have
-	/// a clip. A bomb's own collider sits a child deeper, so that the enemies, which take a collider
-	/// whose parent is a bomb for its blast, do not take the bomb for one.
+	/// player's size) on a child; every other collider it names goes on a child of its own (a bomb's
+	/// body one deeper: enemies take a Bomb-group collider whose parent is a Bomb for its explosion),
+	/// and so do those of the projectiles and prefabs it names, which are made here first; its
+	/// sounds have a clip.
 	/// </summary>
 	static void Body(Builder b, Component item)
 	{

@@ -53,14 +53,14 @@ public class EnemyTests
 	[Theory]
 	[InlineData(405)] // Turnip
 	[InlineData(407)] // Picerate
+	[InlineData(404)] // Titan
+	[InlineData(411)] // Fishbun
 	[InlineData(408)] // FlopFlop
 	[InlineData(412)] // Ghost
 	[InlineData(413)] // PetalSlug
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
-	[InlineData(404)] // Titan
-	[InlineData(411)] // Fishbun
 	public void AnEnemyMovesAndDiesFromTheStick(int type)
 	{
 		World(1, "{" + type + " 28 16}\n");
