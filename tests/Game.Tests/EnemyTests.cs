@@ -13,7 +13,8 @@ public class EnemyTests
 {
 	/// <summary>
 	/// Builds the world from a level of one row of rooms inside walls holding the given objects,
-	/// enters it from the menu and runs the script after.
+	/// enters it from the menu and runs the script after. The row starts at tile left,top (the
+	/// rooms above and to the left stand empty); the player spawns 3,6 into it.
 	/// </summary>
 	static void World(int rooms, string objects, string script = "", int left = 17, int top = 13)
 	{
