@@ -163,6 +163,12 @@ public static class Host
 			var tile = Core.Utility.Position.ToTilePosition(player.Character.FeetPosition);
 			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
 		}
+		var mecha = Enemy.CurrentBoss as MechaItan;
+		if(mecha != null && MechaItan.IsSpawned)
+		{
+			var at = Core.Utility.Position.ToTilePosition(mecha.Character.FeetPosition);
+			s += string.Format(" boss {0} health {1} at {2},{3}", mecha.CurrentPhase, mecha.Character.Health, at.X, at.Y);
+		}
 		var music = Services.AudioManager.MusicPlayer;
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));

@@ -37,6 +37,12 @@ public static class Prefabs
 			if(!items.ContainsKey(item.Type))
 				items.Add(item.Type, item);
 		}
+		// A prefab that an item's field names is the level's own prefab of that class.
+		var own = items.Values.ToDictionary(i => i.GetType());
+		foreach(var item in own.Values)
+			for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+				foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => f.Name.EndsWith("Prefab") && own.ContainsKey(f.FieldType)))
+					field.SetValue(item, own[field.FieldType]);
 		return items.Values.ToArray();
 	}
 
@@ -200,6 +206,8 @@ public static class Prefabs
 			Builder.Set(Builder.Get(item, c.field), "_collisionGroupTags", c.groups, "_collidesWithGroupTags", c.with);
 		if(item is Enemy || item is PushBlock)
 			Builder.Set(Builder.Get(Builder.Get(item, "_heartPrefab"), "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Player, G.PlayerAttacks });
+		if(item is MechaItan)
+			Builder.Set(Builder.Get(item, "_hurtBox"), "_collidesWithGroupTags", new[] { G.Bomb });
 		if(item is Wall)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
 		else if(item is PushBlock)
