@@ -72,8 +72,9 @@ public static class Prefabs
 
 	/// <summary>
 	/// Gives the item its Position2D and, for an enemy, its Character with the body collider (the
-	/// player's size) on a child; every other collider it names goes on a child of its own (a bomb's
-	/// body one deeper: enemies take a Bomb-group collider whose parent is a Bomb for its explosion),
+	/// player's size) on a child; every other collider it names (but the hurt box of a blockable
+	/// enemy that is no boss, whose body takes the hits it blocks) goes on a child of its own (a
+	/// bomb's body one deeper: enemies take a Bomb-group collider whose parent is a Bomb for its explosion),
 	/// and so do those of the projectiles and prefabs it names, which are made here first; its
 	/// sounds have a clip.
 	/// </summary>
@@ -88,7 +89,7 @@ public static class Prefabs
 		}
 		for(var type = item.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
 			foreach(var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if(field.FieldType == typeof(RectCollider))
+				if(field.FieldType == typeof(RectCollider) && (field.Name != "_hurtBox" || !(item is IBlockableEnemy) || item is IBoss))
 					field.SetValue(item, Collider(b, b.Obj(field.Name.TrimStart('_'), item is Bomb && field.Name == "_collider" ? b.Obj("Body", item.gameObject) : item.gameObject), field.Name, type.Name));
 				else if(field.FieldType == typeof(AudioSource[]) || field.FieldType == typeof(AudioSource))
 				{
@@ -206,8 +207,8 @@ public static class Prefabs
 			Builder.Set(Builder.Get(item, c.field), "_collisionGroupTags", c.groups, "_collidesWithGroupTags", c.with);
 		if(item is Enemy || item is PushBlock)
 			Builder.Set(Builder.Get(Builder.Get(item, "_heartPrefab"), "_collider"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Player, G.PlayerAttacks });
-		if(item is MechaItan)
-			Builder.Set(Builder.Get(item, "_hurtBox"), "_collidesWithGroupTags", new[] { G.Bomb });
+		if(item is MechaItan) // his hurt box takes bomb blasts alone
+			Builder.Set(Builder.Get(item, "_hurtBox"), "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.Bomb });
 		if(item is Wall)
 			Builder.Set(Builder.Get(item, "_collider"), "_collisionGroupTags", new[] { G.Wall }, "_collidesWithGroupTags", new G[0]);
 		else if(item is PushBlock)

@@ -55,12 +55,18 @@ public class MeleeWeapon : Tool
 	}
 
 	/// <summary>
-	/// Enemy colliders are tagged with their Character; the hit pushes away from the weapon.
+	/// Enemy colliders are tagged with their Character; the hit pushes away from the weapon. A
+	/// blockable enemy that can block blocks a hit on its body; its hurt box, where it has one, is hit.
 	/// </summary>
 	protected virtual void Hit(RectCollider self, RectCollider other)
 	{
 		Character character = other.Tag as Character;
-		if (character != null && character.Owner is Enemy)
+		IBlockableEnemy blockable = character != null ? character.Owner as IBlockableEnemy : null;
+		if (blockable != null && blockable.CanBlock && other == character.Collider)
+		{
+			blockable.Block();
+		}
+		else if (character != null && character.Owner is Enemy)
 		{
 			Vector2 force = (other.Center - self.Center).normalized * Constants.Player.AttackKnockBackStrength;
 			character.TakeDamage(Damage, force, IsBurning ? DamageType.Fire : DamageType.Stick);

@@ -59,12 +59,12 @@ public class EnemyTests
 	[InlineData(411)] // Fishbun
 	[InlineData(408)] // FlopFlop
 	[InlineData(412)] // Ghost
-	[InlineData(413)] // PetalSlug
 	[InlineData(401)] // JennyRichGreen
 	[InlineData(402)] // JennyRichBlue
 	[InlineData(403)] // JennyRichYellow
 	[InlineData(409, true)] // Cactus, which sleeps till hit or bumped
-	public void AnEnemyMovesAndDiesFromTheStick(int type, bool wake = false)
+	[InlineData(413, false, true)] // PetalSlug, which blocks every hit
+	public void AnEnemyMovesAndDiesFromTheStickUnlessItBlocks(int type, bool wake = false, bool blocks = false)
 	{
 		World(1, "{" + type + " 28 16}\n");
 		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
@@ -81,7 +81,8 @@ public class EnemyTests
 			enemy.Position2D.Position = Services.Player.Character.Center + new Vector2(0.5f, -0.5f);
 			Run("press Attack\nframes 30\n");
 		}
-		Assert.False(enemy.IsAlive);
+		// a blocked hit strikes a spark off it and leaves its health whole
+		Assert.True(blocks ? enemy.transform.Find("BlockSpark(Clone)") != null && enemy.Character.Health == enemy.Character.StartingHealth : !enemy.IsAlive);
 		Run("frames 120\n");
 	}
 
