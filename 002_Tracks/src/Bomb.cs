@@ -87,6 +87,11 @@ public class Bomb : PrefabListItem, IRoomObject
 		_pushable.Deactivate();
 		_collider.CollisionCallback -= Collided;
 		_collider.Unregister();
+		// One a boss threw leaves with its blast or its eating, as the boss's count of them expects.
+		if (SpawnedByBoss)
+		{
+			Destroy(gameObject, 2f);
+		}
 	}
 
 	private void OnMoved(Vector2 movement)

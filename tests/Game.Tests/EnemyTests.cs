@@ -252,11 +252,13 @@ public class EnemyTests
 		World(1, "{206 24 19}\n{206 25 19}\n");
 		var bombs = Object.FindObjectsOfType(typeof(Bomb)).Cast<Bomb>().OrderBy(b => b.transform.position.x).ToArray();
 		bombs[0].Light();
+		bombs[0].SpawnedByBoss = true; // one a boss threw is gone after its blast, the room's stays
 		Run("frames " + (int)(Constants.Bomb.FuseTime * 60 + 5) + "\n");
 		Assert.True(bombs[0].IsDestroying);
 		Assert.False(bombs[1].IsDestroying);
-		Run("frames " + (int)(Constants.Bomb.ChainReactionDelayTime * 60 + 5) + "\n");
+		Run("frames " + (int)(Constants.Bomb.ChainReactionDelayTime * 60 + 125) + "\n");
 		Assert.True(bombs[1].IsDestroying);
+		Assert.True(bombs[0] == null && bombs[1] != null);
 	}
 
 	/// <summary>
