@@ -28,7 +28,10 @@ public static class Assets
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
 		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
 		Builder.Set(Builder.Get(constants, "_mechaItan"), "_phaseHealths", new[] { 2, 2, 2, 2, 2, 2, 2 });
-		Builder.Set(Builder.Get(constants, "_iceBullet"), "_speed", 10f);
+		// The shots' assets: the wands' fly at 10 tiles a second, the others at 4, short of the player's
+		// pace; each lives for a room's width.
+		foreach(var (shot, speed) in new[] { "_iceBullet", "_teleportWandBullet" }.Select(s => (s, 10f)).Concat(new[] { "_thorn", "_laser", "_axe", "_magmaBall", "_magicOrbBullet", "_theLichousFireBall", "_theLichousMagicBall", "_deerJennyMagicBall", "_fishbunjinDumbbell" }.Select(s => (s, 4f))))
+			Builder.Set(Builder.Get(constants, shot), "_speed", speed, "_liveTime", 17f / speed);
 		return constants;
 	}
 

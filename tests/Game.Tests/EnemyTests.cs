@@ -145,7 +145,9 @@ public class EnemyTests
 		World(1, string.Concat(Enumerable.Range(18, 15).Select(x => "{101 " + x + " 18 image 0}\n{101 " + x + " 20 image 0}\n")) + "{303 22 19 tag 0}\n{" + type + " 23 19}\n");
 		// a cactus sleeps till hit, bumped or thawed
 		((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).Freeze();
-		Run("frames 1500\n");
+		// till the first shot lands, before more kill the player and the room starts over
+		for(int i = 0; i < 50 && Services.Player.Health == Constants.Player.StartingHealth; i++)
+			Run("frames 30\n");
 		Assert.True(Services.Player.Health < Constants.Player.StartingHealth);
 	}
 
@@ -277,7 +279,7 @@ public class EnemyTests
 	}
 
 	/// <summary>
-	/// The portal wand's shot is slow: the enemy, frozen two tiles ahead of the player, waits for it.
+	/// The portal wand's shot hits the enemy frozen two tiles ahead of the player.
 	/// </summary>
 	[Theory]
 	[InlineData(411)] // Fishbun
@@ -288,12 +290,7 @@ public class EnemyTests
 		Profile.ActiveProfile.PortalWandUnlocked = new Profile.Progress(true);
 		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
 		enemy.Freeze();
-		Run("press PortalWand\nframes 30\naxis Vertical 1 24\naxis Horizontal 1 1\npress PortalWand\n");
-		for(int i = 0; i < 6 && Services.Player.ActiveTeleportTarget != null; i++)
-		{
-			enemy.Freeze();
-			Run("frames 60\n");
-		}
+		Run("press PortalWand\nframes 30\naxis Vertical 1 24\naxis Horizontal 1 1\npress PortalWand\nframes 60\n");
 		Assert.Equal(new Point(20, 19), Core.Utility.Position.ToTilePosition(enemy.Character.FeetPosition));
 	}
 
