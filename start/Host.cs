@@ -105,8 +105,8 @@ public static class Host
 
 	/// <summary>
 	/// One line of what the screen shows: the scene, then the menu's layer and highlighted entry or
-	/// open screen, or the world's place, the player, the room's live enemies with their tiles and the
-	/// pause mode; then the texts shown.
+	/// open screen, or the world's place, the player, the room's live enemies with their tiles (and
+	/// whether frozen) and the pause mode; then the texts shown.
 	/// </summary>
 	public static string Status()
 	{
@@ -179,7 +179,7 @@ public static class Host
 			s += " torches lit " + lit;
 		foreach(var e in UnityEngine.Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().Select(e => (e, tile: Core.Utility.Position.ToTilePosition(e.Position2D.Position)))
 			.Where(e => e.e.IsAlive && world.ActiveRoomID != null && Core.Utility.Position.ToRoomIndex(e.tile) == world.ActiveRoomID.Data.Index))
-			s += string.Format(" {0} {1},{2}", e.e.GetType().Name, e.tile.X, e.tile.Y);
+			s += string.Format(" {0} {1},{2}{3}", e.e.GetType().Name, e.tile.X, e.tile.Y, e.e.IsFrozen ? " frozen" : "");
 		if(world.ItansShoppe != null && world.ItansShoppe.IsInItan)
 			s += " shop " + ((ItansShoppe)world.ItansShoppe).SelectedItem;
 		s += " mode " + Input.Manager.CurrentLayer;
