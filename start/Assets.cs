@@ -28,6 +28,9 @@ public static class Assets
 		Builder.Set(Builder.Get(constants, "_compositions"), "_tracks", TrackNames.Select(Track).ToArray());
 		Builder.Set(Builder.Get(constants, "_player"), "_moveSpeed", 5f);
 		Builder.Set(Builder.Get(constants, "_mechaItan"), "_phaseHealths", new[] { 2, 2, 2, 2, 2, 2, 2 });
+		// The bosses' health: the jumping one's above his phases' thresholds (10, 5), the turnip's three.
+		Builder.Set(Builder.Get(constants, "_fishbunjin"), "_startingHealth", 12);
+		Builder.Set(Builder.Get(constants, "_theLichousTurnip"), "_startingHealth", 3);
 		// The shots' assets: the wands' fly at 10 tiles a second, the others at 4, short of the player's
 		// pace; each lives for a room's width.
 		foreach(var (shot, speed) in new[] { "_iceBullet", "_teleportWandBullet" }.Select(s => (s, 10f)).Concat(new[] { "_thorn", "_laser", "_axe", "_magmaBall", "_magicOrbBullet", "_theLichousFireBall", "_theLichousMagicBall", "_deerJennyMagicBall", "_fishbunjinDumbbell" }.Select(s => (s, 4f))))

@@ -91,7 +91,7 @@ public class Builder
 				object value = null;
 				if(t == typeof(GameObject))
 					value = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
-				else if(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (value = System.Array.Find(c.GetComponents<Component>(), t.IsInstanceOfType)) == null && (depth > 0 || t.Namespace == "UnityEngine"))
+				else if(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (value = t == typeof(Transform) ? null : System.Array.Find(c.GetComponents<Component>(), t.IsInstanceOfType)) == null && (depth > 0 || t.Namespace == "UnityEngine"))
 				{
 					var child = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
 					value = t == typeof(Transform) ? child.transform : child.AddComponent(t);

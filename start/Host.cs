@@ -169,6 +169,8 @@ public static class Host
 			var at = Core.Utility.Position.ToTilePosition(mecha.Character.FeetPosition);
 			s += string.Format(" boss {0} health {1} at {2},{3}", mecha.CurrentPhase, mecha.Character.Health, at.X, at.Y);
 		}
+		else if(Enemy.CurrentBoss != null && !(Enemy.CurrentBoss is MechaItan))
+			s += " boss health " + Enemy.CurrentBoss.Character.Health;
 		var music = Services.AudioManager.MusicPlayer;
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));

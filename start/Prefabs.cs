@@ -28,6 +28,13 @@ public static class Prefabs
 			if(item is EdgeScroll)
 				Builder.Add<RectCollider>(item.gameObject, "_width", 0.5f, "_height", 0.5f, "_collisionGroupTags", new G[0], "_collidesWithGroupTags", new[] { G.TransitionTriggerer });
 			b.Fill(item);
+			if(item is Fishbunjin) // his jump's height rises to the top and falls back to the ground
+				Builder.Set(item, "_jumpHeightCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f)));
+			if(item is TheLichousTurnip) // three orbs on the orbs' parent; the glow animates
+			{
+				Builder.Set(item, "_orbs", Enumerable.Range(0, 3).Select(i => b.Child<UnityEngine.ParticleSystem>("Orb" + i, ((Transform)Builder.Get(item, "_orbParent")).gameObject)).ToArray());
+				Builder.Add<Animation>(((MeshRenderer)Builder.Get(item, "_glowRenderer")).gameObject);
+			}
 			if(item is Door || item is CutTrigger)
 				((RectCollider)Builder.Get(item, "_collider")).ChangeTags(item is Door ? new[] { G.Door } : new G[0], new[] { G.Player });
 			Groups(b, item);

@@ -177,6 +177,12 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		allEnemies.Clear();
 	}
 
+	protected override void OnDeath()
+	{
+		base.OnDeath();
+		behaviorCoroutine.Stop();
+	}
+
 	public override void Stop()
 	{
 		base.Stop();

@@ -221,7 +221,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             fireballsCoroutine = null;
 
             // On its last point of health the boss also fires fireball rings every 5 seconds.
-            // Nothing shown stops that coroutine before despawn.
+            // Nothing stops that coroutine before death or despawn.
             if (Character.Health == 1)
             {
                 enragedFireballsCoroutine = Services.CoroutineManager.StartCoroutine(EnragedFireballs());
@@ -254,6 +254,12 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
 
         _leftHandParticles.enableEmission = false;
         _rightHandParticles.enableEmission = false;
+    }
+
+    protected override void OnDeath()
+    {
+        base.OnDeath();
+        OnDespawn();
     }
 
     public override void Stop()

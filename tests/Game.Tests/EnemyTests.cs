@@ -226,11 +226,14 @@ public class EnemyTests
 		Assert.NotNull(boss);
 		for(int i = 0; i < 200 && boss.IsAlive; i++)
 		{
-			boss.Character.TakeDamage(Constants.Stick.Damage, new Vector2(0, -1), DamageType.Stick);
+			boss.Character.TakeDamage(Constants.FireSword.Damage, new Vector2(0, -1), DamageType.Fire);
 			Run("frames 60\n");
 		}
 		Assert.False(boss.IsAlive);
+		Run("frames 60\n");
+		var at = boss.transform.position; // dead, it neither jumps nor wanders on
 		Run("frames 600\n");
+		Assert.Equal(at, boss.transform.position);
 	}
 
 	[Fact]
