@@ -75,7 +75,7 @@ public class Builder
 
 	/// <summary>
 	/// Sets each serialized field still null to what the scene file would hold: a component of
-	/// the object itself or, failing that, on a child named after the field (one for an array;
+	/// the object itself (not for a Transform) or, failing that, on a child named after the field (one for an array;
 	/// game components filled in turn, two levels deep; a sound with a blank clip a second long),
 	/// a GameObject child, a blank asset of a ScriptableObject type, or a flat curve. A field named "...Prefab" gets an inactive root.
 	/// </summary>
