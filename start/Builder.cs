@@ -75,7 +75,7 @@ public class Builder
 
 	/// <summary>
 	/// Sets each serialized field still null to what the scene file would hold: a component of
-	/// the object itself or, failing that, on a child named after the field (one for an array;
+	/// the object itself (not for a Transform) or, failing that, on a child named after the field (one for an array;
 	/// game components filled in turn, two levels deep; a sound with a blank clip a second long),
 	/// a GameObject child, a blank asset of a ScriptableObject type, or a flat curve. A field named "...Prefab" gets an inactive root.
 	/// </summary>
@@ -91,7 +91,7 @@ public class Builder
 				object value = null;
 				if(t == typeof(GameObject))
 					value = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
-				else if(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (value = System.Array.Find(c.GetComponents<Component>(), t.IsInstanceOfType)) == null && (depth > 0 || t.Namespace == "UnityEngine"))
+				else if(typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (value = t == typeof(Transform) ? null : System.Array.Find(c.GetComponents<Component>(), t.IsInstanceOfType)) == null && (depth > 0 || t.Namespace == "UnityEngine"))
 				{
 					var child = Obj(field.Name.TrimStart('_'), prefab ? null : c.gameObject, !prefab);
 					value = t == typeof(Transform) ? child.transform : child.AddComponent(t);
