@@ -101,6 +101,7 @@ public class Cactus : Enemy
         base.OnSpawn();
 
         moveCoroutine = Services.CoroutineManager.StartCoroutine(Move());
+        Character.BurnedCallback += OnBurned;
     }
 
     protected override void OnDespawn()
@@ -116,6 +117,8 @@ public class Cactus : Enemy
 
         jumpCoroutine.Stop();
         jumpCoroutine = null;
+
+        Character.BurnedCallback -= OnBurned;
     }
 
     public override void Stop()

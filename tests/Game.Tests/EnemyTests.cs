@@ -183,6 +183,22 @@ public class EnemyTests
 		Assert.NotEqual(at, turnip.Position);
 	}
 
+	/// <summary>
+	/// The cactus, frozen in front of the player, melts at the fire sword's swing.
+	/// </summary>
+	[Fact]
+	public void AFrozenCactusMeltsAtTheFireSword()
+	{
+		World(1, "{409 22 19}\n");
+		Profile.ActiveProfile.FireSwordUnlocked = new Profile.Progress(true);
+		var cactus = Find<Cactus>();
+		cactus.Freeze();
+		cactus.Position2D.Position = Services.Player.Character.Center + new Vector2(0.5f, -0.5f);
+		Run("axis Horizontal 1 1\npress Attack\nframes 30\n");
+		Assert.False(cactus.IsAlive);
+		Assert.Contains(cactus.GetComponentsInChildren<Transform>(true), t => t.name.StartsWith("EnemyMelt"));
+	}
+
 	[Fact]
 	public void AMonsterLockedDoorOpensWhenTheRoomsEnemiesAreDead()
 	{
