@@ -164,12 +164,13 @@ public static class Host
 			s += string.Format(" tile {0},{1} facing {2} health {3}", tile.X, tile.Y, player.Facing, player.Health);
 		}
 		var mecha = Enemy.CurrentBoss as MechaItan;
-		if(mecha != null && MechaItan.IsSpawned)
+		if(mecha != null)
 		{
 			var at = Core.Utility.Position.ToTilePosition(mecha.Character.FeetPosition);
-			s += string.Format(" boss {0} health {1} at {2},{3}", mecha.CurrentPhase, mecha.Character.Health, at.X, at.Y);
+			if(MechaItan.IsSpawned)
+				s += string.Format(" boss {0} health {1} at {2},{3}", mecha.CurrentPhase, mecha.Character.Health, at.X, at.Y);
 		}
-		else if(Enemy.CurrentBoss != null && !(Enemy.CurrentBoss is MechaItan))
+		else if(Enemy.CurrentBoss != null)
 			s += " boss health " + Enemy.CurrentBoss.Character.Health;
 		var music = Services.AudioManager.MusicPlayer;
 		if(music != null)

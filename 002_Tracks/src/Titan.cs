@@ -10,7 +10,6 @@ using World.Interfaces;
 /// </summary>
 public class Titan : Enemy
 {
-
 	public override ObjectType Type { get { return ObjectType.Titan; } }
 	public TitanAnimator TheAnimator { get; private set; }
 	public override SpriteAnimation Sprite { get { return TheAnimator.Sprite; } }
