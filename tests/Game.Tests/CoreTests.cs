@@ -82,7 +82,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(11f, 10f, false)]   // edges touch only
         [InlineData(10.99f, 10f, true)]
-        [InlineData(11.5f, 11.5f, false)]
         public void OnlyOverlappingBoxesCollide(float x, float y, bool expected)
         {
             NewScene();

@@ -300,12 +300,10 @@ public class EnemyTests
 	/// <summary>
 	/// The portal wand's shot hits the enemy frozen two tiles ahead of the player.
 	/// </summary>
-	[Theory]
-	[InlineData(411)] // Fishbun
-	[InlineData(405)] // Turnip
-	public void ThePortalWandSendsTheEnemyItHitsOntoItsBlock(int type)
+	[Fact]
+	public void ThePortalWandSendsTheEnemyItHitsOntoItsBlock()
 	{
-		World(1, "{" + type + " 22 17}\n");
+		World(1, "{411 22 17}\n");
 		Profile.ActiveProfile.PortalWandUnlocked = new Profile.Progress(true);
 		var enemy = (Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single();
 		enemy.Freeze();

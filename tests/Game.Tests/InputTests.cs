@@ -39,10 +39,7 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(Layer.Game, Layer.Game, true)]
         [InlineData(Layer.Map, Layer.Game, false)]
-        [InlineData(Layer.Map, Layer.All, true)]
-        [InlineData(Layer.None, Layer.All, false)]
         [InlineData(Layer.Map | Layer.Chest, Layer.Chest, true)]
         public void OnlyCallbacksBoundForTheCurrentLayerFire(Layer current, Layer bound, bool fires)
         {

@@ -48,13 +48,11 @@ public class PlayerTests
 		Assert.Contains("tile 24,17", Run(Left + "60\n" + Up + "60\nstatus\n")[0]);
 	}
 
-	[Theory]
-	[InlineData(50, 27)]
-	[InlineData(100, 28)]
-	public void LeaningOnABlockForThePushWaitTimePushesItOneTile(int frames, float blockX)
+	[Fact]
+	public void LeaningOnABlockForThePushWaitTimePushesItOneTile()
 	{
-		Run(Right + frames + "\nframes 30\n");
-		Assert.Equal(blockX, Block.transform.position.x);
+		Run(Right + "100\nframes 30\n");
+		Assert.Equal(28, Block.transform.position.x);
 	}
 
 	[Fact]

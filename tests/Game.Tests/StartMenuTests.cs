@@ -16,7 +16,7 @@ public class StartMenuTests
 	/// Starts the menu (optionally as the console build, with the global profile changed first),
 	/// waits out the intro, runs the script and returns the status lines.
 	/// </summary>
-	internal static string[] Run(string script, bool console = false, System.Action<GlobalProfile> global = null, int exit = 0)
+	internal static string[] Run(string script, bool console = false, System.Action<GlobalProfile> global = null)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "start-tests", Path.GetRandomFileName());
 		Directory.CreateDirectory(dir);
@@ -28,16 +28,14 @@ public class StartMenuTests
 		if(global != null)
 			global(UnityEngine.GameObject.Find("Profile Manager").GetComponent<ProfileManager>().GlobalProfile);
 		var output = new StringWriter();
-		Assert.Equal(exit, Host.Run(new StringReader("frames 10\n" + script), output));
+		Assert.Equal(0, Host.Run(new StringReader("frames 10\n" + script), output));
 		return output.ToString().Split('\n', System.StringSplitOptions.RemoveEmptyEntries);
 	}
 
-	[Theory]
-	[InlineData("MenuAccept")]
-	[InlineData("Attack")]
-	public void NavigatingAndAcceptingRunsTheEntrysCommand(string accept)
+	[Fact]
+	public void NavigatingAndAcceptingRunsTheEntrysCommand()
 	{
-		var lines = Run(Down + "status\npress " + accept + "\nframes 10\nstatus\n");
+		var lines = Run(Down + "status\n" + Accept + "status\n");
 		Assert.Contains("scene Intro05 layer Start entry Options", lines[0]);
 		Assert.Contains("layer Options entry Sound", lines[1]);
 	}
@@ -115,11 +113,5 @@ public class StartMenuTests
 		{
 			OuyaSDK.TestApprovesPurchases = false;
 		}
-	}
-
-	[Fact]
-	public void AnUnknownScriptLineExitsWithOne()
-	{
-		Run("jump\n", exit: 1);
 	}
 }

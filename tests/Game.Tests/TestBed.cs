@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Core;
 using UnityEngine;
 
@@ -40,22 +39,13 @@ namespace Game.Tests
         static bool constantsReady;
 
         /// <summary>
-        /// Fills Constants' statics once, as the start program does: each serialized constants field
-        /// holds an asset of its type with its defaults, and TextAssets the data/text tables.
+        /// Fills Constants' statics once with the start program's own constants asset.
         /// </summary>
         public static void Constants()
         {
             if (constantsReady) return;
-            var constants = ScriptableObject.CreateInstance<Core.Constants>();
-            foreach (FieldInfo f in typeof(Core.Constants).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                if (typeof(ScriptableObject).IsAssignableFrom(f.FieldType))
-                    f.SetValue(constants, ScriptableObject.CreateInstance(f.FieldType));
-            var english = new TextAsset { name = "English" };
-            Engine.SetField(english, "content", File.ReadAllText(Path.Combine(Root, "data", "text", "English.txt")));
-            Engine.SetField(constants, "_textAssets", new[] { english });
-
             var holder = new GameObject("Constants") { active = false };
-            Engine.SetField(holder.AddComponent<ConstantsComponent>(), "_constants", constants);
+            Engine.SetField(holder.AddComponent<ConstantsComponent>(), "_constants", Assets.Constants());
             holder.active = true;
             constantsReady = true;
         }
