@@ -105,8 +105,8 @@ public static class Host
 
 	/// <summary>
 	/// One line of what the screen shows: the scene, then the menu's layer and highlighted entry or
-	/// open screen, or the world's place, the player, the room's live enemies with their tiles (and
-	/// whether frozen) and the pause mode; then the texts shown.
+	/// open screen, or the world's place, the player, the HUD's tool icons shown, the room's live
+	/// enemies with their tiles (and whether frozen) and the pause mode; then the texts shown.
 	/// </summary>
 	public static string Status()
 	{
@@ -176,6 +176,9 @@ public static class Host
 		if(music != null)
 			s += " music " + string.Join(",", music.Tracks.Where(t => t.Value.IsOngoing).Select(t => t.Key + ":" + Builder.Get(t.Value, "state")));
 		s += string.Format(" hud health {0} coins {1}", Services.HUD.Health, Builder.Get(Services.HUD, "coinNumber"));
+		var icons = ((Component)Builder.Get(Services.HUD, "_toolButtons")).GetComponentsInChildren<MeshRenderer>()
+			.Where(r => r.enabled && !r.name.StartsWith("Button")).Select(r => r.name).ToArray();
+		s += " tools " + (icons.Length == 0 ? "-" : string.Join(",", icons));
 		int lit = UnityEngine.Object.FindObjectsOfType(typeof(World.Settings.PrefabListItem)).Cast<World.Settings.PrefabListItem>().Where(o => o.Type == World.ObjectType.Torch)
 			.Cast<World.Interfaces.ITriggerObject>().Count(t => t.Trigger != null && (t.Trigger.IsActivated || t.Trigger.IsGroupActivated));
 		if(lit > 0)

@@ -66,6 +66,10 @@ public class Chest : TileObject, IChest
 			case ChestPrize.TwoHundred:
 				profile.Gold += Contents * 100;
 				Services.HUD.GetCoins();
+				// The gold flies out as coins, each landing as the counter (one gold every two frames
+				// after its delay) has counted up its worth.
+				for (int i = 0; i < Contents * 100 / Coin.CoinWorth; i++)
+					new GameObject("Coin").AddComponent<Coin>().Initialize(transform.position, Services.HUD.CoinUpdateDelay + (i + 1) * Coin.CoinWorth / 30f);
 				Services.Player.HasOpenedMoneyChestRecently = true;
 				break;
 			case ChestPrize.Artifact:

@@ -267,6 +267,7 @@ public class InfoScreen : MonoBehaviour
 	        Visible = false;
 	        Input.Manager.Unbind("Attack", SkipInput);
 	        Services.HUD.ShowPaper();
+	        Services.HUD.ShowTools();
 		}
 		
 		PauseMenuController.UnlockPausing("info");

@@ -65,7 +65,8 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 
 	/// <summary>
 	/// Runs after PlayerSpawn has placed the player, so Set puts the feet on that tile, and after
-	/// the HUD's Initialize, so the HUD's paper can show the profile's paper pieces.
+	/// the HUD's Initialize, so the HUD's paper can show the profile's paper pieces and its tool
+	/// buttons the profile's tools.
 	/// </summary>
 	void Start()
 	{
@@ -84,6 +85,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Input.Manager.Bind("PortalWand", OnPortalWand, Layer.Game);
 		Input.Manager.Bind("Tippsie", OnTippsie, Layer.Game);
 		Services.HUD.Paper = Profile.ActiveProfile.PaperPieces;
+		Services.HUD.ShowTools();
 	}
 
 	/// <summary>

@@ -100,7 +100,7 @@ public class RoomObjectTests
 	[InlineData(0, 32, 17, "mode InGame")]
 	[InlineData(1, 46, 18, "mode Chest \"A map of this place!")]
 	[InlineData(3, 82, 16, "mode Chest \"The fire sword!")]
-	[InlineData(4, 96, 17, "mode Chest")]
+	[InlineData(4, 96, 17, "mode Chest screen CardInfoScreen \"A young explorer who never turns back.\" \"Jenny\"")]
 	public void HittingAChestOpensItForGoodAndGivesItsPrize(int room, int x, int y, string shown)
 	{
 		var lines = Play(room, x, y, "axis Vertical 1 20\npress Attack\nframes 120\nstatus\npress Attack\nframes 10\nstatus\n");
@@ -109,6 +109,23 @@ public class RoomObjectTests
 		Assert.True(Profile.ActiveProfile.IsChestOpen("WESTERN", 0, new Point(room, 0)));
 		var profile = Profile.ActiveProfile;
 		Assert.True(room switch { 0 => profile.Gold == 100, 1 => profile.NumMaps == 1, 3 => profile.FireSwordUnlocked.Value, _ => profile.OwnedCards.Contains(0) });
+	}
+
+	[Fact]
+	public void TheMoneyChestsGoldFliesToTheCounterAsCoinsLandingAsItCountsUp()
+	{
+		Assert.Contains("coins 0 ", Play(0, 32, 17, "axis Vertical 1 20\npress Attack\nframes 10\nstatus\n")[0]);
+		Assert.Equal(20, Object.FindObjectsOfType(Builder.Type("Coin")).Length);
+		Assert.Contains("coins 100 ", Run("frames 340\nstatus\n")[0]);
+		Assert.Empty(Object.FindObjectsOfType(Builder.Type("Coin")));
+	}
+
+	[Fact]
+	public void TheToolButtonsShowTheSavedToolsAtTheStartAndAChestsToolAfterItsScreen()
+	{
+		var lines = Play(3, 82, 16, "status\naxis Vertical 1 20\npress Attack\nframes 120\npress Attack\nframes 10\nstatus\n");
+		Assert.Contains(" tools Stick,Empty,Empty,Empty ", lines[0]);
+		Assert.Contains(" tools Sword,Empty,Empty,Empty ", lines[1]);
 	}
 
 	[Fact]

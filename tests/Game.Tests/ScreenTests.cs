@@ -76,7 +76,7 @@ public class ScreenTests
 	{
 		var lines = World(Pause + Down + Accept + "status\npress MenuBack\nframes 10\nstatus\n", p => GlobalProfile.Instance.UnlockCard(1));
 		Assert.Contains("screen CardInfoScreen", lines[0]);
-		Assert.Contains("\"CardTurnipname\"", lines[0]);
+		Assert.Contains("\"Turnip\"", lines[0]);
 		Assert.Contains("pause Start entry Cards", lines[1]);
 	}
 
@@ -86,7 +86,7 @@ public class ScreenTests
 		var lines = Run(ToExtras + Up + Accept + "status\n" + Right + "status\npress MenuBack\nframes 10\nstatus\n",
 			global: g => { g.UnlockCard(1); g.UnlockCard(0); });
 		Assert.Contains("screen CardsScreen", lines[0]);
-		Assert.Contains("\"CardJennyname\"", lines[0]);
+		Assert.Contains("\"Jenny\"", lines[0]);
 		Assert.EndsWith("\"2/2\"", lines[1]);
 		Assert.Contains("layer Extras entry Cards", lines[2]);
 	}

@@ -79,7 +79,8 @@ public class ShopTests : System.IDisposable
 		EnterShop(3, gold);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\npress MenuAccept\nframes 400\nstatus\n");
 		Assert.Contains("shop Fire mode InGame \"A fire sword. It burns what it hits.\"", lines[0]);
-		Assert.Contains("coins " + left + " shop None mode InGame \"" + said + "\"", lines[1]);
+		Assert.Contains("coins " + left + " tools ", lines[1]);
+		Assert.Contains(" shop None mode InGame \"" + said + "\"", lines[1]);
 		Assert.Equal(sold, Profile.ActiveProfile.FireSwordUnlocked.Value && Profile.ActiveProfile.FireSwordBought.Value);
 	}
 

@@ -18,6 +18,20 @@ namespace Game.Tests
             return fetcher;
         }
 
+        /// <summary>
+        /// A table of the format's cases, which the English asset holds while a fetcher loads it.
+        /// </summary>
+        static TextFetcher FormatFetcher()
+        {
+            var fetcher = NewFetcher();
+            var english = Core.Constants.TextAssets[0];
+            string table = english.text;
+            Engine.SetField(english, "content", "# FormatComment: never an entry.\nFormatSample: Found % of %.|Well done!\n");
+            fetcher.Load(Languages.English);
+            Engine.SetField(english, "content", table);
+            return fetcher;
+        }
+
         [Fact]
         public void StartLoadsTheEnglishTableAndFetchReturnsAnEntry()
         {
@@ -32,7 +46,7 @@ namespace Game.Tests
         [InlineData(new[] { "3" }, "Found 3 of .\nWell done!")]
         public void BarsBecomeNewLinesAndParametersFillThePercentSlots(string[] parameters, string expected)
         {
-            Assert.Equal(expected, NewFetcher().Fetch("FormatSample", parameters));
+            Assert.Equal(expected, FormatFetcher().Fetch("FormatSample", parameters));
         }
 
         [Theory]
@@ -40,7 +54,7 @@ namespace Game.Tests
         [InlineData("# FormatComment")]
         public void MissingIdsAndCommentsComeBackAsTheId(string id)
         {
-            Assert.Equal(id, NewFetcher().Fetch(id));
+            Assert.Equal(id, FormatFetcher().Fetch(id));
         }
 
         [Fact]

@@ -57,7 +57,7 @@ public class WorldSceneTests : System.IDisposable
 	public void EnteringTheWorldPutsThePlayerAtTheSpawn()
 	{
 		var line = Run(Enter + "frames 60\nstatus\n")[0];
-		Assert.StartsWith("scene World zone MAINPATH floor 0 room 0,0 tile 25,19 facing Down health 12 music  hud health 12 coins 0 Fishbun 31,24 mode InGame", line);
+		Assert.StartsWith("scene World zone MAINPATH floor 0 room 0,0 tile 25,19 facing Down health 12 music  hud health 12 coins 0 tools Stick,Empty,Empty,Empty Fishbun 31,24 mode InGame", line);
 	}
 
 	[Fact]
@@ -100,7 +100,7 @@ public class WorldSceneTests : System.IDisposable
 		Assert.EndsWith("mode Cutscene \"It is dark in here.\"", lines[0]);
 		Assert.EndsWith("mode Cutscene \"Better go back to the path.\"", lines[1]);
 		Assert.EndsWith("mode InGame", lines[2]);
-		Assert.EndsWith("tile 23,17 facing Right health 12 music CAVE:Playing hud health 12 coins 0 mode InGame", lines[3]);
+		Assert.EndsWith("tile 23,17 facing Right health 12 music CAVE:Playing hud health 12 coins 0 tools Stick,Empty,Empty,Empty mode InGame", lines[3]);
 		Assert.True(Profile.ActiveProfile.IsCutsceneWatched(20));
 	}
 
