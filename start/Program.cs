@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 /// <summary>
-/// dotnet run --project start -- [--save DIR] [--console] [--level FILE] SCRIPT   (SCRIPT "-" reads
+/// dotnet run --project start -- [--save DIR] [--console | --level FILE] SCRIPT   (SCRIPT "-" reads
 /// standard input; --level builds the world from that one level file, set as Load.Path after the menu)
 /// </summary>
 public static class Program
@@ -22,9 +22,10 @@ public static class Program
 			else
 				script = args[i];
 		}
-		if(script == null)
+		// A level file is built ahead of either settings, so the console's demo takes none.
+		if(script == null || console && Host.Level != null)
 		{
-			Console.Error.WriteLine("usage: start [--save DIR] [--console] [--level FILE] SCRIPT|-");
+			Console.Error.WriteLine("usage: start [--save DIR] [--console | --level FILE] SCRIPT|-");
 			return 2;
 		}
 		Directory.CreateDirectory(save);

@@ -56,6 +56,8 @@ public class OuyaIAP : MonoBehaviour, OuyaSDK.IGetProductsListener, OuyaSDK.IPur
 	
 	public void OuyaPurchaseOnFailure(int errorCode, string errorMessage) {
 		Debug.Log(string.Format("Failed purchase (ErrorCode: {0}, Message: {1})", errorCode, errorMessage));
+		// The pause menu has torn the world down before asking, so it goes on into Intro05 as on success.
+		if (fromPauseMenu) Application.LoadLevelAsync("Intro05");
 	}
 	
 	public void OuyaGetReceiptsOnSuccess(List<OuyaSDK.Receipt> receipts) {

@@ -94,8 +94,16 @@ public class PauseMenuLayer : MonoBehaviour
 			return;
 		}
 
-		float x = UnityEngine.Input.GetAxisRaw("Horizontal");
-		float y = UnityEngine.Input.GetAxisRaw("Vertical");
+		// On that console outside the editor, the raw joystick axes and, with them at rest, the
+		// d-pad buttons 8 to 11 are read instead of the named axes, as the main menu reads them.
+		bool pc = !IsOuya.WellIsIt || Application.isEditor;
+		float x = UnityEngine.Input.GetAxisRaw(pc ? "Horizontal" : "Joy1 Axis 1");
+		float y = UnityEngine.Input.GetAxisRaw(pc ? "Vertical" : "Joy1 Axis 2");
+		if(!pc && Mathf.Abs(x) <= .3f && Mathf.Abs(y) <= .3f)
+		{
+			y = UnityEngine.Input.GetKey(KeyCode.Joystick1Button8) ? 1 : UnityEngine.Input.GetKey(KeyCode.Joystick1Button9) ? -1 : 0;
+			x = y != 0 ? 0 : UnityEngine.Input.GetKey(KeyCode.Joystick1Button10) ? -1 : UnityEngine.Input.GetKey(KeyCode.Joystick1Button11) ? 1 : 0;
+		}
 		if(waitForNeutral)
 		{
 			waitForNeutral = Mathf.Abs(x) > .3f || Mathf.Abs(y) > .3f;

@@ -118,6 +118,16 @@ public class StartMenuTests
 	}
 
 	[Fact]
+	public void TheConsoleDemoStartsInItsOwnZoneAndARefusedBuyFromThePauseMenuGoesBackToTheMenu()
+	{
+		var lines = Run(Accept + Accept + "frames 60\nstatus\npress SYS\nframes 10\naxis Joy1 Axis 1 1 1\nstatus\n" + Accept + "status\n", true);
+		Assert.StartsWith("scene World zone DEMOB floor 0 room 2,3", lines[0]);
+		Assert.Contains("pause Start entry Buy", lines[1]);
+		Assert.StartsWith("scene Intro05 layer Start entry Play", lines[2]);
+		Assert.EndsWith(" demo", lines[2]);
+	}
+
+	[Fact]
 	public void AnUnknownScriptLineExitsWithOne()
 	{
 		Run("jump\n", exit: 1);
