@@ -21,9 +21,11 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 	[SerializeField] private Tool _teleportWand;
 	[SerializeField] private Tool _teleportTarget;
 	[SerializeField] private string _animationGroup = "Player";
+	[SerializeField] private SpeechBubble _speechBubblePrefab;
 
 	private Vector2 moveDirection;
 	private Remarkable remark;
+	private SpeechBubble speechBubble;
 	private Pushable leanedOn, leaning;
 	private float leanCounter;
 	private World.Interfaces.ITransportationObject transition;
@@ -78,6 +80,8 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Character.Collider.CollisionCallback += OnBodyCollision;
 		UpdateManager.Add(this, UpdateLayer.Player);
 		Services.World.AddObject(this);
+		speechBubble = (SpeechBubble)Instantiate(_speechBubblePrefab);
+		speechBubble.transform.parent = transform;
 		Input.Manager.BindMovement(OnMove, Layer.Game);
 		Input.Manager.Bind("Attack", OnAttack, Layer.Game);
 		Input.Manager.Bind("IceWand", OnIceWand, Layer.Game);
@@ -230,9 +234,17 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		Animator.State = PlayerAnimation.Standing;
 	}
 
+	/// <summary>
+	/// Shows the remark's message in a speech bubble over the player until HideRemark.
+	/// </summary>
 	public void ShowRemark(Remarkable r)
 	{
 		remark = r;
+		speechBubble.Activate(Services.TextFetcher.Fetch(r.MessageID));
+		Vector3 centerPosition = new Vector3(Character.Center.x, -Character.Center.y, transform.position.z);
+		speechBubble.transform.position = centerPosition + Constants.OldMan.SpeechBubbleOffset;
+		Position2D.SetDepth(speechBubble.transform, Constants.DepthOrder.SpeechBubble);
+		speechBubble.SetTail(transform);
 	}
 
 	public void HideRemark(Remarkable r)
@@ -240,6 +252,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		if (remark == r)
 		{
 			remark = null;
+			speechBubble.Deactivate(false, false);
 		}
 	}
 

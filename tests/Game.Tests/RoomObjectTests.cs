@@ -138,4 +138,14 @@ public class RoomObjectTests
 		var lines = Play(0, 30, 15, "axis Horizontal -1 6\naxis Vertical -1 20\nstatus\n");
 		Assert.Contains("\"West of here the path turns to stone.\"", lines[0]);
 	}
+
+	[Fact]
+	public void FacingTheRemarkableShowsItsRemarkOverThePlayerTillItTurnsAway()
+	{
+		var lines = Play(0, 26, 21, "status\naxis Vertical 1 2\nframes 30\nstatus\n");
+		Assert.Contains(" tile 26,21 facing Down ", lines[0]);
+		Assert.EndsWith(" mode InGame \"West of here the path turns to stone.\"", lines[0]);
+		Assert.Equal("West of here the path turns to stone.", Services.Player.GetComponentInChildren<TextMesh>().text);
+		Assert.EndsWith(" mode InGame", lines[1]);
+	}
 }
