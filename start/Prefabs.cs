@@ -30,6 +30,8 @@ public static class Prefabs
 			b.Fill(item);
 			if(item is Fishbunjin) // his jump's height rises to the top and falls back to the ground
 				Builder.Set(item, "_jumpHeightCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f)));
+			if(item.Type == World.ObjectType.OldMan) // his body, a tile, is centred on him, where he stands
+				((RectCollider)Builder.Get(item, "_bodyCollider")).transform.localPosition = new Vector3(-0.5f, 0.5f);
 			if(item is TheLichousTurnip) // three orbs on the orbs' parent; the glow animates
 			{
 				Builder.Set(item, "_orbs", Enumerable.Range(0, 3).Select(i => b.Child<UnityEngine.ParticleSystem>("Orb" + i, ((Transform)Builder.Get(item, "_orbParent")).gameObject)).ToArray());
@@ -60,7 +62,7 @@ public static class Prefabs
 	static readonly Dictionary<string, G[][]> Tagging = new Dictionary<string, G[][]>
 	{
 		{ "_bodyCollider", Tags(new[] { G.Enemy }, G.Player, G.HurtBox, G.Wall, G.PushBlock, G.IceBlock, G.Torch, G.Solid, G.Crystal, G.LockedDoor, G.Bomb, G.zSolidForEnemyAndBlocks) },
-		{ "OldMan._bodyCollider", Tags(new[] { G.Enemy }, G.PlayerAttacks, G.IceBullet, G.Bomb) },
+		{ "OldMan._bodyCollider", Tags(new[] { G.Enemy, G.Solid }, G.PlayerAttacks, G.IceBullet, G.Bomb) },
 		{ "FlopFlop._attackCollider", Tags(new[] { G.Enemy }, G.Player) },
 		{ "_attackCollider", Tags(new[] { G.EnemyAttacks }, G.Player, G.Bomb) },
 		{ "_damageBox", Tags(new[] { G.EnemyAttacks }, G.Player) },

@@ -152,12 +152,13 @@ public class EnemyTests
 	}
 
 	[Fact]
-	public void TheOldManSaysHisMessageAndComplainsOfTheStick()
+	public void TheOldManSaysHisMessageStopsThePlayerAndComplainsOfTheStick()
 	{
-		World(1, "{410 22 19 insane 0 message OldManThawed}\n");
+		World(1, "{410 20 21 insane 0 message OldManThawed}\n");
 		var text = ((Enemy)Object.FindObjectsOfType(typeof(Enemy)).Single()).GetComponentInChildren<TextMesh>();
 		Assert.Equal("Ah, warm again.", text.text);
-		Run("axis Horizontal 1 10\npress Attack\nframes 60\n");
+		Run("axis Vertical -1 40\npress Attack\nframes 60\n");
+		Assert.Equal(20, Core.Utility.Position.ToTilePosition(Services.Player.Character.FeetPosition).Y);
 		Assert.Equal("Ouch! Mind the stick.", text.text);
 	}
 
