@@ -14,7 +14,7 @@ public static class Shop
 		var itanPlayer = b.Fill(Builder.Add<ItanPlayer>(player, "_packedSprite", Sprite(b, "Sprite", player, "Left", "Right", "Idle", "IdleLeft", "IdleRight", "PickUp"),
 			"_fireSword", Sprite(b, "FireSword", player), "_portalWand", Sprite(b, "PortalWand", player), "_iceWand", Sprite(b, "IceWand", player)));
 		var itan = b.Obj("Itan", root);
-		var bubble = b.Fill(b.Child<SpeechBubble>("SpeechBubble", itan, "_text", b.Child<TextMesh>("Text", itan)));
+		var bubble = b.Fill(b.Child<SpeechBubble>("SpeechBubble", itan));
 		var fly = b.Obj("ItanFlyCutscene", root);
 		var layers = new Transform[7];
 		for(int i = 0; i < layers.Length; i++)

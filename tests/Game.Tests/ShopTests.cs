@@ -61,38 +61,40 @@ public class ShopTests : System.IDisposable
 	}
 
 	[Theory]
-	[InlineData("-1 60", " room 3,2 tile 69,45 ")]
-	[InlineData("1 200", " room 4,2 tile 100,45 ")]
-	public void LeavingOnEitherEdgeGoesBackToItsDoor(string walk, string arrival)
+	[InlineData("-1 60", " room 3,2 tile 69,45 ", "MAINPATH_AMB:Playing,MAINPATH:Playing")]
+	[InlineData("1 200", " room 4,2 tile 100,45 ", "MAINPATH_AMB:Playing")]
+	public void LeavingOnEitherEdgeGoesBackToItsDoorAndItsMusic(string walk, string arrival, string music)
 	{
 		EnterShop(3);
 		var line = Run("axis Horizontal " + walk + "\nframes 200\nstatus\n")[0];
 		Assert.Contains(arrival, line);
+		Assert.Contains(" music " + music + " hud ", line);
 		Assert.DoesNotContain(" shop ", line);
 	}
 
 	[Theory]
-	[InlineData(200, "Will you buy it?", 0, true)]
-	[InlineData(199, "You haven't got the coins for that.", 199, false)]
+	[InlineData(200, "", 0, true)]
+	[InlineData(199, " \"You haven't got the coins for that.\"", 199, false)]
 	public void TheSwordIsSoldForItsPriceOnly(int gold, string said, int left, bool sold)
 	{
 		EnterShop(3, gold);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\npress MenuAccept\nframes 400\nstatus\n");
 		Assert.Contains("shop Fire mode InGame \"A fire sword. It burns what it hits.\"", lines[0]);
-		Assert.Contains("coins " + left + " shop None mode InGame \"" + said + "\"", lines[1]);
+		Assert.EndsWith("coins " + left + " shop None mode InGame" + said, lines[1]);
 		Assert.Equal(sold, Profile.ActiveProfile.FireSwordUnlocked.Value && Profile.ActiveProfile.FireSwordBought.Value);
 	}
 
 	[Theory]
-	[InlineData("", "PORTAL")]
-	[InlineData("axis Horizontal 1 1\n", "ICE")]
-	[InlineData("axis Horizontal -1 1\n", "FIRE")]
-	public void TheRaftFliesToTheChosenDestination(string choice, string zone)
+	[InlineData("", "PORTAL", "FOREST_AMB:Playing,PORTAL:Playing")]
+	[InlineData("axis Horizontal 1 1\n", "ICE", "ICE_AMB:Playing,ICE2:Playing")]
+	[InlineData("axis Horizontal -1 1\n", "FIRE", "VOLCANO:Playing")]
+	public void TheRaftFliesToTheChosenDestinationAndItsMusic(string choice, string zone, string music)
 	{
 		EnterShop(4, artifact: true);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\n" + choice + "press MenuAccept\nframes 900\nstatus\n");
 		Assert.Contains("shop Raft mode InGame \"The raft flies to the forest, the temple or the volcano.\"", lines[0]);
 		Assert.Contains(" zone " + zone + " floor 0 room 0,0 ", lines[1]);
+		Assert.Contains(" music " + music + " hud ", lines[1]);
 	}
 
 	[Fact]

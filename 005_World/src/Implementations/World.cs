@@ -673,6 +673,12 @@ namespace World.Implementations {
 						lastUsedEntryObject = ItanDoor;
 						break;
 				}
+				// The world objects (the music) are told of the destination as of a room reloaded:
+				// its own zone and room.
+				realTarget.IsReallyReload = true;
+				foreach( IWorldObject obj in worldObjects ) {
+					obj.ZoneTransitionBegin( realTarget, restartingRoom );
+				}
 			}
 
 			// Load the target texture for the target floor and reference it for all the rooms to share to save
