@@ -210,6 +210,7 @@ public class ItansShoppe : MonoBehaviour, IItansShoppe
 				Profile.IceWandBought = Profile.IceWandUnlocked = got;
 				break;
 		}
+		Services.HUD.ShowTools();
 		Services.CoroutineManager.StartCoroutine(Receive());
 	}
 

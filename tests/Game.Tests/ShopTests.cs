@@ -73,14 +73,14 @@ public class ShopTests : System.IDisposable
 	}
 
 	[Theory]
-	[InlineData(200, "", 0, true)]
-	[InlineData(199, " \"You haven't got the coins for that.\"", 199, false)]
-	public void TheSwordIsSoldForItsPriceOnly(int gold, string said, int left, bool sold)
+	[InlineData(200, "", "0 tools Sword,", true)]
+	[InlineData(199, " \"You haven't got the coins for that.\"", "199 tools Stick,", false)]
+	public void TheSwordIsSoldForItsPriceOnly(int gold, string said, string left, bool sold)
 	{
 		EnterShop(3, gold);
 		var lines = Run("press MenuAccept\nframes 60\nstatus\npress MenuAccept\nframes 400\nstatus\n");
 		Assert.Contains("shop Fire mode InGame \"A fire sword. It burns what it hits.\"", lines[0]);
-		Assert.Contains("coins " + left + " tools ", lines[1]);
+		Assert.Contains("coins " + left, lines[1]);
 		Assert.EndsWith(" shop None mode InGame" + said, lines[1]);
 		Assert.Equal(sold, Profile.ActiveProfile.FireSwordUnlocked.Value && Profile.ActiveProfile.FireSwordBought.Value);
 	}
