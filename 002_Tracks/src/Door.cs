@@ -154,6 +154,7 @@ public class Door : PrefabListItem, IDoor
 			if (DoorType == DoorType.Warp)
 			{
 				Profile.ActiveProfile.ActivateWarp(WarpID);
+				Profile.ActiveProfile.UsedWarp = new Profile.Progress(true);
 			}
 			Services.World.ChangeRoom(Me);
 		}

@@ -2891,6 +2891,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         if (actuallyDead == true)
         {
             base.OnDeath();
+            Services.ProfileManager.ActiveProfile.DefeatedCastleBoss = new Profile.Progress(true);
             this.Character.ShadowSprite.Visible = true;
         }
         else if (phaseEnd == false)

@@ -5,8 +5,9 @@ using World;
 using World.Interfaces;
 
 /// <summary>
-/// A stair's component: the player stepping on it changes the room through its stair. It
-/// registers itself as the castle boss's stair, which the boss throws in and then activates.
+/// A stair's component: the player stepping on it changes the room through its stair. The stair
+/// of the castle boss's room, while he stands, registers itself as his stair, hidden until he
+/// throws it in and then activates it.
 /// </summary>
 public class NewStair : TileObject, IStair
 {
@@ -30,7 +31,22 @@ public class NewStair : TileObject, IStair
 	{
 		tileCenter = Core.Utility.Position.ToWorldPosition(tilePosition) + new Vector2(0.5f, 0.5f);
 		base.CreateVisuals(tilePosition, owningRoom);
-		MechaItan.Stairs = this;
+		if (owningRoom.Transform.GetComponentInChildren<MechaItan>() != null && !Profile.ActiveProfile.DefeatedCastleBoss.Value)
+		{
+			MechaItan.Stairs = this;
+			Sprite.GameObject.SetActiveRecursively(false);
+		}
+	}
+
+	/// <summary>
+	/// The castle boss's stair stands only once he has raised it.
+	/// </summary>
+	public override void EnterTransitionEnd()
+	{
+		if (MechaItan.Stairs != this)
+		{
+			base.EnterTransitionEnd();
+		}
 	}
 
 	protected override void Play(SpriteAnimation sprite)
@@ -43,7 +59,7 @@ public class NewStair : TileObject, IStair
 	/// </summary>
 	public void Activate()
 	{
-		EnterTransitionEnd();
+		base.EnterTransitionEnd();
 	}
 
 	protected override void Collided(RectCollider self, RectCollider other)

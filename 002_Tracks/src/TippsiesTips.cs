@@ -578,6 +578,7 @@ public class TippsiesTips : MonoBehaviour, IWorldObject
 	}
 	public void ZoneTransitionBegin(World.Interfaces.ITransportationObject triggeredObject, bool restartingRoom)
 	{
+		ProgressionTracker.ZoneTransitionBegin();
 		if (Visible)
 		{
 			End();
@@ -598,6 +599,7 @@ public class TippsiesTips : MonoBehaviour, IWorldObject
 	}
 	public void ZoneTransitionEnd()
 	{
+		ProgressionTracker.ZoneTransitionEnd();
 		IsLocked = false;
 	}
 	#endregion

@@ -267,6 +267,21 @@ public class EnemyTests
 		Assert.Equal(77f, MechaItan.Chest.transform.position.x);
 	}
 
+	/// <summary>
+	/// The whole world continued in the cave's castle boss room, without tools: he dies, the money
+	/// chest opened, he raises his stair, which leads up; back down, he is gone for good.
+	/// </summary>
+	[Fact]
+	public void TheBeatenCastleBossRaisesHisStairUpAndDoesNotComeBack()
+	{
+		var lines = RoomObjectTests.Play(3, 77, 48, "frames 1500\n" + string.Concat(Enumerable.Repeat("press MenuAccept\nframes 60\n", 8)) + "frames 600\naxis Vertical 1 10\npress Attack\nframes 360\n"
+			+ "axis Horizontal -1 24\naxis Vertical 1 20\nframes 200\nstatus\naxis Vertical -1 20\naxis Vertical 1 30\nframes 200\nstatus\n", "CAVE", 2);
+		Assert.Contains("zone CAVE floor 1 room 3,2 ", lines[0]);
+		Assert.Contains("zone CAVE floor 0 room 3,2 ", lines[1]);
+		Assert.DoesNotContain("MechaItan", lines[1]);
+		Assert.True(Profile.ActiveProfile.DefeatedCastleBoss.Value);
+	}
+
 	[Fact]
 	public void AnExplosionLightsTheBombBesideIt()
 	{

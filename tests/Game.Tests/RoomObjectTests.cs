@@ -14,10 +14,10 @@ using Xunit;
 public class RoomObjectTests
 {
 	/// <summary>
-	/// Saves slot 1 standing on the tile of the western zone's room (floor 0, row 0), continues
-	/// it from the menu and runs the script.
+	/// Saves slot 1 standing on the tile of the zone's room (floor 0; the western zone's row 0
+	/// unless given), continues it from the menu and runs the script.
 	/// </summary>
-	static string[] Play(int room, int x, int y, string script)
+	internal static string[] Play(int room, int x, int y, string script, string zone = "WESTERN", int row = 0)
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "room-tests", Path.GetRandomFileName());
 		// The last test's update manager goes, and its entries with it.
@@ -29,7 +29,7 @@ public class RoomObjectTests
 		var manager = GameObject.Find("Profile Manager").GetComponent<ProfileManager>();
 		ProfileManager.SelectedSaveIndex = 1;
 		manager.Restart();
-		manager.ActiveProfile.CurrentRoom = new RoomVariable<Point>("WESTERN", 0, room, 0, new Point(x, y));
+		manager.ActiveProfile.CurrentRoom = new RoomVariable<Point>(zone, 0, room, row, new Point(x, y));
 		manager.SaveActive(true, false);
 		Host.Setup(dir, false);
 		return Run("frames 10\npress MenuAccept\nframes 10\npress MenuAccept\nframes 60\n" + script);
@@ -70,6 +70,7 @@ public class RoomObjectTests
 		Assert.Contains("floor 0 room 1,0 tile 45,22 ", lines[2]);
 		Assert.Contains("floor 0 room 2,0 tile 52,19 ", lines[3]);
 		Assert.Contains(7, Profile.ActiveProfile.ActiveWarps);
+		Assert.True(Profile.ActiveProfile.UsedWarp.Value);
 	}
 
 	[Fact]

@@ -109,6 +109,21 @@ public class ScreenTests
 		Assert.DoesNotContain("mode Map", lines[0]);
 	}
 
+	/// <summary>
+	/// Up from the spawn into the zone door to the tutorial and down into its door back: entering
+	/// and leaving it are recorded, and Tippsie's tip follows.
+	/// </summary>
+	[Fact]
+	public void EnteringAndLeavingTheTutorialChangeTippsiesTip()
+	{
+		var lines = World(Tippsie + "status\n" + Tippsie + "axis Vertical 1 80\nframes 200\n" + Tippsie + "status\n" + Tippsie
+			+ "axis Vertical -1 150\nframes 200\n" + Tippsie + "status\n");
+		Assert.EndsWith("\"Let's try the cave up ahead first.|It should teach us a thing or two.\"", lines[0]);
+		Assert.Contains("zone TUTORIAL ", lines[1]);
+		Assert.EndsWith("\"Keep going through this cave.|There has to be a way out.\"", lines[1]);
+		Assert.EndsWith("\"Follow the path to the castle.\"", lines[2]);
+	}
+
 	[Theory]
 	[InlineData(false, "Let's try the cave up ahead first.|It should teach us a thing or two.")]
 	[InlineData(true, "Follow the path to the castle.")]
