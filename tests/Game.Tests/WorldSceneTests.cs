@@ -107,11 +107,11 @@ public class WorldSceneTests : System.IDisposable
 	[Fact]
 	public void TheMainPathsMusicFadesInInItsRoomsAndOutInAnother()
 	{
-		var lines = Run(Enter + ToRoom2 + "axis Vertical -1 60\naxis Horizontal 1 200\nframes 60\naxis Vertical -1 40\nframes 60\nstatus\naxis Vertical -1 160\nframes 60\nstatus\n"
+		var lines = Run(Enter + ToRoom2 + "axis Vertical -1 60\naxis Horizontal 1 200\nframes 60\naxis Horizontal 1 6\naxis Vertical -1 40\nframes 60\nstatus\naxis Vertical -1 160\nframes 60\nstatus\n"
 			+ "axis Horizontal 1 200\nstatus\nframes 100\nstatus\naxis Horizontal -1 40\nframes 10\nstatus\n");
 		Assert.Contains("room 3,1 tile 69,27 facing Down health 12 music  hud", lines[0]);
 		Assert.Contains("room 3,2 tile 69,40 facing Down health 12 music MAINPATH_AMB:Playing,MAINPATH:Playing hud", lines[1]);
-		Assert.Contains("room 3,2 tile 84,40 facing Right health 12 music MAINPATH_AMB:Playing,MAINPATH:FadeOut hud", lines[2]);
+		Assert.Contains("room 3,2 tile 85,40 facing Right health 12 music MAINPATH_AMB:Playing,MAINPATH:FadeOut hud", lines[2]);
 		Assert.Contains("room 4,2 tile 86,40 facing Right health 12 music MAINPATH_AMB:Playing hud", lines[3]);
 		Assert.Contains("room 4,2 tile 84,40 facing Left health 12 music MAINPATH_AMB:Playing,MAINPATH:FadeIn hud", lines[4]);
 	}
