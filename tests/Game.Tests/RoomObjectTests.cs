@@ -119,6 +119,16 @@ public class RoomObjectTests
 	}
 
 	[Fact]
+	public void TheGateTheBasinOpensIsTheOnlyWayToTheFireSwordsChest()
+	{
+		Assert.Contains("tile 79,15 ", Play(3, 72, 15, "axis Horizontal 1 110\nstatus\n")[0]);
+		Assert.Contains("tile 79,16 ", Play(3, 72, 16, "axis Horizontal 1 110\nstatus\n")[0]);
+		var lines = Run("axis Horizontal -1 110\npress Attack\nframes 30\naxis Vertical -1 12\naxis Horizontal -1 1\npress Attack\nframes 20\n"
+			+ "axis Vertical 1 20\naxis Horizontal 1 120\nstatus\n");
+		Assert.Contains("tile 81,16 ", lines[0]);
+	}
+
+	[Fact]
 	public void TheStickLitAtTheTorchLightsTheBasinAndAHitCrystalStaysOnForItsTime()
 	{
 		Play(3, 69, 16, "axis Horizontal 1 1\npress Attack\nframes 30\naxis Vertical -1 12\naxis Horizontal 1 1\npress Attack\nframes 20\n");
