@@ -235,11 +235,14 @@ public class Room : PrefabListItem, IRoom
 	public void EnterTransitionTick(float f) { ForEach(o => o.EnterTransitionTick(f)); }
 	/// <summary>
 	/// The room entered is kept in the profile with the player's tile, where a continued game
-	/// starts.
+	/// starts: a tile in from the room's edges, since an edge scroll ends on the edge tile, inside
+	/// the strip that would scroll a player spawned there back at once.
 	/// </summary>
 	public void EnterTransitionEnd()
 	{
 		ForEach(o => o.EnterTransitionEnd());
-		Profile.ActiveProfile.CurrentRoom = new RoomVariable<Point>(data.Floor.Zone.Name, data.Floor.Index, data.Index.X, data.Index.Y, Services.Player.Position.ToTilePosition());
+		Point at = Services.Player.Position.ToTilePosition(), from = data.Index.ToTilePositionFromRoom();
+		at = new Point(Mathf.Clamp(at.X, from.X + 1, from.X + data.Width - 2), Mathf.Clamp(at.Y, from.Y + 1, from.Y + data.Height - 2));
+		Profile.ActiveProfile.CurrentRoom = new RoomVariable<Point>(data.Floor.Zone.Name, data.Floor.Index, data.Index.X, data.Index.Y, at);
 	}
 }

@@ -77,6 +77,19 @@ public class WorldSceneTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AGameContinuedInARoomEnteredByAnEdgeScrollStartsInsideThatRoom()
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "world-tests", Path.GetRandomFileName());
+		foreach(var script in new[] { Enter + ToEdge + "frames 60\nquit\n", Enter + "frames 60\n" })
+		{
+			Game.Tests.TestBed.NewScene();
+			Host.Setup(dir, false);
+			Lines(script);
+		}
+		Assert.Contains("room 1,0 tile 35,18 ", Lines("status\n")[0]);
+	}
+
+	[Fact]
 	public void AZoneDoorFadesToTheCaveWithItsMusicWhereASignSpeaksWhileFacedAndBackBesideTheDoor()
 	{
 		var line = Run(Enter + ToCave + "frames 60\nstatus\n")[0];
