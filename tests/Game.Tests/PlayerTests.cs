@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The player in the first room of the shipped level, entered from the menu as the start program
 /// does: spawn 25,19, a push block at 27,19, a torch at 23,19, a wall tile at 24,16 and a fishbun
-/// at 32,25 that walks at the player and reaches it after about 450 frames.
+/// at 32,24 that walks at the player and reaches it after about 410 frames.
 /// </summary>
 [Collection("Engine")]
 public class PlayerTests
@@ -58,7 +58,7 @@ public class PlayerTests
 	[Fact]
 	public void TheStickSwingHitsAnEnemy()
 	{
-		var lines = Run("frames 400\n" + Right + "1\n" + string.Concat(Enumerable.Repeat("press Attack\nframes 28\n", 4)) + "status\n");
+		var lines = Run("frames 360\n" + Right + "1\n" + string.Concat(Enumerable.Repeat("press Attack\nframes 28\n", 4)) + "status\n");
 		Assert.False(Fishbun.IsAlive);
 		Assert.Contains("health 12", lines[0]);
 	}
@@ -70,7 +70,7 @@ public class PlayerTests
 	[Fact]
 	public void AHeartPickedUpHeals()
 	{
-		var lines = Run("frames 400\n" + Right + "1\n" + string.Concat(Enumerable.Repeat("press Attack\nframes 28\n", 4)) + "frames 60\n" + Down + "12\n" + Right + "12\nstatus\n",
+		var lines = Run("frames 360\n" + Right + "1\n" + string.Concat(Enumerable.Repeat("press Attack\nframes 28\n", 4)) + "frames 60\n" + Down + "12\n" + Right + "12\nstatus\n",
 			p => Services.Player.SetHealth(5));
 		Assert.Contains("health 9", lines[0]);
 	}

@@ -57,7 +57,7 @@ public class WorldSceneTests : System.IDisposable
 	public void EnteringTheWorldPutsThePlayerAtTheSpawn()
 	{
 		var line = Run(Enter + "frames 60\nstatus\n")[0];
-		Assert.StartsWith("scene World zone MAINPATH floor 0 room 0,0 tile 25,19 facing Down health 12 music  hud health 12 coins 0 tools Stick,Empty,Empty,Empty Fishbun 31,24 mode InGame", line);
+		Assert.StartsWith("scene World zone MAINPATH floor 0 room 0,0 tile 25,19 facing Down health 12 music  hud health 12 coins 0 tools Stick,Empty,Empty,Empty Fishbun 31,23 mode InGame", line);
 	}
 
 	[Fact]
