@@ -99,7 +99,7 @@ public class RoomObjectTests
 
 	[Theory]
 	[InlineData(0, 32, 17, "mode InGame")]
-	[InlineData(1, 46, 18, "mode Chest \"A map of this place!")]
+	[InlineData(1, 46, 17, "mode Chest \"A map of this place!")]
 	[InlineData(3, 82, 16, "mode Chest \"The fire sword!")]
 	[InlineData(4, 96, 17, "mode Chest screen CardInfoScreen \"A young explorer who never turns back.\" \"Jenny\"")]
 	public void HittingAChestOpensItForGoodAndGivesItsPrize(int room, int x, int y, string shown)
