@@ -7,8 +7,8 @@ using World;
 using World.Interfaces;
 
 /// <summary>
-/// A chest holding its prize (a ChestPrize value). It registers itself as the castle boss's chest,
-/// which the boss throws in and then activates.
+/// A chest holding its prize (a ChestPrize value). The chest of the castle boss's room, while he
+/// stands, registers itself as his chest, hidden until he throws it in and then activates it.
 /// </summary>
 public class Chest : TileObject, IChest
 {
@@ -26,7 +26,22 @@ public class Chest : TileObject, IChest
 	{
 		isOpen = Profile.ActiveProfile.IsChestOpen(owningRoom);
 		base.CreateVisuals(tilePosition, owningRoom);
-		MechaItan.Chest = this;
+		if (owningRoom.Transform.GetComponentInChildren<MechaItan>() != null && !Profile.ActiveProfile.DefeatedCastleBoss.Value)
+		{
+			MechaItan.Chest = this;
+			Sprite.GameObject.SetActiveRecursively(false);
+		}
+	}
+
+	/// <summary>
+	/// The castle boss's chest stands only once he has thrown it in.
+	/// </summary>
+	public override void EnterTransitionEnd()
+	{
+		if (MechaItan.Chest != this)
+		{
+			base.EnterTransitionEnd();
+		}
 	}
 
 	protected override void Play(SpriteAnimation sprite)
@@ -39,7 +54,7 @@ public class Chest : TileObject, IChest
 	/// </summary>
 	public void Activate()
 	{
-		Collider.Register();
+		base.EnterTransitionEnd();
 	}
 
 	protected override void Collided(RectCollider self, RectCollider other)

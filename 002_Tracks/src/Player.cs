@@ -305,6 +305,7 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 	{
 		transition = triggeredObject;
 		restarting = restartingRoom;
+		HasOpenedMoneyChestRecently = false;
 	}
 
 	public void PreRoomTransitionTick(float f) { }

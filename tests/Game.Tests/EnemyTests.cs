@@ -269,6 +269,19 @@ public class EnemyTests
 	}
 
 	/// <summary>
+	/// A money chest opened in the room before his is not his: his stair waits for his own chest.
+	/// </summary>
+	[Fact]
+	public void AMoneyChestOpenedBeforeHisRoomDoesNotRaiseTheCastleBossStair()
+	{
+		World(2, "{207 54 43 prize 1}\n{417 76 43}\n{207 77 46 prize 1}\n{902 75 46}\n", "axis Vertical 1 20\npress Attack\nframes 60\naxis Horizontal 1 200\nframes 1500\n"
+			+ string.Concat(Enumerable.Repeat("press MenuAccept\nframes 60\n", 8)) + "frames 600\n", 51, 39);
+		Assert.Equal(100, Profile.ActiveProfile.Gold);
+		Assert.False(Find<MechaItan>().IsAlive);
+		Assert.False(MechaItan.Stairs.Collider.IsRegistered);
+	}
+
+	/// <summary>
 	/// The whole world continued in the cave's castle boss room, without tools: he dies, the money
 	/// chest opened, he raises his stair, which leads up; back down, he is gone for good.
 	/// </summary>
