@@ -5,7 +5,8 @@ using World.Settings;
 
 /// <summary>
 /// The "World" scene: the update and input managers, "Services" with its managers and every
-/// serialized field, "Rendering" with the cameras, the HUD and its screens, and the pause menu.
+/// serialized field, "Rendering" with the cameras, the HUD and its screens and the water meshes, and
+/// the pause menu.
 /// The world itself is built at run time from the level files that the settings hold.
 /// </summary>
 public static class WorldScene
@@ -54,6 +55,10 @@ public static class WorldScene
 			"_postProcessCamera", postProcess, "_hudCamera", hudCamera,
 			"_settings", Settings(prefabs, shadows, false), "_demoSettings", Settings(prefabs, shadows, true),
 			"_cardHolder", b.Child<CardHolder>("CardHolder", services, "_allCards", Assets.Cards())));
+
+		// The water meshes the world camera moves into place in their rooms.
+		foreach(var mesh in new[] { "FxMesh3-5", "FxMesh4-6", "FxMesh7-4" })
+			b.Child<MeshRenderer>(mesh, rendering);
 
 		var pause = b.Obj("PauseMenu");
 		var pages = PauseMenu.Layers(b, pause);
@@ -105,7 +110,7 @@ public static class WorldScene
 
 	/// <summary>
 	/// Full or demo world settings: the prefab list, the level files (the demo has the files whose
-	/// name begins with "demo", the full game the others; either has all if none differ).
+	/// name begins with "demo", the full game the others).
 	/// </summary>
 	static WorldFactorySettings Settings(PrefabListItem[] prefabs, World.WallShadowMap shadows, bool demo)
 	{
@@ -115,7 +120,7 @@ public static class WorldScene
 		var settings = (WorldFactorySettings)Assets.Create(typeof(WorldFactorySettings), demo ? "DemoSettings" : "Settings");
 		var prefabList = Assets.Create(Builder.Type("World.Settings.PrefabList"), "PrefabList");
 		Builder.Set(prefabList, "_entries", prefabs);
-		Builder.Set(settings, "_prefabMap", prefabList, "_levelFiles", own.Length > 0 ? own : levels,
+		Builder.Set(settings, "_prefabMap", prefabList, "_levelFiles", own,
 			"_localDebug", Core.Constants.LocalDebug, "_debugLevelFiles", new TextAsset[0], "_wallShadowMap", shadows);
 		return settings;
 	}

@@ -306,6 +306,10 @@ public class Player : MonoBehaviour, IUpdatable, World.Interfaces.IWorldObject
 		transition = triggeredObject;
 		restarting = restartingRoom;
 		HasOpenedMoneyChestRecently = false;
+		if (remark != null)
+		{
+			HideRemark(remark);
+		}
 	}
 
 	public void PreRoomTransitionTick(float f) { }

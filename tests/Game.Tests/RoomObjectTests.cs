@@ -167,13 +167,21 @@ public class RoomObjectTests
 		Assert.Contains("\"West of here the path turns to stone.\"", lines[0]);
 	}
 
+	/// <summary>
+	/// Facing it again, the pause menu's Reset restarts the room: the player is back where it came
+	/// in, and the old room's remark goes with the room.
+	/// </summary>
 	[Fact]
-	public void FacingTheRemarkableShowsItsRemarkOverThePlayerTillItTurnsAway()
+	public void FacingTheRemarkableShowsItsRemarkOverThePlayerTillItTurnsAwayOrTheRoomGoes()
 	{
-		var lines = Play(0, 26, 21, "status\naxis Vertical 1 2\nframes 30\nstatus\n");
+		var lines = Play(0, 26, 19, "axis Vertical -1 30\nframes 10\nstatus\naxis Vertical 1 2\nframes 30\nstatus\naxis Vertical -1 2\nframes 10\nstatus\n"
+			+ "press Pause\nframes 10\naxis Vertical -1 1\naxis Vertical -1 1\naxis Vertical -1 1\npress MenuAccept\nframes 120\nstatus\n");
 		Assert.Contains(" tile 26,21 facing Down ", lines[0]);
 		Assert.EndsWith(" mode InGame \"West of here the path turns to stone.\"", lines[0]);
 		Assert.Equal("West of here the path turns to stone.", Services.Player.GetComponentInChildren<TextMesh>().text);
 		Assert.EndsWith(" mode InGame", lines[1]);
+		Assert.EndsWith(" mode InGame \"West of here the path turns to stone.\"", lines[2]);
+		Assert.Contains(" tile 26,19 ", lines[3]);
+		Assert.EndsWith(" mode InGame", lines[3]);
 	}
 }
