@@ -106,7 +106,8 @@ public static class Host
 	/// <summary>
 	/// One line of what the screen shows: the scene, then the menu's layer and highlighted entry or
 	/// open screen, or the world's place, the player, the HUD's tool icons shown, the room's live
-	/// enemies with their tiles (and whether frozen) and the pause mode; then the texts shown.
+	/// enemies with their tiles (and whether frozen), its standing chests and stairs and the pause mode;
+	/// then the texts shown.
 	/// </summary>
 	public static string Status()
 	{
