@@ -188,7 +188,7 @@ public static class Host
 			.Where(e => e.e.IsAlive && world.ActiveRoomID != null && Core.Utility.Position.ToRoomIndex(e.tile) == world.ActiveRoomID.Data.Index))
 			s += string.Format(" {0} {1},{2}{3}", e.e.GetType().Name, e.tile.X, e.tile.Y, e.e.IsFrozen ? " frozen" : "");
 		foreach(var t in UnityEngine.Object.FindObjectsOfType(typeof(TileObject)).Cast<TileObject>().Where(t => (t is Chest || t is NewStair) && t.Collider.IsRegistered)
-			.Select(t => Core.Utility.Position.ToTilePosition(new Vector2(t.transform.position.x, -t.transform.position.y)) is var tile ? (t, tile) : default)
+			.Select(t => (t, tile: Core.Utility.Position.ToTilePosition(Position2D.FromVector3(t.transform.position))))
 			.Where(t => world.ActiveRoomID != null && Core.Utility.Position.ToRoomIndex(t.tile) == world.ActiveRoomID.Data.Index))
 			s += string.Format(" {0} {1},{2}", t.t.GetType().Name, t.tile.X, t.tile.Y);
 		if(world.ItansShoppe != null && world.ItansShoppe.IsInItan)

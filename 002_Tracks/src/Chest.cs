@@ -26,35 +26,15 @@ public class Chest : TileObject, IChest
 	{
 		isOpen = Profile.ActiveProfile.IsChestOpen(owningRoom);
 		base.CreateVisuals(tilePosition, owningRoom);
-		if (owningRoom.Transform.GetComponentInChildren<MechaItan>() != null && !Profile.ActiveProfile.DefeatedCastleBoss.Value)
+		if (HoldForCastleBoss(owningRoom))
 		{
 			MechaItan.Chest = this;
-			Sprite.GameObject.SetActiveRecursively(false);
-		}
-	}
-
-	/// <summary>
-	/// The castle boss's chest stands only once he has thrown it in.
-	/// </summary>
-	public override void EnterTransitionEnd()
-	{
-		if (MechaItan.Chest != this)
-		{
-			base.EnterTransitionEnd();
 		}
 	}
 
 	protected override void Play(SpriteAnimation sprite)
 	{
 		sprite.Play(isOpen ? "Open" : "Closed");
-	}
-
-	/// <summary>
-	/// Makes a thrown-in chest solid.
-	/// </summary>
-	public void Activate()
-	{
-		base.EnterTransitionEnd();
 	}
 
 	protected override void Collided(RectCollider self, RectCollider other)

@@ -31,35 +31,15 @@ public class NewStair : TileObject, IStair
 	{
 		tileCenter = Core.Utility.Position.ToWorldPosition(tilePosition) + new Vector2(0.5f, 0.5f);
 		base.CreateVisuals(tilePosition, owningRoom);
-		if (owningRoom.Transform.GetComponentInChildren<MechaItan>() != null && !Profile.ActiveProfile.DefeatedCastleBoss.Value)
+		if (HoldForCastleBoss(owningRoom))
 		{
 			MechaItan.Stairs = this;
-			Sprite.GameObject.SetActiveRecursively(false);
-		}
-	}
-
-	/// <summary>
-	/// The castle boss's stair stands only once he has raised it.
-	/// </summary>
-	public override void EnterTransitionEnd()
-	{
-		if (MechaItan.Stairs != this)
-		{
-			base.EnterTransitionEnd();
 		}
 	}
 
 	protected override void Play(SpriteAnimation sprite)
 	{
 		sprite.Play(GoingUp ? "Up" : "Down");
-	}
-
-	/// <summary>
-	/// Makes a thrown-in stair usable.
-	/// </summary>
-	public void Activate()
-	{
-		base.EnterTransitionEnd();
 	}
 
 	protected override void Collided(RectCollider self, RectCollider other)

@@ -8,13 +8,14 @@ using World.Settings;
 /// The base of the plain tile objects (statues, trees, mirrors, walls, decorations, sand, spikes,
 /// animated tiles, chests, stairs, crystals, signs): one sprite from the animation group named after the
 /// class, and a collider that stands while the room is entered, colliding as its tags say and
-/// telling Collided what it meets.
+/// telling Collided what it meets. One the castle boss holds stands only once he throws it in.
 /// </summary>
 public abstract class TileObject : PrefabListItem, IRoomObject
 {
 	[SerializeField] private RectCollider _collider;
 
 	private SpriteAnimation sprite;
+	private bool heldByCastleBoss;
 
 	public Transform Transform { get { return transform; } }
 	public SpriteAnimation Sprite { get { return sprite; } }
@@ -41,11 +42,38 @@ public abstract class TileObject : PrefabListItem, IRoomObject
 		sprite.Destroy();
 	}
 
+	/// <summary>
+	/// In the castle boss's room, while he stands, the object is his to throw in: hidden, and its
+	/// collider left out until Activate.
+	/// </summary>
+	protected bool HoldForCastleBoss(IRoom owningRoom)
+	{
+		heldByCastleBoss = owningRoom.Transform.GetComponentInChildren<MechaItan>() != null && !Profile.ActiveProfile.DefeatedCastleBoss.Value;
+		if (heldByCastleBoss)
+		{
+			sprite.GameObject.SetActiveRecursively(false);
+		}
+		return heldByCastleBoss;
+	}
+
+	/// <summary>
+	/// Makes one the castle boss has thrown in stand.
+	/// </summary>
+	public void Activate()
+	{
+		heldByCastleBoss = false;
+		EnterTransitionEnd();
+	}
+
 	public void EnterTransitionBegin() { }
 	public void EnterTransitionTick(float f) { }
 
 	public virtual void EnterTransitionEnd()
 	{
+		if (heldByCastleBoss)
+		{
+			return;
+		}
 		_collider.CollisionCallback += Collided;
 		_collider.Register();
 	}
