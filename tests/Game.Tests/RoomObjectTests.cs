@@ -98,7 +98,7 @@ public class RoomObjectTests
 	}
 
 	[Theory]
-	[InlineData(0, 32, 17, "mode InGame")]
+	[InlineData(0, 31, 17, "mode InGame")]
 	[InlineData(1, 46, 17, "mode Chest \"A map of this place!")]
 	[InlineData(3, 82, 16, "mode Chest \"The fire sword!")]
 	[InlineData(4, 96, 17, "mode Chest screen CardInfoScreen \"A young explorer who never turns back.\" \"Jenny\"")]
@@ -115,7 +115,7 @@ public class RoomObjectTests
 	[Fact]
 	public void TheMoneyChestsGoldFliesToTheCounterAsCoinsLandingAsItCountsUp()
 	{
-		Assert.Contains("coins 0 ", Play(0, 32, 17, "axis Vertical 1 20\npress Attack\nframes 10\nstatus\n")[0]);
+		Assert.Contains("coins 0 ", Play(0, 31, 17, "axis Vertical 1 20\npress Attack\nframes 10\nstatus\n")[0]);
 		Assert.Equal(20, Object.FindObjectsOfType(Builder.Type("Coin")).Length);
 		Assert.Contains("coins 100 ", Run("frames 340\nstatus\n")[0]);
 		Assert.Empty(Object.FindObjectsOfType(Builder.Type("Coin")));
@@ -130,9 +130,17 @@ public class RoomObjectTests
 	}
 
 	[Fact]
+	public void AnEdgeScrollAlongTheMoneyChestsRowLandsClearOfItAndThePlayerWalksOn()
+	{
+		var lines = Play(1, 36, 15, "axis Horizontal -1 30\nframes 60\nstatus\naxis Vertical -1 20\nstatus\n");
+		Assert.Contains("room 0,0 tile 32,15 ", lines[0]);
+		Assert.Contains("room 0,0 tile 32,17 ", lines[1]);
+	}
+
+	[Fact]
 	public void AnOpenedChestGivesNothingMore()
 	{
-		Play(0, 32, 17, "axis Vertical 1 20\npress Attack\nframes 40\npress Attack\nframes 40\n");
+		Play(0, 31, 17, "axis Vertical 1 20\npress Attack\nframes 40\npress Attack\nframes 40\n");
 		Assert.Equal(100, Profile.ActiveProfile.Gold);
 	}
 
