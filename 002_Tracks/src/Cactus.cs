@@ -94,6 +94,8 @@ public class Cactus : Enemy
         base.Cleanup();
 
         sprite.Destroy();
+
+        isActive = false;
     }
 
     protected override void OnSpawn()

@@ -296,6 +296,17 @@ public class EnemyTests
 		Assert.True(Profile.ActiveProfile.DefeatedCastleBoss.Value);
 	}
 
+	/// <summary>
+	/// The whole world continued in the cave's first room: down into the cactus's room and straight
+	/// back before its enemies wake, the run goes on with the player back in the first room.
+	/// </summary>
+	[Fact]
+	public void LeavingTheCactussRoomBeforeItWakesGoesOn()
+	{
+		var lines = RoomObjectTests.Play(0, 24, 23, "axis Vertical -1 60\naxis Vertical 1 40\nframes 120\nstatus\n", "CAVE");
+		Assert.Contains("zone CAVE floor 0 room 0,0 ", lines[0]);
+	}
+
 	[Fact]
 	public void AnExplosionLightsTheBombBesideIt()
 	{
