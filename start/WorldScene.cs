@@ -50,7 +50,7 @@ public static class WorldScene
 			"_textFetcher", b.Child<TextFetcher>("TextFetcher", services),
 			"_itansShoppePrefab", Shop.Prefab(b),
 			"_sparkleManager", b.Fill(b.Child<SparkleManager>("SparkleManager", services)),
-			"_cutsceneManager", b.Child<CutsceneManager>("CutsceneManager", services, "_cutscenes", new[] { Cutscene(b, 20, "", "CaveTalk1", "CaveTalk2") }),
+			"_cutsceneManager", b.Child<CutsceneManager>("CutsceneManager", services, "_cutscenes", new[] { Cutscene(b, 20, "CaveTalk1", "CaveTalk2") }),
 			"_worldCamera", worldCamera.GetComponent<WorldCamera>(), "_playerCamera", playerCamera, "_lightCamera", lightCamera,
 			"_postProcessCamera", postProcess, "_hudCamera", hudCamera,
 			"_settings", Settings(prefabs, shadows, false), "_demoSettings", Settings(prefabs, shadows, true),
@@ -66,14 +66,13 @@ public static class WorldScene
 	}
 
 	/// <summary>
-	/// A cutscene prefab of the given id: a step a text (the first, shown during the intro, sets
-	/// the portraits only), the left side speaking first, then they take turns; its fader, text
-	/// background and pointer planes and the four portraits.
+	/// A cutscene prefab of the given id: a step a text, the left side speaking first, then they
+	/// take turns; its fader, text background and pointer planes and the four portraits.
 	/// </summary>
 	static CutsceneManager.Entry Cutscene(Builder b, int id, params string[] texts)
 	{
 		var prefab = b.Obj("Cutscene" + id, null, false);
-		var steps = texts.Select((t, i) => new CutsceneSteps.Step { Text = t, LeftFocused = i % 2 == 1, RightFocused = i > 0 && i % 2 == 0 }).ToArray();
+		var steps = texts.Select((t, i) => new CutsceneSteps.Step { Text = t, LeftFocused = i % 2 == 0, RightFocused = i % 2 == 1 }).ToArray();
 		var text = b.Child<CutsceneText>("Text", prefab);
 		b.Child<TextMesh>("Line", text.gameObject);
 		var fields = new System.Collections.Generic.List<object> { "_cutsceneSteps", b.Child<CutsceneSteps>("Steps", prefab, "_steps", steps), "_cutsceneText", text };

@@ -157,7 +157,9 @@ namespace Coroutines
         public void Stop()
         {
             this.Active = false;
-            manager.Remove(this);
+            // An id from CreateID has no manager until EnterID.
+            if (manager != null)
+                manager.Remove(this);
 
             //calling the finalizer if set
             if (finalizer != null)

@@ -171,8 +171,10 @@ namespace Coroutines
         /// </summary>
         public void StopAllCoroutines()
         {
+            // Coroutines started since the last tick join the set first, so they are stopped too.
             // Stop only queues removals, so the set stays unchanged while it is enumerated. The
             // ExecuteActions after the loop then applies them.
+            ExecuteActions();
             foreach (var e in coroutines)
                 e.Item.Stop();
             ExecuteActions();
@@ -220,8 +222,9 @@ namespace Coroutines
             // nothing.
             if (coroutines != null)
             {
-                // Linear search by reference. A coroutine that is still only in bufferedAdd is not
-                // found, so stopping it before the next tick does not remove it.
+                // Linear search by reference. A coroutine that is still only in bufferedAdd is
+                // dropped from there, so stopping it before the next tick never adds it.
+                bufferedAdd.RemoveAll(e => e.Item == coroutine);
                 foreach (var e in coroutines)
                 {
                     if (e.Item == coroutine)

@@ -83,7 +83,7 @@ internal class Coin : MonoBehaviour
 		var depthDiff = Services.HUD.CoinDepth - SourcePosition.y;
 		// z moves from the source depth toward the HUD coin depth as the coin flies. Scale grows
 		// from 0.5 to 1.
-		finalPosition.z = SourcePosition.y - depthDiff * fraction;
+		finalPosition.z = SourcePosition.y + depthDiff * fraction;
 		transform.position = finalPosition;
 		transform.localScale = baseScale + Vector3.one * (fraction * 0.5f);
 		

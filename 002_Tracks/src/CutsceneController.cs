@@ -61,8 +61,8 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
 
     /// <summary>
     /// True only when left goes from unfocused on the previous step to focused on this one. Before
-    /// step 0 the previous state counts as focused, so at step 0 a focused left side does not slide
-    /// in again.
+    /// step 0 the previous state counts as unfocused, as Intro leaves both sides grey at their start
+    /// pose, so at step 0 a focused left side slides in.
     /// </summary>
     private bool LeftFocused {
         get {
@@ -72,7 +72,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             bool newStateFocused = false;
 
             if (stepIndex < 0) {
-                oldStateFocused = true;
+                oldStateFocused = false;
             }
             else {
                 oldStateFocused = _cutsceneSteps.Steps[stepIndex].LeftFocused;
@@ -99,7 +99,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             bool newStateFocused = false;
 
             if (stepIndex < 0) {
-                oldStateFocused = true;
+                oldStateFocused = false;
             }
             else {
                 oldStateFocused = _cutsceneSteps.Steps[stepIndex].RightFocused;
@@ -128,7 +128,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             bool newStateFocused = false;
 
             if (stepIndex < 0) {
-                oldStateFocused = true;
+                oldStateFocused = false;
             }
             else {
                 oldStateFocused = _cutsceneSteps.Steps[stepIndex].LeftFocused;
@@ -153,7 +153,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             bool newStateFocused = false;
 
             if (stepIndex < 0) {
-                oldStateFocused = true;
+                oldStateFocused = false;
             }
             else {
                 oldStateFocused = _cutsceneSteps.Steps[stepIndex].RightFocused;
@@ -247,8 +247,8 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
     }
     
     /// <summary>
-    /// Progress runs while introCoroutine is set, so step 0 only sets the animations. The text and
-    /// the focus animation wait for the second Progress at the end of Intro.
+    /// Progress runs while introCoroutine is set, so step 0 only sets the animations. Its text and
+    /// focus animation wait for the end of Intro.
     /// </summary>
     public void Initialize() {
         hudState = Services.HUD.HideAll();
@@ -309,8 +309,9 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
         }
 
         // Clear this before calling Progress. Otherwise Progress would take the intro branch again
-        // and skip FocusChanged.
+        // and skip FocusChanged. Step 0 was only posed so far, so Progress comes back to it.
         introCoroutine = null;
+        _stepIndex--;
         Progress();
     }
 
@@ -370,6 +371,9 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
 
         Destroy(_leftSprite.renderer.material);
         Destroy(_rightSprite.renderer.material);
+        Destroy(_leftBackSprite.renderer.material);
+        Destroy(_rightBackSprite.renderer.material);
+        Destroy(_pointer.renderer.material);
         
         Destroy(_textBackground.renderer.material);
         

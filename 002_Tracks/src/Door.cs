@@ -135,7 +135,8 @@ public class Door : PrefabListItem, IDoor
 	}
 
 	/// <summary>
-	/// A blown-open bombable door stays open in the profile; other groups are kept by the room.
+	/// A blown-open bombable door stays open in the profile under its own group; other groups are
+	/// kept by the room.
 	/// </summary>
 	private void Unlock(ITriggerGroup group)
 	{
@@ -143,7 +144,7 @@ public class Door : PrefabListItem, IDoor
 		sprite.Play("Open");
 		if (DoorType == DoorType.Bombable)
 		{
-			Profile.ActiveProfile.UnlockTriggerInCurrentRoom(Constants.Triggers.BombableDoor);
+			Profile.ActiveProfile.UnlockTriggerInCurrentRoom(group.GroupID);
 		}
 	}
 

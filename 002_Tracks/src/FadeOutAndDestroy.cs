@@ -21,7 +21,7 @@ class FadeOutAndDestroy : MonoBehaviour
 
     private float counter;
     /// <summary>
-    /// 0 = waiting, 1 = fading, 2 = idle after no source was found.
+    /// 0 = waiting, 1 = fading, 2 = idle after no source was found or the fade ended.
     /// </summary>
     private int state;
 
@@ -73,8 +73,8 @@ class FadeOutAndDestroy : MonoBehaviour
                 counter += Time.fixedDeltaTime;
                 if (counter >= fadeOutTime)
                 {
-                    // Destroy is deferred to end of frame, so this runs once; the object is gone
-                    // before the next FixedUpdate.
+                    // State 2 ends the work, so the destroyed source is not read again.
+                    state = 2;
                     Destroy(audioSource.gameObject);
                     if (destroySelf)
                     {

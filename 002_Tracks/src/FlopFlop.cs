@@ -99,6 +99,10 @@ public class FlopFlop : Enemy
 
 		moveCoroutine.Stop();
 		moveCoroutine = null;
+		if (loopSound != null)
+		{
+			loopSound.Pause();
+		}
 	}
 
 	private IEnumerator Move()
@@ -264,7 +268,7 @@ public class FlopFlop : Enemy
 			Bomb b = other.transform.parent.GetComponent<Bomb>();
 			if (b != null)
 			{
-				Direction d = Utility.Position.GeneralDirectionFromVector(other.Center - self.Center);
+				Direction d = Utility.Position.GeneralDirectionFromVector(self.Center - other.Center);
 				Character.TakeDamage(Constants.Bomb.EnemyDamage, Utility.Position.GetVectorFromDirection(d) * Constants.Bomb.EnemyExplosionKnockBackForce, DamageType.Explosion);
 			}
 		}

@@ -60,6 +60,7 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 
 	public void Cleanup()
 	{
+		RenderTexture.Release();
 		Destroy(_renderPlane.renderer.material);
 	}
 
@@ -90,7 +91,7 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 				{
 					// Play time of a day or more shows a fixed ceiling instead of wrapping past 24
 					// hours.
-					_timeDisplayer.text = "23:59:99";
+					_timeDisplayer.text = "23:59:59";
 				}
 				else
 				{

@@ -21,14 +21,14 @@ public class Importer {
 				if (line.StartsWith("v ")) {
 					string[] spl = line.Split(' ');
 					// Every vertex is shifted by -17 on x at import time.
-					vertices[i++] = new Vector3(float.Parse(spl[1]) - 17, float.Parse(spl[2]), float.Parse(spl[3]));
+					vertices[i++] = new Vector3(float.Parse(spl[1], Core.Utility.Parsing.Culture) - 17, float.Parse(spl[2], Core.Utility.Parsing.Culture), float.Parse(spl[3], Core.Utility.Parsing.Culture));
 				}
 			}
 			i = 0;
 			foreach (string line in lines) {
 				if (line.StartsWith("vt ")) {
 					string[] spl = line.Split(' ');
-					uvs[i++] = new Vector2(float.Parse(spl[1]), float.Parse(spl[2]));
+					uvs[i++] = new Vector2(float.Parse(spl[1], Core.Utility.Parsing.Culture), float.Parse(spl[2], Core.Utility.Parsing.Culture));
 				}
 			}
 
@@ -50,7 +50,8 @@ public class Importer {
 			m.uv = uvs;
 			m.triangles = indices;
 			return m;
-		} catch { 
+		} catch (Exception e) {
+		Debug.LogError(e.Message);
 		return null; }
 	}
 	/// <summary>

@@ -175,9 +175,9 @@ public class JennyRichBlue : Enemy {
                 if (Services.Player.Character.IsInvincible) {
                     Character.Collider.CollidesWithTags &= ~CollisionTags.Player;
                 }
-                // On a blocked move the break skips the restore below, leaving the Player tag
-                // cleared until the next time the tag is saved.
+                // A blocked move restores the tags before its break, as the move below does.
                 if (!Character.Move(moveDirection, 0f)) {
+                    Character.Collider.CollidesWithTags = oldTags;
                     wasBlocked = true;
                     break;
                 }
@@ -188,6 +188,8 @@ public class JennyRichBlue : Enemy {
                     // Attack can return early when frozen; the charge loop sound is destroyed
                     // either way before the dizzy phase.
                     yield return Attack();
+                    // Also after an attack that a freeze cut short.
+                    IsAttacking = false;
                     if (loopSound != null) {
                         Destroy(loopSound.gameObject);
                     }
@@ -214,6 +216,7 @@ public class JennyRichBlue : Enemy {
     }
 
     private IEnumerator Attack() {
+        IsAttacking = true;
         loopSound = Services.AudioManager.Play(_chargeSounds, transform.position);
         Services.AudioManager.PlayOneShot(_startsChargingSounds, transform.position);
 

@@ -204,6 +204,8 @@ public class JennyRichYellow : Enemy
 
     private IEnumerator Attack()
     {
+        // A freeze before this attack was already waited out; only one during it cuts it short.
+        this.wasFrozen = false;
         Services.AudioManager.PlayOneShot(this._throwSounds, this.transform.position, AudioManager.AudioLayer.World);
         this.moveDirection = Utility.Position.GeneralDirectionFromVector(Services.Player.Character.Center - this.Character.Center);
         this.Animator.LookDirection = this.moveDirection;

@@ -68,7 +68,11 @@ public class LightCamera : MonoBehaviour, IUpdatable
 	{
 		//Setup the aspect ratio
 		camera.aspect = _hudCamera.CameraAspectRatio;
-		//Setup the texture.
+		//Setup the texture. The old one is released first, so its GPU memory is not kept.
+		if (camera.targetTexture != null)
+		{
+			camera.targetTexture.Release();
+		}
 		camera.targetTexture = new RenderTexture(_hudCamera.RenderTexture.width, _hudCamera.RenderTexture.height, _hudCamera.RenderTexture.depth, _hudCamera.RenderTexture.format);
 		// Clamp keeps the overlay edges from wrapping across the screen.
 		camera.targetTexture.wrapMode = TextureWrapMode.Clamp;

@@ -62,7 +62,7 @@ public class LightSource : MonoBehaviour
     }
 
     [SerializeField]
-    private Color _color = new Color32(1, 1, 1, 1);
+    private Color _color = new Color(1, 1, 1, 1);
     public Color Color
     {
         get { return _color; }

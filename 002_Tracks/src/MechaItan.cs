@@ -236,7 +236,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
 
         OnSpawn();
         spawnCoroutine = null;
-        isSpawned = false;
+        isSpawned = true;
         yield break;
     }
 
@@ -1471,10 +1471,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
             pushblock.BossActivate();
             pushblock.EnterTransitionBegin();
             pushblock.EnterTransitionEnd();
-            // The push block was already added at spawn, so a successful landing leaves it in the
-            // list twice. Cleanup therefore visits it twice, which the null checks there allow
-            // for.
-            pushBlocks.Add(pushblock);
+            // The push block was already added at spawn.
         }
     }
 
@@ -2759,8 +2756,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
     private int prevFrame = -1;
     private void LateUpdate()
     {
-        // isSpawned is set false when Spawn finishes and is never set true in the code shown, so
-        // the footstep sound here depends on that flag.
+        // Footsteps start once Spawn has finished the intro.
         if (!isSpawned) return;
         // Animation index 0 is treated as Idle. A step sound plays each time the Idle animation
         // wraps around to frame 0.

@@ -320,8 +320,8 @@ public class MusicPlayer : IWorldObject
 		TransportationObjectHolder holder = triggeredObject as TransportationObjectHolder;
 		
 		// Same hub fallback as PreRoomTransitionBegin, but saving and a holder flagged
-		// IsReallyReload also use the trigger's own room. Target must then be non-null unless
-		// restartingRoom is set, or the Target reads below throw.
+		// IsReallyReload also use the trigger's own room. Without a target, as when restarting,
+		// the floor and room are the trigger's own.
 		if (triggeredObject.Target == null && triggeredObject.TransportationType != TransportationObjectType.LoadMenu && triggeredObject.TransportationType != TransportationObjectType.Saving
 							&& (holder == null || !holder.IsReallyReload))
 		{
@@ -329,16 +329,16 @@ public class MusicPlayer : IWorldObject
 		}
 		else
 		{
-			if (restartingRoom)
+			if (restartingRoom || triggeredObject.Target == null)
 			tZoneName = triggeredObject.RoomID.Data.Floor.Zone.Name;
 			else tZoneName = triggeredObject.Target.RoomID.Data.Floor.Zone.Name;
 		}
 		int tFloor = 0;
-		if (restartingRoom)
+		if (restartingRoom || triggeredObject.Target == null)
 		tFloor = triggeredObject.RoomID.Data.Floor.Index; 
 		else tFloor = triggeredObject.Target.RoomID.Data.Floor.Index; 
 		Point tRoomID;
-		if (restartingRoom)
+		if (restartingRoom || triggeredObject.Target == null)
 		tRoomID = triggeredObject.RoomID.Data.Index;
 		else tRoomID = triggeredObject.Target.RoomID.Data.Index;
 			

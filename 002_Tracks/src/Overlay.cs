@@ -140,6 +140,11 @@ public class Overlay : ImageEffectBase
         // Nothing is drawn to the destination until a texture is assigned.
         if (Texture != null)
         {
+            // The texture can come before the first SetLighting, which looks the bloom up too.
+            if (bloomAndLensFlares == null)
+            {
+                bloomAndLensFlares = gameObject.GetComponent<BloomAndLensFlares>();
+            }
             // bloom 
             bloomAndLensFlares.bloomIntensity = bloomIntensity;
             bloomAndLensFlares.bloomThreshhold = bloomThreshold;

@@ -111,8 +111,8 @@ public class Pancake : Enemy
 	/// </summary>
 	private IEnumerator Move() {
 		direction = Direction.East;
-		// Range with int arguments excludes the upper bound, so this only picks directions 0 to 2.
-		Direction newDirection = (Direction)UnityEngine.Random.Range(0, 3);//Random walk
+		// Range with int arguments excludes the upper bound, so this picks any direction, 0 to 3.
+		Direction newDirection = (Direction)UnityEngine.Random.Range(0, 4);//Random walk
 		Vector2 newPosition = Position;
 		Vector2 step = Vector2.zero;
 		int numSteps = 0;
@@ -193,7 +193,7 @@ public class Pancake : Enemy
 				this.Character.Collider.CollidesWithTags = oldTags;
 
 				//Random walk	
-				newDirection = (Direction)UnityEngine.Random.Range(0, 3);//Random walk
+				newDirection = (Direction)UnityEngine.Random.Range(0, 4);//Random walk
 				// Hurt boxes are ignored while choosing a direction so the player standing in the
 				// way does not count as a wall.
 				this.Character.Collider.CollidesWithTags &= ~CollisionTags.HurtBox;

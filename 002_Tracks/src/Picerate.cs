@@ -130,6 +130,9 @@ public class Picerate : Enemy, IBlockableEnemy
 
 		moveCoroutine.Stop();
         moveCoroutine = null;
+		if (loopSound != null) {
+			loopSound.Pause();
+		}
 
 		if (blockCoroutine != null) {
 			blockCoroutine.Stop();

@@ -284,9 +284,13 @@ public class PushBlock : PrefabListItem, IRoomObject
 	{
 		if (IsIce)
 		{
-			icePushLoopSound.Stop();
-			Destroy(icePushLoopSound.gameObject);
-			icePushLoopSound = null;
+			// A block frozen during the push never started the loop.
+			if (icePushLoopSound != null)
+			{
+				icePushLoopSound.Stop();
+				Destroy(icePushLoopSound.gameObject);
+				icePushLoopSound = null;
+			}
 			Services.AudioManager.PlayOneShot(_iceBlockStopSounds, transform.position + new Vector3(0.5f, -0.5f, 0f), AudioManager.AudioLayer.World);
 		}
 		_collider.transform.localPosition = Vector3.zero;

@@ -148,11 +148,15 @@ public class Pushable : MonoBehaviour
     }
 
     /// <summary>
-    /// Requires a running move; moveCoroutine is null when idle.
+    /// Ends a running move at once, with its stop callbacks; does nothing else when idle.
     /// </summary>
     public void ForceStop()
     {
         Stop();
+        if (IsMoving)
+        {
+            StoppedCallback(direction);
+        }
         moveCoroutine.Stop();
         moveCoroutine = null;
     }
@@ -176,6 +180,9 @@ public class Pushable : MonoBehaviour
     {
         if (IsBeeingRemoved || stop)
         {
+            // The stop is used up by the move it cancelled, and the block is idle again.
+            stop = false;
+            moveCoroutine = null;
             yield break;
         }
 
@@ -186,7 +193,7 @@ public class Pushable : MonoBehaviour
         }
 
         // Clears any earlier Stop only after the check above, so a stop requested before the move
-        // began still cancels it.
+        // began cancels it instead.
         stop = false;
         this.direction = direction;
         nextTile = currentTile + Core.Utility.Position.GetPointFromDirection(direction);

@@ -216,6 +216,11 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         {
             moveCoroutine.Stop();
             moveCoroutine = null;
+            // A move cut short leaves its charging sound.
+            if (chargingSound != null)
+            {
+                Destroy(chargingSound.gameObject);
+            }
 
             fireballsCoroutine.Stop();
             fireballsCoroutine = null;
@@ -282,7 +287,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             _leftHandParticles.enableEmission = true;
             _rightHandParticles.enableEmission = true;
             chargingSound = Services.AudioManager.Play(_chargingMagicBallSound, AudioManager.AudioLayer.World);
-            chargingSound.transform.parent = transform.parent;
+            chargingSound.transform.parent = transform;
             chargingSound.transform.localPosition = Vector3.zero;
             // Calculate target
 

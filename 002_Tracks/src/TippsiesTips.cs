@@ -94,7 +94,7 @@ public class TippsiesTips : MonoBehaviour, IWorldObject
 		Pauser.Game();
 		_textMesh.transform.localPosition = startPosition;
 		Visible = false;
-		Manager.Unbind("Attack", SkipInput);
+		Manager.Unbind("Tippsie", SkipInput);
 		Services.HUD.ShowPaper();
 		Services.HUD.ShowTools();
 		Services.HUD.ShowTippsie();
@@ -322,7 +322,7 @@ public class TippsiesTips : MonoBehaviour, IWorldObject
 		{
 			if (Profile.UsedWarp.Value && Profile.AnyChestOpen && !Profile.AnyWeaponBought)
 			{
-				return "TippsieOpenedPortalNotUsedYet";
+				return "TippsieFirstPortalUsed";
 			}
 		}
 		//WEAPONS

@@ -183,6 +183,7 @@ internal class Torch : PrefabListItem, IUpdatable, IRoomObjectTransitions, ITrig
     {
         // Set on every call, immune or not, so immunity persists for as long as the overlap lasts.
         collisionThisFrame = true;
+        bool wasImmune = collisionImmune;
 
         if(!collisionImmune)
         {
@@ -203,8 +204,8 @@ internal class Torch : PrefabListItem, IUpdatable, IRoomObjectTransitions, ITrig
             }
         }
 
-        // a water impact puts the torch out
-        if((other.CollisionTags | CollisionTags.WaterImpact) == other.CollisionTags)
+        // a water impact puts the torch out, once an overlap
+        if(!wasImmune && (other.CollisionTags | CollisionTags.WaterImpact) == other.CollisionTags)
         {
             Deactivate();
         }

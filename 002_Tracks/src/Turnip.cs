@@ -325,10 +325,10 @@ public class Turnip : Enemy
 			var knockBackDir = (other.Center - self.Center).normalized * ((Core.ConstantTypes.Enemy)Constants.Turnip).KnockBackForce;
 			Services.Player.Character.TakeDamage(((Core.ConstantTypes.Enemy)Constants.Turnip).Damage, knockBackDir, DamageType.Bump);
 		}
-        // Bomb blasts knock the turnip toward the general direction from its centre to the blast.
+        // Bomb blasts knock the turnip away from the blast, as on its body.
         if ((other.CollisionTags & CollisionTags.Explosion) != 0 && other.transform.parent.GetComponent<Bomb>() != null )
         {
-            var direction = Utility.Position.GeneralDirectionFromVector(other.Center - self.Center);
+            var direction = Utility.Position.GeneralDirectionFromVector(self.Center - other.Center);
             Character.TakeDamage(Constants.Bomb.EnemyDamage, Utility.Position.GetVectorFromDirection(direction) * Constants.Bomb.EnemyExplosionKnockBackForce, DamageType.Explosion);
         }
 	}

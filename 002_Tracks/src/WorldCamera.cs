@@ -413,10 +413,14 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 		ChangeTopLayer();
 		SpecialCaseForWaterEffect();
 	}
+	/// <summary>
+	/// The water meshes already moved by SpecialCaseForWaterEffect.
+	/// </summary>
+	private System.Collections.Generic.HashSet<string> offsetWaterMeshes = new System.Collections.Generic.HashSet<string>();
 	void SpecialCaseForWaterEffect()
 	{
-		// Offsets are added to the current localPosition on every call, not assigned. Entering the
-		// same room again moves the mesh by a further step each time.
+		// Offsets are added to the current localPosition, once for each mesh: entering the same
+		// room again leaves it where it is.
 		if( IsOuya.WellIsIt == false )
 		{
 			string activeRoomMesh = Services.World.ActiveZone.Name.ToLower() + ( Services.World.ActiveFloor.Index + 1 ).ToString();
@@ -424,7 +428,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 			{
 				if( Services.World.ActiveRoomID.Data.Index.X == 3 )
 				{
-					if( Services.World.ActiveRoomID.Data.Index.Y == 4 )
+					if( Services.World.ActiveRoomID.Data.Index.Y == 4 && offsetWaterMeshes.Add( "FxMesh4-6" ) )
 					{
 						// GameObject.Find returns null if no such object exists, and the chained
 						// access then throws.
@@ -436,7 +440,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 			{
 				if( Services.World.ActiveRoomID.Data.Index.X == 2 )
 				{
-					if( Services.World.ActiveRoomID.Data.Index.Y == 3 )
+					if( Services.World.ActiveRoomID.Data.Index.Y == 3 && offsetWaterMeshes.Add( "FxMesh3-5" ) )
 					{
 						GameObject.Find( "FxMesh3-5" ).transform.localPosition += new Vector3( 0.0f, -0.4f, 0.0f );
 					}
@@ -446,7 +450,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 			{
 				if( Services.World.ActiveRoomID.Data.Index.X == 6 )
 				{
-					if( Services.World.ActiveRoomID.Data.Index.Y == 3 )
+					if( Services.World.ActiveRoomID.Data.Index.Y == 3 && offsetWaterMeshes.Add( "FxMesh7-4" ) )
 					{
 						GameObject.Find( "FxMesh7-4" ).transform.localPosition += new Vector3( 0.6f, 0.0f, 0.0f );
 					}

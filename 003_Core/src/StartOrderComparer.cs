@@ -21,11 +21,12 @@ namespace Core
     /// <param name="x">The first object to compare.</param><param name="y">The second object to compare.</param>
     public int Compare(UpdateManager.Entry x, UpdateManager.Entry y)
     {
-      // Never returns 0 for two distinct entries, even with equal StartOrder. Entries with the
-      // same StartOrder therefore end up in no defined sequence after List.Sort.
+      // Entries with the same StartOrder compare equal, so they end up in no defined sequence
+      // after List.Sort.
       if (x == y) return 0;
       if (x.StartOrder < y.StartOrder) return -1;
-      return 1;
+      if (x.StartOrder > y.StartOrder) return 1;
+      return 0;
     }
 
   }

@@ -74,7 +74,7 @@ public class TextFetcher : MonoBehaviour {
 				foreach(string textPiece in splittedText) {
 					text += textPiece;
 
-					if(i++ < parameters.Length) {
+					if(i++ < parameters.Length && i < splittedText.Length) {
 						text += parameters[i-1];
 					}
 				}

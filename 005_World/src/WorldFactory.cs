@@ -216,11 +216,12 @@ namespace World
 
 		/// <summary>
 		/// A custom path takes precedence over the debug world, and the debug world over the normal
-		/// level files.
+		/// level files. A custom path that can't be read is logged and the world built as without
+		/// it.
 		/// </summary>
 		private void FindAllZones(string customPath = null)
 		{
-			InternalCustomTextAsset[] files;
+			InternalCustomTextAsset[] files = null;
 			//sets levels as the files in the settings:
 			if (customPath != null)
 			{
@@ -230,15 +231,15 @@ namespace World
 					files[0] = new InternalCustomTextAsset(File.ReadAllText(customPath), Path.GetFileNameWithoutExtension(customPath));
 					Debug.Log("Success");
 				}
-				catch (Exception e) { Debug.Log(e.Message); }
+				catch (Exception e) { Debug.LogError(e.Message); customPath = null; }
 			}
-			else if (this.settings.UseDebugWorld)
+			if (customPath == null && this.settings.UseDebugWorld)
 			{
 				files = new InternalCustomTextAsset[this.settings.DebugLevelFiles.Length];
 				for (int i = 0; i < files.Length; ++i)
 					files[i] = new InternalCustomTextAsset(this.settings.DebugLevelFiles[i]);
 			}
-			else
+			else if (customPath == null)
 			{
 				files = new InternalCustomTextAsset[this.settings.LevelFiles.Length];
 				for (int i = 0; i < files.Length; ++i)

@@ -155,6 +155,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "near" }, beamed);
 
             Assert.Equal(10f, manager.Beam(new Vector2(5, -5.5f), new Vector2(10, 0), CollisionTags.Enemy), 3);
+            // All takes in every tag.
+            Assert.Equal(5f, manager.Beam(new Vector2(5, -5.5f), new Vector2(10, 0), CollisionTags.All), 3);
         }
 
         [Fact]

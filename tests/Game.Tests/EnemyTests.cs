@@ -214,11 +214,17 @@ public class EnemyTests
 		Assert.False(door.IsLocked);
 	}
 
+	/// <summary>
+	/// The room has a second bombable door above, out of the blast: only the blown door opens, and
+	/// the profile keeps it under its own group (the room's bombable doors count down from
+	/// BombableDoor in the file's order).
+	/// </summary>
 	[Fact]
 	public void ALitBombExplodesHurtingEnemiesAndOpeningABombableDoor()
 	{
-		World(2, "{201 33 19 trigger 3 facing 0 tag 0}\n{201 34 19 trigger 3 facing 2 tag 0}\n{206 32 19}\n{405 28 16}\n");
-		var door = Find<Door>();
+		World(2, "{201 33 15 trigger 3 facing 0 tag 0}\n{201 34 15 trigger 3 facing 2 tag 0}\n{201 33 19 trigger 3 facing 0 tag 0}\n{201 34 19 trigger 3 facing 2 tag 0}\n{206 32 19}\n{405 28 16}\n");
+		var doors = Object.FindObjectsOfType(typeof(Door)).Cast<Door>().OrderBy(d => d.transform.position.y).ToArray();
+		var door = doors[0];
 		Assert.True(door.IsLocked);
 		var bomb = Find<Bomb>();
 		// the player walks up to the bomb and swings the fire sword at it
@@ -231,6 +237,83 @@ public class EnemyTests
 		Run("frames 60\n");
 		Assert.True(turnip.Character.Health < turnip.Character.StartingHealth);
 		Assert.False(door.IsLocked);
+		Assert.True(doors[1].IsLocked);
+		Assert.True(Profile.ActiveProfile.IsTriggerUnlocked(Constants.Triggers.BombableDoor - 1, "CAVE", 0, 0, 0));
+		Assert.False(Profile.ActiveProfile.IsTriggerUnlocked(Constants.Triggers.BombableDoor, "CAVE", 0, 0, 0));
+	}
+
+	/// <summary>
+	/// A push block stopped mid-move: frozen by the ice wand while it is pushed, and then, pushed
+	/// again as ice, by leaving the room while it slides, which stops its slide sound and gives it
+	/// its size back.
+	/// </summary>
+	[Fact]
+	public void APushBlockFrozenOrLeftWhileMovingStopsWithItsStopCallbacks()
+	{
+		World(1, "{204 22 19}\n");
+		Profile.ActiveProfile.IceWandUnlocked = new Profile.Progress(true);
+		var block = Find<PushBlock>();
+		var pushable = (Pushable)Builder.Get(block, "_pushable");
+		// leaning on it for the push wait time pushes it; it is still moving when the shot hits, and
+		// slides on as ice to the wall
+		Run("axis Horizontal 1 78\n");
+		Assert.True(pushable.IsMoving);
+		Run("press IceWand\nframes 300\n");
+		Assert.True((bool)Builder.Get(block, "_isIce"));
+		Assert.Equal(new Vector2(32, 19), pushable.Position);
+		Assert.False(pushable.IsMoving);
+
+		// from above it is pushed down, and the room is left while it slides
+		Run("axis Horizontal 1 300\naxis Vertical 1 14\naxis Horizontal 1 30\naxis Vertical -1 80\n");
+		Assert.True(pushable.IsMoving);
+		Assert.True(((AudioSource)Builder.Get(block, "icePushLoopSound")).isPlaying);
+		block.ExitTransitionBegin();
+		var loop = (AudioSource)Builder.Get(block, "icePushLoopSound");
+		Assert.True(loop == null || !loop.isPlaying);
+		Assert.Equal(1f, ((Core.Collision.RectCollider)Builder.Get(block, "_collider")).Width);
+	}
+
+	/// <summary>
+	/// A blue jenny caged by walls, whose moves are blocked while the player flickers, collides with
+	/// the player again once the flicker is over.
+	/// </summary>
+	[Fact]
+	public void ABlueJennyBlockedWhileThePlayerFlickersCollidesWithThePlayerAgainAfter()
+	{
+		var cage = new[] { "27 15", "28 15", "29 15", "27 16", "29 16", "27 17", "28 17", "29 17" };
+		World(1, string.Concat(cage.Select(w => "{101 " + w + " image 0}\n")) + "{402 28 16}\n", "frames 120\n");
+		var jenny = Find<JennyRichBlue>();
+		Services.Player.Character.TakeDamage(1, Vector2.zero, DamageType.Bump);
+		Run("frames 30\n");
+		Assert.True(Services.Player.Character.IsInvincible);
+		Run("frames 300\n");
+		Assert.False(Services.Player.Character.IsInvincible);
+		Assert.NotEqual(Core.Collision.CollisionTags.None, jenny.Character.Collider.CollidesWithTags & Core.Collision.CollisionTags.Player);
+	}
+
+	/// <summary>
+	/// A yellow jenny frozen and thawed out of the player's reach, then put in line with the player,
+	/// throws its axe at its first attack.
+	/// </summary>
+	[Fact]
+	public void AYellowJennyFrozenAndThawedWhileWalkingThrowsItsAxeAtItsNextAttack()
+	{
+		World(1, "{403 30 15}\n", "frames 60\n");
+		var jenny = Find<JennyRichYellow>();
+		jenny.Freeze();
+		for(int i = 0; i < 600 && jenny.IsFrozen; i++)
+			Run("frames 1\n");
+		Assert.False(jenny.IsAttacking);
+		jenny.Character.Teleport(new Point(23, 19));
+		for(int i = 0; i < 600 && !jenny.IsAttacking; i++)
+			Run("frames 1\n");
+		var thrown = false;
+		for(int i = 0; i < 300 && jenny.IsAttacking; i++)
+		{
+			Run("frames 1\n");
+			thrown |= Object.FindObjectsOfType(typeof(Axe)).Length > 0;
+		}
+		Assert.True(thrown);
 	}
 
 	[Theory]

@@ -117,6 +117,15 @@ public class RoomObjectTests
 	{
 		Assert.Contains("coins 0 ", Play(0, 31, 17, "axis Vertical 1 20\npress Attack\nframes 10\nstatus\n")[0]);
 		Assert.Equal(20, Object.FindObjectsOfType(Builder.Type("Coin")).Length);
+		// a coin's depth goes from the chest's to the HUD counter's
+		var coin = (Component)Object.FindObjectsOfType(Builder.Type("Coin"))[0];
+		float z = coin.transform.position.z;
+		for(int i = 0; i < 340 && coin != null; i++)
+		{
+			z = coin.transform.position.z;
+			Run("frames 1\n");
+		}
+		Assert.Equal(Services.HUD.CoinDepth, z, 1);
 		Assert.Contains("coins 100 ", Run("frames 340\nstatus\n")[0]);
 		Assert.Empty(Object.FindObjectsOfType(Builder.Type("Coin")));
 	}
@@ -158,6 +167,9 @@ public class RoomObjectTests
 	public void TheStickLitAtTheTorchLightsTheBasinAndAHitCrystalStaysOnForItsTime()
 	{
 		Play(3, 69, 16, "axis Horizontal 1 1\npress Attack\nframes 30\naxis Vertical -1 12\naxis Horizontal 1 1\npress Attack\nframes 20\n");
+		// the torch at 70,16, lit from the start, lights its tile in its own (white) light
+		var light = Find<global::Room>().LightMap.GetColorAt(new Point(70 - 68, 16 - 13));
+		Assert.True(light.r > 0.2f && light.g > 0.2f && light.b > 0.2f);
 		Assert.True(Find<FireBasin>().IsBurning);
 		Assert.True(Unlocked(3, 3));
 		Assert.NotEmpty((System.Collections.IList)Builder.Get(Services.SparkleManager, "sparkleCollections"));

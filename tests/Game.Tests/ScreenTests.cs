@@ -129,8 +129,11 @@ public class ScreenTests
 	[InlineData(true, "Follow the path to the castle.")]
 	public void TheTippsieButtonShowsTheTipForTheProgressAndClosesAgain(bool tutorialDone, string tip)
 	{
-		var lines = World(Tippsie + "status\n" + Tippsie + "status\n", p => p.EnteredTutorial = p.CompletedTutorial = new Profile.Progress(tutorialDone));
+		var lines = World(Tippsie + "status\n" + Tippsie + "status\n" + Tippsie + Tippsie, p => p.EnteredTutorial = p.CompletedTutorial = new Profile.Progress(tutorialDone));
 		Assert.EndsWith("mode Menu \"" + tip + "\"", lines[0]);
 		Assert.EndsWith("mode InGame", lines[1]);
+		// closing lets go of the button, which the player alone keeps after twice
+		var input = typeof(Input.Manager).GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		Assert.Single((System.Collections.IList)((System.Collections.IDictionary)Builder.Get(input, "listeners"))["Tippsie"]);
 	}
 }

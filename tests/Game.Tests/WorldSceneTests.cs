@@ -105,11 +105,18 @@ public class WorldSceneTests : System.IDisposable
 		Assert.Equal(1f, Services.Player.Animator.Alpha);
 	}
 
+	/// <summary>
+	/// After the intro the first step's text shows, and its speaker, the left side, has come
+	/// forward out of the grey.
+	/// </summary>
 	[Fact]
 	public void ACutsceneTriggerStartsItsCutsceneOnceItsStepsAdvanceOnAcceptOrAttack()
 	{
-		var lines = Run(Enter + ToCave + "frames 180\naxis Vertical 1 24\naxis Horizontal 1 36\nframes 90\nstatus\npress MenuAccept\nframes 60\nstatus\n"
-			+ "press Attack\nframes 200\nstatus\naxis Horizontal -1 30\naxis Horizontal 1 30\nframes 60\nstatus\n");
+		var lines = Run(Enter + ToCave + "frames 180\naxis Vertical 1 24\naxis Horizontal 1 36\nframes 90\nstatus\n");
+		var cutscene = (CutsceneController)Object.FindObjectsOfType(typeof(CutsceneController)).Single();
+		Assert.True(((PackedSprite)Builder.Get(cutscene, "_leftSprite")).renderer.material.color.r > 0.95f);
+		lines = lines.Concat(Lines("press MenuAccept\nframes 60\nstatus\n"
+			+ "press Attack\nframes 200\nstatus\naxis Horizontal -1 30\naxis Horizontal 1 30\nframes 60\nstatus\n")).ToArray();
 		Assert.EndsWith("mode Cutscene \"It is dark in here.\"", lines[0]);
 		Assert.EndsWith("mode Cutscene \"Better go back to the path.\"", lines[1]);
 		Assert.EndsWith("mode InGame", lines[2]);
@@ -182,6 +189,75 @@ public class WorldSceneTests : System.IDisposable
 		Assert.True(map.GetColorAt(new Core.Point(11, 8)).r > 0.5f);
 		Assert.True(map.GetColorAt(new Core.Point(10, 8)).r > 0f);
 		Assert.Equal(Color.black, map.GetColorAt(new Core.Point(2, 2)));
+	}
+
+	/// <summary>
+	/// The music's zone changes: one without a target uses the trigger's own floor and room, a
+	/// rooms track already fading out is left to its fade, and a zone track with a replay timer
+	/// that comes back while fading out starts its timer again.
+	/// </summary>
+	[Fact]
+	public void TheMusicFollowsZoneChangesWithoutATargetOrWhileFading()
+	{
+		Run(Enter + "frames 60\n");
+		var music = Services.AudioManager.MusicPlayer;
+		var spawn = Services.World.ActiveRoomID.Data.StaticObjects.OfType<World.Interfaces.ITransportationObject>().First(o => o.Target == null);
+		music.ZoneTransitionBegin(spawn, false);
+		Assert.Contains("music ITAN_AMB:FadeIn,ITAN:FadeIn ", Lines("frames 10\nstatus\n")[0]);
+
+		music.ZoneChange("MAINPATH", 1, new Core.Point(3, 2));
+		Lines("frames 200\n");
+		music.ZoneChange("CAVE", 1, Core.Point.Zero);
+		music.ZoneChange("CAVE", 1, Core.Point.Zero);
+		Assert.Contains("music CAVE:Playing ", Lines("frames 300\nstatus\n")[0]);
+
+		music.ZoneChange("ITAN", 1, Core.Point.Zero);
+		Lines("frames 200\n");
+		music.ZoneChange("CAVE", 1, Core.Point.Zero);
+		Lines("frames 10\n");
+		music.ZoneChange("ITAN", 1, Core.Point.Zero);
+		Lines("frames 200\n");
+		Assert.True(((Coroutines.ICoroutineID)Builder.Get(music.Tracks["ITAN"], "timeoutCoroutine")).Active);
+	}
+
+	/// <summary>
+	/// A level file that can't be read is logged, and the world is built from the level files.
+	/// </summary>
+	[Fact]
+	public void AnUnreadableLevelFileLeavesTheWorldOfTheLevelFiles()
+	{
+		Host.Level = Path.Combine(Path.GetTempPath(), "world-tests", "none", "CAVE1.txt");
+		try
+		{
+			Assert.Contains("zone MAINPATH floor 0 room 0,0 tile 25,19 ", Run(Enter + "frames 60\nstatus\n")[0]);
+		}
+		finally
+		{
+			Host.Level = null;
+		}
+	}
+
+	/// <summary>
+	/// The demo room's water mesh moves by its offset when the room first fades in, and no further
+	/// when the room starts over.
+	/// </summary>
+	[Fact]
+	public void TheDemoRoomsWaterMeshMovesOnceHoweverOftenItsRoomFadesIn()
+	{
+		Host.Level = Path.Combine(Game.Tests.TestBed.Root, "data", "levels", "DEMOB1.txt");
+		try
+		{
+			Run(Enter + "frames 60\n");
+			var mesh = GameObject.Find("FxMesh3-5").transform;
+			Assert.Equal(-0.4f, mesh.localPosition.y, 3);
+			Services.World.RestartRoom(true);
+			Lines("frames 200\n");
+			Assert.Equal(-0.4f, mesh.localPosition.y, 3);
+		}
+		finally
+		{
+			Host.Level = null;
+		}
 	}
 
 	[Fact]

@@ -218,6 +218,24 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A room's bombable doors (walled beside, as the map's door lines need) get groups counting
+        /// down from BombableDoor in the file's order; a saved group opens its own door alone.
+        /// </summary>
+        [Fact]
+        public void ASavedBombableDoorGroupStartsOnlyItsOwnDoorOpen()
+        {
+            var map = Map("00", new[] { 15, 20 }.SelectMany(y => new[] { "{201 33 " + y + " trigger 3 facing 0 tag 0}", "{201 34 " + y + " trigger 3 facing 2 tag 0}",
+                "{101 32 " + y + " image 0}", "{101 35 " + y + " image 0}" }).ToArray());
+            TestBed.NewScene();
+            TestBed.Constants();
+            var unlocked = new List<ITriggerUnlocked> { new Unlocked("Z", 0, 0, 0, Core.Constants.Triggers.BombableDoor - 1) };
+            var doors = Objects(RoomAt(Build(unlocked, ("Z1", map)), "Z", 0, 0), ObjectType.Door).OrderBy(d => ((Point)Builder.Get(d, "<TilePosition>k__BackingField")).Y)
+                .Select(d => (ITriggerGroup)Builder.Get(d, "<TriggerGroup>k__BackingField")).ToArray();
+            Assert.False(doors[0].IsAllTriggersOn);
+            Assert.True(doors[1].IsAllTriggersOn);
+        }
+
+        /// <summary>
         /// Walls along 20..22,14 and 20,14..16 of a shadowed room: each floor tile below, right or
         /// below-right of them gets the shape its casters above, left and above-left make.
         /// </summary>

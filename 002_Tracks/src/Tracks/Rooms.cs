@@ -132,6 +132,8 @@ namespace Tracks
 		public override void End()
 		{
 			fadeInCoroutine.Stop();
+			// A fade-out already running gives way to this one, so only one destroys the source.
+			fadeOutCoroutine.Stop();
 			fadeOutCoroutine = Services.CoroutineManager.StartCoroutine(FadeOut(), null, CoroutineLayer.Audio);
 		}
 		

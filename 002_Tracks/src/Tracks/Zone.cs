@@ -84,6 +84,11 @@ namespace Tracks
 				Source.Play();
 				Source.timeSamples = this.StartAtSample;
 			}
+			else if (Timeout > 0f)
+			{
+				// End stopped the replay timer of the source that is fading back in.
+				timeoutCoroutine = Services.CoroutineManager.StartCoroutine(TimeoutCheck(), null, CoroutineLayer.Audio);
+			}
 
 			state = State.FadeIn;
 			yield return FadeIn(Source, Volume);
@@ -110,6 +115,8 @@ namespace Tracks
 			// destroyed.
 			timeoutCoroutine.Stop();
 			fadeInCoroutine.Stop();
+			// A fade-out already running gives way to this one, so only one destroys the source.
+			fadeOutCoroutine.Stop();
 			fadeOutCoroutine = Services.CoroutineManager.StartCoroutine(FadeOut(), null, CoroutineLayer.Audio);
 		}
 		

@@ -54,7 +54,7 @@ namespace Core.Collision
     public enum CollisionTags
     {
         NoCollision = 0,
-        All = 1 << 31,
+        All = ~0,
 
         Player = 1 << 0,
         Enemy = 1 << 1,

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Core.Utility;
 using UnityEngine;
 using Camera = UnityEngine.Camera;
@@ -212,7 +213,7 @@ namespace Core.Collision {
 							                      && ((otherRectCollider.CollidesWithTags & rectCollider.CollisionTags) != 0);
 
 							// A pair that shares several cells is detected in each of those cells,
-							// so the same event can be added more than once.
+							// so the same event can be added more than once; each is resolved once.
 							if ((oneWithRectTwo || twoWithRectOne)
 							    && rectCollider.GetHitBox().Intersects(otherRectCollider.GetHitBox())) {
 								if (oneWithRectTwo) {
@@ -227,7 +228,7 @@ namespace Core.Collision {
 				}
 			}
 
-			foreach (CollisionEvent ce in instance.collisionEvents) {
+			foreach (CollisionEvent ce in instance.collisionEvents.Distinct()) {
 				ce.Resolve();
 			}
 			instance.collisionEvents.Clear();
@@ -349,7 +350,7 @@ namespace Core.Collision {
 			// Resolves every pending event, including any queued by other callers, then clears the
 			// list.
 			if (callEvents) {
-				foreach (CollisionEvent ce in instance.collisionEvents) {
+				foreach (CollisionEvent ce in instance.collisionEvents.Distinct()) {
 					ce.Resolve();
 				}
 				instance.collisionEvents.Clear();
@@ -414,6 +415,15 @@ namespace Core.Collision {
 
 		public void Resolve() {
 			one.Collision(two);
+		}
+
+		public override bool Equals(object obj) {
+			CollisionEvent other = obj as CollisionEvent;
+			return other != null && ReferenceEquals(one, other.one) && ReferenceEquals(two, other.two);
+		}
+
+		public override int GetHashCode() {
+			return one.GetHashCode() * 31 + two.GetHashCode();
 		}
 
 		public override string ToString() {

@@ -40,8 +40,8 @@ namespace World.Construction
 			// NextVariable.
 			Seperators = new char[] { ' ', '\r', '\n', '\t', BlockStart, BlockEnd };
 
-			// Capacity: 26 lower-case, 26 upper-case, 10 digits, plus '[', ']' and '.'.
-			List<char> validValueChars = new List<char>(26 + 26 + 10 + 3);
+			// Capacity: 26 lower-case, 26 upper-case, 10 digits, plus '[', ']', '.' and '-'.
+			List<char> validValueChars = new List<char>(26 + 26 + 10 + 4);
 			for (int ch = 0; ch <= 26 - 1; ch++)
 			{
 				validValueChars.Add((char)('a' + ch));
@@ -54,6 +54,7 @@ namespace World.Construction
 			validValueChars.Add(StringStart);
 			validValueChars.Add(StringEnd);
 			validValueChars.Add('.');
+			validValueChars.Add('-');
 			ValidIdentifiers = validValueChars.ToArray();
 		}
 
@@ -180,7 +181,7 @@ namespace World.Construction
 			int y = NextInt();
 
 			Dictionary<string, Variable> variables = new Dictionary<string, Variable>();
-			int endPosition = data.IndexOf(BlockEnd, this.currentPosition);
+			int endPosition = item.End;
 			int nextIndex = data.IndexOfAny(ValidIdentifiers, this.currentPosition);
 			// Only identifiers found before this block's '}' belong to this tile; a later one
 			// belongs to the next block.
@@ -235,6 +236,14 @@ namespace World.Construction
 			current.Start = this.data.IndexOfAny(ValidIdentifiers, findPosition);
 			// With no '}' left, End is -1 and the search would restart from the start of the text.
 			current.End = this.data.IndexOf(BlockEnd, current.Start);
+			// A '}' inside a bracketed value does not end the block.
+			int open = this.data.IndexOf(StringStart, current.Start);
+			while (open >= 0 && open < current.End)
+			{
+				int close = this.data.IndexOf(StringEnd, open);
+				current.End = this.data.IndexOf(BlockEnd, close);
+				open = this.data.IndexOf(StringStart, close);
+			}
 			findPosition = current.End;
 			this.tileOffsets.Add(current);
 

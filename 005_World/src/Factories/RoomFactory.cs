@@ -636,7 +636,7 @@ namespace World.Factories
                 foreach (var unlockedTrigger in listOfUnlockedTriggers)
                 {
                     if (floorFactory.ZoneFactory.Name == unlockedTrigger.ZoneID && floorFactory.Index == unlockedTrigger.FloorIndex &&
-                        door.RoomID.Data.Index.X == unlockedTrigger.RoomX && door.RoomID.Data.Index.Y == unlockedTrigger.RoomY && door.TriggerID == unlockedTrigger.GroupID)
+                        door.RoomID.Data.Index.X == unlockedTrigger.RoomX && door.RoomID.Data.Index.Y == unlockedTrigger.RoomY && nextBombableID == unlockedTrigger.GroupID)
                     {
                         initialValue = true;
                         break;
