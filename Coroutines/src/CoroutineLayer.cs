@@ -14,15 +14,13 @@ namespace Coroutines
         Audio,
         Tippsie,
 
-        Layer8,
+        GuiIngame,
         Layer9,
 
         /// <summary>
         /// Must stay last. Its value is the layer count and sizes the manager's paused array.
         /// </summary>
         _NumLayers,
-        // Other spellings the game uses.
-        GameLayers = World, GuiIngame = Layer8, MapPlayerItem = Player, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
     }
 
 }

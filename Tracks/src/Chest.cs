@@ -108,7 +108,7 @@ public class Chest : TileObject, IChest
 		Services.Player.Animator.State = PlayerAnimation.GainItem;
 		Pauser.Chest();
 		Services.WorldCamera.InfoScreen.Begin(screen, this);
-		Services.CoroutineManager.StartCoroutine(WaitForItemShown(), null, CoroutineLayer.MapPlayerItem);
+		Services.CoroutineManager.StartCoroutine(WaitForItemShown(), null, CoroutineLayer.Player);
 	}
 
 	private IEnumerator WaitForItemShown()

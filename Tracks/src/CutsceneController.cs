@@ -252,7 +252,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
     /// </summary>
     public void Initialize() {
         hudState = Services.HUD.HideAll();
-        introCoroutine = Services.CoroutineManager.StartCoroutine(Intro(), layer: CoroutineLayer.Dialog);
+        introCoroutine = Services.CoroutineManager.StartCoroutine(Intro(), layer: CoroutineLayer.Cutscene);
         Progress();
     }
 
@@ -432,7 +432,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             _rightBackSprite.PlayAnim(CurrentStep.RightBackAnimation);
         }
         else {
-            focusCoroutine = Services.CoroutineManager.StartCoroutine(FocusChanged(), layer: CoroutineLayer.Dialog);
+            focusCoroutine = Services.CoroutineManager.StartCoroutine(FocusChanged(), layer: CoroutineLayer.Cutscene);
         }
     }
 
@@ -535,6 +535,6 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
     }
 
     void End() {
-        outroCoroutine = Services.CoroutineManager.StartCoroutine(Outro(), layer: CoroutineLayer.Dialog);
+        outroCoroutine = Services.CoroutineManager.StartCoroutine(Outro(), layer: CoroutineLayer.Cutscene);
     }
 }

@@ -16,7 +16,7 @@ public class CutsceneText : MonoBehaviour {
     /// </summary>
     public void SetText(string text, float delay = 0f) {
         if (delay > 0f) {
-            Services.CoroutineManager.StartCoroutine(SettingText(text, delay), layer: CoroutineLayer.Dialog);
+            Services.CoroutineManager.StartCoroutine(SettingText(text, delay), layer: CoroutineLayer.Cutscene);
             return;
         }
         GetComponentInChildren<TextMesh>().text = text;

@@ -101,7 +101,7 @@ public class InfoScreen : MonoBehaviour
         Input.Manager.Bind("Attack", SkipInput, Input.Layer.Dialog);
         Services.HUD.HideCoin(false);
         Services.HUD.HidePaper();
-		showCoroutine = Services.CoroutineManager.StartCoroutine(Show(screen, chest), null, CoroutineLayer.MapPlayerItem);
+		showCoroutine = Services.CoroutineManager.StartCoroutine(Show(screen, chest), null, CoroutineLayer.Player);
         isPaper = screen == Screen.Paper;
         cooldown = 3.0f;
     }

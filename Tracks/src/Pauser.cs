@@ -23,9 +23,9 @@ public class Pauser {
 		UpdateManager.SetPause(UpdateLayer.GuiIngame, false);
 		UpdateManager.SetPause(UpdateLayer.MapPlayerItem, false);
 		
-		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.GameLayers);
+		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.World);
 		Services.CoroutineManager.SetPause(CoroutineLayer.GuiIngame, false);
-		Services.CoroutineManager.SetPause(CoroutineLayer.MapPlayerItem, false);
+		Services.CoroutineManager.SetPause(CoroutineLayer.Player, false);
 		// The Audio coroutine layer stays running in every mode, because track fades run on it.
 		Services.CoroutineManager.SetPause(CoroutineLayer.Audio, false);
 		
@@ -75,7 +75,7 @@ public class Pauser {
 		UpdateManager.PauseAllExcept(UpdateLayer.GuiDialog);
 
 		
-		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.GuiDialog);
+		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.Tippsie);
 		Services.CoroutineManager.SetPause(CoroutineLayer.Audio, false);
 		
 		SpriteAnimationPump.PauseAllExcept(SpriteLayer.GuiDialog);
@@ -95,7 +95,7 @@ public class Pauser {
 		UpdateManager.PauseAllExcept(UpdateLayer.MapPlayerItem);
 		UpdateManager.SetPause(UpdateLayer.GuiIngame, false);
 		
-		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.MapPlayerItem);
+		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.Player);
 		Services.CoroutineManager.SetPause(CoroutineLayer.GuiIngame, false);
 		Services.CoroutineManager.SetPause(CoroutineLayer.Audio, false);
 		
@@ -113,7 +113,7 @@ public class Pauser {
 	
 	public static void PauseMenu() {
 		UpdateManager.PauseAllExcept(UpdateLayer.GuiIngamePaused);
-		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.GuiIngamePaused);
+		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.PauseMenu);
 		Services.CoroutineManager.SetPause(CoroutineLayer.Audio, false);
 		SpriteAnimationPump.PauseAllExcept(SpriteLayer.GuiIngamePaused);
 		
@@ -131,7 +131,7 @@ public class Pauser {
 	public static void PreCutscene() {
 		UpdateManager.PauseAllExcept(UpdateLayer.Cutscene);
 		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.Cutscene);
-		Services.CoroutineManager.SetPause(CoroutineLayer.GameLayers, false);
+		Services.CoroutineManager.SetPause(CoroutineLayer.World, false);
 		Services.CoroutineManager.SetPause(CoroutineLayer.Audio, false);
 		SpriteAnimationPump.PauseAllExcept(SpriteLayer.Cutscene);
 		
