@@ -118,7 +118,7 @@ public class ItanItan : MonoBehaviour
         {
             // A fixed 1/60 s per Tick, so at another tick rate the talk animation runs longer or
             // shorter in real time.
-            talkTime -= 0.016666668f;
+            talkTime -= Constants.GameFrameTime;
             if (talkTime <= 0f)
                 _packedSprite.PlayAnim(0);
         }
