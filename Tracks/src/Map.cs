@@ -1,5 +1,6 @@
 using UnityEngine;
 using Core.Utility;
+using static Core.Constants;
 using Input;
 using World;
 
@@ -79,9 +80,9 @@ public class Map : MonoBehaviour
 				continue;
 			}
 			RoomSetupData data = room.Data;
-			for (int x = data.Index.X; x < data.Index.X + data.Width / 17; x++)
+			for (int x = data.Index.X; x < data.Index.X + data.Width / NumTilesInRoomX; x++)
 			{
-				for (int y = data.Index.Y; y < data.Index.Y + data.Height / 13; y++)
+				for (int y = data.Index.Y; y < data.Index.Y + data.Height / NumTilesInRoomY; y++)
 				{
 					if (data == here || Profile.ActiveProfile.IsRoomExplored(floor.Zone.Name, floor.Index, x, y))
 					{
@@ -99,17 +100,17 @@ public class Map : MonoBehaviour
 	/// </summary>
 	void DrawRoomPart(MapTile[,] tiles, int roomX, int roomY, Color color)
 	{
-		Color[] block = new Color[17 * 13];
-		for (int j = 0; j < 13; j++)
+		Color[] block = new Color[NumTilesInRoomX * NumTilesInRoomY];
+		for (int j = 0; j < NumTilesInRoomY; j++)
 		{
-			for (int i = 0; i < 17; i++)
+			for (int i = 0; i < NumTilesInRoomX; i++)
 			{
-				if (tiles[(roomX + 1) * 17 + i + 1, 117 - (roomY + 1) * 13 - j] != MapTile.Null)
+				if (tiles[(roomX + 1) * NumTilesInRoomX + i + 1, 117 - (roomY + 1) * NumTilesInRoomY - j] != MapTile.Null)
 				{
-					block[j * 17 + i] = color;
+					block[j * NumTilesInRoomX + i] = color;
 				}
 			}
 		}
-		texture.SetPixels((roomX + 1) * 17 + 1, (roomY + 1) * 13 - 1, 17, 13, block);
+		texture.SetPixels((roomX + 1) * NumTilesInRoomX + 1, (roomY + 1) * NumTilesInRoomY - 1, NumTilesInRoomX, NumTilesInRoomY, block);
 	}
 }
