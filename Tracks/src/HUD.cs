@@ -8,7 +8,7 @@ using UnityEngine;
 
 public class HUD : MonoBehaviour, IUpdatable
 {
-	private const int numberOfNumbers = 3;
+	private const int numberOfDigits = 3;
 	[SerializeField]
 	private Core.ConstantTypes.HUD _data;
 	[SerializeField]
@@ -201,8 +201,8 @@ public class HUD : MonoBehaviour, IUpdatable
 
 		coinPaperSprite = Services.AnimationManager.CreateAnimation("CoinPaper", transform);
 		coinPaperSprite.Visible = false;
-		coinNumberSprites = new SpriteAnimation[numberOfNumbers];
-		for (int i = 0; i < numberOfNumbers; ++i)
+		coinNumberSprites = new SpriteAnimation[numberOfDigits];
+		for (int i = 0; i < numberOfDigits; ++i)
 		{
 			coinNumberSprites[i] = Services.AnimationManager.CreateAnimation("CoinNumber", transform);
 			coinNumberSprites[i].GameObject.transform.parent = coinPaperSprite.GameObject.transform;
@@ -304,7 +304,7 @@ public class HUD : MonoBehaviour, IUpdatable
 			coinPaperSprite.PlaySingleFrame("Unfold", 6);
 			coinCoinSprite.Visible = true;
 			coinCoinSprite.PlaySingleFrame("Spin", 0);
-			for (int i = 0; i < numberOfNumbers; ++i)
+			for (int i = 0; i < numberOfDigits; ++i)
 				coinNumberSprites[i].Visible = true;
 			shownByCoinPause = true;
 		}
@@ -315,7 +315,7 @@ public class HUD : MonoBehaviour, IUpdatable
 		if (shownByCoinPause)
 		{
 			coinCoinSprite.Visible = false;
-			for (int i = 0; i < numberOfNumbers; ++i)
+			for (int i = 0; i < numberOfDigits; ++i)
 				coinNumberSprites[i].Visible = false;
 			coinPaperSprite.Visible = false;
 			shownByCoinPause = false;
@@ -355,7 +355,7 @@ public class HUD : MonoBehaviour, IUpdatable
 			else
 			{
 				coinCoinSprite.Visible = false;
-				for (int i = 0; i < numberOfNumbers; ++i)
+				for (int i = 0; i < numberOfDigits; ++i)
 					coinNumberSprites[i].Visible = false;
 
 				coinPaperSprite.Visible = false;
@@ -468,13 +468,13 @@ public class HUD : MonoBehaviour, IUpdatable
 				yield return null;
 			coinCoinSprite.Visible = true;
 			coinCoinSprite.Play("Spin");
-			for (int i = 0; i < numberOfNumbers; ++i)
+			for (int i = 0; i < numberOfDigits; ++i)
 				coinNumberSprites[i].Visible = true;
 		}
 		else
 		{
 			coinCoinSprite.Visible = false;
-			for (int i = 0; i < numberOfNumbers; ++i)
+			for (int i = 0; i < numberOfDigits; ++i)
 				coinNumberSprites[i].Visible = false;
 			coinPaperSprite.Play("Fold");
 			while (!coinPaperSprite.IsDone)
@@ -633,7 +633,7 @@ public class HUD : MonoBehaviour, IUpdatable
 		coinPaperSprite.GameObject.transform.localScale = new Vector3(CoinPaperScale.x, CoinPaperScale.y, 1.0f);
 		for (int i = 0; i < 3; ++i)
 		{
-			// The digit loop uses 3 directly; it must match numberOfNumbers, since
+			// The digit loop uses 3 directly; it must match numberOfDigits, since
 			// GetCoinNumberPosition and GetCoinNumberScale throw for any other index.
 			coinNumberSprites[i].GameObject.transform.localPosition = new Vector3(GetCoinNumberPosition(i).x, GetCoinNumberPosition(i).y, -0.05f);
 			coinNumberSprites[i].GameObject.transform.localScale = new Vector3(GetCoinNumberScale(i).x, GetCoinNumberScale(i).y, 1.0f);
