@@ -86,8 +86,8 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 			// The text is rebuilt only when the whole-second count goes up.
 			if (secPlay > prevSec)
 			{
-				TimeSpan test = TimeSpan.FromSeconds(secPlay);
-				if (test.Days > 0)
+				TimeSpan playTime = TimeSpan.FromSeconds(secPlay);
+				if (playTime.Days > 0)
 				{
 					// Play time of a day or more shows a fixed ceiling instead of wrapping past 24
 					// hours.
@@ -95,7 +95,7 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 				}
 				else
 				{
-					_timeDisplayer.text = string.Format("{0}:{1}:{2}", test.Hours.ToString("00"), test.Minutes.ToString("00"), test.Seconds.ToString("00"));
+					_timeDisplayer.text = string.Format("{0}:{1}:{2}", playTime.Hours.ToString("00"), playTime.Minutes.ToString("00"), playTime.Seconds.ToString("00"));
 				}
 			}
 		}
