@@ -64,7 +64,7 @@ public class LightCamera : MonoBehaviour, IUpdatable
 	{	
 	}
 	
-	void AspectRatioChanged(HUDCamera obj)
+	void AspectRatioChanged(HUDCamera sender)
 	{
 		//Setup the aspect ratio
 		camera.aspect = _hudCamera.CameraAspectRatio;
