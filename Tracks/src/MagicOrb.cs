@@ -122,11 +122,11 @@ class MagicOrb : MonoBehaviour, IUpdatable, IRoomObjectTransitions
 
             for (int i = 0; i < 3; i++)
             {
-                Vector2 playerPosition = Services.Player.Character.Collider.UnityCenter - transform.position;
-                playerPosition.Normalize();
+                Vector2 toPlayer = Services.Player.Character.Collider.UnityCenter - transform.position;
+                toPlayer.Normalize();
 
                 // y is negated because world y is flipped relative to the game's 2D coordinates.
-                float angle = Mathf.Atan2(-playerPosition.y, playerPosition.x);
+                float angle = Mathf.Atan2(-toPlayer.y, toPlayer.x);
                 // Spread grows with shot index: the first shot is exact, the third up to ±0.15 rad
                 // off.
                 Shoot(angle + UnityEngine.Random.Range(-0.075f, 0.075f) * i);
