@@ -62,7 +62,7 @@ public class ItanItan : MonoBehaviour
     {
         get
         {
-            return Services.ProfileManager.ActiveProfile; ;
+            return Services.ProfileManager.ActiveProfile;
         }
     }
 
