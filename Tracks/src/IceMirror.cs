@@ -130,13 +130,13 @@ public class IceMirror : MonoBehaviour, IRoomObjectTransitions
                 ParticleEmitter[] emitters = frozenEmitter.GetComponentsInChildren<ParticleEmitter>();
                 // Object lives on for the longest particle lifetime so particles already emitted
                 // finish instead of vanishing.
-                float maxParticleEmitters = float.MinValue;
+                float maxParticleLifetime = float.MinValue;
                 for (int i = 0; i < emitters.Length; i++)
                 {
                     emitters[i].emit = false;
-                    maxParticleEmitters = Mathf.Max(maxParticleEmitters, emitters[i].maxEnergy);
+                    maxParticleLifetime = Mathf.Max(maxParticleLifetime, emitters[i].maxEnergy);
                 }
-                Destroy(this.gameObject, maxParticleEmitters);
+                Destroy(this.gameObject, maxParticleLifetime);
                 frozenEmitter = null;
             }
             else
