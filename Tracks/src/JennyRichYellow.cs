@@ -273,11 +273,11 @@ public class JennyRichYellow : Enemy
     {
         // Starting at a random index and wrapping with % 4 tries every direction once, in random
         // order, without repeats.
-        int triedDirection = UnityEngine.Random.Range(0, 4);
+        int startDirection = UnityEngine.Random.Range(0, 4);
 
         for (int i = 0; i < 4; ++i)
         {
-            int direction = (triedDirection + i) % 4;
+            int direction = (startDirection + i) % 4;
             
             if (wasBlocked && direction == (int)this.moveDirection)
             {
