@@ -285,7 +285,7 @@ public class InfoScreen : MonoBehaviour
 		float counter = 0.0f;
 		Vector2 startPosition = _item.transform.position - Services.WorldCamera.transform.position;
 		// The target slot moves 0.2 units right per collected piece, starting at (-4.9, 3).
-		Vector3 numPaperOffset = new Vector2(-4.9f, 3.0f) + new Vector2(0.4f, 0.0f) * (float)Services.ProfileManager.ActiveProfile.PaperPieces / 2.0f;
+		Vector3 numPaperOffset = new Vector2(-4.9f, 3.0f) + new Vector2(0.4f, 0.0f) * Services.ProfileManager.ActiveProfile.PaperPieces / 2.0f;
 
 
 		while ((counter += Core.Constants.GameFrameTime) < 2.5f)
