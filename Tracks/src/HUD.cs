@@ -631,10 +631,10 @@ public class HUD : MonoBehaviour, IUpdatable
 
 		coinPaperSprite.GameObject.transform.localPosition = Position2D.ToVector3(CoinPaperOffset, -0.5f);
 		coinPaperSprite.GameObject.transform.localScale = new Vector3(CoinPaperScale.x, CoinPaperScale.y, 1.0f);
-		for (int i = 0; i < 3; ++i)
+		for (int i = 0; i < numberOfDigits; ++i)
 		{
-			// The digit loop uses 3 directly; it must match numberOfDigits, since
-			// GetCoinNumberPosition and GetCoinNumberScale throw for any other index.
+			// GetCoinNumberPosition and GetCoinNumberScale know three digits and throw for any
+			// other index.
 			coinNumberSprites[i].GameObject.transform.localPosition = new Vector3(GetCoinNumberPosition(i).x, GetCoinNumberPosition(i).y, -0.05f);
 			coinNumberSprites[i].GameObject.transform.localScale = new Vector3(GetCoinNumberScale(i).x, GetCoinNumberScale(i).y, 1.0f);
 		}
