@@ -169,17 +169,17 @@ public class MainMenuController : MonoBehaviour
 	/// Returns true when the entry should be hidden because the global profile has nothing to show
 	/// for it yet, for example zero owned cards.
 	/// </summary>
-	public bool CheckMenuSelectabeForDisable(MainMenuSelectable obj)
+	public bool CheckMenuSelectableForDisable(MainMenuSelectable selectable)
 	{
-		if(obj.Disable == MainMenuSelectable.DisableMode.IfNoCards)
+		if(selectable.Disable == MainMenuSelectable.DisableMode.IfNoCards)
 		{
 			return GetCurrentGlobalProfile().OwnedCards.Count == 0;
 		}
-		else if(obj.Disable == MainMenuSelectable.DisableMode.IfNoGallery)
+		else if(selectable.Disable == MainMenuSelectable.DisableMode.IfNoGallery)
 		{
 			return !GetCurrentGlobalProfile().UnlockedGallery;
 		}
-		else if(obj.Disable == MainMenuSelectable.DisableMode.IfNoTimes)
+		else if(selectable.Disable == MainMenuSelectable.DisableMode.IfNoTimes)
 		{
 			return !GetCurrentGlobalProfile().HasTimes;
 		}

@@ -108,7 +108,7 @@ public class MainMenuLayer : MonoBehaviour
 		activeObjects.Clear();
 		foreach(var obj in layerObjects)
 		{
-			if(!controller.CheckMenuSelectabeForDisable(obj))
+			if(!controller.CheckMenuSelectableForDisable(obj))
 			{
 				obj.Begin();
 				activeObjects.Add(obj);
