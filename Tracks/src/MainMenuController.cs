@@ -288,9 +288,9 @@ public class MainMenuController : MonoBehaviour
 			profileManager.ProFileInterface.Delete(new Profile(int.Parse(split[1]), profileManager.GlobalProfile));
 	
 			
-			// Depends on index 1 holding the SelectSaveLayer, matching Layer.Select; any other
-			// layer there gives null and throws on CheckSaves.
-			var selectSaveLayer = (instance.layers[1] as SelectSaveLayer);
+			// Depends on the Select layer's slot holding the SelectSaveLayer; any other layer there
+			// gives null and throws on CheckSaves.
+			var selectSaveLayer = (instance.layers[(int)MainMenuLayer.Layer.Select] as SelectSaveLayer);
 			selectSaveLayer.CheckSaves();
 			break;
 		}
