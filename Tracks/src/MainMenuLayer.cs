@@ -43,13 +43,13 @@ public class MainMenuLayer : MonoBehaviour
 		
 		int nearestDist = 100000;
 		MainMenuSelectable nearest = null;
-		foreach(var obj in activeObjects)
+		foreach(var selectable in activeObjects)
 		{
-			if(obj == currentSelectable)
+			if(selectable == currentSelectable)
 				continue;
 			
-			int deltaX = obj.X - curX;
-			int deltaY = obj.Y - curY;
+			int deltaX = selectable.X - curX;
+			int deltaY = selectable.Y - curY;
 			
 			// Only the sign in the pressed direction is tested, so an entry far off-axis still
 			// counts. For example, right from (0,0) accepts (1,5).
@@ -59,7 +59,7 @@ public class MainMenuLayer : MonoBehaviour
 				if(deltaDist < nearestDist || nearest == null)
 				{
 					nearestDist = deltaDist;
-					nearest = obj;
+					nearest = selectable;
 				}
 			}
 		}
@@ -106,18 +106,18 @@ public class MainMenuLayer : MonoBehaviour
 	public virtual void Begin(MainMenuController controller)
 	{
 		activeObjects.Clear();
-		foreach(var obj in layerObjects)
+		foreach(var selectable in layerObjects)
 		{
-			if(!controller.CheckMenuSelectableForDisable(obj))
+			if(!controller.CheckMenuSelectableForDisable(selectable))
 			{
-				obj.Begin();
-				activeObjects.Add(obj);
+				selectable.Begin();
+				activeObjects.Add(selectable);
 			}
 			else
 			{
 				// Disabled entries are hidden and kept out of activeObjects, so navigation skips
 				// them.
-				obj.gameObject.SetActiveRecursively(false);
+				selectable.gameObject.SetActiveRecursively(false);
 			}
 		}
 
@@ -254,17 +254,17 @@ public class MainMenuLayer : MonoBehaviour
 		
 		
 		
-		foreach(var obj in activeObjects)
+		foreach(var selectable in activeObjects)
 		{
-			obj.Tick();
+			selectable.Tick();
 		}
 	}	
 
 	public virtual void End()
 	{
-		foreach(var obj in activeObjects)
+		foreach(var selectable in activeObjects)
 		{
-			obj.End();
+			selectable.End();
 		}
 
 		activeObjects.Clear();
