@@ -302,13 +302,13 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
             mix = 0;
         }
         int radius = source.Light.Radius + mix;
-        float invRadius = radius;
+        float fallOffRadius = radius;
 
         // Lights with a radius below 4 shrink the falloff distance by 20%, e.g. radius 3 fades to
         // zero at 2.4 tiles.
-        if (invRadius < 4)
+        if (fallOffRadius < 4)
         {
-            invRadius *= 0.8f;
+            fallOffRadius *= 0.8f;
         }
 
 
@@ -334,7 +334,7 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
                 if (x > -1 && x < width && y > -1 && y < height)
                 {
                     Vector2 current = new Vector2(x, y);
-                    float fallOff = 1 - (current - sourcePos).magnitude / invRadius;
+                    float fallOff = 1 - (current - sourcePos).magnitude / fallOffRadius;
 
                     if (fallOff > 0)
                     {
