@@ -339,7 +339,7 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
                     if (fallOff > 0)
                     {
                         bool centerIsInTile;
-                        int collision = IsCollisionBetween(source.Light.X, source.Light.Y, x, y, out centerIsInTile);
+                        int collision = CountCollisionsBetween(source.Light.X, source.Light.Y, x, y, out centerIsInTile);
                         // Light reaches a tile when at most one blocked tile lies on the line, so
                         // a wall tile is itself lit but tiles behind it are not.
                         if (collision == 2)
@@ -369,9 +369,9 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
     }
 
     /** Counts blocked tiles on the line from A to B, stopping at two.
-    	@col1 = Only true if the single blocked tile found is B.
+    	@onlyEndBlocked = Only true if the single blocked tile found is B.
     */
-    private int IsCollisionBetween(int x0, int y0, int x1, int y1, out bool col1)
+    private int CountCollisionsBetween(int x0, int y0, int x1, int y1, out bool onlyEndBlocked)
     {
         // Bresenham line walk from (x0, y0) to (x1, y1), both ends included, testing each tile on
         // the way.
@@ -382,7 +382,7 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
 
         int error = dx - dy;
 
-        bool col = false;
+        bool endBlocked = false;
         int count = 0;
 
         while (true)
@@ -394,19 +394,19 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
                 // more.
                 if (count > 1)
                 {
-                    col1 = false;
+                    onlyEndBlocked = false;
                     return count;
                 }
                 else
                 {
                     if (x0 == x1 && y0 == y1)
-                        col = true;
+                        endBlocked = true;
                 }
             }
 
             if (x0 == x1 && y0 == y1)
             {
-                col1 = col;
+                onlyEndBlocked = endBlocked;
                 return count;
             }
 
