@@ -313,7 +313,7 @@ public class LightMap : MonoBehaviour, Core.IUpdatable, World.Interfaces.IRoomOb
 
 
         // Rect
-        Vector2 sourcePos = new Vector3(source.Light.X, source.Light.Y);
+        Vector2 sourcePos = new Vector2(source.Light.X, source.Light.Y);
 
         int x0 = source.Light.X - radius;
         int x1 = source.Light.X + radius;
