@@ -108,10 +108,10 @@ public class MainMenuGalleryScreen : MonoBehaviour
 		Core.Utility.Misc.SetActiveRecursively(gameObject, false);
 		// The callback is cleared before it is invoked, so a re-entrant Deactivate cannot call it
 		// twice.
-		OnDoneFunc d = onDone;
+		OnDoneFunc callback = onDone;
 		onDone = null;
-		if(d != null)
-			d();
+		if(callback != null)
+			callback();
 	}
 
 	void Update()

@@ -60,10 +60,10 @@ public class MainMenuTimesScreen : MonoBehaviour
 	{
 		Core.Utility.Misc.SetActiveRecursively(gameObject, false);
 		// The callback is cleared before it is invoked, so a second Deactivate does nothing.
-		OnDoneFunc d = onDone;
+		OnDoneFunc callback = onDone;
 		onDone = null;
-		if(d != null)
-			d();
+		if(callback != null)
+			callback();
 	}
 	
 	void Update()
