@@ -19,7 +19,7 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 	[SerializeField] private TextMesh _timeDisplayer;
 	int prevSec;
 
-	public bool TimeDisplayer
+	public bool IsTimeDisplayed
 	{
 		get
 		{
@@ -48,14 +48,14 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 
 	void Awake()
 	{
-		TimeDisplayer = false;
+		IsTimeDisplayed = false;
 		UpdateManager.Add(this);
 	}
 
 	public void Initialize()
 	{
 		ResolutionChanged();
-		TimeDisplayer = Services.ProfileManager.GlobalProfile.DisplayTime;
+		IsTimeDisplayed = Services.ProfileManager.GlobalProfile.DisplayTime;
 	}
 
 	public void Cleanup()

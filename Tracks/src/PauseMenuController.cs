@@ -311,7 +311,7 @@ public class PauseMenuController : MonoBehaviour, OuyaSDK.IPauseListener
 			break;
 		case "time":
 			GlobalProfile.Instance.DisplayTime = !GlobalProfile.Instance.DisplayTime;
-			Services.HUDCamera.TimeDisplayer = GlobalProfile.Instance.DisplayTime;
+			Services.HUDCamera.IsTimeDisplayed = GlobalProfile.Instance.DisplayTime;
 			break;
 		default:
 			break;
