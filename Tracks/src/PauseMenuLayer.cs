@@ -40,14 +40,14 @@ public class PauseMenuLayer : MonoBehaviour
 	{
 		int nearestDist = 100000;
 		PauseMenuObject nearest = null;
-		foreach(var obj in layerObjects)
+		foreach(var entry in layerObjects)
 		{
-			int deltaX = obj.X - currentSelectable.X;
-			int deltaY = obj.Y - currentSelectable.Y;
-			if(obj != currentSelectable && ((dirX * deltaX > 0) || (dirY * deltaY > 0)) && Mathf.Abs(deltaX) + Mathf.Abs(deltaY) < nearestDist)
+			int deltaX = entry.X - currentSelectable.X;
+			int deltaY = entry.Y - currentSelectable.Y;
+			if(entry != currentSelectable && ((dirX * deltaX > 0) || (dirY * deltaY > 0)) && Mathf.Abs(deltaX) + Mathf.Abs(deltaY) < nearestDist)
 			{
 				nearestDist = Mathf.Abs(deltaX) + Mathf.Abs(deltaY);
-				nearest = obj;
+				nearest = entry;
 			}
 		}
 
@@ -75,9 +75,9 @@ public class PauseMenuLayer : MonoBehaviour
 	public void Begin()
 	{
 		layerObjects = GetComponentsInChildren<PauseMenuObject>();
-		foreach(var obj in layerObjects)
+		foreach(var entry in layerObjects)
 		{
-			obj.Begin();
+			entry.Begin();
 		}
 		if(oldSelectable != null)
 			currentSelectable = oldSelectable;
@@ -125,9 +125,9 @@ public class PauseMenuLayer : MonoBehaviour
 
 	public void End()
 	{
-		foreach(var obj in layerObjects)
+		foreach(var entry in layerObjects)
 		{
-			obj.End();
+			entry.End();
 		}
 		oldSelectable = currentSelectable;
 	}
