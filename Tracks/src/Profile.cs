@@ -544,12 +544,12 @@ public class Profile : World.Interfaces.IProfile {
         CurrentHealth = int.Parse(ittleRoot.GetElementsByTagName("CurrentHealth")[0].InnerText, saveFileCultureInfo);
         JennysKilled = int.Parse(ittleRoot.GetElementsByTagName("JennysKilled")[0].InnerText, saveFileCultureInfo);
 
-        XmlElement currentRootEl = ittleRoot.GetElementsByTagName("CurrentRoom")[0] as XmlElement;
-        string zone = currentRootEl.GetElementsByTagName("Zone")[0].InnerText;
-        int floor = int.Parse(currentRootEl.GetElementsByTagName("Floor")[0].InnerText, saveFileCultureInfo);
-        int x = int.Parse(currentRootEl.GetElementsByTagName("X")[0].InnerText, saveFileCultureInfo);
-        int y = int.Parse(currentRootEl.GetElementsByTagName("Y")[0].InnerText, saveFileCultureInfo);
-        Point tile = Point.Parse(currentRootEl.GetElementsByTagName("Tile")[0].InnerText);
+        XmlElement currentRoomEl = ittleRoot.GetElementsByTagName("CurrentRoom")[0] as XmlElement;
+        string zone = currentRoomEl.GetElementsByTagName("Zone")[0].InnerText;
+        int floor = int.Parse(currentRoomEl.GetElementsByTagName("Floor")[0].InnerText, saveFileCultureInfo);
+        int x = int.Parse(currentRoomEl.GetElementsByTagName("X")[0].InnerText, saveFileCultureInfo);
+        int y = int.Parse(currentRoomEl.GetElementsByTagName("Y")[0].InnerText, saveFileCultureInfo);
+        Point tile = Point.Parse(currentRoomEl.GetElementsByTagName("Tile")[0].InnerText);
         CurrentRoom = new RoomVariable<Point>(zone, floor, x, y, tile);
 
         XmlElement progressionRoot = ittleRoot.GetElementsByTagName("Progression")[0] as XmlElement;
@@ -817,8 +817,8 @@ public class Profile : World.Interfaces.IProfile {
     }
 
     public bool IsChestOpen(string zoneName, int floorIndex, Core.Point roomIndex) {
-        foreach(RoomVariable<bool> var in Chests) {
-            if(var.SameRoom(new RoomVariable<bool>(zoneName, floorIndex, roomIndex.X, roomIndex.Y, false))) {
+        foreach(RoomVariable<bool> chest in Chests) {
+            if(chest.SameRoom(new RoomVariable<bool>(zoneName, floorIndex, roomIndex.X, roomIndex.Y, false))) {
                 return true;
             }
         }
@@ -826,9 +826,9 @@ public class Profile : World.Interfaces.IProfile {
     }
 
     public bool IsTriggerUnlocked(int triggerID, string zoneName, int floorIndex, int roomX, int roomY) {
-        foreach(RoomVariable<int> var in TriggersUnlocked) {
-            if(var.SameRoom(new RoomVariable<int>(zoneName, floorIndex, roomX, roomY, triggerID))) {
-                if(var.Value == triggerID) {
+        foreach(RoomVariable<int> trigger in TriggersUnlocked) {
+            if(trigger.SameRoom(new RoomVariable<int>(zoneName, floorIndex, roomX, roomY, triggerID))) {
+                if(trigger.Value == triggerID) {
                     return true;
                 }
             }
