@@ -7,7 +7,7 @@ using Core.Collision;
 
 public class MechaItan : Enemy, IBlockableEnemy, IBoss
 {
-    private delegate void __shootCallback(Component go);
+    private delegate void ShootCallback(Component go);
     
     [SerializeField]
     private Pancake _pancakePrefab;
@@ -217,15 +217,15 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
 
         float timer = 2f;
         Player player = Services.Player;
-        Vector2 P = this.Character.Position;
+        Vector2 bossPosition = this.Character.Position;
         // The intro starts after 2 s, or sooner once the player comes within √10 units of the
         // boss. The timer counts fixed 1/60 s steps, so it measures frames, not real time.
         while (timer > 0f)
         {
             timer -= FrameStep;
-            Vector2 D = P - player.Position;
+            Vector2 offset = bossPosition - player.Position;
 
-            if (D.sqrMagnitude < 10f)
+            if (offset.sqrMagnitude < 10f)
             {
                 break;
             }
@@ -545,7 +545,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
             // fail, the last candidate is used anyway, and the landing check below may then
             // despawn the spawn. The boss collider is tested with FootTrigger tags only, and its
             // previous tags are put back on every path.
-            for (int bestCase = 0; bestCase < 4; ++bestCase)
+            for (int attempt = 0; attempt < 4; ++attempt)
             {
                 landingTile.X = 70 + UnityEngine.Random.Range(0, 13);
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
@@ -671,7 +671,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         }
         else
         {
-            for (int bestCase = 0; bestCase < 4; ++bestCase)
+            for (int attempt = 0; attempt < 4; ++attempt)
             {
                 if (keepInCenter)
                 {
@@ -691,9 +691,9 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                 if (CollisionManager.CanColliderBeHere(this.Character.Collider,
                     landingTile))
                 {
-                    // bestCase is decremented here, but the loop exits on the next line, so the
+                    // attempt is decremented here, but the loop exits on the next line, so the
                     // decrement has no effect on how many tries are made.
-                    --bestCase;
+                    --attempt;
                     this.Character.Collider.CollidesWithTags = prevTags;
                     break;
                 }
@@ -807,14 +807,14 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
             // own try, so this loop only ends after 4 tiles that are not ignored have been drawn,
             // and the last of them is kept. If every tile in the box were ignored, the loop would
             // never end.
-            for (int bestCase = 0; bestCase < 4; ++bestCase)
+            for (int attempt = 0; attempt < 4; ++attempt)
             {
                 landingTile.X = 70 + UnityEngine.Random.Range(0, 13);
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
 
                 if (ShouldBeIgnored(landingTile))
                 {
-                    --bestCase;
+                    --attempt;
                 }
             }
         }
@@ -1021,14 +1021,14 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
             // Ignored tiles do not use up one of the 5 tries. The first assignment of
             // CollidesWithTags is overwritten at once, so only Perceptive is in effect during the
             // test.
-            for (int bestCase = 0; bestCase < 5; ++bestCase)
+            for (int attempt = 0; attempt < 5; ++attempt)
             {
                 landingTile.X = 70 + UnityEngine.Random.Range(0, 13);
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
 
                 if (ShouldBeIgnored(landingTile))
                 {
-                    --bestCase;
+                    --attempt;
                 }
                 else
                 {
@@ -1140,14 +1140,14 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         }
         else
         {
-            for (int bestCase = 0; bestCase < 4; ++bestCase)
+            for (int attempt = 0; attempt < 4; ++attempt)
             {
                 landingTile.X = 70 + UnityEngine.Random.Range(0, 13);
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
 
                 if (ShouldBeIgnored(landingTile))
                 {
-                    --bestCase;
+                    --attempt;
                 }
                 else
                 {
@@ -1258,14 +1258,14 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         }
         else
         {
-            for (int bestCase = 0; bestCase < 4; ++bestCase)
+            for (int attempt = 0; attempt < 4; ++attempt)
             {
                 landingTile.X = 70 + UnityEngine.Random.Range(0, 13);
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
 
                 if (ShouldBeIgnored(landingTile))
                 {
-                    --bestCase;
+                    --attempt;
                 }
                 else
                 {
@@ -1379,7 +1379,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         }
         else
         {
-            for (int bestCase = 0; bestCase < 4; ++bestCase)
+            for (int attempt = 0; attempt < 4; ++attempt)
             {
                 landingTile.X = 70 + UnityEngine.Random.Range(0, 13);
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
