@@ -9,7 +9,7 @@ public class PauseMenuCheckmark : PauseMenuObject
 	
 	[SerializeField] Type _type;
 	
-	public bool value
+	public bool Checked
 	{
 		get
 		{
@@ -28,6 +28,6 @@ public class PauseMenuCheckmark : PauseMenuObject
 	void Update()
 	{
 		// Re-read every frame so the mark follows the setting. Only DisplayText is defined.
-		gameObject.renderer.enabled = value;
+		gameObject.renderer.enabled = Checked;
 	}
 }
