@@ -713,8 +713,8 @@ public class Profile : World.Interfaces.IProfile {
         // The room's tile size is divided into screen-sized cells of 17 by 13, and each covered
         // cell gets its own chest entry. For example, a room 34 wide and 13 high marks cells (X,
         // Y) and (X+1, Y).
-        for(int i = 0; i < Services.World.ActiveRoomID.Data.Width / 17; i++) {
-            for(int j = 0; j < Services.World.ActiveRoomID.Data.Height / 13; j++) {
+        for(int i = 0; i < Services.World.ActiveRoomID.Data.Width / Constants.NumTilesInRoomX; i++) {
+            for(int j = 0; j < Services.World.ActiveRoomID.Data.Height / Constants.NumTilesInRoomY; j++) {
                 this.OpenChest(Services.World.ActiveZone.Name, Services.World.ActiveFloor.Index, Services.World.ActiveRoomID.Data.Index.X + i, Services.World.ActiveRoomID.Data.Index.Y + j);
             }
         }
@@ -782,8 +782,8 @@ public class Profile : World.Interfaces.IProfile {
         int floor = roomData.Floor.Index;
         // Integer division drops a partial cell. A room 30 wide covers a single column, so its
         // extra width is never marked as explored.
-        int roomsWidth = roomData.Width / 17;
-        int roomsHeight = roomData.Height / 13;
+        int roomsWidth = roomData.Width / Constants.NumTilesInRoomX;
+        int roomsHeight = roomData.Height / Constants.NumTilesInRoomY;
         for(int x = roomData.Index.X; x < roomData.Index.X + roomsWidth; x++) {
             for(int y = roomData.Index.Y; y < roomData.Index.Y + roomsHeight; y++) {
                 ExploreRoomPart(zone, floor, x, y);
