@@ -50,7 +50,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
     [SerializeField]
     private AudioSource[] _titanLandsSounds;
 
-    private const float FrameStep = 1f / 60f;
+    private const float FrameStep = Core.Constants.GameFrameTime;
 
     private SpriteAnimation sprite;
     private static readonly string[] tauntTexts = new string[]

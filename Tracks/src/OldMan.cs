@@ -131,7 +131,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		if (ignoreCollisionTime > 0f)
 		{
 			// Assumes a fixed 60 ticks per second, so the 0.75 second timeout lasts 45 ticks.
-			ignoreCollisionTime -= 1f / 60f;
+			ignoreCollisionTime -= Constants.GameFrameTime;
 		}
 	}
 
@@ -295,7 +295,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		// second.
 		while (time > 0f)
 		{
-			time -= 1f / 60f;
+			time -= Constants.GameFrameTime;
 			yield return null;
 		}
 
@@ -400,7 +400,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 
 		while (freezeCounter < Constants.OldMan.FreezeTime)
 		{
-			freezeCounter += 1f / 60f;
+			freezeCounter += Constants.GameFrameTime;
 
 			// Add variation of 30 fps for shaking.
 			if (++frameCounter % 2 == 0)
