@@ -471,9 +471,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		}
 
 		// Special sentence if the stick was extinguished less than a second ago.
-		float time = Time.realtimeSinceStartup;
-		// A stick hit within one second of the stick being put out gets the "almost burned" line.
-		if (time - ((Stick) Services.Player.Stick).ExtinguishTime < 1f)
+		if (Time.realtimeSinceStartup - ((Stick) Services.Player.Stick).ExtinguishTime < 1f)
 		{
 			CreateBubble(Services.TextFetcher.Fetch("OldManAlmostBurned"));
 		}

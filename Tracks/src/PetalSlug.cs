@@ -129,8 +129,7 @@ public class PetalSlug : Enemy, IBlockableEnemy
     {
         // Walk for a period of time.
         float moveTime = 0.0f;
-        bool wasBlocked = false;
-        moveDirection = FindNewWalkDirection(wasBlocked);
+        moveDirection = FindNewWalkDirection(false);
         moveTime = UnityEngine.Random.Range(Constants.PetalSlug.MinWalkTime, Constants.PetalSlug.MaxWalkTime);
 
         // Play walk animation.

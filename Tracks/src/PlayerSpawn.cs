@@ -31,8 +31,7 @@ public class PlayerSpawn : PrefabListItem, IPlayerSpawn
         // the player takes it as given.
         Vector2 position = Position.ToWorldPosition(tilePosition);
         Player player = (Player)Instantiate(_playerPrefab);
-		Position2D playerPosition = player.GetComponent<Position2D>();
-		playerPosition.Position = position;
+		player.GetComponent<Position2D>().Position = position;
 		// Registers the new player globally; other objects such as Remarkable read Services.Player
 		// every frame.
 		Services.Player = player;

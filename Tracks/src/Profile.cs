@@ -633,8 +633,7 @@ public class Profile : World.Interfaces.IProfile {
         XmlElement warpsRoot = ittleSave.GetElementsByTagName("Warps")[0] as XmlElement;
         XmlNodeList actives = warpsRoot.GetElementsByTagName("Active");
         foreach(XmlElement e in actives) {
-            int warpID = int.Parse(e.InnerText);
-            ActiveWarps.Add(warpID);
+            ActiveWarps.Add(int.Parse(e.InnerText));
         }
     }
 #endregion
