@@ -1396,8 +1396,8 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         }
 
         PushBlock pushblock = Instantiate(_pushBlockPrefab) as PushBlock;
-        // Push blocks are set up through BossCreate rather than CreateVisuals, and they get
-        // SpawnedByBoss set here.
+        // Push blocks are set up through BossCreate rather than CreateVisuals, and they have no
+        // SpawnedByBoss flag to set.
         pushblock.BossCreate(landingTile);
         pushBlocks.Add(pushblock);
 

@@ -77,8 +77,7 @@ public class MusicPlayer : IWorldObject
 		Tracks.Add("HIDDENWEST", new Tracks.Zone("HIDDENWEST", "Tutorial", 0.83f));
 		Tracks.Add("HIDDENEAST", new Tracks.Zone("HIDDENEAST", "Tutorial", 0.83f));
 		Tracks.Add("HIDDENSWAMP", new Tracks.Zone("HIDDENSWAMP", "Tutorial", 0.83f));
-		// The third argument names another track; its meaning lies in Boss, whose code is not
-		// shown here.
+		// The third argument names the track that Boss begins again when the boss track ends.
 		Tracks.Add("ICEBOSS", new Tracks.Boss("ICEBOSS", "Ice Boss", "ICE", 0.6f));
 		Tracks.Add("FIREBOSS", new Tracks.Boss("FIREBOSS", "Fire Boss", "VOLCANO", 0.6f));
 		Tracks.Add("PORTALBOSS", new Tracks.Boss("PORTALBOSS", "Portal Boss", "PORTAL", 0.6f));
