@@ -403,7 +403,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 			freezeCounter += Constants.GameFrameTime;
 
 			// Add variation of 30 fps for shaking.
-			if (++frameCounter % 2 == 0)
+			if (++frameCounter % Constants.FreezeShakeFrame == 0)
 			{
 				float fraction = freezeCounter / Constants.OldMan.FreezeTime;
 				// Shaking starts once the frozen time passes the start fraction, and the magnitude
