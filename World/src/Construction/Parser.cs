@@ -26,7 +26,7 @@ namespace World.Construction
 	{
 		private const string MagicValue = "IttleDewMap";
 		private const string SupportedVersion = "2";
-		private static readonly char[] Seperators;
+		private static readonly char[] Separators;
 		private static readonly char[] ValidIdentifiers;
 
 		private const char BlockStart = '{';
@@ -38,7 +38,7 @@ namespace World.Construction
 		{
 			// Whitespace and braces end a token; '[' and ']' are handled separately in
 			// NextVariable.
-			Seperators = new char[] { ' ', '\r', '\n', '\t', BlockStart, BlockEnd };
+			Separators = new char[] { ' ', '\r', '\n', '\t', BlockStart, BlockEnd };
 
 			// Capacity: 26 lower-case, 26 upper-case, 10 digits, plus '[', ']', '.' and '-'.
 			List<char> validValueChars = new List<char>(26 + 26 + 10 + 4);
@@ -124,7 +124,7 @@ namespace World.Construction
 			int startIndex = data.IndexOfAny(ValidIdentifiers, this.currentPosition);
 			// A token running to the end of the text with no separator after it makes nextIndex -1
 			// and Substring throws.
-			int nextIndex = data.IndexOfAny(Seperators, startIndex);
+			int nextIndex = data.IndexOfAny(Separators, startIndex);
 			
 			string ret = data.Substring(startIndex, nextIndex - startIndex);
 			
