@@ -14,8 +14,8 @@ namespace World.Implementations.RoomObjects {
 		
 		protected override void SetCustomData() {
 			base.SetCustomData();
-			IDecoration sign = (IDecoration)Component;
-			sign.ID = id;
+			IDecoration decoration = (IDecoration)Component;
+			decoration.ID = id;
 		}
 	}
 }
