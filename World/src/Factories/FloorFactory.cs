@@ -233,24 +233,24 @@ namespace World.Factories {
 					if ( roomFactories[i, j].Stair == null || roomFactories[i, j].Stair.Target != null )
 						continue;
 					
-					Stair stairsBelow = null;
+					Stair linkedStair = null;
 					bool goingUp = false;
 					// The floor below is checked first, so when stairs exist both above and below,
 					// the lower one is linked.
 					if ( Index > 0 && floorFactories[Index - 1].roomFactories[i, j] != null )
 					{
-						stairsBelow = floorFactories[Index - 1].roomFactories[i, j].Stair;
+						linkedStair = floorFactories[Index - 1].roomFactories[i, j].Stair;
 						goingUp = false;
 					}
-					if ( stairsBelow == null )
+					if ( linkedStair == null )
 						if ( Index + 1 < floorFactories.Length && floorFactories[Index + 1].roomFactories[i, j] != null )
 						{
-							stairsBelow = floorFactories[Index + 1].roomFactories[i, j].Stair;
+							linkedStair = floorFactories[Index + 1].roomFactories[i, j].Stair;
 							goingUp = true;
 						}
 					// An unmatched stair is logged and left without a target rather than stopping
 					// the load.
-					if (stairsBelow == null) {
+					if (linkedStair == null) {
 						string room = RoomFactory.GetRoomCoordinateName( new Point( i, j ) );
 						Debug.LogError( string.Format(
 							"The stair in room {0}({1}) on floor {2} could not be linked to any other stairs.",
@@ -259,9 +259,9 @@ namespace World.Factories {
 						continue;
 					}
 					roomFactories[i, j].Stair.GoingUp = goingUp;
-					roomFactories[i, j].Stair.Target = stairsBelow;
-					stairsBelow.Target = roomFactories[i, j].Stair;
-					stairsBelow.GoingUp = !goingUp;
+					roomFactories[i, j].Stair.Target = linkedStair;
+					linkedStair.Target = roomFactories[i, j].Stair;
+					linkedStair.GoingUp = !goingUp;
 				}
 			}
 		}
