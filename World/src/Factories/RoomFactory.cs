@@ -513,10 +513,10 @@ namespace World.Factories
                 {
                     Point roomIndex = Utility.Position.ToRoomIndex(gate.TilePosition);
                     string roomName = GetRoomCoordinateName(roomIndex);
-                    Point doorTilePosInRoom = gate.TilePosition - Utility.Position.ToTilePositionFromRoom(roomIndex);
+                    Point gateTilePosInRoom = gate.TilePosition - Utility.Position.ToTilePositionFromRoom(roomIndex);
                     UnityEngine.Debug.LogError(
                         string.Format("The gate at {0} in room {1}({2}) at floor {3} could not find a trigger group.",
-                        doorTilePosInRoom, roomName, roomIndex, floorFactory.Name));
+                        gateTilePosInRoom, roomName, roomIndex, floorFactory.Name));
                 }
             }
         }
@@ -541,10 +541,10 @@ namespace World.Factories
                 {
                     Point roomIndex = Utility.Position.ToRoomIndex(triggeredEvent.TilePosition);
                     string roomName = GetRoomCoordinateName(roomIndex);
-                    Point doorTilePosInRoom = triggeredEvent.TilePosition - Utility.Position.ToTilePositionFromRoom(roomIndex);
+                    Point eventTilePosInRoom = triggeredEvent.TilePosition - Utility.Position.ToTilePositionFromRoom(roomIndex);
                     UnityEngine.Debug.LogError(
                         string.Format("The triggered event at {0} in room {1}({2}) at floor {3} could not find a trigger group.",
-                        doorTilePosInRoom, roomName, roomIndex, floorFactory.Name));
+                        eventTilePosInRoom, roomName, roomIndex, floorFactory.Name));
                 }
             }
         }
