@@ -531,7 +531,7 @@ namespace World.Implementations {
 				oldRoom.RoomComponent.ExitTransitionTick( percentage );
 				targetRoom.RoomComponent.EnterTransitionTick( percentage );
 
-				t += 1f / 60f;
+				t += Constants.Elapsed;
 				yield return null;
 			}
 
@@ -587,7 +587,7 @@ namespace World.Implementations {
 					}
 					oldRoom.RoomComponent.PreExitTick( percentage );
 
-					progress += 1f / 60f;
+					progress += Constants.Elapsed;
 					yield return null;
 				}
 			}
@@ -614,7 +614,7 @@ namespace World.Implementations {
 					}
 					oldRoom.RoomComponent.ExitTransitionTick( percentage );
 
-					t += 1f / 60f;
+					t += Constants.Elapsed;
 					yield return null;
 				}
 			}
@@ -719,7 +719,7 @@ namespace World.Implementations {
 					}
 					targetRoom.RoomComponent.EnterTransitionTick( percentage );
 
-					t += 1f / 60f;
+					t += Constants.Elapsed;
 					yield return null;
 				}
 			}
