@@ -352,8 +352,7 @@ namespace World.Factories
         public static string GetRoomCoordinateName(Point roomPosition)
         {
             char columnCharacter = (char)('A' + roomPosition.X);
-            string roomCoordinateName = string.Format("{{{0}-{1}}}", columnCharacter, roomPosition.Y + 1);
-            return roomCoordinateName;
+            return string.Format("{{{0}-{1}}}", columnCharacter, roomPosition.Y + 1);
         }
 
         /// <summary>
@@ -463,8 +462,7 @@ namespace World.Factories
                     groups[triggerGroup.GroupID] = triggerGroup;
                 }
 
-                var actualTrigger = new Implementations.Trigger(triggerGroup);
-                trigger.Trigger = actualTrigger;
+                trigger.Trigger = new Implementations.Trigger(triggerGroup);
             }
 
             // Collect the groups from the dictionary
