@@ -210,11 +210,11 @@ namespace World.Implementations {
 
             foreach (RoomFactory roomFactory in floorFactory) {
                 foreach (FileTile tile in roomFactory.RawObjects) {
-                    int val = TileTypeToImageInt(tile, Index, floorFactory.ZoneFactory.Name);
-                    if (val != -1) {
+                    int image = TileTypeToImageInt(tile, Index, floorFactory.ZoneFactory.Name);
+                    if (image != -1) {
                         // The tile is shifted one column right and flipped vertically, because map
                         // row 0 is the top. For example, tile (0, 0) lands at map cell (1, 117).
-                        MapTiles[tile.X + 1, 117 - tile.Y] = (MapTile)val;
+                        MapTiles[tile.X + 1, 117 - tile.Y] = (MapTile)image;
                     }
                 }
             }
