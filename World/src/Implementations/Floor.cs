@@ -236,11 +236,11 @@ namespace World.Implementations {
                             // The room area is offset by one room in each direction. For example,
                             // room (0, 0) covers rows 13–25 and columns 17–33 before the map
                             // transform.
-                            for (roomY = ((roomFactory.RoomIndex.Y + 1) * 13);
-                                roomY < (roomFactory.RoomIndex.Y + 2) * 13;
+                            for (roomY = ((roomFactory.RoomIndex.Y + 1) * Core.Constants.NumTilesInRoomY);
+                                roomY < (roomFactory.RoomIndex.Y + 2) * Core.Constants.NumTilesInRoomY;
                                 roomY++) {
-                                for (roomX = ((roomFactory.RoomIndex.X + 1) * 17);
-                                    roomX < (roomFactory.RoomIndex.X + 2) * 17;
+                                for (roomX = ((roomFactory.RoomIndex.X + 1) * Core.Constants.NumTilesInRoomX);
+                                    roomX < (roomFactory.RoomIndex.X + 2) * Core.Constants.NumTilesInRoomX;
                                     roomX++) {
                                     // Fill 2 paints image 65 over the room and fill 1 paints image
                                     // 0, overwriting any icons already drawn there.
