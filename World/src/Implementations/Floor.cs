@@ -300,7 +300,7 @@ namespace World.Implementations {
                     }
                 }
 
-                int x1, y2;
+                int endX, endY;
                 int triggerTag;
                 int trigger;
                 bool down;
@@ -336,14 +336,14 @@ namespace World.Implementations {
                                         // is no corridor, the cell right next to the door on the
                                         // other side becomes a door.
                                         if (right) {
-                                            x1 = x + 1;
-                                            while (MapTiles[++x1, y] == MapTile.DoorConnectionHorizontal) { }
-                                            MapTiles[x1, y] = MapTile.DoorHorizontal;
+                                            endX = x + 1;
+                                            while (MapTiles[++endX, y] == MapTile.DoorConnectionHorizontal) { }
+                                            MapTiles[endX, y] = MapTile.DoorHorizontal;
                                         }
                                         else {
-                                            x1 = x - 1;
-                                            while (MapTiles[--x1, y] == MapTile.DoorConnectionHorizontal) { }
-                                            MapTiles[x1, y] = MapTile.DoorHorizontal;
+                                            endX = x - 1;
+                                            while (MapTiles[--endX, y] == MapTile.DoorConnectionHorizontal) { }
+                                            MapTiles[endX, y] = MapTile.DoorHorizontal;
                                         }
                                         break;
                                     case MapTile.LockedDoorVertical:
@@ -352,14 +352,14 @@ namespace World.Implementations {
 
                                         down = MapTiles[x, y + 1] == MapTile.DoorConnectionVertical;
                                         if (down) {
-                                            y2 = y + 1;
-                                            while (MapTiles[x, ++y2] == MapTile.DoorConnectionVertical) { }
-                                            MapTiles[x, y2] = MapTile.DoorVertical;
+                                            endY = y + 1;
+                                            while (MapTiles[x, ++endY] == MapTile.DoorConnectionVertical) { }
+                                            MapTiles[x, endY] = MapTile.DoorVertical;
                                         }
                                         else {
-                                            y2 = y - 1;
-                                            while (MapTiles[x, --y2] == MapTile.DoorConnectionVertical) { }
-                                            MapTiles[x, y2] = MapTile.DoorVertical;
+                                            endY = y - 1;
+                                            while (MapTiles[x, --endY] == MapTile.DoorConnectionVertical) { }
+                                            MapTiles[x, endY] = MapTile.DoorVertical;
                                         }
                                         break;
                                     default:
