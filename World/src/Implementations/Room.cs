@@ -102,12 +102,12 @@ namespace World.Implementations
 		internal bool InsideCurrentRoom(Point tilePosition)
 		{
 			// Bounds are half-open. A room starting at tile X 10 with width 10 covers X 10 to 19.
-			var curr = this.Data.Index.ToTilePositionFromRoom();
+			var topLeft = this.Data.Index.ToTilePositionFromRoom();
 			return
-					tilePosition.X >= curr.X
-				&&	tilePosition.X < curr.X + this.Data.Width
-				&&	tilePosition.Y >= curr.Y
-				&&	tilePosition.Y < curr.Y + this.Data.Height;
+					tilePosition.X >= topLeft.X
+				&&	tilePosition.X < topLeft.X + this.Data.Width
+				&&	tilePosition.Y >= topLeft.Y
+				&&	tilePosition.Y < topLeft.Y + this.Data.Height;
 		}
 
 		internal bool InsideCurrentRoom(Vector2 worldPosition)
