@@ -134,8 +134,7 @@ namespace World.Construction
 
 		private int NextInt()
 		{
-			string next = NextString();
-			return int.Parse(next, Core.Utility.Parsing.Culture);
+			return int.Parse(NextString(), Core.Utility.Parsing.Culture);
 		}
 
 		private void VerifyFileFormat()
