@@ -38,7 +38,7 @@ public class Pushable : MonoBehaviour
     public bool IsMoving { get { return moveCoroutine != null; } }
     public float MoveSpeed { get { return IsFrozen ? data.MoveSpeed + 2.0f : data.MoveSpeed; } }
     public bool IsActivated { get; private set; }
-    public bool IsBeeingRemoved { get; set; }
+    public bool IsBeingRemoved { get; set; }
     public bool PushesDownPressure { get; set; }
 
     /// <summary>
@@ -97,7 +97,7 @@ public class Pushable : MonoBehaviour
         currentTile = tile;
         Position = Core.Utility.Position.ToWorldPosition(currentTile);
 
-        IsBeeingRemoved = false;
+        IsBeingRemoved = false;
     }
 
     /// <summary>
@@ -178,7 +178,7 @@ public class Pushable : MonoBehaviour
     /// </summary>
     private IEnumerator Move(Direction direction)
     {
-        if (IsBeeingRemoved || stop)
+        if (IsBeingRemoved || stop)
         {
             // The stop is used up by the move it cancelled, and the block is idle again.
             stop = false;
