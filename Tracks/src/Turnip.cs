@@ -243,7 +243,7 @@ public class Turnip : Enemy
                 newPosition = Position + Utility.Position.GetVectorFromDirection(direction);
                 // Frames to cross one tile: with MoveSpeed 3 a step is 3/60 = 0.05, so numSteps
                 // rounds 1/0.05 to 20.
-                step = (newPosition - Position).normalized * ((Core.ConstantTypes.Character)Data).MoveSpeed * (1f / 60f);
+                step = (newPosition - Position).normalized * Data.MoveSpeed * (1f / 60f);
                 numSteps = Mathf.RoundToInt(1f / step.magnitude);
 
                 _reserver.Position = newPosition;
@@ -322,8 +322,8 @@ public class Turnip : Enemy
 		// Contact only hurts the player while Crumble is set, meaning not frozen.
 		if ((self.CollisionTags & CollisionTags.Crumble) != 0 && (other.CollisionTags & CollisionTags.Character) != 0)
 		{
-			var knockBackDir = (other.Center - self.Center).normalized * ((Core.ConstantTypes.Enemy)Constants.Turnip).KnockBackForce;
-			Services.Player.Character.TakeDamage(((Core.ConstantTypes.Enemy)Constants.Turnip).Damage, knockBackDir, DamageType.Bump);
+			var knockBackDir = (other.Center - self.Center).normalized * Constants.Turnip.KnockBackForce;
+			Services.Player.Character.TakeDamage(Constants.Turnip.Damage, knockBackDir, DamageType.Bump);
 		}
         // Bomb blasts knock the turnip away from the blast, as on its body.
         if ((other.CollisionTags & CollisionTags.Explosion) != 0 && other.transform.parent.GetComponent<Bomb>() != null )
