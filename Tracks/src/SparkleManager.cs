@@ -131,10 +131,10 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
         Vector3 meetPosition = Vector3.zero;
         // Meet point is the average of trigger positions; e.g. triggers at (0,0) and (4,2) meet at
         // (2,1).
-        float num = 1.0f / ((float)triggerGroup.TriggerObjects.Count);
+        float share = 1.0f / ((float)triggerGroup.TriggerObjects.Count);
         foreach (ITriggerObject trig in triggerGroup.TriggerObjects)
         {
-            meetPosition += trig.SparklePosition * num;
+            meetPosition += trig.SparklePosition * share;
         }
 
         foreach (ITriggerObject trig in triggerGroup.TriggerObjects)
@@ -146,13 +146,13 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
             collection.sparkles.Add(clone);
         }
 
-        object[] tPos = (object[])triggerGroup.PortalObjects.ToArray();
+        object[] portals = (object[])triggerGroup.PortalObjects.ToArray();
 
         for (int i = 0; i < triggerGroup.PortalObjects.Count; i++)
         {
-            tPos[i] = triggerGroup.PortalObjects[i];
+            portals[i] = triggerGroup.PortalObjects[i];
         }
-        collection.userData = tPos;
+        collection.userData = portals;
 
         // When all trigger sparkles reach the meet point, one sparkle leaves from it toward each
         // portal.
@@ -215,8 +215,8 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
     {
         foreach (SparkleCollection sc in sparkleCollections)
         {
-            ISparkleObject obj = sc.userData[0] as ISparkleObject;
-            if (obj != null && obj == endTarget)
+            ISparkleObject target = sc.userData[0] as ISparkleObject;
+            if (target != null && target == endTarget)
             {
                 sc.ForceRemove();
             }
@@ -229,8 +229,8 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
         {
             // Only collections whose first user data item is a boxed Vector3 match; others give no
             // value.
-            Vector3? nv = sc.userData[0] as Vector3?;
-            if (nv.HasValue && nv.Value == targetPosition)
+            Vector3? position = sc.userData[0] as Vector3?;
+            if (position.HasValue && position.Value == targetPosition)
             {
                 sc.ForceRemove();
             }
