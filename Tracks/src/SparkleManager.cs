@@ -131,7 +131,7 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
         Vector3 meetPosition = Vector3.zero;
         // Meet point is the average of trigger positions; e.g. triggers at (0,0) and (4,2) meet at
         // (2,1).
-        float share = 1.0f / ((float)triggerGroup.TriggerObjects.Count);
+        float share = 1.0f / triggerGroup.TriggerObjects.Count;
         foreach (ITriggerObject trig in triggerGroup.TriggerObjects)
         {
             meetPosition += trig.SparklePosition * share;
@@ -146,7 +146,7 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
             collection.sparkles.Add(clone);
         }
 
-        object[] portals = (object[])triggerGroup.PortalObjects.ToArray();
+        object[] portals = triggerGroup.PortalObjects.ToArray();
 
         for (int i = 0; i < triggerGroup.PortalObjects.Count; i++)
         {
