@@ -416,15 +416,15 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
                 knockBack = 0;
                 yield return Core.Utility.Coroutines.WaitForTime(1.5f);
             }
-            Vector2 nrmlzdVector = delta.normalized;
+            Vector2 toPlayer = delta.normalized;
             // The cross product with ±z gives the perpendicular to the player direction, so at
             // followIntensity 0 the boss circles the player. It moves straight toward the player
             // as intensity reaches 1 (about 20 seconds of ticks).
-            Vector3 crossed = Vector3.Cross(nrmlzdVector, new Vector3(0, 0, dir ? 1 : -1)) * _spinSpeed;
-            Vector2 actualMovement = Vector3.Lerp(crossed, nrmlzdVector, followIntensity) * speed;
+            Vector3 crossed = Vector3.Cross(toPlayer, new Vector3(0, 0, dir ? 1 : -1)) * _spinSpeed;
+            Vector2 actualMovement = Vector3.Lerp(crossed, toPlayer, followIntensity) * speed;
             // knockBack blends toward backing away from the player, at 4 units per second of fixed
             // time. It decays from 1 by 1/24 per tick, so it lasts 24 ticks.
-            transform.position += Vector3.Lerp(actualMovement, nrmlzdVector * -1 * Constants.FixedDeltaTime * 4, knockBack);
+            transform.position += Vector3.Lerp(actualMovement, toPlayer * -1 * Constants.FixedDeltaTime * 4, knockBack);
             followIntensity += Constants.FixedDeltaTime / 20;
             // Acceleration grows as orbs go out: the factor (4 - sunCharges) goes from 1 with
             // three orbs to 3 with one.
@@ -531,9 +531,9 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         // until Chase has handled this one. The pre-decrement picks the highest lit orb.
         if (!orbDamage && sunCharges > 0)
         {
-            Transform _freezePufferParticles = Services.ParticleSystemManager.CreateParticleSystem("Vapor");
-            _freezePufferParticles.position = _orbs[--sunCharges].transform.position;
-            Destroy(_freezePufferParticles.gameObject, 1.5f);
+            Transform vapor = Services.ParticleSystemManager.CreateParticleSystem("Vapor");
+            vapor.position = _orbs[--sunCharges].transform.position;
+            Destroy(vapor.gameObject, 1.5f);
             
             orbDamage = true;
             _orbs[sunCharges].Stop();
