@@ -323,7 +323,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
                 moveStep++;
 
                 // SmoothStep eases in and out, and the last step lands exactly on the target.
-                transform.position = Misc.SmoothStep(startPosition, target, (float)moveStep / (float)numMoveSteps);
+                transform.position = Misc.SmoothStep(startPosition, target, (float)moveStep / numMoveSteps);
                 AudioManager.SetDepth(chargingSound.transform);
                 yield return null;
             }
