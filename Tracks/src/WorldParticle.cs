@@ -54,8 +54,7 @@ public class WorldParticle : MonoBehaviour, IUpdatable
 		{
 			Vector2 position = positions[Random.Range(0, positions.Length)];
 
-			var prefab = Instantiate(_particlePrefab, Vector3.zero, Quaternion.identity);
-			var particleSystem = prefab as UnityEngine.ParticleSystem;
+			var particleSystem = Instantiate(_particlePrefab, Vector3.zero, Quaternion.identity) as UnityEngine.ParticleSystem;
 			particleSystem.transform.parent = this.transform;
 			// Positions are in tiles with y pointing down. Flipping y and adding half a tile
 			// centres the effect, e.g. (2,3) becomes (2.5,-3.5).
