@@ -52,9 +52,9 @@ class WindowsProFileInterface : IProFileInterface
             {
                 writer.WriteStartElement(node.Prefix, node.LocalName, node.NamespaceURI);
 
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode child in node.ChildNodes)
                 {
-                    node2.WriteTo(writer);
+                    child.WriteTo(writer);
                 }
                 writer.WriteEndElement();
 
@@ -96,9 +96,9 @@ class WindowsProFileInterface : IProFileInterface
             {
                 writer.WriteStartElement(node.Prefix, node.LocalName, node.NamespaceURI);
 
-                foreach (XmlNode node2 in node.ChildNodes)
+                foreach (XmlNode child in node.ChildNodes)
                 {
-                    node2.WriteTo(writer);
+                    child.WriteTo(writer);
 
                     // Every 50 child nodes the coroutine yields a frame, so a large profile is
                     // written over several frames instead of stalling one. Because the counter is
