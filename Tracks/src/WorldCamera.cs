@@ -331,7 +331,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 	Vector2 CalculateCameraPosition( Vector2 position, IRoomID room )
 	{
 		Vector2 roomOrigin = Core.Utility.Position.ToWorldPositionFromRoom( room.Data.Index );
-		Vector2 roomDimension = roomOrigin + new Vector2( room.Data.Width, room.Data.Height );
+		Vector2 roomEnd = roomOrigin + new Vector2( room.Data.Width, room.Data.Height );
 		float halfHeight = HeightInTiles / 2.0f;
 		// This uses the HUD aspect ratio directly instead of WidthInTiles, so both stay consistent
 		// only while AspectRatioChanged keeps WidthInTiles in sync.
@@ -339,8 +339,8 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 		// If the room is narrower than the view, min exceeds max and Mathf.Clamp returns the upper
 		// bound (room right edge minus half width). The view is then pinned to that edge and not
 		// centred.
-		float x = Mathf.Clamp( position.x, roomOrigin.x + halfWidth, roomDimension.x - halfWidth );
-		float y = Mathf.Clamp( position.y, roomOrigin.y + halfHeight, roomDimension.y - halfHeight );
+		float x = Mathf.Clamp( position.x, roomOrigin.x + halfWidth, roomEnd.x - halfWidth );
+		float y = Mathf.Clamp( position.y, roomOrigin.y + halfHeight, roomEnd.y - halfHeight );
 		return new Vector2( x, y );
 	}
 
