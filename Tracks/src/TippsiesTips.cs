@@ -542,7 +542,7 @@ public class TippsiesTips : MonoBehaviour, IWorldObject
 		// Also reached for any zone not named above.
 		return "TippsieInvalid";
 	}
-	#region Trantitions
+	#region Transitions
 	/// <summary>
 	/// Every transition closes an open tip screen and stays locked until the matching End call.
 	/// </summary>
