@@ -252,7 +252,7 @@ public class SparkleManager : MonoBehaviour, Core.IUpdatable, IWorldObject
         sparkleCollections.Clear();
     }
 
-    #region ITransportionReceiver methods
+    #region IWorldObject methods
     public void PreRoomTransitionBegin(ITransportationObject triggeredObject, bool restartingRoom)
     {
     }
