@@ -1,4 +1,3 @@
-using MonoMgr;
 using UnityEngine;
 using System;
 
