@@ -12,13 +12,10 @@ namespace Core
         Player,
         Cutscene,
         Tippsie,
-        Layer7,
+        GuiIngame,
         Layer8,
         Layer9,
         _NumLayers,
-        // Other spellings the game uses.
-        GameLayers = World, Gameplay = World, Base = World, Camera = World, GuiIngame = Layer7, Top = Layer7,
-        MapPlayerItem = Player, GuiDialog = Tippsie, GuiIngamePaused = PauseMenu, Dialog = Cutscene,
     }
 
     /// <summary>

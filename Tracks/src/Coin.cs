@@ -60,7 +60,7 @@ internal class Coin : MonoBehaviour
 
 	void Update()
 	{
-		if (!isInitialized || destroying || UpdateManager.GetPause(UpdateLayer.Base))
+		if (!isInitialized || destroying || UpdateManager.GetPause(UpdateLayer.World))
 		{
 			return;
 		}

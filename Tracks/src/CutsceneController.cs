@@ -211,7 +211,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
     /// </summary>
     void Awake() {
         _stepIndex = -1;
-        UpdateManager.Add(this, UpdateLayer.Dialog);
+        UpdateManager.Add(this, UpdateLayer.Cutscene);
 
         Pauser.Cutscene();
 
@@ -362,7 +362,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
         yield return null;
 
         // Tick stops being called after this, so no more input is read.
-        UpdateManager.Remove(this, UpdateLayer.Dialog);
+        UpdateManager.Remove(this, UpdateLayer.Cutscene);
         outroCoroutine = null;
     }
 

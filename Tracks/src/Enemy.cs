@@ -82,12 +82,12 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	public virtual void EnterTransitionEnd()
 	{
 		Character.IsVisible = true;
-		UpdateManager.Add(this, UpdateLayer.Gameplay);
+		UpdateManager.Add(this, UpdateLayer.World);
 	}
 
 	public virtual void PreExitBegin()
 	{
-		UpdateManager.Remove(this, UpdateLayer.Gameplay);
+		UpdateManager.Remove(this, UpdateLayer.World);
 	}
 
 	public void PreExitTick(float f) { }

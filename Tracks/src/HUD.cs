@@ -177,7 +177,7 @@ public class HUD : MonoBehaviour, IUpdatable
 
 	void Awake()
 	{
-		UpdateManager.Add(this, UpdateLayer.Top);
+		UpdateManager.Add(this, UpdateLayer.GuiIngame);
 	}
 
 	public void Initialize()

@@ -515,7 +515,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 	public override void EnterTransitionEnd()
 	{
 		// Register for updates.
-		UpdateManager.Add(this, UpdateLayer.Gameplay);
+		UpdateManager.Add(this, UpdateLayer.World);
 
 		// Create initial message.
 		if (Insane)
@@ -558,7 +558,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		Removing = true;
 
 		// Stop updating.
-		UpdateManager.Remove(this, UpdateLayer.Gameplay);
+		UpdateManager.Remove(this, UpdateLayer.World);
 
 		// Unregister collider.
 		_bodyCollider.Unregister();

@@ -19,9 +19,9 @@ public class Pauser {
 		// Pausing and unpausing layers can be done as often as needed, but unpausing individual components has to be done through the appropriate call.
 		// e.g. coroutine.Pause(false), updateManager.SetPause(UpdateLayer, false)
 		
-		UpdateManager.PauseAllExcept(UpdateLayer.GameLayers);
+		UpdateManager.PauseAllExcept(UpdateLayer.World);
 		UpdateManager.SetPause(UpdateLayer.GuiIngame, false);
-		UpdateManager.SetPause(UpdateLayer.MapPlayerItem, false);
+		UpdateManager.SetPause(UpdateLayer.Player, false);
 		
 		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.World);
 		Services.CoroutineManager.SetPause(CoroutineLayer.GuiIngame, false);
@@ -72,7 +72,7 @@ public class Pauser {
 	}
 	
 	public static void Tippsie() {
-		UpdateManager.PauseAllExcept(UpdateLayer.GuiDialog);
+		UpdateManager.PauseAllExcept(UpdateLayer.Tippsie);
 
 		
 		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.Tippsie);
@@ -92,7 +92,7 @@ public class Pauser {
 	}
 	
 	public static void Chest() {
-		UpdateManager.PauseAllExcept(UpdateLayer.MapPlayerItem);
+		UpdateManager.PauseAllExcept(UpdateLayer.Player);
 		UpdateManager.SetPause(UpdateLayer.GuiIngame, false);
 		
 		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.Player);
@@ -112,7 +112,7 @@ public class Pauser {
 	}
 	
 	public static void PauseMenu() {
-		UpdateManager.PauseAllExcept(UpdateLayer.GuiIngamePaused);
+		UpdateManager.PauseAllExcept(UpdateLayer.PauseMenu);
 		Services.CoroutineManager.PauseAllExcept(CoroutineLayer.PauseMenu);
 		Services.CoroutineManager.SetPause(CoroutineLayer.Audio, false);
 		SpriteAnimationPump.PauseAllExcept(SpriteLayer.GuiIngamePaused);

@@ -68,7 +68,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 	#region MonoBehaviour
 	void Awake()
 	{
-		Core.UpdateManager.Add( this, Core.UpdateLayer.Camera );
+		Core.UpdateManager.Add( this, Core.UpdateLayer.World );
 	}
 	void Start()
 	{
