@@ -9,11 +9,6 @@ namespace Core
         Up,
         Left,
         Down,
-        None,
-        East = Right,
-        North = Up,
-        West = Left,
-        South = Down,
-        Top = Up
+        None
     }
 }

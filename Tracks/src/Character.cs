@@ -513,7 +513,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 				// for that side.
 				if (charHitbox.Center.y > colliderHitbox.Center.y)
 				{
-					colFace = Direction.North;
+					colFace = Direction.Up;
 					if (colliderHitbox.Bottom - charHitbox.Top > Data.GlideOffsetBottom)
 					{
 						continue;
@@ -521,7 +521,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 				}
 				else if (charHitbox.Center.y < colliderHitbox.Center.y)
 				{
-					colFace = Direction.South;
+					colFace = Direction.Down;
 					if (charHitbox.Bottom - colliderHitbox.Top > Data.GlideOffsetTop)
 					{
 						continue;
@@ -536,7 +536,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 			{
 				if (charHitbox.Center.x > colliderHitbox.Center.x)
 				{
-					colFace = Direction.East;
+					colFace = Direction.Right;
 					if (colliderHitbox.Right - charHitbox.Left > Data.GlideOffsetRight)
 					{
 						continue;
@@ -544,7 +544,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 				}
 				else if (charHitbox.Center.x < colliderHitbox.Center.x)
 				{
-					colFace = Direction.West;
+					colFace = Direction.Left;
 					if (charHitbox.Right - colliderHitbox.Left > Data.GlideOffsetLeft)
 					{
 						continue;
@@ -557,15 +557,15 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 			}
 			
 			// The sign picks the direction of the slide, perpendicular to the move: positive for
-			// East or North faces, negative otherwise.
-			float glideSign = colFace == Direction.East || colFace == Direction.North ? 1 : -1;
+			// Right or Up faces, negative otherwise.
+			float glideSign = colFace == Direction.Right || colFace == Direction.Up ? 1 : -1;
 			Vector2 glidePosition = default(Vector2);
 			Vector2 moveTarget = default(Vector2);
 			if (movingLeftRight)
 			{
 				if (moveDirection.x > 0)
 				{
-					if (colFace == Direction.South)
+					if (colFace == Direction.Down)
 					{
 						// glidePosition is the spot just past the obstacle's corner, and
 						// moveTarget is one body width further along the original move. Both must
@@ -573,7 +573,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 						glidePosition.x = colliderHitbox.Left;
 						glidePosition.y = colliderHitbox.Top - (charHitbox.Height + HalfPixel);
 					}
-					else if (colFace == Direction.North)
+					else if (colFace == Direction.Up)
 					{
 						glidePosition.x = colliderHitbox.Left;
 						glidePosition.y = colliderHitbox.Bottom + HalfPixel;
@@ -586,12 +586,12 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 				else // moveDirection.x < 0
 				{				
 					
-					if (colFace == Direction.South)
+					if (colFace == Direction.Down)
 					{
 						glidePosition.x = colliderHitbox.Right - (charHitbox.Width + HalfPixel);
 						glidePosition.y = colliderHitbox.Top - (charHitbox.Height + HalfPixel);
 					}
-					else if (colFace == Direction.North)
+					else if (colFace == Direction.Up)
 					{
 						glidePosition.x = colliderHitbox.Right - (charHitbox.Width + HalfPixel);
 						glidePosition.y = colliderHitbox.Bottom + HalfPixel;
@@ -606,12 +606,12 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 			{
 				if (moveDirection.y > 0)
 				{
-					if (colFace == Direction.West)
+					if (colFace == Direction.Left)
 					{
 						glidePosition.x = colliderHitbox.Left - (charHitbox.Width + HalfPixel);
 						glidePosition.y = colliderHitbox.Top;
 					}
-					else if (colFace == Direction.East)
+					else if (colFace == Direction.Right)
 					{
 						glidePosition.x = colliderHitbox.Right + HalfPixel;
 						glidePosition.y = colliderHitbox.Top;
@@ -623,12 +623,12 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 				}
 				else // moveDirection.y < 0
 				{
-					if (colFace == Direction.West)
+					if (colFace == Direction.Left)
 					{
 						glidePosition.x = colliderHitbox.Left - (charHitbox.Width + HalfPixel);
 						glidePosition.y = colliderHitbox.Bottom - (charHitbox.Height + HalfPixel);
 					}
-					else if (colFace == Direction.East)
+					else if (colFace == Direction.Right)
 					{
 						glidePosition.x = colliderHitbox.Right + HalfPixel;
 						glidePosition.y = colliderHitbox.Bottom - (charHitbox.Height + HalfPixel);

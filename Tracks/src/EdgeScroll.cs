@@ -69,19 +69,19 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 			{
 			// The strip spans the full side and is pushed flush to the far edge. For example,
 			// RoomWidth 320 and collider width 8 give an offset of 312.
-			case Direction.East:
+			case Direction.Right:
 			_collider.Height = RoomHeight;
 			_position2D.Position += new Vector2(RoomWidth - _collider.Width, 0);
 			break;
-			case Direction.North:
+			case Direction.Up:
 			_collider.Width = RoomWidth;
 			_position2D.Position += new Vector2(0, 0);
 			break;
-			case Direction.West:
+			case Direction.Left:
 			_collider.Height = RoomHeight;
 			_position2D.Position += new Vector2(0, 0);
 			break;
-			case Direction.South:
+			case Direction.Down:
 			_collider.Width = RoomWidth;
 			_position2D.Position += new Vector2(0, RoomHeight - _collider.Height);
 			break;
@@ -173,32 +173,32 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 				var player = Services.Player.Character.FeetPosition;
 
 				// The player keeps their coordinate along the edge and is pushed across the seam.
-				// East and South add three-quarters of a tile, West and North a quarter. With a
-				// 16-unit tile and unit translation, East gives +12 and West gives -4.
+				// Right and Down add three-quarters of a tile, Left and Up a quarter. With a
+				// 16-unit tile and unit translation, Right gives +12 and Left gives -4.
 				switch (Direction)
 					{
-					case Direction.East:
+					case Direction.Right:
 						linkedPosition = new Vector2
 							{
 							x = newOrigin.x + (translation.x*Core.Constants.Tile.Width*1.5f/2f),
 							y = player.y
 							};
 					break;
-					case Direction.West:
+					case Direction.Left:
 						linkedPosition = new Vector2
 							{
 							x = newOrigin.x + (translation.x*Core.Constants.Tile.Width/2f/2f),
 							y = player.y
 							};
 						break;
-					case Direction.North:
+					case Direction.Up:
 						linkedPosition = new Vector2
 							{
 							x = player.x,
 							y = newOrigin.y + (translation.y*Core.Constants.Tile.Height/2f/2f)
 							};
 						break;
-					case Direction.South:
+					case Direction.Down:
 						linkedPosition = new Vector2
 							{
 							x = player.x,

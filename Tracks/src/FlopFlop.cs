@@ -127,25 +127,25 @@ public class FlopFlop : Enemy
 				Direction[] directions = new Direction[3];
 				switch (direction)
 				{
-					case Direction.North:
-						directions[0] = Direction.North;
-						directions[1] = Direction.East;
-						directions[2] = Direction.West;
+					case Direction.Up:
+						directions[0] = Direction.Up;
+						directions[1] = Direction.Right;
+						directions[2] = Direction.Left;
 						break;
-					case Direction.South:
-						directions[0] = Direction.South;
-						directions[1] = Direction.East;
-						directions[2] = Direction.West;
+					case Direction.Down:
+						directions[0] = Direction.Down;
+						directions[1] = Direction.Right;
+						directions[2] = Direction.Left;
 						break;
-					case Direction.East:
-						directions[0] = Direction.East;
-						directions[1] = Direction.North;
-						directions[2] = Direction.South;
+					case Direction.Right:
+						directions[0] = Direction.Right;
+						directions[1] = Direction.Up;
+						directions[2] = Direction.Down;
 						break;
-					case Direction.West:
-						directions[0] = Direction.West;
-						directions[1] = Direction.North;
-						directions[2] = Direction.South;
+					case Direction.Left:
+						directions[0] = Direction.Left;
+						directions[1] = Direction.Up;
+						directions[2] = Direction.Down;
 						break;
 				}
 

@@ -354,7 +354,7 @@ public class JennyRichBlue : Enemy {
 		if (diff.y > 0f) {
 			return Direction.Down;
 		}
-		return Direction.Top;
+		return Direction.Up;
 	}
 
     /// <summary>

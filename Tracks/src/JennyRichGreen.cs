@@ -240,7 +240,7 @@ public class JennyRichGreen : Enemy {
         if (diff.y > 0f) {
             return Direction.Down;
         }
-        return Direction.Top;
+        return Direction.Up;
     }
 
     /// <summary>

@@ -235,16 +235,16 @@ public class JennyRichYellow : Enemy
                 // hand shown in that facing's sprite.
                 switch (this.Animator.LookDirection)
                 {
-                    case Direction.East:
+                    case Direction.Right:
                         axe.Fire(this.Animator.LookDirection, this.Character.Collider.BottomRight);
                         break;
-                    case Direction.North:
+                    case Direction.Up:
                         axe.Fire(this.Animator.LookDirection, this.Character.Collider.CenterBottom);
                         break;
-                    case Direction.West:
+                    case Direction.Left:
                         axe.Fire(this.Animator.LookDirection, this.Character.Collider.BottomLeft);
                         break;
-                    case Direction.South:
+                    case Direction.Down:
                         axe.Fire(this.Animator.LookDirection, this.Character.Collider.Center);
                         break;
                     default:
@@ -308,22 +308,22 @@ public class JennyRichYellow : Enemy
         {
             if (delta.x > 0)
             {
-                return Direction.East;
+                return Direction.Right;
             }
             else
             {
-                return Direction.West;
+                return Direction.Left;
             }
         }
         else
         {
             if (delta.y > 0)
             {
-                return Direction.North;
+                return Direction.Up;
             }
             else
             {
-                return Direction.South;
+                return Direction.Down;
             }
         }
     }

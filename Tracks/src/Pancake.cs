@@ -110,7 +110,7 @@ public class Pancake : Enemy
 	/// ends on whole-tile positions before checking bombs or turning.
 	/// </summary>
 	private IEnumerator Move() {
-		direction = Direction.East;
+		direction = Direction.Right;
 		// Range with int arguments excludes the upper bound, so this picks any direction, 0 to 3.
 		Direction newDirection = (Direction)UnityEngine.Random.Range(0, 4);//Random walk
 		Vector2 newPosition = Position;

@@ -336,22 +336,22 @@ public class Picerate : Enemy, IBlockableEnemy
 		{
 			if (playerVector.x > 0)
 			{
-				return Direction.East;
+				return Direction.Right;
 			}
 			else
 			{
-				return Direction.West;
+				return Direction.Left;
 			}
 		}
 		else
 		{
 			if (playerVector.y > 0)
 			{
-				return Direction.North;
+				return Direction.Up;
 			}
 			else
 			{
-				return Direction.South;
+				return Direction.Down;
 			}
 		}
     }

@@ -142,7 +142,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         _leftHandParticles.Play();
         _rightHandParticles.Play();
 
-        sprite.Play((Direction = Direction.South).ToString());
+        sprite.Play((Direction = Direction.Down).ToString());
 
         float counter = 0.0f;
 
@@ -307,10 +307,10 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
                 // y is negated because the direction helper uses the opposite vertical sign to
                 // transform space, the same flip used when firing at -position.y.
                 Direction = Position.GeneralDirectionFromVector(new Vector2(delta.x, -delta.y));
-                // A zero delta gives None, which has no animation clip, so it falls back to North.
+                // A zero delta gives None, which has no animation clip, so it falls back to Up.
                 if (Direction == Direction.None)
                 {
-                    Direction = Direction.North;
+                    Direction = Direction.Up;
                 }
                 sprite.Play(Direction.ToString());
                 // Calculate number of time steps we need to travel
@@ -337,7 +337,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             }
             if (Direction == Direction.None)
             {
-                Direction = Direction.North;
+                Direction = Direction.Up;
             }
             sprite.Play("Attack" + Direction.ToString());
             _leftHandParticles.enableEmission = false;
@@ -490,7 +490,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         Services.AudioManager.PlayOneShot(_extinguishedSound, AudioManager.AudioLayer.World);
         _glowRenderer.renderer.enabled = false;
 
-        sprite.Play((Direction = Direction.South).ToString());
+        sprite.Play((Direction = Direction.Down).ToString());
 
         yield return Core.Utility.Coroutines.WaitForTime(1.0f);
 
@@ -587,7 +587,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
                 sprite.Play("Ultra");
                 // The "Ultra" pose faces south, so the children are placed for south without
                 // changing Direction.
-                OffsetChildren(Direction.South);
+                OffsetChildren(Direction.Down);
                 yield return Core.Utility.Coroutines.WaitForTime(0.15f);
                 Services.AudioManager.PlayOneShot(_shootingFireballsSound, AudioManager.AudioLayer.World);
                 Vector2 position = new Vector2(transform.position.x, -transform.position.y + 0.25f);
@@ -604,7 +604,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
                 {
                     yield return null;
                 }
-                sprite.Play((Direction = Direction.South).ToString());
+                sprite.Play((Direction = Direction.Down).ToString());
                 yield return Core.Utility.Coroutines.WaitForTime(1.5f);
 
                 moveCoroutine = Services.CoroutineManager.StartCoroutine(Move());
@@ -656,24 +656,24 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
     {
         switch (direction)
         {
-            case Direction.South:
+            case Direction.Down:
                 sprite.Transform.localPosition = new Vector3(0, sprite.Transform.localPosition.y, sprite.Transform.localPosition.z);
                 // Fixed per-facing offsets line the hand particles up with the art. A z of ±10
                 // puts a hand in front of or behind the sprite for each facing.
                 _leftHandParticles.transform.localPosition = new Vector3(-0.7673492f, -0.1589654f, -10.0f);
                 _rightHandParticles.transform.localPosition = new Vector3(0.7789078f, -0.1589654f, -10.0f);
                 break;
-            case Direction.East:
+            case Direction.Right:
                 sprite.Transform.localPosition = new Vector3(0, sprite.Transform.localPosition.y, sprite.Transform.localPosition.z);
                 _leftHandParticles.transform.localPosition = new Vector3(-0.7673492f, -0.1589654f, -10.0f);
                 _rightHandParticles.transform.localPosition = new Vector3(0.7789078f, -0.1589654f, -10.0f);
                 break;
-            case Direction.West:
+            case Direction.Left:
                 sprite.Transform.localPosition = new Vector3(-0.00491333f, sprite.Transform.localPosition.y, sprite.Transform.localPosition.z);
                 _leftHandParticles.transform.localPosition = new Vector3(0.166893f, -0.2389702f, 10.0f);
                 _rightHandParticles.transform.localPosition = new Vector3(0.166893f, -0.2389702f, -10.0f);
                 break;
-            case Direction.North:
+            case Direction.Up:
                 sprite.Transform.localPosition = new Vector3(-0.101532f, sprite.Transform.localPosition.y, sprite.Transform.localPosition.z);
                 _leftHandParticles.transform.localPosition = new Vector3(-0.0286331f, -0.2317306f, 10.0f);
                 _rightHandParticles.transform.localPosition = new Vector3(-0.0286331f, -0.2317306f, -10.0f);

@@ -61,22 +61,22 @@ public class Track : PrefabListItem, World.Interfaces.IRoomObjectTransitions, Wo
 
 	bool Left
 	{
-		get { return DirectionAt(Direction.West) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Left) == TileType.WoodEdge; }
 	}
 
 	bool Right
 	{
-		get { return DirectionAt(Direction.East) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Right) == TileType.WoodEdge; }
 	}
 
 	bool Up
 	{
-		get { return DirectionAt(Direction.North) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Up) == TileType.WoodEdge; }
 	}
 
 	bool Down
 	{
-		get { return DirectionAt(Direction.South) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Down) == TileType.WoodEdge; }
 	}
 	#endregion
 	#endregion

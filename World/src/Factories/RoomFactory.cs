@@ -118,11 +118,11 @@ namespace World.Factories
                 case RoomSize.Size2x1:
                     // For a 2x1 room at (3,4), north gives (3,3) and (4,3), while east gives only
                     // (5,4).
-                    if (neighborDirection == Direction.North || neighborDirection == Direction.South)
+                    if (neighborDirection == Direction.Up || neighborDirection == Direction.Down)
                     {
                         return new Point[] { RoomIndex + neighborPosition, RoomIndex + new Point(neighborPosition.X + 1, neighborPosition.Y) };
                     }
-                    else if (neighborDirection == Direction.West)
+                    else if (neighborDirection == Direction.Left)
                     {
                         // West and east of a wide room are one cell, so the direction offset is
                         // not used here.
@@ -133,11 +133,11 @@ namespace World.Factories
                         return new Point[] { RoomIndex + new Point(2, 0) };
                     }
                 case RoomSize.Size1x2:
-                    if (neighborDirection == Direction.West || neighborDirection == Direction.East)
+                    if (neighborDirection == Direction.Left || neighborDirection == Direction.Right)
                     {
                         return new Point[] { RoomIndex + neighborPosition, RoomIndex + new Point(neighborPosition.X, neighborPosition.Y + 1) };
                     }
-                    else if (neighborDirection == Direction.North)
+                    else if (neighborDirection == Direction.Up)
                     {
                         return new Point[] { RoomIndex - new Point(0, 1) };
                     }
@@ -147,17 +147,17 @@ namespace World.Factories
                     }
                 case RoomSize.Size2x2:
                     var neighborPositions = new Point[2];
-                    if (neighborDirection == Direction.West)
+                    if (neighborDirection == Direction.Left)
                     {
                         neighborPositions[0] = RoomIndex + new Point(-1, 0);
                         neighborPositions[1] = RoomIndex + new Point(-1, 1);
                     }
-                    else if (neighborDirection == Direction.East)
+                    else if (neighborDirection == Direction.Right)
                     {
                         neighborPositions[0] = RoomIndex + new Point(2, 0);
                         neighborPositions[1] = RoomIndex + new Point(2, 1);
                     }
-                    else if (neighborDirection == Direction.North)
+                    else if (neighborDirection == Direction.Up)
                     {
                         neighborPositions[0] = RoomIndex + new Point(0, -1);
                         neighborPositions[1] = RoomIndex + new Point(1, -1);
@@ -583,7 +583,7 @@ namespace World.Factories
                                 // Doors on west and east sides pair by matching tile Y; doors on
                                 // north and south pair by matching tile X. The link is set on both
                                 // doors.
-                                if (door.Direction == Direction.West || door.Direction == Direction.East)
+                                if (door.Direction == Direction.Left || door.Direction == Direction.Right)
                                 {
                                     if (door.TilePosition.Y == targetDoor.TilePosition.Y)
                                     {
@@ -730,11 +730,11 @@ namespace World.Factories
                 Point[] neighbors;
                 switch (direction)
                 {
-                    case 0: neighbors = GetNeighborPositions(Direction.West); break;
+                    case 0: neighbors = GetNeighborPositions(Direction.Left); break;
                     case 1: neighbors = new[] { RoomIndex + new Point(-1, roomSize.Y) }; break;
-                    case 2: neighbors = GetNeighborPositions(Direction.South); break;
+                    case 2: neighbors = GetNeighborPositions(Direction.Down); break;
                     case 3: neighbors = new[] { RoomIndex + roomSize }; break;
-                    default: neighbors = GetNeighborPositions(Direction.East); break;
+                    default: neighbors = GetNeighborPositions(Direction.Right); break;
                 }
                 foreach (var neighborIndex in neighbors)
                 {
