@@ -68,11 +68,11 @@ public class HUD : MonoBehaviour, IUpdatable
 		{
 			switch (Services.HUDCamera.AspectRatio)
 			{
-				case AspectRatios.FiveByFour: return _data.PaperOffset5By4;
-				case AspectRatios.FourByThree: return _data.PaperOffset4By3;
-				case AspectRatios.ThreeByTwo: return _data.PaperOffset3By2;
-				case AspectRatios.SixteenByTen: return _data.PaperOffset16By10;
-				case AspectRatios.SixteenByNine: return _data.PaperOffset16By9;
+				case AspectRatios.Aspect5By4: return _data.PaperOffset5By4;
+				case AspectRatios.Aspect4By3: return _data.PaperOffset4By3;
+				case AspectRatios.Aspect3By2: return _data.PaperOffset3By2;
+				case AspectRatios.Aspect16By10: return _data.PaperOffset16By10;
+				case AspectRatios.Aspect16By9: return _data.PaperOffset16By9;
 				default: return _data.PaperOffset16By10;
 			}
 		}
@@ -84,11 +84,11 @@ public class HUD : MonoBehaviour, IUpdatable
 		{
 			switch (Services.HUDCamera.AspectRatio)
 			{
-				case AspectRatios.FiveByFour: return _data.CoinPaperOffset5By4;
-				case AspectRatios.FourByThree: return _data.CoinPaperOffset4By3;
-				case AspectRatios.ThreeByTwo: return _data.CoinPaperOffset3By2;
-				case AspectRatios.SixteenByTen: return _data.CoinPaperOffset16By10;
-				case AspectRatios.SixteenByNine: return _data.CoinPaperOffset16By9;
+				case AspectRatios.Aspect5By4: return _data.CoinPaperOffset5By4;
+				case AspectRatios.Aspect4By3: return _data.CoinPaperOffset4By3;
+				case AspectRatios.Aspect3By2: return _data.CoinPaperOffset3By2;
+				case AspectRatios.Aspect16By10: return _data.CoinPaperOffset16By10;
+				case AspectRatios.Aspect16By9: return _data.CoinPaperOffset16By9;
 				default: return _data.CoinPaperOffset16By10;
 			}
 		}

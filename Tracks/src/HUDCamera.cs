@@ -175,31 +175,31 @@ public class HUDCamera : MonoBehaviour, IUpdatable
 		// 0 == 5:4
 		if (Math.Abs(screenAspectRatio - (1280f / 1024f)) < 0.05f)
 		{
-			AspectRatio = AspectRatios._5_4;
+			AspectRatio = AspectRatios.Aspect5By4;
 		}
 		// 1 == 4:3
 		else if (Math.Abs(screenAspectRatio - (4f / 3f)) < 0.05f)
 		{
-			AspectRatio = AspectRatios._4_3;
+			AspectRatio = AspectRatios.Aspect4By3;
 		}
 		// 2 == 3:2
 		else if (Math.Abs(screenAspectRatio - (1.5f)) < 0.05f)
 		{
-			AspectRatio = AspectRatios._3_2;
+			AspectRatio = AspectRatios.Aspect3By2;
 		}
 		// 3 == 8:5
 		else if (Math.Abs(screenAspectRatio - (1.6f)) < 0.05f)
 		{
-			AspectRatio = AspectRatios._8_5;
+			AspectRatio = AspectRatios.Aspect16By10;
 		}
 		// 4 == 16:9
 		else if (Math.Abs(screenAspectRatio - (16f / 9f)) < 0.05f)
 		{
-			AspectRatio = AspectRatios._16_9;
+			AspectRatio = AspectRatios.Aspect16By9;
 		}
 		else
 		{
-			AspectRatio = AspectRatios._8_5;
+			AspectRatio = AspectRatios.Aspect16By10;
 		}
 	}
 }
