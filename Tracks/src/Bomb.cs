@@ -106,7 +106,7 @@ public class Bomb : PrefabListItem, IRoomObject
 		{
 			Light();
 		}
-		else if ((other.CollisionTags & CollisionTags.Explosion) != 0)
+		else if ((other.CollisionTags & CollisionTags.Bomb) != 0)
 		{
 			Light(Constants.Bomb.ChainReactionDelayTime);
 		}

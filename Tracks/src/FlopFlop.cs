@@ -290,7 +290,7 @@ public class FlopFlop : Enemy
 
 		// The Freeze call on heat is as written. Burning a frozen enemy melts it instead, through
 		// OnBurned.
-		if ((other.CollisionTags & CollisionTags.Heat) != CollisionTags.None)
+		if ((other.CollisionTags & CollisionTags.FireBasinTriggerer) != CollisionTags.NoCollision)
 		{
 			Freeze();
 		}

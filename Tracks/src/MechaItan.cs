@@ -543,7 +543,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         {
             // Up to 4 random tiles in the arena box X 70..82 and Y 44..49 are tried. If all 4
             // fail, the last candidate is used anyway, and the landing check below may then
-            // despawn the spawn. The boss collider is tested with FootTrigger tags only, and its
+            // despawn the spawn. The boss collider is tested with PressurePad tags only, and its
             // previous tags are put back on every path.
             for (int attempt = 0; attempt < 4; ++attempt)
             {
@@ -554,7 +554,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                     continue;
 
                 CollisionTags prevTags = this.Character.Collider.CollidesWithTags;
-                this.Character.Collider.CollidesWithTags = CollisionTags.FootTrigger;
+                this.Character.Collider.CollidesWithTags = CollisionTags.PressurePad;
                 if (CollisionManager.CanColliderBeHere(this.Character.Collider, landingTile))
                 {
                     this.Character.Collider.CollidesWithTags = prevTags;
@@ -687,7 +687,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                 }
 
                 CollisionTags prevTags = this.Character.Collider.CollidesWithTags;
-                this.Character.Collider.CollidesWithTags = CollisionTags.FootTrigger;
+                this.Character.Collider.CollidesWithTags = CollisionTags.PressurePad;
                 if (CollisionManager.CanColliderBeHere(this.Character.Collider,
                     landingTile))
                 {
@@ -1019,7 +1019,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
         else
         {
             // Ignored tiles do not use up one of the 5 tries. The first assignment of
-            // CollidesWithTags is overwritten at once, so only Perceptive is in effect during the
+            // CollidesWithTags is overwritten at once, so only Solid is in effect during the
             // test.
             for (int attempt = 0; attempt < 5; ++attempt)
             {
@@ -1033,8 +1033,8 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                 else
                 {
                     CollisionTags prevTags = this.Character.Collider.CollidesWithTags;
-                    this.Character.Collider.CollidesWithTags = CollisionTags.Hole;
-                    this.Character.Collider.CollidesWithTags = CollisionTags.Perceptive;
+                    this.Character.Collider.CollidesWithTags = CollisionTags.SpikeFloor;
+                    this.Character.Collider.CollidesWithTags = CollisionTags.Solid;
                     if (CollisionManager.CanColliderBeHere(this.Character.Collider, landingTile))
                     {
                         this.Character.Collider.CollidesWithTags = prevTags;
@@ -1152,7 +1152,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                 else
                 {
                     CollisionTags prevTags = this.Character.Collider.CollidesWithTags;
-                    this.Character.Collider.CollidesWithTags = CollisionTags.FootTrigger;
+                    this.Character.Collider.CollidesWithTags = CollisionTags.PressurePad;
                     if (CollisionManager.CanColliderBeHere(this.Character.Collider, landingTile))
                     {
                         this.Character.Collider.CollidesWithTags = prevTags;
@@ -1270,7 +1270,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                 else
                 {
                     CollisionTags prevTags = this.Character.Collider.CollidesWithTags;
-                    this.Character.Collider.CollidesWithTags = CollisionTags.FootTrigger;
+                    this.Character.Collider.CollidesWithTags = CollisionTags.PressurePad;
                     if (CollisionManager.CanColliderBeHere(this.Character.Collider, landingTile))
                     {
                         this.Character.Collider.CollidesWithTags = prevTags;
@@ -1385,7 +1385,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
                 landingTile.Y = 44 + UnityEngine.Random.Range(0, 6);
 
                 CollisionTags prevTags = Character.Collider.CollidesWithTags;
-                this.Character.Collider.CollidesWithTags = CollisionTags.FootTrigger;
+                this.Character.Collider.CollidesWithTags = CollisionTags.PressurePad;
                 if (CollisionManager.CanColliderBeHere(this.Character.Collider, landingTile))
                 {
                     this.Character.Collider.CollidesWithTags = prevTags;

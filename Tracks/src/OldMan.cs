@@ -199,7 +199,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		}
 		
 		// Freezing.
-		else if ((other.CollisionTags & CollisionTags.Freezing) != 0)
+		else if ((other.CollisionTags & CollisionTags.IceBullet) != 0)
 		{
 			// Freezing is only checked when the collider has no Damaging tag, so a collider with
 			// both tags never freezes him.

@@ -305,7 +305,7 @@ public class Pancake : Enemy
 		base.OnBodyCollision(self, other);
 
 		//Check bomb collision
-		if (((other.CollisionTags & CollisionTags.Damage) != 0) && other.transform.parent.GetComponent<Bomb>() != null) {
+		if (((other.CollisionTags & CollisionTags.Bomb) != 0) && other.transform.parent.GetComponent<Bomb>() != null) {
 			Direction direction = Core.Utility.Position.GeneralDirectionFromVector(self.Center - other.Center);
 			this.Character.TakeDamage(Constants.Bomb.EnemyDamage, direction.GetVectorFromDirection() * Constants.Bomb.EnemyExplosionKnockBackForce, DamageType.Explosion);
 		}

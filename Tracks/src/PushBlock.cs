@@ -180,7 +180,7 @@ public class PushBlock : PrefabListItem, IRoomObject
 
 	private void Collided(RectCollider self, RectCollider other)
 	{
-		if ((other.CollisionTags & CollisionTags.Freezing) == CollisionTags.Freezing)
+		if ((other.CollisionTags & CollisionTags.IceBullet) == CollisionTags.IceBullet)
 		{
 			Freeze();
 		}

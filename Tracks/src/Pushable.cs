@@ -75,7 +75,7 @@ public class Pushable : MonoBehaviour
         Reserver.transform.localPosition = new Vector2(colliderOffset.x, -colliderOffset.y);
         // The reserver claims the destination tile during a move so other objects can't enter it;
         // it is registered only while moving.
-        Reserver.CollisionTags = Core.Collision.CollisionTags.PushBlockReservation;
+        Reserver.CollisionTags = Core.Collision.CollisionTags.PushblockReserver;
         Reserver.Tag = this;
 
         horizontalMoveParticle = Services.ParticleSystemManager.CreateParticleSystem(data.ParticleHorizontalDust, transform);
@@ -132,13 +132,13 @@ public class Pushable : MonoBehaviour
 
     public void Freeze()
     {
-        Collider.CollidesWithTags &= ~Core.Collision.CollisionTags.Melter;
+        Collider.CollidesWithTags &= ~Core.Collision.CollisionTags.FireBasin;
         IsFrozen = true;
     }
 
     public void Thaw()
     {
-        Collider.CollidesWithTags |= Core.Collision.CollisionTags.Melter;
+        Collider.CollidesWithTags |= Core.Collision.CollisionTags.FireBasin;
         IsFrozen = false;
     }
 
@@ -189,7 +189,7 @@ public class Pushable : MonoBehaviour
         if (data.PushesDownPlates)
         {
             // Unregister from the down plates, so that it doesn't trigger them as if it's permenantly pushing them down.
-            Collider.CollisionTags &= ~CollisionTags.DownPressurePlates;
+            Collider.CollisionTags &= ~CollisionTags.PressurePadTriggerer;
         }
 
         // Clears any earlier Stop only after the check above, so a stop requested before the move
@@ -291,7 +291,7 @@ public class Pushable : MonoBehaviour
         if (data.PushesDownPlates)
         {
             // Add the mask back
-            Collider.CollisionTags |= CollisionTags.DownPressurePlates;
+            Collider.CollisionTags |= CollisionTags.PressurePadTriggerer;
         }
 
         moveCoroutine = null;
@@ -311,15 +311,15 @@ public class Pushable : MonoBehaviour
     }
 
     /// <summary>
-    /// Swaps in temporary tags so the lava check sees only Melter colliders, and removes Collided
+    /// Swaps in temporary tags so the lava check sees only FireBasin colliders, and removes Collided
     /// so the probe can't call back into it; all are restored before melting.
     /// </summary>
     private void OnArrived(Point tile)
     {
         CollisionTags tempTags = Collider.CollisionTags;
         CollisionTags tempCWTags = Collider.CollidesWithTags;
-        Collider.CollisionTags = CollisionTags.PushBlockTemp;
-        Collider.CollidesWithTags = CollisionTags.Melter;
+        Collider.CollisionTags = CollisionTags.PushBlock;
+        Collider.CollidesWithTags = CollisionTags.FireBasin;
         Collider.CollisionCallback -= Collided;
         bool goingOnLava = !CollisionManager.CanColliderBeHere(Collider, Collider.Position, true);
         Collider.CollisionCallback += Collided;
@@ -334,7 +334,7 @@ public class Pushable : MonoBehaviour
     void Collided(RectCollider self, RectCollider other)
     {
         // Only a frozen block melts from a burning melee weapon.
-        if (IsFrozen && (other.CollisionTags & CollisionTags.WeaponBounds) != 0)
+        if (IsFrozen && (other.CollisionTags & CollisionTags.PlayerAttacks) != 0)
         {
             MeleeWeapon otherWeapon = other.Tag as MeleeWeapon;
             if (otherWeapon != null && otherWeapon.IsBurning)

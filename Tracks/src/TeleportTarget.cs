@@ -166,7 +166,7 @@ public class TeleportTarget : MonoBehaviour, Core.IUpdatable, IRoomObjectTransit
         state = State.Despawned;
         Collider.Unregister();
         Collider.CollisionCallback -= CollisionCallback;
-        Collider.CollisionTags = Core.Collision.CollisionTags.None;
+        Collider.CollisionTags = Core.Collision.CollisionTags.NoCollision;
 
         _pushable.MovedCallback -= OnMoved;
         _pushable.MeltedCallback -= OnMelted;
@@ -325,8 +325,8 @@ public class TeleportTarget : MonoBehaviour, Core.IUpdatable, IRoomObjectTransit
                     collidedWithPlayer = true;
                 }
                 else if ((other.CollisionTags & Core.Collision.CollisionTags.Enemy) != 0
-                    || (other.CollisionTags & Core.Collision.CollisionTags.PushBlockReservation) != 0
-                    || (other.CollisionTags & Core.Collision.CollisionTags.EnemyBuildingObstacle) != 0)
+                    || (other.CollisionTags & Core.Collision.CollisionTags.PushblockReserver) != 0
+                    || (other.CollisionTags & Core.Collision.CollisionTags.EnemyOnlyReserver) != 0)
                 {
                     if (other.Tag != null)
                     {
@@ -341,7 +341,7 @@ public class TeleportTarget : MonoBehaviour, Core.IUpdatable, IRoomObjectTransit
                 }
                 break;
             case State.Inflated:
-                if (!IsFrozen && (other.CollisionTags & Core.Collision.CollisionTags.Freezer) != 0)
+                if (!IsFrozen && (other.CollisionTags & Core.Collision.CollisionTags.IceBullet) != 0)
                 {
                     Freeze();
                 }
@@ -361,7 +361,7 @@ public class TeleportTarget : MonoBehaviour, Core.IUpdatable, IRoomObjectTransit
         // The pushable sits on the tile under the pad's position and from then on moves the pad
         // through OnMoved.
         _pushable.Activate(Position.ToTilePosition(), Core.Constants.TeleportBlock);
-        Collider.CollisionTags = Core.Collision.CollisionTags.TeleportTargetInflated | Core.Collision.CollisionTags.PushBlock;
+        Collider.CollisionTags = Core.Collision.CollisionTags.TeleportTarget | Core.Collision.CollisionTags.PushBlock;
         glowEffect = new ParticleSystem("TeleportTargetGlow", transform, true);
         foreach (Enemy enemy in collidingEnemies)
         {

@@ -205,7 +205,7 @@ internal class Torch : PrefabListItem, IUpdatable, IRoomObjectTransitions, ITrig
         }
 
         // a water impact puts the torch out, once an overlap
-        if(!wasImmune && (other.CollisionTags | CollisionTags.WaterImpact) == other.CollisionTags)
+        if(!wasImmune && (other.CollisionTags | CollisionTags.IceBullet) == other.CollisionTags)
         {
             Deactivate();
         }

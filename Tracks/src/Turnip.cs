@@ -203,7 +203,7 @@ public class Turnip : Enemy
                                 pushable.Push(direction);
                             }
                         }
-                        if ((collider.CollisionTags & CollisionTags.Button) != 0)
+                        if ((collider.CollisionTags & CollisionTags.Crystal) != 0)
                         {
                             var button = collider.Tag as Crystal;
                             if (button != null)
@@ -283,8 +283,8 @@ public class Turnip : Enemy
 
         loopSound.Pause();
         moveCoroutine.Pause();
-        // Clearing Crumble turns off player damage in OnCollisionAttack while frozen.
-        _attackCollider.CollisionTags &= ~CollisionTags.Crumble;
+        // Clearing EnemyAttacks turns off player damage in OnCollisionAttack while frozen.
+        _attackCollider.CollisionTags &= ~CollisionTags.EnemyAttacks;
 		// Shifting by -extension and growing by 2*extension keeps the collider centred; OnThaw
 		// reverses it exactly, so the two must stay paired.
 		_attackCollider.Position -= new Vector2(extension, extension);
@@ -303,7 +303,7 @@ public class Turnip : Enemy
         {
             moveCoroutine.Resume();
         }
-		_attackCollider.CollisionTags |= CollisionTags.Crumble;
+		_attackCollider.CollisionTags |= CollisionTags.EnemyAttacks;
 		_attackCollider.Position += new Vector2(extension, extension);
 		_attackCollider.Width -= 2 * extension;
 		_attackCollider.Height -= 2 * extension;
@@ -319,14 +319,14 @@ public class Turnip : Enemy
 
 	private void OnCollisionAttack(RectCollider self, RectCollider other)
 	{
-		// Contact only hurts the player while Crumble is set, meaning not frozen.
-		if ((self.CollisionTags & CollisionTags.Crumble) != 0 && (other.CollisionTags & CollisionTags.Character) != 0)
+		// Contact only hurts the player while EnemyAttacks is set, meaning not frozen.
+		if ((self.CollisionTags & CollisionTags.EnemyAttacks) != 0 && (other.CollisionTags & CollisionTags.Player) != 0)
 		{
 			var knockBackDir = (other.Center - self.Center).normalized * Constants.Turnip.KnockBackForce;
 			Services.Player.Character.TakeDamage(Constants.Turnip.Damage, knockBackDir, DamageType.Bump);
 		}
         // Bomb blasts knock the turnip away from the blast, as on its body.
-        if ((other.CollisionTags & CollisionTags.Explosion) != 0 && other.transform.parent.GetComponent<Bomb>() != null )
+        if ((other.CollisionTags & CollisionTags.Bomb) != 0 && other.transform.parent.GetComponent<Bomb>() != null )
         {
             var direction = Utility.Position.GeneralDirectionFromVector(self.Center - other.Center);
             Character.TakeDamage(Constants.Bomb.EnemyDamage, Utility.Position.GetVectorFromDirection(direction) * Constants.Bomb.EnemyExplosionKnockBackForce, DamageType.Explosion);
@@ -335,7 +335,7 @@ public class Turnip : Enemy
 
 	protected override void OnBodyCollision(RectCollider self, RectCollider other)
 	{
-        if ((other.CollisionTags & CollisionTags.Explosion) != 0)
+        if ((other.CollisionTags & CollisionTags.Bomb) != 0)
         {
             if (other.transform.parent.GetComponent<Bomb>() != null)
             {
@@ -343,7 +343,7 @@ public class Turnip : Enemy
                 Character.TakeDamage(Constants.Bomb.EnemyDamage, Utility.Position.GetVectorFromDirection(direction) * Constants.Bomb.EnemyExplosionKnockBackForce, DamageType.Explosion);
             }
         }
-        else if ((other.CollisionTags & CollisionTags.IceBreakable) != 0)
+        else if ((other.CollisionTags & CollisionTags.IceBullet) != 0)
         {
             Freeze();
         }

@@ -288,7 +288,7 @@ public class EnemyTests
 		Assert.True(Services.Player.Character.IsInvincible);
 		Run("frames 300\n");
 		Assert.False(Services.Player.Character.IsInvincible);
-		Assert.NotEqual(Core.Collision.CollisionTags.None, jenny.Character.Collider.CollidesWithTags & Core.Collision.CollisionTags.Player);
+		Assert.NotEqual(Core.Collision.CollisionTags.NoCollision, jenny.Character.Collider.CollidesWithTags & Core.Collision.CollisionTags.Player);
 	}
 
 	/// <summary>

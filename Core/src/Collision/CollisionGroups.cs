@@ -89,11 +89,7 @@ namespace Core.Collision
         Reserver = 1 << 30,
         TransitionTriggerer = 1 << 31,
 
-        // Other spellings the game uses; every bit is taken, so each names the existing tag it means.
-        None = NoCollision, Character = Player, Button = Crystal, Crumble = EnemyAttacks, Damage = Bomb, Explosion = Bomb,
-        Damaging = PlayerAttacks | Bomb, DownPressurePlates = PressurePadTriggerer, EnemyBuildingObstacle = EnemyOnlyReserver,
-        FootTrigger = PressurePad, Freezer = IceBullet, Freezing = IceBullet, IceBreakable = IceBullet, WaterImpact = IceBullet,
-        Heat = FireBasinTriggerer, Melter = FireBasin, Hole = SpikeFloor, Perceptive = Solid, PushBlockReservation = PushblockReserver,
-        PushBlockTemp = PushBlock, TeleportTargetInflated = TeleportTarget, WeaponBounds = PlayerAttacks,
+        // The tags that hurt: the player's attacks and bombs.
+        Damaging = PlayerAttacks | Bomb,
     }
 }
