@@ -40,9 +40,9 @@ namespace Core
     public const float Elapsed = 1f / 60f;
 
     /// <summary>
-    /// The same one-sixtieth step under the names the game code uses, and a twentieth.
+    /// A twentieth.
     /// </summary>
-    public const float GameFrameTime = Elapsed, FixedDeltaTime = Elapsed, OneOverSixty = Elapsed, OneOverTwenty = 1f / 20f;
+    public const float OneOverTwenty = 1f / 20f;
 
     /// <summary>
     /// IDs of the cutscenes that game code triggers by name; the other IDs are passed as numbers.

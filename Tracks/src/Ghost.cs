@@ -142,7 +142,7 @@ public class Ghost : Enemy {
         // The main loop
 	    while (true) {
             // Keep track of the transition animation cooldown
-	        transitionAnimationCooldown -= Constants.GameFrameTime;
+	        transitionAnimationCooldown -= Constants.Elapsed;
 
             // Get some positions
 	        Vector2 position = transform.position;
@@ -150,7 +150,7 @@ public class Ghost : Enemy {
 	        // check and the final snap both use this same point.
 	        Vector2 move = (Vector2)Services.Player.transform.position + Constants.Ghost.PlayerOffset - position;
 	        Vector2 direction = move.normalized;
-	        Vector2 step = direction * Constants.GameFrameTime * Data.MoveSpeed;
+	        Vector2 step = direction * Constants.Elapsed * Data.MoveSpeed;
 
             // Check if the ghost need to rise or descend
 	        if (move.sqrMagnitude < Constants.Ghost.LengthBeforeRisingSqr) {
@@ -162,7 +162,7 @@ public class Ghost : Enemy {
             // Rising logic
 	        if (risingValue > 0) {
 	            Vector3 localPosition = sprite.Transform.localPosition;
-	            float localStep = Constants.Ghost.AttackRiseSpeed * Constants.GameFrameTime;
+	            float localStep = Constants.Ghost.AttackRiseSpeed * Constants.Elapsed;
 
 	            // Clamps to AttackHeight when the remaining gap is no larger than one frame's
 	            // step, so the sprite never overshoots; the loop only ends once the player is
@@ -191,7 +191,7 @@ public class Ghost : Enemy {
                 // Move down if necessary
 	            Vector3 localPosition = sprite.Transform.localPosition;
 	            if (localPosition.y > originalSpriteLocalPosition.y) {
-	                float localStep = Constants.Ghost.AttackRiseSpeed * Constants.GameFrameTime;
+	                float localStep = Constants.Ghost.AttackRiseSpeed * Constants.Elapsed;
 
 	                if (localPosition.y - originalSpriteLocalPosition.y <= localStep) {
 	                    localPosition.y = originalSpriteLocalPosition.y;
@@ -240,7 +240,7 @@ public class Ghost : Enemy {
 	                position = transform.position;
 	                move = (Vector2)Services.Player.transform.position + Constants.Ghost.PlayerOffset - position;
 	                direction = move.normalized;
-	                step = direction*Constants.GameFrameTime*Data.MoveSpeed;
+	                step = direction*Constants.Elapsed*Data.MoveSpeed;
 
 	                Position2D.Set2DPositionAutoDepth(transform, Position);
                     yield return null;
@@ -275,7 +275,7 @@ public class Ghost : Enemy {
         Services.WorldCamera.Curtains.ForceOpen();
         float counter = 0;
         // Curtain stage is driven from 0 to 1 over one second of game frames.
-        while ((counter += Constants.GameFrameTime) < 1.0f) {
+        while ((counter += Constants.Elapsed) < 1.0f) {
             Services.WorldCamera.Curtains.SetCurtainStage(counter);
             yield return null;
         }

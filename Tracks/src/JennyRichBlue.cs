@@ -165,7 +165,7 @@ public class JennyRichBlue : Enemy {
             wasBlocked = false;
 
             while (moveTime > 0f) {
-                moveTime -= Constants.GameFrameTime;
+                moveTime -= Constants.Elapsed;
                 if (!CanMove) {
                     break;
                 }
@@ -195,7 +195,7 @@ public class JennyRichBlue : Enemy {
                     }
                     yield return Confused();
                 } else {
-                    attackCooldown -= Constants.GameFrameTime;
+                    attackCooldown -= Constants.Elapsed;
                 }
 
                 yield return null;
@@ -232,7 +232,7 @@ public class JennyRichBlue : Enemy {
 
 		// Each wait lasts one attack-animation length; wasFrozen, set by OnFreeze, aborts the
 		// whole attack while leaving attackCooldown unchanged.
-		while ((counter += Constants.GameFrameTime) < animationLength) {
+		while ((counter += Constants.Elapsed) < animationLength) {
 			if (wasFrozen) {
 				wasFrozen = false;
 				yield break;
@@ -245,7 +245,7 @@ public class JennyRichBlue : Enemy {
 			// and diagonal crosses.
 			shootMode = !shootMode;
 			counter = 0;
-			while ((counter += Constants.GameFrameTime) < animationLength) {
+			while ((counter += Constants.Elapsed) < animationLength) {
 				if (wasFrozen) {
 					wasFrozen = false;
 					yield break;
@@ -267,7 +267,7 @@ public class JennyRichBlue : Enemy {
 			}
 
 			counter = 0;
-			while ((counter += Constants.GameFrameTime) < animationLength) {
+			while ((counter += Constants.Elapsed) < animationLength) {
 				if (wasFrozen) {
 					wasFrozen = false;
 					yield break;
@@ -293,7 +293,7 @@ public class JennyRichBlue : Enemy {
         float startVolume = loopSound.volume;
 
         while (counter > 0) {
-            counter -= Constants.GameFrameTime;
+            counter -= Constants.Elapsed;
             // Over the last 0.3 seconds the volume ramps linearly to zero; at 0.15 seconds left it
             // is half the start volume.
             if (counter < 0.3f && loopSound != null) {
@@ -329,7 +329,7 @@ public class JennyRichBlue : Enemy {
 			}
 
 			// Try moving in this direction
-			Vector2 move = Position.GetVectorFromDirection((Direction)next)*(Constants.JennyRichBlue.MoveSpeed*Constants.GameFrameTime);
+			Vector2 move = Position.GetVectorFromDirection((Direction)next)*(Constants.JennyRichBlue.MoveSpeed*Constants.Elapsed);
 			Vector2 newPosition = Position2D.Position + move;
 
 			// Check if we can go to this position

@@ -145,7 +145,7 @@ public class JennyRichGreen : Enemy {
 
             // Unlike the blue jenny, the collision tags are restored on both paths here.
             while (moveTime > 0f) {
-                moveTime -= Constants.GameFrameTime;
+                moveTime -= Constants.Elapsed;
                 if (!CanMove) {
                     break;
                 }
@@ -215,7 +215,7 @@ public class JennyRichGreen : Enemy {
             }
 
             // Try moving in this direction
-            Vector2 move = Position.GetVectorFromDirection((Direction)next)*(Constants.JennyRichGreen.MoveSpeed*Constants.GameFrameTime);
+            Vector2 move = Position.GetVectorFromDirection((Direction)next)*(Constants.JennyRichGreen.MoveSpeed*Constants.Elapsed);
             Vector2 newPosition = Position2D.Position + move;
 
             // Check if we can go to this position

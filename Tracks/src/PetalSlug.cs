@@ -140,7 +140,7 @@ public class PetalSlug : Enemy, IBlockableEnemy
             while (moveTime > 0)
             {
                 // One 60 fps frame per loop pass, so moveTime counts seconds.
-                moveTime -= Constants.OneOverSixty;
+                moveTime -= Constants.Elapsed;
 
                 //Ignore the player while he is invincible
                 CollisionTags oldTags = this.Character.Collider.CollidesWithTags;
@@ -235,7 +235,7 @@ public class PetalSlug : Enemy, IBlockableEnemy
 
             Vector2 displacement =
                 Position.GetVectorFromDirection((Direction)currentDirection) *
-                (Constants.JennyRichGreen.MoveSpeed * Constants.OneOverSixty);
+                (Constants.JennyRichGreen.MoveSpeed * Constants.Elapsed);
             Vector2 testPosition = Position2D.Position + displacement;
             if (CollisionManager.CanColliderBeHere(Character.Collider, testPosition, false))
             {

@@ -220,7 +220,7 @@ public class Picerate : Enemy, IBlockableEnemy
 
             while (moveTime > 0)
             {
-                moveTime -= Constants.OneOverSixty;
+                moveTime -= Constants.Elapsed;
 
                 //Don't do anything if knocked
 				if (!this.CanMove) {
@@ -317,7 +317,7 @@ public class Picerate : Enemy, IBlockableEnemy
 
             Vector2 displacement =
                 Position.GetVectorFromDirection((Direction)currentDirection) *
-                (Constants.JennyRichGreen.MoveSpeed * Constants.OneOverSixty);
+                (Constants.JennyRichGreen.MoveSpeed * Constants.Elapsed);
             Vector2 testPosition = Position2D.Position + displacement;
             if (CollisionManager.CanColliderBeHere(Character.Collider, testPosition, false))
             {

@@ -153,7 +153,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         // its own starting alpha so it ends where it began, not at 1.
         while (counter < 4)
         {
-            counter += Constants.FixedDeltaTime;
+            counter += Constants.Elapsed;
             sprite.Alpha = counter / 4;
             Character.ShadowSprite.Alpha = sprite.Alpha * startingShadowAlpha;
             yield return null;
@@ -364,7 +364,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             float counter = 4.0f;
             while (counter > 0.0f)
             {
-                counter -= Constants.FixedDeltaTime;
+                counter -= Constants.Elapsed;
                 yield return null;
             }
             yield return null;
@@ -424,11 +424,11 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             Vector2 actualMovement = Vector3.Lerp(crossed, toPlayer, followIntensity) * speed;
             // knockBack blends toward backing away from the player, at 4 units per second of fixed
             // time. It decays from 1 by 1/24 per tick, so it lasts 24 ticks.
-            transform.position += Vector3.Lerp(actualMovement, toPlayer * -1 * Constants.FixedDeltaTime * 4, knockBack);
-            followIntensity += Constants.FixedDeltaTime / 20;
+            transform.position += Vector3.Lerp(actualMovement, toPlayer * -1 * Constants.Elapsed * 4, knockBack);
+            followIntensity += Constants.Elapsed / 20;
             // Acceleration grows as orbs go out: the factor (4 - sunCharges) goes from 1 with
             // three orbs to 3 with one.
-            speed += movementSpeed * 0.1f * Constants.FixedDeltaTime * (4 - sunCharges);
+            speed += movementSpeed * 0.1f * Constants.Elapsed * (4 - sunCharges);
             if (knockBack > 0)
             {
                 knockBack -= 0.041666668f;
@@ -441,7 +441,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             // about 0.75 s of immunity after each orb is put out.
             if (flickerCooldown > 0)
             {
-                flickerCooldown -= Constants.FixedDeltaTime;
+                flickerCooldown -= Constants.Elapsed;
                 if (flickerCooldown < 0)
                 {
                     Character.CancelFlickering(false);
@@ -518,8 +518,8 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
             rotation = UnityEngine.Random.insideUnitSphere;
             while (counter < time)
             {
-                counter += Constants.FixedDeltaTime;
-                _orbParent.Rotate(rotation * Constants.FixedDeltaTime * 90);
+                counter += Constants.Elapsed;
+                _orbParent.Rotate(rotation * Constants.Elapsed * 90);
                 yield return null;
             }
         }
@@ -547,7 +547,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         float startY = sprite.Transform.localPosition.y;
         while (true)
         {
-            counter += Core.Constants.FixedDeltaTime * 2;
+            counter += Core.Constants.Elapsed * 2;
             // The phase wraps at 2π so the float stays small over a long fight.
             if (counter > Mathf.PI * 2)
             {
@@ -568,7 +568,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         float counter = time;
         while (true)
         {
-            counter -= Constants.FixedDeltaTime;
+            counter -= Constants.Elapsed;
             if (counter < 0)
             {
                 // If a magic cast is under way, the ring is retried every 2 seconds (time / 4)
@@ -622,7 +622,7 @@ public class TheLichousTurnip : Enemy, IBlockableEnemy, IBoss {
         float counter = 0;
         while (true)
         {
-            counter -= Constants.FixedDeltaTime;
+            counter -= Constants.Elapsed;
             if (counter < 0)
             {
                 Services.AudioManager.PlayOneShot(_shootingFireballsSound, AudioManager.AudioLayer.World);
