@@ -46,12 +46,10 @@ namespace Core.Utility {
 		}
 
 		public static Point GetPointFromDirection(Direction direction) {
-			Point startPoint = Point.Zero;
-			return GetPointFromDirection(direction, startPoint);
+			return GetPointFromDirection(direction, Point.Zero);
 		}
 		public static Point GetPointFromDirection(Direction direction, Point startPoint) {
-			int offsetLength = 1;
-			return GetPointFromDirection(direction, startPoint, offsetLength);
+			return GetPointFromDirection(direction, startPoint, 1);
 		}
 		public static Point GetPointFromDirection(Direction direction, Point startPoint, int offsetLength) {
 			switch(direction) {
@@ -71,12 +69,10 @@ namespace Core.Utility {
 		}
 
 		public static Vector2 GetVectorFromDirection(this Direction direction) {
-			Vector2 startPosition = Vector2.zero;
-			return GetVectorFromDirection(direction, startPosition);
+			return GetVectorFromDirection(direction, Vector2.zero);
 		}
 		public static Vector2 GetVectorFromDirection(Direction direction, Vector2 startPosition) {
-			float offsetLength = 1.0f;
-			return GetVectorFromDirection(direction, startPosition, offsetLength);
+			return GetVectorFromDirection(direction, startPosition, 1.0f);
 		}
 		public static Vector2 GetVectorFromDirection(Direction direction, Vector2 startPosition, float offsetLength) {
 			switch(direction) {
