@@ -146,7 +146,7 @@ namespace Core.Utility {
 		/// <summary>
 		/// (t−1)³ + 1 rises fast and then flattens. Example: t = 0.5 gives 0.875.
 		/// </summary>
-		static float qubicEaseOut (float t) {
+		static float cubicEaseOut (float t) {
 			if (t > 1)
 				return 1;
 
@@ -159,7 +159,7 @@ namespace Core.Utility {
 		/// <summary>
 		/// t³ starts slow. Example: t = 0.5 gives 0.125.
 		/// </summary>
-		static float qubicEaseIn (float t) {
+		static float cubicEaseIn (float t) {
 			if (t > 1)
 				return 1;
 
@@ -168,64 +168,64 @@ namespace Core.Utility {
 			return t * t * t;
 		}
 
-		public static float QubicEaseIn(float start, float end, float t) {
+		public static float CubicEaseIn(float start, float end, float t) {
 			if (t > 1)
 				return end;
 
 			if (t < 0)
 				return start;
 
-			return LinearStep(start, end, qubicEaseIn(t));
+			return LinearStep(start, end, cubicEaseIn(t));
 		}
 
-		public static Vector2 QubicEaseIn(Vector2 start, Vector2 end, float t) {
+		public static Vector2 CubicEaseIn(Vector2 start, Vector2 end, float t) {
 			if (t > 1)
 				return end;
 
 			if (t < 0)
 				return start;
 
-			return LinearStep(start, end, qubicEaseIn(t));
+			return LinearStep(start, end, cubicEaseIn(t));
 		}
 
-		public static Vector3 QubicEaseIn(Vector3 start, Vector3 end, float t) {
+		public static Vector3 CubicEaseIn(Vector3 start, Vector3 end, float t) {
 			if (t > 1)
 				return end;
 
 			if (t < 0)
 				return start;
 
-			return LinearStep(start, end, qubicEaseIn(t));
+			return LinearStep(start, end, cubicEaseIn(t));
 		}
 
-		public static float QubicEaseOut(float start, float end, float t) {
+		public static float CubicEaseOut(float start, float end, float t) {
 			if (t > 1)
 				return end;
 
 			if (t < 0)
 				return start;
 
-			return LinearStep(start, end, qubicEaseOut(t));
+			return LinearStep(start, end, cubicEaseOut(t));
 		}
 
-		public static Vector2 QubicEaseOut(Vector2 start, Vector2 end, float t) {
+		public static Vector2 CubicEaseOut(Vector2 start, Vector2 end, float t) {
 			if (t > 1)
 				return end;
 
 			if (t < 0)
 				return start;
 
-			return LinearStep(start, end, qubicEaseOut(t));
+			return LinearStep(start, end, cubicEaseOut(t));
 		}
 
-		public static Vector3 QubicEaseOut(Vector3 start, Vector3 end, float t) {
+		public static Vector3 CubicEaseOut(Vector3 start, Vector3 end, float t) {
 			if (t > 1)
 				return end;
 
 			if (t < 0)
 				return start;
 
-			return LinearStep(start, end, qubicEaseOut(t));
+			return LinearStep(start, end, cubicEaseOut(t));
 		}
 
 		/// <summary>
