@@ -231,14 +231,14 @@ namespace Core.Utility {
 		/// <summary>
 		/// Children are set before the parent. Uses the legacy GameObject.active property.
 		/// </summary>
-		public static void SetActiveRecursively(GameObject obj, bool active) {
-			int count = obj.transform.childCount;
+		public static void SetActiveRecursively(GameObject gameObject, bool active) {
+			int count = gameObject.transform.childCount;
 
 			for (int i = 0; i < count; i++) {
-				SetActiveRecursively(obj.transform.GetChild(i).gameObject, active);
+				SetActiveRecursively(gameObject.transform.GetChild(i).gameObject, active);
 			}
 
-			obj.active = active;
+			gameObject.active = active;
 		}
 	}
 }
