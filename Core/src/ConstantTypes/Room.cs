@@ -12,8 +12,8 @@ namespace Core.ConstantTypes {
 			get { return _tileCountVertical; }
 		}
 
-		[SerializeField] private int _tileCountHorizontal = 17;
-		[SerializeField] private int _tileCountVertical = 13;
+		[SerializeField] private int _tileCountHorizontal = Constants.NumTilesInRoomX;
+		[SerializeField] private int _tileCountVertical = Constants.NumTilesInRoomY;
 
 		private Room() {}
 	}
