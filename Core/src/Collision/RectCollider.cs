@@ -23,8 +23,8 @@ namespace Core.Collision {
         [SerializeField]
         private float _height = 1;
 
-        //Cached room indices
-        private Point topLeftRoomIndex, bottomRightRoomIndex;
+        //Cached cell indices
+        private Point topLeftCell, bottomRightCell;
 
         public event CollisionCallback CollisionCallback;
         public event BeamedCallback BeamedCallback;
@@ -37,7 +37,7 @@ namespace Core.Collision {
 
         /// <summary>
         /// Setting the position re-buckets at once instead of waiting for FixedUpdate, so collision
-        /// checks in the same frame see the new rooms.
+        /// checks in the same frame see the new cells.
         /// </summary>
         public Vector2 Position {
             get { return position2D.Position; }
@@ -48,12 +48,12 @@ namespace Core.Collision {
                     //Get new indices of this collider
                     CollisionManager.GetListIndices(GetHitBox(), out newTopLeft, out newBottomRight);
 
-                    //Update collider if it has crossed room borders
-                    if (newTopLeft != topLeftRoomIndex || newBottomRight != bottomRightRoomIndex) {
+                    //Update collider if it has crossed cell borders
+                    if (newTopLeft != topLeftCell || newBottomRight != bottomRightCell) {
                         //Remove old collider
-                        CollisionManager.RemoveRectCollider(this, topLeftRoomIndex, bottomRightRoomIndex);
+                        CollisionManager.RemoveRectCollider(this, topLeftCell, bottomRightCell);
                         //Add new collider
-                        CollisionManager.AddRectCollider(this, topLeftRoomIndex = newTopLeft, bottomRightRoomIndex = newBottomRight);
+                        CollisionManager.AddRectCollider(this, topLeftCell = newTopLeft, bottomRightCell = newBottomRight);
                     }
                 }
             }
@@ -198,26 +198,26 @@ namespace Core.Collision {
                 IsRegistered = true;
                 Rectangle hitbox = GetHitBox();
                 //Get indices of this collider
-                CollisionManager.GetListIndices(hitbox, out topLeftRoomIndex, out bottomRightRoomIndex);
+                CollisionManager.GetListIndices(hitbox, out topLeftCell, out bottomRightCell);
                 //Add collider
-                CollisionManager.AddRectCollider(this, topLeftRoomIndex, bottomRightRoomIndex);
+                CollisionManager.AddRectCollider(this, topLeftCell, bottomRightCell);
             }
         }
         /// <summary>
-        /// Removes using the cached span, so the span must still match the rooms it was added
+        /// Removes using the cached span, so the span must still match the cells it was added
         /// under.
         /// </summary>
         public void Unregister() {
             if (IsRegistered) {
                 IsRegistered = false;
                 //Just remove the collider
-                CollisionManager.RemoveRectCollider(this, topLeftRoomIndex, bottomRightRoomIndex);
+                CollisionManager.RemoveRectCollider(this, topLeftCell, bottomRightCell);
             }
         }
 
         /// <summary>
         /// Catches moves made to Position2D directly, outside the Position setter, and re-buckets
-        /// when the room span changed.
+        /// when the cell span changed.
         /// </summary>
         public void FixedUpdate() {
             if (IsRegistered) {
@@ -225,12 +225,12 @@ namespace Core.Collision {
                 //Get new indices of this collider
                 CollisionManager.GetListIndices(GetHitBox(), out newTopLeft, out newBottomRight);
 
-                //Update collider if it has crossed room borders
-                if (newTopLeft != topLeftRoomIndex || newBottomRight != bottomRightRoomIndex) {
+                //Update collider if it has crossed cell borders
+                if (newTopLeft != topLeftCell || newBottomRight != bottomRightCell) {
                     //Remove old collider
-                    CollisionManager.RemoveRectCollider(this, topLeftRoomIndex, bottomRightRoomIndex);
+                    CollisionManager.RemoveRectCollider(this, topLeftCell, bottomRightCell);
                     //Add new collider
-                    CollisionManager.AddRectCollider(this, topLeftRoomIndex = newTopLeft, bottomRightRoomIndex = newBottomRight);
+                    CollisionManager.AddRectCollider(this, topLeftCell = newTopLeft, bottomRightCell = newBottomRight);
                 }
             }
         }
