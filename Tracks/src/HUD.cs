@@ -254,7 +254,7 @@ public class HUD : MonoBehaviour, IUpdatable
 		// value means no timer is running, so HideCoin fires once on the crossing.
 		if (coinTime >= 0.0f)
 		{
-			coinTime -= Constants.GameFrameTime;
+			coinTime -= Constants.Elapsed;
 			if (coinTime < 0.0f)
 				HideCoin();
 		}
@@ -263,7 +263,7 @@ public class HUD : MonoBehaviour, IUpdatable
 		{
 			// The coin's jump height decays by CoinCoinFall per second of 1/60 s ticks and is
 			// floored at 0, so the position below rests exactly on CoinCoinOffset.
-			coinCoinJump -= Constants.GameFrameTime * CoinCoinFall;
+			coinCoinJump -= Constants.Elapsed * CoinCoinFall;
 			if (coinCoinJump < 0.0f)
 				coinCoinJump = 0.0f;
 		}
@@ -569,7 +569,7 @@ public class HUD : MonoBehaviour, IUpdatable
 		// 1 since the last step can overshoot. Only the health paper and hearts fade.
 		float alpha = fadeIn ? 0 : 1;
 		float counter = fadeIn ? 0.0f : time;
-		float step = Constants.GameFrameTime * (fadeIn ? 1.0f : -1.0f);
+		float step = Constants.Elapsed * (fadeIn ? 1.0f : -1.0f);
 		while (fadeIn ? counter < time : counter > 0.0f)
 		{
 			counter += step;

@@ -89,7 +89,7 @@ public class InfoScreen : MonoBehaviour
         if (cooldown > 0.0f)
         {
             // Counts down at a fixed 60 steps per second, not by Time.fixedDeltaTime.
-            cooldown -= Core.Constants.GameFrameTime;
+            cooldown -= Core.Constants.Elapsed;
         }
     }
 
@@ -159,7 +159,7 @@ public class InfoScreen : MonoBehaviour
         Vector3 startPos = _item.transform.localPosition;
 
         // Grows over 0.5 s while rising 1.25 units, both eased with SmoothStep.
-        while ((counter += Core.Constants.GameFrameTime) < time)
+        while ((counter += Core.Constants.Elapsed) < time)
         {
             float lambda = counter / time;
             _item.transform.localPosition = Misc.SmoothStep(startPos, startPos + new Vector3(0.0f, 1.25f, 0.0f), lambda);
@@ -176,7 +176,7 @@ public class InfoScreen : MonoBehaviour
 
         counter = 0.0f;
         time = 1.0f;
-        while ((counter += Core.Constants.GameFrameTime) < time)
+        while ((counter += Core.Constants.Elapsed) < time)
         {
             // Then pulses scale by ±5% for one second.
             float scale = 1.0f + Mathf.Sin(counter * 3.0f) * 0.05f;
@@ -288,7 +288,7 @@ public class InfoScreen : MonoBehaviour
 		Vector3 numPaperOffset = new Vector2(-4.9f, 3.0f) + new Vector2(0.4f, 0.0f) * Services.ProfileManager.ActiveProfile.PaperPieces / 2.0f;
 
 
-		while ((counter += Core.Constants.GameFrameTime) < 2.5f)
+		while ((counter += Core.Constants.Elapsed) < 2.5f)
 		{
 			Vector2 endPosition = Services.HUDCamera.transform.position + numPaperOffset - Services.HUD.transform.position;
 			// Odd piece counts sit 0.25 lower, giving a staggered row.

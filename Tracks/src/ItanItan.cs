@@ -118,7 +118,7 @@ public class ItanItan : MonoBehaviour
         {
             // A fixed 1/60 s per Tick, so at another tick rate the talk animation runs longer or
             // shorter in real time.
-            talkTime -= Constants.GameFrameTime;
+            talkTime -= Constants.Elapsed;
             if (talkTime <= 0f)
                 _packedSprite.PlayAnim(0);
         }

@@ -120,7 +120,7 @@ public class ItanPlayer : MonoBehaviour
             p.x         = mostPos + startToMost * f;
             transform.position = p;
 
-            counter += Constants.GameFrameTime;
+            counter += Constants.Elapsed;
 
             yield return null;
         }
@@ -157,7 +157,7 @@ public class ItanPlayer : MonoBehaviour
             x = 1;
 
         Vector3 p       = transform.position;
-        const float t   = Constants.GameFrameTime;
+        const float t   = Constants.Elapsed;
         // Normalized, so any nonzero axis gives full speed and analog tilt has no effect.
         p               += new Vector3(x, 0, 0).normalized * t * Constants.ItansShoppe.MoveSpeed;
 
@@ -250,11 +250,11 @@ public class ItanPlayer : MonoBehaviour
 
         while (counter < time)
         {
-            counter += Constants.GameFrameTime;
+            counter += Constants.Elapsed;
             float f = counter / time;
 
             sprite.transform.position   = Misc.QuadraticBezierCurve(startP, midP, endP, f);
-            sprite.transform.Rotate(Vector3.forward, rotation * Constants.GameFrameTime);
+            sprite.transform.Rotate(Vector3.forward, rotation * Constants.Elapsed);
 
             yield return null;
         }

@@ -50,7 +50,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
     [SerializeField]
     private AudioSource[] _titanLandsSounds;
 
-    private const float FrameStep = Core.Constants.GameFrameTime;
+    private const float FrameStep = Core.Constants.Elapsed;
 
     private SpriteAnimation sprite;
     private static readonly string[] tauntTexts = new string[]

@@ -131,7 +131,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		if (ignoreCollisionTime > 0f)
 		{
 			// Assumes a fixed 60 ticks per second, so the 0.75 second timeout lasts 45 ticks.
-			ignoreCollisionTime -= Constants.GameFrameTime;
+			ignoreCollisionTime -= Constants.Elapsed;
 		}
 	}
 
@@ -295,7 +295,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 		// second.
 		while (time > 0f)
 		{
-			time -= Constants.GameFrameTime;
+			time -= Constants.Elapsed;
 			yield return null;
 		}
 
@@ -400,7 +400,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 
 		while (freezeCounter < Constants.OldMan.FreezeTime)
 		{
-			freezeCounter += Constants.GameFrameTime;
+			freezeCounter += Constants.Elapsed;
 
 			// Add variation of 30 fps for shaking.
 			if (++frameCounter % Constants.FreezeShakeFrame == 0)

@@ -202,7 +202,7 @@ public class Overlay : ImageEffectBase
 
         while(counter > 0.0f)
         {
-            counter -= Constants.GameFrameTime;
+            counter -= Constants.Elapsed;
 
             if(counter < 0.0f)
             {
@@ -228,7 +228,7 @@ public class Overlay : ImageEffectBase
 
         // The counter advances a fixed one sixtieth per frame rather than by real time, so the
         // fade lasts longer at lower frame rates.
-        while ((counter += Constants.GameFrameTime) < time)
+        while ((counter += Constants.Elapsed) < time)
         {
             float step = (counter / time);
 

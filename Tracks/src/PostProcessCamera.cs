@@ -29,7 +29,7 @@ public class PostProcessCamera : MonoBehaviour
             float counter = 0.0f;
             // The increment happens before the compare, so the first frame already shows 1/60 of
             // progress; a time at or below 1/60 skips the loop entirely.
-            while ((counter += Core.Constants.GameFrameTime) < time)
+            while ((counter += Core.Constants.Elapsed) < time)
             {
                 Overlay.Multiplier = counter / time;
                 yield return null;
@@ -42,7 +42,7 @@ public class PostProcessCamera : MonoBehaviour
         else
         {
             float counter = time;
-            while ((counter -= Core.Constants.GameFrameTime) > 0.0f)
+            while ((counter -= Core.Constants.Elapsed) > 0.0f)
             {
                 Overlay.Multiplier = counter / time;
                 yield return null;

@@ -261,7 +261,7 @@ public class Profile : World.Interfaces.IProfile {
         if(!PauseMenuController.IsShowing && !Services.WorldCamera.IsDetached) { // Play time stays the same while paused or the camera is detached
             // Tick adds a fixed 1/60 second per call, so play time tracks real time only when Tick
             // runs exactly 60 times a second. At 30 calls a second, play time grows at half speed.
-            Services.ProfileManager.ActiveProfile.SecondsPlayed += Constants.GameFrameTime;
+            Services.ProfileManager.ActiveProfile.SecondsPlayed += Constants.Elapsed;
         }
 
         // Apply buffer if not saving

@@ -203,7 +203,7 @@ public class Pushable : MonoBehaviour
         {
             // Per-frame step at 60 frames per second; e.g. speed 4 gives 4/60 per frame and
             // 1/(4/60) = 15 steps per tile.
-            Vector2 step = Core.Utility.Position.GetVectorFromDirection(direction) * MoveSpeed * Constants.FixedDeltaTime;
+            Vector2 step = Core.Utility.Position.GetVectorFromDirection(direction) * MoveSpeed * Constants.Elapsed;
             int numSteps = Mathf.RoundToInt(1.0f / step.magnitude);
 
             PushedCallback(direction);
@@ -249,7 +249,7 @@ public class Pushable : MonoBehaviour
                         Collider.Height -= 0.4f;
                         if (CollisionManager.CanColliderBeHere(Collider, nextTile.ToWorldPosition() + new Vector2(0.2f, 0.2f)))
                         {
-                            step = Core.Utility.Position.GetVectorFromDirection(direction) * MoveSpeed * Constants.FixedDeltaTime;
+                            step = Core.Utility.Position.GetVectorFromDirection(direction) * MoveSpeed * Constants.Elapsed;
                             numSteps = Mathf.RoundToInt(1.0f / step.magnitude);
                             Reserver.Position = nextTile.ToWorldPosition() + colliderOffset;
                             Reserver.Register();

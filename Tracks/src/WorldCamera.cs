@@ -111,7 +111,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 		{
 			if( shake != Vector3.zero && shakeStrength > 0.0f )
 			{
-				shakeStrength -= shakeNegation * Constants.FixedDeltaTime;
+				shakeStrength -= shakeNegation * Constants.Elapsed;
 				// Once the strength reaches zero the shake is cleared. The Lerp below then blends
 				// zero with a zero-radius sample, so the offset stays exactly zero.
 				if( shakeStrength <= 0.0f )
@@ -185,7 +185,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 				// Steps are fixed at 1/60 per yielded frame, so the pan takes time*60 frames
 				// whatever the real frame rate is. The last step stops short of t == 1 and leaves
 				// the camera slightly before the target.
-				for( float t = 0.0f; t < time; t += Constants.FixedDeltaTime )
+				for( float t = 0.0f; t < time; t += Constants.Elapsed )
 				{
 					SetPosition( Misc.SmoothStep( startPosition, targetPosition, t / time ), Services.World.ActiveRoomID );
 					yield return null;
@@ -220,7 +220,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 		Vector2 startPosition = CalculateCameraPosition( player.Position + Constants.Camera.PlayerFollowOffset, Services.World.ActiveRoomID );
 		Vector2 targetPosition = boss.CameraPosition + Constants.Camera.PlayerFollowOffset;
 
-		for( float t = 0.0f; t < 2.0f; t += Constants.FixedDeltaTime )
+		for( float t = 0.0f; t < 2.0f; t += Constants.Elapsed )
 		{
 			SetPosition( Misc.SmoothStep( startPosition, targetPosition, t / 2.0f ), Services.World.ActiveRoomID );
 			yield return null;
@@ -235,7 +235,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 			SetPosition( targetPosition, Services.World.ActiveRoomID );
 			yield return null;
 		}
-		for( float t = 0.0f; t < 1.0f; t += Constants.FixedDeltaTime )
+		for( float t = 0.0f; t < 1.0f; t += Constants.Elapsed )
 		{
 			SetPosition( Misc.SmoothStep( targetPosition, startPosition, t / 1.0f ), Services.World.ActiveRoomID );
 			yield return null;
@@ -262,7 +262,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 		Vector2 startPosition = CalculateCameraPosition( player.Position + Constants.Camera.PlayerFollowOffset, Services.World.ActiveRoomID );
 		Vector2 targetPosition = boss.CameraPosition + Constants.Camera.PlayerFollowOffset;
 
-		for( float t = 0.0f; t < time; t += Constants.FixedDeltaTime )
+		for( float t = 0.0f; t < time; t += Constants.Elapsed )
 		{
 			SetPosition( Misc.SmoothStep( startPosition, targetPosition, t / time ), Services.World.ActiveRoomID );
 			yield return null;
@@ -286,7 +286,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 
 		time = 0.5f;
 
-		for( float t = 0.0f; t < time; t += Constants.FixedDeltaTime )
+		for( float t = 0.0f; t < time; t += Constants.Elapsed )
 		{
 			SetPosition( Misc.SmoothStep( targetPosition, startPosition, t / time ), Services.World.ActiveRoomID );
 			yield return null;
@@ -308,7 +308,7 @@ public class WorldCamera : MonoBehaviour, IUpdatable, IWorldObject
 		Vector2 startPosition = Position2D.FromVector3( transform.position );
 		// The target is recalculated on every frame so the pan follows a player who is moving. The
 		// `time` parameter is ignored and the pan always lasts about one second.
-		for( float t = 0.0f; t < 1.0f; t += Constants.FixedDeltaTime )
+		for( float t = 0.0f; t < 1.0f; t += Constants.Elapsed )
 		{
 			Vector2 playerPosition = CalculateCameraPosition( player.Position + Constants.Camera.PlayerFollowOffset, Services.World.ActiveRoomID );
 			SetPosition( Misc.SmoothStep( startPosition, playerPosition, t / 1.0f ), Services.World.ActiveRoomID );
