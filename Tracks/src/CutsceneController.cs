@@ -446,7 +446,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             float counter = 0f;
             while (counter < time) {
                 
-                bool waitShouldWeSkip = false;
+                bool leftUnchanged = false;
                 
                 counter += Constants.GameFrameTime;
                 float nextPercent = counter / time;
@@ -470,7 +470,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
                     _leftBackSprite.renderer.material.color = Misc.SmoothStep(Color.white, fadeOutColor, nextPercent);
                 }
                 else {
-                    waitShouldWeSkip = true;
+                    leftUnchanged = true;
                 }
 
                 if (RightFocused) {
@@ -496,7 +496,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
                     _rightBackSprite.transform.position = Misc.SmoothStep(rightBackEndPosition, rightBackStartPosition, nextPercent);
                     _rightBackSprite.renderer.material.color = Misc.SmoothStep(Color.white, fadeOutColor, nextPercent);
                 }
-                else if (waitShouldWeSkip) {
+                else if (leftUnchanged) {
                     break;
                 }
 
