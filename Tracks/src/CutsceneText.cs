@@ -11,7 +11,7 @@ using Core.Utility;
 
 public class CutsceneText : MonoBehaviour {
     /// <summary>
-    /// With a positive delay the text is set later on the Dialog coroutine layer. Otherwise it is
+    /// With a positive delay the text is set later on the Cutscene coroutine layer. Otherwise it is
     /// set at once on the first TextMesh found in the children.
     /// </summary>
     public void SetText(string text, float delay = 0f) {
