@@ -221,7 +221,7 @@ public class Cactus : Enemy
                     }
                     // Speed eases from MoveSpeed at the end of the walk to (MoveSpeed + 2.25) *
                     // 2.2 at its start.
-                    Character.Move(moveDir, Misc.SmoothStep(((Core.ConstantTypes.Character)Constants.Cactus).MoveSpeed, (((Core.ConstantTypes.Character)Constants.Cactus).MoveSpeed + 2.25f) * 2.2f, moveFraction));
+                    Character.Move(moveDir, Misc.SmoothStep(Constants.Cactus.MoveSpeed, (Constants.Cactus.MoveSpeed + 2.25f) * 2.2f, moveFraction));
                     Character.Collider.CollidesWithTags = oldTags;
                 }
 
@@ -365,8 +365,8 @@ public class Cactus : Enemy
 
         if ((self.CollisionTags & CollisionTags.Enemy) != 0 && (other.CollisionTags & CollisionTags.Player) != 0)
         {
-            var force = (other.Center - self.Center).normalized * ((Core.ConstantTypes.Enemy) Constants.Cactus).KnockBackForce;
-            Services.Player.Character.TakeDamage(((Core.ConstantTypes.Enemy) Constants.Cactus).Damage, force, DamageType.Bump);
+            var force = (other.Center - self.Center).normalized * Constants.Cactus.KnockBackForce;
+            Services.Player.Character.TakeDamage(Constants.Cactus.Damage, force, DamageType.Bump);
             wakeUp = true;
         }
     }
