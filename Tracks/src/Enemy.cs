@@ -243,7 +243,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 		int frameCounter = 0;
 		for (freezeCounter = 0f; freezeCounter < Data.FreezeTime; freezeCounter += 1f / 60f)
 		{
-			if (++frameCounter % 2 == 0)
+			if (++frameCounter % Constants.FreezeShakeFrame == 0)
 			{
 				float shakeFraction = Mathf.Max(0f, freezeCounter / Data.FreezeTime - Data.FreezeShakeStartAtFraction);
 				float magnitude = Data.FreezeShakeMinMagnitude + (Data.FreezeShakeMaxMagnitude - Data.FreezeShakeMinMagnitude) * shakeFraction;
