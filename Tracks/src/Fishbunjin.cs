@@ -309,15 +309,15 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		yield return Utility.Coroutines.WaitForTime(0.15f);
 
 		Vector2 center = Character.Center;
-		FishbunjinDumbbell magicBullet;
+		FishbunjinDumbbell bell;
 
 		if (homing)
 		{
-			magicBullet = Instantiate(_homingDumbbell, center, transform.rotation) as FishbunjinDumbbell;
+			bell = Instantiate(_homingDumbbell, center, transform.rotation) as FishbunjinDumbbell;
 		}
 		else
 		{
-			magicBullet = Instantiate(_dumbbell, center, transform.rotation) as FishbunjinDumbbell;
+			bell = Instantiate(_dumbbell, center, transform.rotation) as FishbunjinDumbbell;
 		}
 
 		// Aims at the player's position at the moment of release, after the 0.15 s wind-up. Later
@@ -326,10 +326,10 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		Vector2 dir = (Services.Player.Position - center).normalized;
 
 		// Spawned at the character center but fired from 0.35 above it.
-		magicBullet.Fire(dir, new Vector2(center.x, center.y + 0.35f));
-		magicBullet.SetBounds(_projectileBounds);
+		bell.Fire(dir, new Vector2(center.x, center.y + 0.35f));
+		bell.SetBounds(_projectileBounds);
 		// Tracked so that OnDespawn can kill every bell still in flight.
-		allDumbbells.Add(magicBullet);
+		allDumbbells.Add(bell);
 
 		Services.AudioManager.PlayOneShot(_throwSound);
 	}
