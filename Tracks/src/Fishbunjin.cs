@@ -557,7 +557,7 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		if (enemy != null)
 		{
 			ParticleSystem p = new ParticleSystem("TitanFallImpact", null, true);
-			Vector3 newPos = (Vector3)enemy.Character.Center;
+			Vector3 newPos = enemy.Character.Center;
 
 			newPos.z = enemy.transform.position.z + 1;
 			// The particle y is negated because the impact effect apparently uses the opposite
