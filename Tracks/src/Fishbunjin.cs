@@ -294,11 +294,11 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		newPos.x += bounds.center.x;
 		newPos.y += bounds.center.y;
 
-		float r2X = Random.Range(-1f, 1f);
-		float r2Y = Random.Range(-1f, 1f);
+		float randomX = Random.Range(-1f, 1f);
+		float randomY = Random.Range(-1f, 1f);
 
-		newPos.x += bounds.extents.x * r2X;
-		newPos.y += bounds.extents.y * r2Y;
+		newPos.x += bounds.extents.x * randomX;
+		newPos.y += bounds.extents.y * randomY;
 
 		return newPos;
 	}
@@ -369,9 +369,9 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 			{
 				// Random tile offset in whole tiles within the fishbun extents; rounding makes the
 				// outer tiles only half as likely as the inner ones.
-				Point fPos = new Point(Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.x), Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.y));
+				Point fishbunOffset = new Point(Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.x), Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.y));
 
-				SpawnEnemy(realStartP, _fishbunPrefab, fPos);
+				SpawnEnemy(realStartP, _fishbunPrefab, fishbunOffset);
 				fishbunJumpCounter = 0;
 			}
 
@@ -411,9 +411,9 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 			fishbunJumpCounter++;
 			if (fishbunJumpCounter >= _phase3JumpsPerFishbun)
 			{
-				Point fPos = new Point(Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.x), Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.y));
+				Point fishbunOffset = new Point(Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.x), Mathf.RoundToInt(Random.Range(-1f, 1f) * _fishbunBounds.extents.y));
 
-				SpawnEnemy(realStartP, _fishbunPrefab, fPos);
+				SpawnEnemy(realStartP, _fishbunPrefab, fishbunOffset);
 
 				fishbunJumpCounter = 0;
 			}
@@ -539,9 +539,9 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 			float m = 1f - Mathf.Max(0, timer / time);
 			float m2 = 1 - m*m;
 
-			Vector3 P = startP + (endP - startP) * m2;
+			Vector3 position = startP + (endP - startP) * m2;
 
-			enemy.transform.position = P;
+			enemy.transform.position = position;
 
 			shadow.transform.localScale = shadowS * (0.1f + m * 0.9f);
 			shadow.transform.position = shadowP;
