@@ -160,16 +160,16 @@ public class FlopFlop : Enemy
 
 					// Random start index 0 to 2. Index 0 is the current direction, so it may be
 					// retried first.
-					int si = Random.Range(0, int.MaxValue) % 3;
+					int startIndex = Random.Range(0, int.MaxValue) % 3;
 
-					for (int i = si; i < si + 3; i++)
+					for (int i = startIndex; i < startIndex + 3; i++)
 					{
 
-						int ai = i;
-						if (ai >= 3) ai -= 3;
+						int index = i;
+						if (index >= 3) index -= 3;
 
 
-						direction = directions[ai];
+						direction = directions[index];
 						if (Character.Move(direction, Constants.FlopFlop.MoveSpeed))
 						{
 							didTurn = true;
