@@ -136,25 +136,25 @@ public class CardInfoScreen : MonoBehaviour
         {
             if (allCards[i] == current)
             {
-                int num = i + dir;
-                if (num < 0 || num >= allCards.Count)
+                int nextIndex = i + dir;
+                if (nextIndex < 0 || nextIndex >= allCards.Count)
                 {
                     if (!wrap)
                     {
                         return null;
                     }
 
-                    if (num < 0)
+                    if (nextIndex < 0)
                     {
-                        num = allCards.Count - 1;
+                        nextIndex = allCards.Count - 1;
                     }
                     else
                     {
-                        num = 0;
+                        nextIndex = 0;
                     }
                 }
 
-                return allCards[num];
+                return allCards[nextIndex];
             }
         }
         return null;
