@@ -21,11 +21,11 @@ public class GalleryHolder : MonoBehaviour
         return null;
     }
 
-    public int GetIndexForPicture(GalleryItem card)
+    public int GetIndexForPicture(GalleryItem picture)
     {
         for (int i = 0; i < _allPictures.Length; ++i)
         {
-            if (_allPictures[i] == card)
+            if (_allPictures[i] == picture)
             {
                 return i;
             }
