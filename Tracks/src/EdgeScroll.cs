@@ -170,7 +170,7 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 				var newOrigin = (Vector2) _position2D.Position + translation;
 				
 				Vector2 linkedPosition;
-				var player = Services.Player.Character.FeetPosition;
+				var playerFeet = Services.Player.Character.FeetPosition;
 
 				// The player keeps their coordinate along the edge and is pushed across the seam.
 				// Right and Down add three-quarters of a tile, Left and Up a quarter. With a
@@ -181,27 +181,27 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 						linkedPosition = new Vector2
 							{
 							x = newOrigin.x + (translation.x*Core.Constants.Tile.Width*1.5f/2f),
-							y = player.y
+							y = playerFeet.y
 							};
 					break;
 					case Direction.Left:
 						linkedPosition = new Vector2
 							{
 							x = newOrigin.x + (translation.x*Core.Constants.Tile.Width/2f/2f),
-							y = player.y
+							y = playerFeet.y
 							};
 						break;
 					case Direction.Up:
 						linkedPosition = new Vector2
 							{
-							x = player.x,
+							x = playerFeet.x,
 							y = newOrigin.y + (translation.y*Core.Constants.Tile.Height/2f/2f)
 							};
 						break;
 					case Direction.Down:
 						linkedPosition = new Vector2
 							{
-							x = player.x,
+							x = playerFeet.x,
 							y = newOrigin.y + (translation.y*Core.Constants.Tile.Height*1.5f/2f)
 							};
 					break;
@@ -209,7 +209,7 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 						throw new EnumException(Direction);
 					}
 
-				LinkedObject.SetEdgeScrollPosition(player, linkedPosition);
+				LinkedObject.SetEdgeScrollPosition(playerFeet, linkedPosition);
 				Services.World.ChangeRoom(Me);
 				}
 			}
