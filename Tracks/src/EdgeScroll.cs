@@ -167,7 +167,7 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 			if (!CollisionManager.CanColliderBeHere(_collider, _collider.Position))
 				{
 				var translation = Core.Utility.Position.GetVectorFromDirection(Direction);
-				var newOrigin = (Vector2) _position2D.Position + translation;
+				var newOrigin = _position2D.Position + translation;
 				
 				Vector2 linkedPosition;
 				var playerFeet = Services.Player.Character.FeetPosition;
