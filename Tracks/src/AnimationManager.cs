@@ -40,12 +40,12 @@ public class AnimationManager : MonoBehaviour, IUpdatable
 			throw new ArgumentException(string.Format("No registered animation with name {0} in tileset {1}", name, currentTileset), "name");
 		}
 
-		var prefabMap = map[name];
-		var prefab = Instantiate(prefabMap) as PackedSprite;
-		prefab.transform.parent = container;
+		var prefab = map[name];
+		var instance = Instantiate(prefab) as PackedSprite;
+		instance.transform.parent = container;
 		// The prefab's world position becomes the local offset under the container.
-		prefab.transform.localPosition = prefabMap.transform.position;
-		return new SpriteAnimation(prefab);
+		instance.transform.localPosition = prefab.transform.position;
+		return new SpriteAnimation(instance);
 	}
 
 	public Texture GetFloorTexture()
