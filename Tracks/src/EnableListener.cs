@@ -8,7 +8,7 @@ class EnableListener : MonoBehaviour
 {
     struct Children
     {
-        public GameObject GameObjects;
+        public GameObject GameObject;
         public bool IsActive;
     }
 
@@ -44,7 +44,7 @@ class EnableListener : MonoBehaviour
 
     public GameObject GetObject(int childIndex)
     {
-        return children[childIndex].GameObjects;
+        return children[childIndex].GameObject;
     }
 
     void OnEnable()
@@ -76,9 +76,9 @@ class EnableListener : MonoBehaviour
             {
                 for (int i = 0; i < children.Length; i++)
                 {
-                    if (children[i].GameObjects != null)
+                    if (children[i].GameObject != null)
                     {
-                        children[i].GameObjects.active = children[i].IsActive;
+                        children[i].GameObject.active = children[i].IsActive;
                     }
                 }
             }
@@ -86,10 +86,10 @@ class EnableListener : MonoBehaviour
             {
                 for (int i = 0; i < children.Length; i++)
                 {
-                    if (children[i].GameObjects != null)
+                    if (children[i].GameObject != null)
                     {
-                        children[i].IsActive = children[i].GameObjects.active;
-                        children[i].GameObjects.active = false;
+                        children[i].IsActive = children[i].GameObject.active;
+                        children[i].GameObject.active = false;
                     }
                 }
             }
@@ -114,7 +114,7 @@ class EnableListener : MonoBehaviour
         children = new Children[_children.Length];
         for (int i = 0; i < _children.Length; i++)
         {
-            children[i].GameObjects = _children[i];
+            children[i].GameObject = _children[i];
             children[i].IsActive = _children[i].active;
         }
         isInitialized = true;
