@@ -193,7 +193,7 @@ public class Cactus : Enemy
 
                 // Counts down a fixed 60 steps per second for each resumed frame, regardless of
                 // real frame time.
-                moveTime -= 1f / 60f;
+                moveTime -= Constants.GameFrameTime;
                 float moveFraction = moveTime / moveTimeMax;
 
                 // Compute new move dir.

@@ -241,7 +241,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	protected virtual IEnumerator Frozen()
 	{
 		int frameCounter = 0;
-		for (freezeCounter = 0f; freezeCounter < Data.FreezeTime; freezeCounter += 1f / 60f)
+		for (freezeCounter = 0f; freezeCounter < Data.FreezeTime; freezeCounter += Constants.GameFrameTime)
 		{
 			if (++frameCounter % Constants.FreezeShakeFrame == 0)
 			{
