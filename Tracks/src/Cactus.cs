@@ -193,7 +193,7 @@ public class Cactus : Enemy
 
                 // Counts down a fixed 60 steps per second for each resumed frame, regardless of
                 // real frame time.
-                moveTime -= Constants.GameFrameTime;
+                moveTime -= Constants.Elapsed;
                 float moveFraction = moveTime / moveTimeMax;
 
                 // Compute new move dir.

@@ -76,7 +76,7 @@ internal class Coin : MonoBehaviour
 			+ randomCurve;
 
 		// A fixed 1/60 step means the flight lasts about time × 60 frames. Pauses stop it.
-		counter += Constants.GameFrameTime;
+		counter += Constants.Elapsed;
 		float fraction = Misc.SmoothStep(counter / time);
 
 		Vector3 finalPosition = Misc.QuadraticBezierCurve(SourcePosition, middlePosition, hudCoinPosition, fraction);

@@ -264,7 +264,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             while (counter < time) {
                 // Every fade steps a fixed 1/60 s per tick rather than using real frame time, so
                 // durations assume 60 ticks per second. 0.3 s takes 18 ticks.
-                counter += Constants.GameFrameTime;
+                counter += Constants.Elapsed;
                 float nextPercent = counter / time;
                 _faderObject.renderer.material.color = Misc.SmoothStep(new Color(0, 0, 0, 0), new Color(0, 0, 0, 0.4f),
                     nextPercent);
@@ -281,7 +281,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             float time = 0.2f;
             float counter = 0f;
             while (counter < time) {
-                counter += Constants.GameFrameTime;
+                counter += Constants.Elapsed;
                 float nextPercent = counter / time;
                 _textBackground.renderer.material.color = Misc.SmoothStep(
                     new Color(1f, 1f, 1f, 0f),
@@ -296,7 +296,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
             float time = 0.2f;
             float counter = 0f;
             while (counter < time) {
-                counter += Constants.GameFrameTime;
+                counter += Constants.Elapsed;
                 float nextPercent = counter / time;
 
                 _leftSprite.renderer.material.color = Misc.SmoothStep(new Color(fadeOutColor.r, fadeOutColor.g, fadeOutColor.b, 0f), fadeOutColor, nextPercent);
@@ -330,7 +330,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
         _pointer.renderer.material.color = new Color(0, 0, 0, 0);
         
         while (counter < time) {
-            counter += Constants.GameFrameTime;
+            counter += Constants.Elapsed;
             
             float nextPercent = counter / time;
             _faderObject.renderer.material.color = Misc.SmoothStep(finalColor, 
@@ -407,7 +407,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
         }
 
         if (cooldownTime > 0f) {
-            cooldownTime -= Constants.GameFrameTime;
+            cooldownTime -= Constants.Elapsed;
             return;
         }
 
@@ -448,7 +448,7 @@ public class CutsceneController : MonoBehaviour, IUpdatable {
                 
                 bool leftUnchanged = false;
                 
-                counter += Constants.GameFrameTime;
+                counter += Constants.Elapsed;
                 float nextPercent = counter / time;
 
                 if (LeftFocused) {

@@ -241,7 +241,7 @@ public abstract class Enemy : PrefabListItem, IUpdatable, IRoomObject
 	protected virtual IEnumerator Frozen()
 	{
 		int frameCounter = 0;
-		for (freezeCounter = 0f; freezeCounter < Data.FreezeTime; freezeCounter += Constants.GameFrameTime)
+		for (freezeCounter = 0f; freezeCounter < Data.FreezeTime; freezeCounter += Constants.Elapsed)
 		{
 			if (++frameCounter % Constants.FreezeShakeFrame == 0)
 			{

@@ -249,7 +249,7 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 
 		while (timer < 1.0f)
 		{
-			timer += Constants.GameFrameTime * timeScale;
+			timer += Constants.Elapsed * timeScale;
 			float jumpingBuffer = Mathf.Min(1.0f, timer);
 			// Parabola peaking at 1 when timer is 0.5 (0.5 * 0.5 * 4), so the shadow shrinks to a
 			// quarter of its size at the top of the jump and is back to full size on landing.
@@ -535,7 +535,7 @@ public class Fishbunjin : Enemy, IBlockableEnemy, IBoss
 		float timer = 1;
 		while (enemy != null && timer > 0)
 		{
-			timer -= Constants.GameFrameTime;
+			timer -= Constants.Elapsed;
 			float m = 1f - Mathf.Max(0, timer / time);
 			float m2 = 1 - m*m;
 
