@@ -180,7 +180,7 @@ public static class Host
 		var icons = ((Component)Builder.Get(Services.HUD, "_toolButtons")).GetComponentsInChildren<MeshRenderer>()
 			.Where(r => r.enabled && !r.name.StartsWith("Button")).Select(r => r.name).ToArray();
 		s += " tools " + (icons.Length == 0 ? "-" : string.Join(",", icons));
-		int lit = UnityEngine.Object.FindObjectsOfType(typeof(World.Settings.PrefabListItem)).Cast<World.Settings.PrefabListItem>().Where(o => o.Type == World.ObjectType.Torch)
+		int lit = UnityEngine.Object.FindObjectsOfType(typeof(World.Settings.PrefabListItem)).Cast<World.Settings.PrefabListItem>().Where(o => o.Type == World.ObjectType.TriggerTorch)
 			.Cast<World.Interfaces.ITriggerObject>().Count(t => t.Trigger != null && (t.Trigger.IsActivated || t.Trigger.IsGroupActivated));
 		if(lit > 0)
 			s += " torches lit " + lit;

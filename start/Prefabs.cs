@@ -30,7 +30,7 @@ public static class Prefabs
 			b.Fill(item);
 			if(item is Fishbunjin) // his jump's height rises to the top and falls back to the ground
 				Builder.Set(item, "_jumpHeightCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f)));
-			if(item.Type == World.ObjectType.OldMan) // his body, a tile, is centred on him, where he stands
+			if(item.Type == World.ObjectType.Oldman) // his body, a tile, is centred on him, where he stands
 				((RectCollider)Builder.Get(item, "_bodyCollider")).transform.localPosition = new Vector3(-0.5f, 0.5f);
 			if(item is TheLichousTurnip) // three orbs on the orbs' parent; the glow animates
 			{
@@ -225,7 +225,7 @@ public static class Prefabs
 		else if(item is Enemy && item.GetComponent<Character>() == null)
 			Builder.Add<Character>(item.gameObject, "_bodyCollider", Collider(b, "BodyCollider", item.gameObject, 0.75f, 0.5f, new[] { G.Enemy },
 				G.Player, G.Wall, G.PushBlock, G.IceBlock, G.Torch, G.Solid, G.Crystal, G.LockedDoor));
-		else if(item.Type == World.ObjectType.Torch)
+		else if(item.Type == World.ObjectType.TriggerTorch)
 		{
 			b.Fill(Builder.Add<LightSource>(item.gameObject));
 			Builder.Add<Animation>(item.gameObject);

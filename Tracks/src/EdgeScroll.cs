@@ -13,7 +13,7 @@ public class EdgeScroll : PrefabListItem, IUpdatable, IRoomObjectTransitions, IE
 	#region Editor
 	public override global::World.ObjectType Type
 		{
-		get { return global::World.ObjectType.EdgeScrollPlugin; }
+		get { return global::World.ObjectType.EdgeScroll; }
 		}
 	#endregion
 

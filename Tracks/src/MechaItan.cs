@@ -121,7 +121,7 @@ public class MechaItan : Enemy, IBlockableEnemy, IBoss
     {
         get
         {
-            return World.ObjectType.MechaItan;
+            return World.ObjectType.TheItanMech;
         }
     }
 

@@ -70,7 +70,7 @@ internal class OldMan : Enemy, IUpdatable, ITeleportable, IOldMan
 	public override int UpdateOrder { get { return Constants.UpdateOrder.Sign; } }
 	public override int StartOrder { get { return Constants.StartupOrder.Sign; } }
 	public override bool IsAlive { get { return _isAlive; } }
-	public override ObjectType Type { get { return ObjectType.OldMan; } }
+	public override ObjectType Type { get { return ObjectType.Oldman; } }
 	public bool Insane { get; set; }
 	public string MessageID { get; set; }
 	public SpriteAnimation ShadowSprite { get { return shadowSprite; } }

@@ -54,7 +54,7 @@ internal class Torch : PrefabListItem, IUpdatable, IRoomObjectTransitions, ITrig
 
     public override ObjectType Type
     {
-        get { return ObjectType.Torch; }
+        get { return ObjectType.TriggerTorch; }
     }
 
     /// <summary>

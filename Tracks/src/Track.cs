@@ -28,7 +28,7 @@ public class Track : PrefabListItem, World.Interfaces.IRoomObjectTransitions, Wo
 	#region Editor
 	public override World.ObjectType Type
 	{
-		get { return global::World.ObjectType.TrackPlugin; }
+		get { return global::World.ObjectType.Track; }
 	}
 	#endregion
 

@@ -102,9 +102,9 @@ namespace World
 		TriggerTorch,
         TriggerFireBasin,
 
-		Jenny1 = 401,
-		Jenny2,
-		Jenny3,
+		JennyRichGreen = 401,
+		JennyRichBlue,
+		JennyRichYellow,
 		Titan,
 		Turnip,
 		Pancake,
@@ -132,11 +132,7 @@ namespace World
 		TeleportDestination,
 		
 		Room = 500000,
-		EdgeScroll,
-
-		// Other spellings the game uses.
-		EdgeScrollPlugin = EdgeScroll, TrackPlugin = Track, Torch = TriggerTorch, OldMan = Oldman, MechaItan = TheItanMech,
-		JennyRichGreen = Jenny1, JennyRichBlue = Jenny2, JennyRichYellow = Jenny3
+		EdgeScroll
 	}
 
 	public enum RoomSize

@@ -460,7 +460,7 @@ public class EnemyTests
 			if(Object.FindObjectsOfType(typeof(Bomb)).Length > 0)
 				boss.Character.TakeDamage(1, Vector2.zero, DamageType.Explosion);
 			foreach(Enemy e in Object.FindObjectsOfType(typeof(Enemy)).Cast<Enemy>().Where(e => e.SpawnedByBoss && e.IsAlive && e.GetComponentsInChildren<Core.Collision.RectCollider>().Any(c => c.IsRegistered)))
-				if(e.Type == global::World.ObjectType.OldMan)
+				if(e.Type == global::World.ObjectType.Oldman)
 					e.GetType().GetMethod("Burned", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(e, null);
 				else
 					e.Character.Kill();

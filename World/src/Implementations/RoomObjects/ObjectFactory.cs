@@ -140,9 +140,9 @@ namespace World.Implementations.RoomObjects
 
 					// Monster types share the default branch, so they also become plain
 					// StaticRoomObjects.
-					case ObjectType.Jenny1:
-					case ObjectType.Jenny2:
-					case ObjectType.Jenny3:
+					case ObjectType.JennyRichGreen:
+					case ObjectType.JennyRichBlue:
+					case ObjectType.JennyRichYellow:
 					case ObjectType.Titan:
 					case ObjectType.Turnip:
 					case ObjectType.Pancake:
