@@ -866,7 +866,7 @@ public class Character : MonoBehaviour, IUpdatable, ITeleportable
 				TeleportCallback();
 			}
 
-			if (tileType == World.TileType.Spikes && ShouldDieOverSpikes)
+			if (tileType == World.TileType.SpikeFloor && ShouldDieOverSpikes)
 			{
 				Kill();
 			}

@@ -71,16 +71,16 @@ public class IceMirror : MonoBehaviour, IRoomObjectTransitions
 		// Diagonal tiles pick a corner sprite; straight walls use the freeze direction's name.
 		switch(tileValue)
 		{
-		case TileType.TopRight:
+		case TileType.WallCornerRightUp:
 			dirString = "RightUp";
 			break;
-		case TileType.TopLeft:
+		case TileType.WallCornerUpLeft:
 			dirString = "UpLeft";
 			break;
-		case TileType.BottomLeft:
+		case TileType.WallCornerLeftDown:
 			dirString = "LeftDown";
 			break;
-		case TileType.BottomRight:
+		case TileType.WallCornerDownRight:
 			dirString = "DownRight";
 			break;
 		default:

@@ -61,22 +61,22 @@ public class Track : PrefabListItem, World.Interfaces.IRoomObjectTransitions, Wo
 
 	bool Left
 	{
-		get { return DirectionAt(Direction.Left) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Left) == TileType.Track; }
 	}
 
 	bool Right
 	{
-		get { return DirectionAt(Direction.Right) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Right) == TileType.Track; }
 	}
 
 	bool Up
 	{
-		get { return DirectionAt(Direction.Up) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Up) == TileType.Track; }
 	}
 
 	bool Down
 	{
-		get { return DirectionAt(Direction.Down) == TileType.WoodEdge; }
+		get { return DirectionAt(Direction.Down) == TileType.Track; }
 	}
 	#endregion
 	#endregion

@@ -1,8 +1,7 @@
 namespace World
 {
 	/// <summary>
-	/// The terrain of one tile, as the room stores it. The names after Teleporter are other
-	/// spellings of the members above them; they come last so that ToString keeps the first name.
+	/// The terrain of one tile, as the room stores it.
 	/// </summary>
 	public enum TileType
 	{
@@ -17,13 +16,6 @@ namespace World
 		FireBasin,
 		Stair,
 		Track,
-		Teleporter,
-
-		TopRight = WallCornerRightUp,
-		TopLeft = WallCornerUpLeft,
-		BottomLeft = WallCornerLeftDown,
-		BottomRight = WallCornerDownRight,
-		Spikes = SpikeFloor,
-		WoodEdge = Track
+		Teleporter
 	}
 }
