@@ -164,7 +164,7 @@ public class ItanPlayer : MonoBehaviour
         // Teleport to menus
         if (p.x < leftMostPosition)
         {
-            shoppe.Exit(ETeleportDestinations.Outside);
+            shoppe.Exit(ETeleportDestinations.Out);
             return;
         }
         else if (p.x > rightMostPosition) 

@@ -9,7 +9,6 @@ namespace World.Interfaces
 		Temple,
 		Volcano,
 		TeleportRoom,
-		Out,
-		Outside = Out
+		Out
 	}
 }
