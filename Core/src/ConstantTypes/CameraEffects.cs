@@ -8,7 +8,7 @@ namespace Core.ConstantTypes
   public class CameraEffects : ScriptableObject
   {
     /// <summary>
-    /// Read by code that is not shown here; the default is 2.
+    /// The camera shake changes every this many ticks; the default is 2.
     /// </summary>
     [SerializeField]
     private int _shakeFrequency = 2;

@@ -17,7 +17,7 @@ namespace Core.ConstantTypes
     private float _destroyShakeStrength = 0.25f;
 
     /// <summary>
-    /// The default is 0.5; what it is applied to is not shown here.
+    /// The default is 0.5; how fast the camera shake of a destroyed block decays.
     /// </summary>
     [SerializeField]
     private float _destroyShakeNegation = 0.5f;

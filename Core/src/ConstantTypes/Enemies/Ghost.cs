@@ -30,7 +30,8 @@ namespace Core.ConstantTypes.Enemies
     private Vector2 _playerOffset = Vector2.zero;
 
     /// <summary>
-    /// The default is 2.5; the value it multiplies is not shown here.
+    /// The default is 2.5; it multiplies the ghost's squared step when checking whether it has
+    /// reached the player.
     /// </summary>
     [SerializeField]
     private float _killAreaMultiplier = 2.5f;
