@@ -24,8 +24,7 @@ namespace Input
 		/// <summary>
 		///     Use this to fire while the key is pressed.
 		/// </summary>
-		Hold,
-		Wand = Pressed
+		Hold
 	}
 
 	/// <summary>

@@ -104,8 +104,8 @@ public class TippsiesTips : MonoBehaviour, IWorldObject
 	}
 	void SkipInput(InputAction action)
 	{
-		// Every action other than Wand is ignored while the screen is open.
-		if (action == InputAction.Wand)
+		// Every action other than Pressed is ignored while the screen is open.
+		if (action == InputAction.Pressed)
 		{
 			End();
 		}
