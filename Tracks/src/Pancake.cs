@@ -221,7 +221,7 @@ public class Pancake : Enemy
 					_reserver.Position = newPosition;
 					// Per-frame displacement at 60 frames a second. For example, MoveSpeed 3 gives
 					// 0.05 a frame, so numSteps = round(1 / 0.05) = 20 frames per tile.
-					step = (newPosition - Position).normalized * ((Core.ConstantTypes.Character)this.Data).MoveSpeed * Constants.Elapsed;
+					step = (newPosition - Position).normalized * this.Data.MoveSpeed * Constants.Elapsed;
 
 					numSteps = Mathf.RoundToInt(1f / step.magnitude);
 
