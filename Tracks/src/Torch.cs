@@ -222,7 +222,7 @@ internal class Torch : PrefabListItem, IUpdatable, IRoomObjectTransitions, ITrig
         // of 1.0 takes about 48 frames.
         while(lightSource.Intensity < lightIntensity)
         {
-            lightSource.Intensity += (1.0f / 60.0f) * speed;
+            lightSource.Intensity += Constants.Elapsed * speed;
             
             if(lightSource.Intensity > lightIntensity)
             {
@@ -245,7 +245,7 @@ internal class Torch : PrefabListItem, IUpdatable, IRoomObjectTransitions, ITrig
         {
             // There is no clamp here, so intensity may dip slightly below zero before the light is
             // switched off.
-            lightSource.Intensity -= (1.0f / 60.0f) * speed;
+            lightSource.Intensity -= Constants.Elapsed * speed;
             yield return null;
         }
 

@@ -243,7 +243,7 @@ public class Turnip : Enemy
                 newPosition = Position + Utility.Position.GetVectorFromDirection(direction);
                 // Frames to cross one tile: with MoveSpeed 3 a step is 3/60 = 0.05, so numSteps
                 // rounds 1/0.05 to 20.
-                step = (newPosition - Position).normalized * Data.MoveSpeed * (1f / 60f);
+                step = (newPosition - Position).normalized * Data.MoveSpeed * Constants.Elapsed;
                 numSteps = Mathf.RoundToInt(1f / step.magnitude);
 
                 _reserver.Position = newPosition;

@@ -49,7 +49,7 @@ public class WorldParticle : MonoBehaviour, IUpdatable
 			return;
 		}
 		// Assumes 60 ticks per second. Delay starts at 0, so the first tick spawns at once.
-		delay -= 1f / 60f;
+		delay -= Constants.Elapsed;
 		if (delay < 0f)
 		{
 			Vector2 position = positions[Random.Range(0, positions.Length)];

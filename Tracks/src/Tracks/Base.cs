@@ -90,7 +90,7 @@ namespace Tracks
 		protected IEnumerator FadeIn(AudioSource source, float volume)
 		{
 			float start = source.volume;
-			for (float t = 0f; t < FadeTime; t += 1f / 60f)
+			for (float t = 0f; t < FadeTime; t += Constants.Elapsed)
 			{
 				source.volume = Mathf.SmoothStep(start, volume * MusicPlayer.MusicMultiplier, t / FadeTime);
 				yield return null;
@@ -101,7 +101,7 @@ namespace Tracks
 		protected IEnumerator FadeOut(AudioSource source)
 		{
 			float start = source.volume;
-			for (float t = 0f; t < FadeTime; t += 1f / 60f)
+			for (float t = 0f; t < FadeTime; t += Constants.Elapsed)
 			{
 				source.volume = Mathf.SmoothStep(start, 0f, t / FadeTime);
 				yield return null;
